@@ -1,0 +1,488 @@
+using System;
+using DocumentFormat.OpenXml;
+using DocumentFormat.OpenXml.Wordprocessing;
+using DocXFilter;
+using ColorScheme = DocumentFormat.OpenXml.Drawing.ColorScheme;
+
+
+internal partial class Module1
+{
+	internal static int ReadTableRowProperties(DocxInfo docxInfo, OpenXmlElement element, DocxTblPr docxTblPr)
+	{
+		if (element != null)
+		{
+			do
+			{
+				if (element is CantSplit)
+				{
+					CantSplit cantSplit = (CantSplit)element;
+					if (cantSplit.Val != null && object.Equals(cantSplit.Val.Value, OnOffOnlyValues.Off))
+					{
+						docxTblPr.row.isCantSplit = false;
+					}
+					else
+					{
+						docxTblPr.row.isCantSplit = true;
+					}
+				}
+				else if (element is GridAfter)
+				{
+					GridAfter gridAfter = (GridAfter)element;
+					if (gridAfter.Val != null)
+					{
+						docxTblPr.row.gridAfter = gridAfter.Val.Value;
+					}
+				}
+				else if (element is GridBefore)
+				{
+					GridBefore gridBefore = (GridBefore)element;
+					if (gridBefore.Val != null)
+					{
+						docxTblPr.row.gridBefore = gridBefore.Val.Value;
+					}
+				}
+				else if (element is Hidden)
+				{
+					Hidden hidden = (Hidden)element;
+					if (hidden.Val != null)
+					{
+						docxTblPr.row.isHidden = OnOffValue.ToBoolean(hidden.Val);
+					}
+				}
+				else if (element is TableJustification)
+				{
+					TableJustification trJc = (TableJustification)element;
+					if (trJc.Val != null)
+					{
+						docxTblPr.row.align = trJc.Val.Value;
+					}
+				}
+				else if (element is TableCellSpacing)
+				{
+					TableCellSpacing tableCellSpacing = (TableCellSpacing)element;
+					if (tableCellSpacing.Type != null && tableCellSpacing.Width != null)
+					{
+						docxTblPr.row.cellSpacing = ic(docxInfo, tableCellSpacing.Type.Value, hp(tableCellSpacing.Width.Value));
+					}
+				}
+				else if (element is ConditionalFormatStyle)
+				{
+					nr(docxInfo, element, docxTblPr.row.cnfStyle);
+				}
+				else if (element is TableRowHeight)
+				{
+					TableRowHeight tableRowHeight = (TableRowHeight)element;
+					if ((uint)tableRowHeight.Val != 0U)
+					{
+						docxTblPr.row.height.value = ia(docxInfo.pageDPI, (int)tableRowHeight.Val.Value);
+					}
+					if (tableRowHeight.HeightType != null)
+					{
+						docxTblPr.row.height.rule = tableRowHeight.HeightType.Value;
+					}
+					else if ((uint)tableRowHeight.Val != 0U)
+					{
+						docxTblPr.row.height.rule = HeightRuleValues.Exact;
+					}
+				}
+				else if (element is TableRowPropertiesChange)
+				{
+					TableRowPropertiesChange tableRowPropertiesChange = (TableRowPropertiesChange)element;
+					if (tableRowPropertiesChange.PreviousTableRowProperties != null)
+					{
+						OpenXmlElement firstChild = tableRowPropertiesChange.PreviousTableRowProperties.GetFirstChild<OpenXmlElement>();
+						ReadTableRowProperties(docxInfo, firstChild, docxTblPr);
+					}
+				}
+				else if (element is WidthAfterTableRow)
+				{
+					WidthAfterTableRow widthAfterTableRow = (WidthAfterTableRow)element;
+					if (widthAfterTableRow.Type != null && widthAfterTableRow.Width != null)
+					{
+						docxTblPr.row.widthAfter = ic(docxInfo, widthAfterTableRow.Type.Value, hp(widthAfterTableRow.Width.Value));
+					}
+				}
+				else if (element is WidthBeforeTableRow)
+				{
+					WidthBeforeTableRow widthBeforeTableRow = (WidthBeforeTableRow)element;
+					if (widthBeforeTableRow.Type != null && widthBeforeTableRow.Width != null)
+					{
+						docxTblPr.row.widthBefore = ic(docxInfo, widthBeforeTableRow.Type.Value, hp(widthBeforeTableRow.Width.Value));
+					}
+				}
+				else
+				{
+					nq(docxInfo, element);
+				}
+				element = element.NextSibling();
+			}
+			while (element != null);
+		}
+		return 1;
+	}
+
+	internal static uint GetThemeColor(DocxInfo docxInfo, string themeColor)
+	{
+		if (docxInfo.docPart.ThemePart.Theme.ThemeElements.ColorScheme != null)
+		{
+			ColorScheme colorScheme = docxInfo.docPart.ThemePart.Theme.ThemeElements.ColorScheme;
+			if (colorScheme != null && themeColor == "text2" && colorScheme.Dark2Color != null)
+			{
+				for (OpenXmlElement openXmlElement = colorScheme.Dark2Color.GetFirstChild<OpenXmlElement>(); openXmlElement != null; openXmlElement = openXmlElement.NextSibling())
+				{
+				}
+			}
+		}
+		return 0xffffffU;
+	}
+
+	internal static int ReadTableCellProperties(DocxInfo docxInfo, OpenXmlElement element, DocxTblPr docxTblPr)
+	{
+		if (element != null)
+		{
+			do
+			{
+				if (element is GridSpan)
+				{
+					GridSpan gridSpan = (GridSpan)element;
+					if (gridSpan.Val != null)
+					{
+						docxTblPr.cell.gridSpan = gridSpan.Val.Value;
+					}
+				}
+				else if (element is HorizontalMerge)
+				{
+					HorizontalMerge horizontalMerge = (HorizontalMerge)element;
+					if (horizontalMerge.Val != null)
+					{
+						docxTblPr.cell.horMergedCell = horizontalMerge.Val.Value;
+					}
+				}
+				else if (element is NoWrap)
+				{
+					NoWrap noWrap = (NoWrap)element;
+					if (noWrap.Val != null && object.Equals(noWrap.Val.Value, OnOffOnlyValues.Off))
+					{
+						docxTblPr.cell.noWrap = false;
+					}
+					else
+					{
+						docxTblPr.cell.noWrap = true;
+					}
+				}
+				else if (element is TableCellBorders)
+				{
+					TableCellBorders tableCellBorders = (TableCellBorders)element;
+					OpenXmlElement firstChild = tableCellBorders.GetFirstChild<OpenXmlElement>();
+					qt(docxInfo, firstChild, docxTblPr.cell.borders);
+				}
+				else if (element is TableCellFitText)
+				{
+					TableCellFitText tableCellFitText = (TableCellFitText)element;
+					if (tableCellFitText.Val != null && object.Equals(tableCellFitText.Val.Value, OnOffOnlyValues.Off))
+					{
+						docxTblPr.cell.isFitText = false;
+					}
+					else
+					{
+						docxTblPr.cell.isFitText = true;
+					}
+				}
+				else if (element is TableCellMargin)
+				{
+					TableCellMargin tableCellMargin = (TableCellMargin)element;
+					OpenXmlElement firstChild = tableCellMargin.GetFirstChild<OpenXmlElement>();
+					qr(docxInfo, firstChild, docxTblPr.cell.cellMargin);
+				}
+				else if (element is ConditionalFormatStyle)
+				{
+					nr(docxInfo, element, docxTblPr.cell.cnfStyle);
+				}
+				else if (element is TableCellVerticalAlignment)
+				{
+					TableCellVerticalAlignment tableCellVerticalAlignment = (TableCellVerticalAlignment)element;
+					if (tableCellVerticalAlignment.Val != null)
+					{
+						docxTblPr.cell.align = tableCellVerticalAlignment.Val.Value;
+					}
+				}
+				else if (element is TableCellWidth)
+				{
+					TableCellWidth tableCellWidth = (TableCellWidth)element;
+					if (tableCellWidth.Type != null && tableCellWidth.Width != null)
+					{
+						docxTblPr.cell.width = ic(docxInfo, tableCellWidth.Type.Value, hp(tableCellWidth.Width.Value));
+					}
+				}
+				else if (element is TextDirection)
+				{
+					TextDirection textDirection = (TextDirection)element;
+					if (textDirection.Val != null)
+					{
+						docxTblPr.cell.textDirection = textDirection.Val.Value;
+					}
+				}
+				else if (element is VerticalMerge)
+				{
+					VerticalMerge verticalMerge = (VerticalMerge)element;
+					if (verticalMerge.Val != null)
+					{
+						docxTblPr.cell.verMergedCell = verticalMerge.Val.Value;
+					}
+				}
+				else if (element is Shading)
+				{
+					Shading shading = (Shading)element;
+					if (shading.Fill != null)
+					{
+						if (shading.Fill.Value.Equals("auto") && shading.Color != null && shading.Color.Value.Equals("auto"))
+						{
+							ShadingPatternValues shadingPatternValues = shading.Val;
+							if (shadingPatternValues == ShadingPatternValues.Solid)
+							{
+								docxTblPr.cell.shadingBackgroundColor = hv(shading.Fill.Value, 0U);
+								docxTblPr.cell.haveShading = true;
+							}
+							else if (shadingPatternValues != ShadingPatternValues.Clear && shadingPatternValues != ShadingPatternValues.Nil)
+							{
+								docxTblPr.cell.shadingBackgroundColor = hv(shading.Fill.Value, 14803425U);
+								docxTblPr.cell.haveShading = true;
+							}
+						}
+						else if (!shading.Fill.Value.Equals("auto") && !shading.Fill.Value.Equals("Auto"))
+						{
+							docxTblPr.cell.shadingBackgroundColor = hv(shading.Fill.Value, 16777215U);
+							docxTblPr.cell.haveShading = true;
+						}
+					}
+					if (shading.Color != null && !shading.Color.Value.Equals("auto") && !shading.Color.Value.Equals("Auto"))
+					{
+						docxTblPr.cell.shadingPatternColor = hv(shading.Color.Value, 16777215U);
+					}
+					if (shading.ThemeFill != null && shading.ThemeFill.InnerText.Equals("text2"))
+					{
+						docxTblPr.cell.shadingTextColor = GetThemeColor(docxInfo, shading.ThemeFill.InnerText);
+						docxTblPr.cell.haveShadingText = true;
+					}
+				}
+				else
+				{
+					nq(docxInfo, element);
+				}
+				element = element.NextSibling();
+			}
+			while (element != null);
+		}
+		return 1;
+	}
+
+	internal static int CountTableCells(OpenXmlElement element)
+	{
+		int num = 0;
+		if (element != null)
+		{
+			do
+			{
+				if (element is TableCell)
+				{
+					num++;
+				}
+				else if (element is SdtCell)
+				{
+					num++;
+				}
+				element = element.NextSibling();
+			}
+			while (element != null);
+		}
+		return num;
+	}
+
+	internal static int ApplyCellStyle(DocxInfo docxInfo, DocxTableHeight docxTableHeight, DocxTblPr docxTblPr, int row, int cell)
+	{
+		DocxTableBorderValues insideHor = docxTblPr.tableBorder.insideHor;
+		if (insideHor.haveBorder)
+		{
+			insideHor.CopyTo(docxTableHeight.rows[row].cells[cell].borders.top);
+			docxTblPr.tableBorder.insideHor.CopyTo(docxTableHeight.rows[row].cells[cell].borders.bottom);
+		}
+		DocxTableBorderValues insideVer = docxTblPr.tableBorder.insideVer;
+		if (insideVer.haveBorder)
+		{
+			insideVer.CopyTo(docxTableHeight.rows[row].cells[cell].borders.left);
+			docxTblPr.tableBorder.insideVer.CopyTo(docxTableHeight.rows[row].cells[cell].borders.right);
+		}
+		DocxTableStylePropertitesList tblStylePr = docxTblPr.tblStylePr;
+		if (tblStylePr != null)
+		{
+			if (docxTableHeight.rows[row].cells[cell].cellFlags.band1Ver && tblStylePr.band1Vert != null && !docxTblPr.tableLook.noVBand)
+			{
+				if (docxTblPr.cell.cnfStyle.band1Vert)
+				{
+					qk(docxInfo, tblStylePr.band1Vert, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
+				}
+			}
+			if (docxTableHeight.rows[row].cells[cell].cellFlags.band2Ver)
+			{
+				tblStylePr = docxTblPr.tblStylePr;
+				if (tblStylePr.band2Vert != null && !docxTblPr.tableLook.noVBand && docxTblPr.cell.cnfStyle.band2Vert)
+				{
+					qk(docxInfo, tblStylePr.band2Vert, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
+				}
+			}
+			if (docxTableHeight.rows[row].rowFlags.band1Hor)
+			{
+				tblStylePr = docxTblPr.tblStylePr;
+				if (tblStylePr.band1Horz != null && !docxTblPr.tableLook.noHBand && docxTblPr.row.cnfStyle.band1Horz)
+				{
+					qk(docxInfo, tblStylePr.band1Horz, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
+				}
+			}
+			if (docxTableHeight.rows[row].rowFlags.band2Hor)
+			{
+				tblStylePr = docxTblPr.tblStylePr;
+				if (tblStylePr.band2Horz != null && !docxTblPr.tableLook.noHBand && docxTblPr.row.cnfStyle.band2Horz)
+				{
+					qk(docxInfo, tblStylePr.band2Horz, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
+				}
+			}
+			if (docxTableHeight.rows[row].cells[cell].cellFlags.firstCol)
+			{
+				tblStylePr = docxTblPr.tblStylePr;
+				if (tblStylePr.firstCol != null && docxTblPr.tableLook.firstColumn)
+				{
+					qk(docxInfo, tblStylePr.firstCol, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
+				}
+			}
+			if (docxTableHeight.rows[row].cells[cell].cellFlags.lastCol)
+			{
+				tblStylePr = docxTblPr.tblStylePr;
+				if (tblStylePr.lastCol != null && docxTblPr.tableLook.lastColumn)
+				{
+					qk(docxInfo, tblStylePr.lastCol, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
+				}
+			}
+			if (docxTableHeight.rows[row].rowFlags.firstRow)
+			{
+				tblStylePr = docxTblPr.tblStylePr;
+				if (tblStylePr.firstRow != null && docxTblPr.tableLook.firstRow)
+				{
+					qk(docxInfo, tblStylePr.firstRow, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
+				}
+			}
+			if (docxTableHeight.rows[row].rowFlags.lastRow)
+			{
+				tblStylePr = docxTblPr.tblStylePr;
+				if (tblStylePr.lastRow != null && docxTblPr.tableLook.lastRow)
+				{
+					qk(docxInfo, tblStylePr.lastRow, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
+				}
+			}
+			if (docxTableHeight.rows[row].cells[cell].cellFlags.neCell)
+			{
+				tblStylePr = docxTblPr.tblStylePr;
+				if (tblStylePr.neCell != null)
+				{
+					qk(docxInfo, tblStylePr.neCell, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
+				}
+			}
+			if (docxTableHeight.rows[row].cells[cell].cellFlags.nwCell)
+			{
+				tblStylePr = docxTblPr.tblStylePr;
+				if (tblStylePr.nwCell != null)
+				{
+					qk(docxInfo, tblStylePr.nwCell, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
+				}
+			}
+			if (docxTableHeight.rows[row].cells[cell].cellFlags.seCell)
+			{
+				tblStylePr = docxTblPr.tblStylePr;
+				if (tblStylePr.seCell != null)
+				{
+					qk(docxInfo, tblStylePr.seCell, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
+				}
+			}
+			if (docxTableHeight.rows[row].cells[cell].cellFlags.swCell)
+			{
+				tblStylePr = docxTblPr.tblStylePr;
+				if (tblStylePr.swCell != null)
+				{
+					qk(docxInfo, tblStylePr.swCell, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
+				}
+			}
+		}
+		return 1;
+	}
+
+	internal static int CountTableRows(OpenXmlElement element, int childFirst, int childLast)
+	{
+		int num = 0;
+		int num2 = childFirst;
+		if (childFirst < childLast)
+		{
+			while (element != null)
+			{
+				if (element is TableRow)
+				{
+					num++;
+				}
+				element = element.NextSibling();
+				num2++;
+				if (num2 >= childLast)
+				{
+					break;
+				}
+			}
+		}
+		return num;
+	}
+
+	internal static void MergeCellBorders(DocxCellHeight cell, DocxTableBorder tableBorder, DocxTableBorder cellBorder)
+	{
+		DocxTableBorder docxTableBorder = new DocxTableBorder();
+		if (tableBorder.haveBorders)
+		{
+			jh(docxTableBorder.top, tableBorder.insideHor);
+			jh(docxTableBorder.left, tableBorder.insideVer);
+			jh(docxTableBorder.right, tableBorder.insideVer);
+			jh(docxTableBorder.bottom, tableBorder.insideHor);
+			if (cell.rowFlags.firstRow)
+			{
+				jh(docxTableBorder.top, tableBorder.top);
+			}
+			if (cell.rowFlags.lastRow)
+			{
+				jh(docxTableBorder.bottom, tableBorder.bottom);
+			}
+			if (cell.cellFlags.firstCol)
+			{
+				jh(docxTableBorder.left, tableBorder.left);
+			}
+			if (cell.cellFlags.lastCol)
+			{
+				jh(docxTableBorder.right, tableBorder.right);
+			}
+		}
+		DocxTableBorderValues top = cellBorder.top;
+		if (top.haveBorder)
+		{
+			jh(docxTableBorder.top, top);
+		}
+		DocxTableBorderValues left = cellBorder.left;
+		if (left.haveBorder)
+		{
+			jh(docxTableBorder.left, left);
+		}
+		DocxTableBorderValues right = cellBorder.right;
+		if (right.haveBorder)
+		{
+			jh(docxTableBorder.right, right);
+		}
+		DocxTableBorderValues bottom = cellBorder.bottom;
+		if (bottom.haveBorder)
+		{
+			jh(docxTableBorder.bottom, bottom);
+		}
+		ji(cellBorder, docxTableBorder);
+	}
+}

@@ -1,0 +1,697 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.Data.Common;
+using System.IO.Compression;
+using System.Data.Odbc;
+using System.Windows;
+using System.Security.Permissions;
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml;
+using DocumentFormat.OpenXml.Wordprocessing;
+using System.Windows.Media;
+using System.Resources;
+
+namespace Dravifen
+{
+    partial class Module1
+    {        
+
+       
+        
+        #region Pages  documentPage scope -------------------------------
+
+       
+
+        #region Numbering  documentPage scope -------------------------------
+
+        [System.CLSCompliant(false)]       
+        internal static int nb(DocXFilter.DocxInfo docxInfo)
+        {
+            int abstractNumbering;
+            int sLkIndex;
+            int i, j;
+            DocumentFormat.OpenXml.Wordprocessing.AbstractNum abstractNum;
+            DocumentFormat.OpenXml.Wordprocessing.Level Level;
+            DocumentFormat.OpenXml.Wordprocessing.NumberingInstance numbering;
+            DocXFilter.DocxAbstractNumbering docxAbsNum;
+            if ((docxInfo.numPart = docxInfo.docPart.NumberingDefinitionsPart) != null)
+            {
+                List<DocumentFormat.OpenXml.Wordprocessing.AbstractNum> abstractNumberingList;
+                List<DocumentFormat.OpenXml.Wordprocessing.NumberingInstance> numberingList;
+                List<DocumentFormat.OpenXml.Wordprocessing.Level> levelsList;
+                /* --- ABSTRACT NUMBERING --- */  
+                abstractNumberingList = (new List<DocumentFormat.OpenXml.Wordprocessing.AbstractNum>(docxInfo.numPart.Numbering.Descendants<DocumentFormat.OpenXml.Wordprocessing.AbstractNum>()));
+                sLkIndex = 0;
+                docxInfo.docxAbstractNumList = new DocXFilter.DocxAbstractNumbering[abstractNumberingList.Count];
+                for (abstractNumbering = 0; abstractNumbering < abstractNumberingList.Count; abstractNumbering++)
+                {
+                    abstractNum = abstractNumberingList[abstractNumbering];
+                    docxInfo.docxAbstractNumList[abstractNumbering] = new DocXFilter.DocxAbstractNumbering();
+
+                    if (abstractNum.NumberingStyleLink != null && abstractNum.NumberingStyleLink.Val != null)
+                    {
+                        docxInfo.docxAbstractNumList[abstractNumbering].numStyleLink = abstractNum.NumberingStyleLink.Val.Value;
+                        sLkIndex = 1;
+                    }
+                    int numberOfLevels = (abstractNum.MultiLevelType.Val.Value != DocumentFormat.OpenXml.Wordprocessing.MultiLevelValues.SingleLevel) ? 9 : 1;
+                    levelsList = (new List<DocumentFormat.OpenXml.Wordprocessing.Level>(abstractNum.Descendants<DocumentFormat.OpenXml.Wordprocessing.Level>()));
+                    if (levelsList.Count > 0)
+                    {
+                        docxInfo.docxAbstractNumList[abstractNumbering].levels = new DocXFilter.DocxLevel[numberOfLevels];
+
+                        for (i = 0; i < numberOfLevels; i++)
+                        {
+                            docxInfo.docxAbstractNumList[abstractNumbering].levels[i] = new DocXFilter.DocxLevel();
+                        }
+                        docxInfo.docxAbstractNumList[abstractNumbering].abstractNumId = abstractNum.AbstractNumberId.Value;
+                        
+                        
+                        foreach (DocumentFormat.OpenXml.Wordprocessing.Level lvl in levelsList)
+                        {
+                            Level = lvl;
+                            if (Level.LevelIndex == null || Level.LevelIndex.Value < 0 ||
+                                Level.LevelIndex.Value >= docxInfo.docxAbstractNumList[abstractNumbering].levels.Length)
+                            {
+                                continue;
+                            }
+                            docxInfo.docxAbstractNumList[abstractNumbering].levels[Level.LevelIndex].lvl = Level;
+                            if(Level.StartNumberingValue != null)
+                                docxInfo.docxAbstractNumList[abstractNumbering].levels[Level.LevelIndex].curNum = Level.StartNumberingValue.Val.Value;
+                        }
+                    }
+                }
+
+                if (sLkIndex != 0)
+                {
+                    for (i = 0; i < docxInfo.docxAbstractNumList.Length; i++)
+                    {
+                        if (docxInfo.docxAbstractNumList[i].numStyleLink == null)
+                        {
+                            continue;
+                        }
+                        
+                        sLkIndex = Module1.qj(docxInfo, docxInfo.docxAbstractNumList[i].numStyleLink);
+                        
+                        foreach (DocumentFormat.OpenXml.Wordprocessing.NumberingInstance numberingInstance in (new List<DocumentFormat.OpenXml.Wordprocessing.NumberingInstance>(docxInfo.numPart.Numbering.Descendants<DocumentFormat.OpenXml.Wordprocessing.NumberingInstance>())))
+                        {
+                            numbering = numberingInstance;
+                            if (numbering.NumberID.Value == sLkIndex)
+                            {
+                                for (j = 0; j < docxInfo.docxAbstractNumList.Length; j++)
+                                {
+                                    docxAbsNum = docxInfo.docxAbstractNumList[j];
+                                    if (docxAbsNum.abstractNumId == numbering.AbstractNumId.Val.Value && docxAbsNum.levels != null)
+                                    {
+                                        docxInfo.docxAbstractNumList[i].levels = docxAbsNum.levels;
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+
+                /* --- NUMBERING --- */
+                numberingList = ( new List<DocumentFormat.OpenXml.Wordprocessing.NumberingInstance>(docxInfo.numPart.Numbering.Descendants<DocumentFormat.OpenXml.Wordprocessing.NumberingInstance>()));
+                docxInfo.docxNumList = new DocXFilter.DocxNumbering[numberingList.Count];
+                
+
+                i = 0;
+                foreach (DocumentFormat.OpenXml.Wordprocessing.NumberingInstance numberingInstance in (new List<DocumentFormat.OpenXml.Wordprocessing.NumberingInstance>(docxInfo.numPart.Numbering.Descendants<DocumentFormat.OpenXml.Wordprocessing.NumberingInstance>())))
+                {
+                    numbering = numberingInstance;
+                    docxInfo.docxNumList[i] = new DocXFilter.DocxNumbering();
+                    docxInfo.docxNumList[i].numId = numbering.NumberID.Value;
+                    ne(docxInfo, numbering, docxInfo.docxNumList[i]);
+
+                    for (j = 0; j < docxInfo.docxAbstractNumList.Length; j++)
+                    {
+                        docxAbsNum = docxInfo.docxAbstractNumList[j];
+                        if (numbering.AbstractNumId.Val == docxAbsNum.abstractNumId)
+                        {
+                            docxInfo.docxNumList[i].abstractNum = docxAbsNum;
+                            docxInfo.docxNumList[i].abstractNumId = docxInfo.docxAbstractNumList[j].abstractNumId;
+                            docxInfo.docxNumList[i].numId = numbering.NumberID.Value;
+                        }
+                    }
+                    i++;
+
+                }
+            }
+            return 1;
+        }
+
+
+
+        //Set a level's value based on exising data
+        [System.CLSCompliant(false)]       
+        internal static void nc(DocXFilter.DocxLevel[] levels, DocXFilter.DocxLevelOverride[] lvlOverride)
+        {
+            int i;
+
+            for (i = 0; i < lvlOverride.Length; i++)
+            {
+                DocXFilter.DocxLevelOverride DocxLevelOverride = lvlOverride[i];
+                if (DocxLevelOverride.updated != 0)
+                {
+                    continue;
+                }
+                if (DocxLevelOverride.lvlIndex < 0 || DocxLevelOverride.lvlIndex >= levels.Length)
+                {
+                    continue;
+                }
+                levels[DocxLevelOverride.lvlIndex].curNum = DocxLevelOverride.startOverride;
+                lvlOverride[i].updated = 1;
+
+            }
+        }
+
+        //Get WmlLevel ptr from numId
+        [System.CLSCompliant(false)]       
+        internal static int nd(DocXFilter.DocxInfo docxInfo, int numId, ref DocXFilter.DocxLevel[] levels)
+        {
+            int i;
+            var docxNumList = docxInfo.docxNumList;
+
+            for (i = 0; i < docxNumList.Length; i++)
+            {
+                DocXFilter.DocxNumbering docxNumbering = docxNumList[i];
+                if (docxNumbering.numId == numId)
+                {
+                    DocXFilter.DocxLevel[] Levels;
+                    DocXFilter.DocxNumbering numbering;
+                    DocXFilter.DocxAbstractNumbering docxAbstractNumbering;
+                    
+                    docxAbstractNumbering = docxNumList[i].abstractNum;
+                    if (docxAbstractNumbering.levels != null)
+                    {
+                        Levels = docxAbstractNumbering.levels;
+                        levels = Levels;
+                        numbering = docxInfo.docxNumList[i];
+                        if (numbering.lvlOverride != null)
+                        {
+                            nc(Levels, numbering.lvlOverride);
+                        }
+                        return 1;
+                    }
+                    return 0;
+                }
+            }
+            return 0;
+        }
+
+        //Initialize a "DocxNumbering" from a "NumberingInstance"
+        [System.CLSCompliant(false)]       
+        internal static int ne(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.Wordprocessing.NumberingInstance numIns, DocXFilter.DocxNumbering num)
+        {
+            DocumentFormat.OpenXml.Wordprocessing.LevelOverride levelOverride;           
+            int i;
+            List<DocumentFormat.OpenXml.Wordprocessing.LevelOverride> levelOverrideList = new List<DocumentFormat.OpenXml.Wordprocessing.LevelOverride>(numIns.Descendants<DocumentFormat.OpenXml.Wordprocessing.LevelOverride>());
+            num.lvlOverride = new DocXFilter.DocxLevelOverride[levelOverrideList.Count];
+            for (i = 0; i < levelOverrideList.Count; i++)
+            {
+                levelOverride = levelOverrideList[i];
+                num.lvlOverride[i] = new DocXFilter.DocxLevelOverride();
+                if (levelOverride.LevelIndex != null)
+                {
+                    num.lvlOverride[i].lvlIndex = (int)levelOverride.LevelIndex;
+                }
+
+                if (levelOverride.StartOverrideNumberingValue != null &&
+                    (int)levelOverride.StartOverrideNumberingValue.Val != 0)
+                {
+                    num.lvlOverride[i].startOverride = (int)levelOverride.StartOverrideNumberingValue.Val;
+                }
+            }
+
+            return 1;
+        }
+
+
+        //Initialize a "DocxLvl" from a "lvl"
+        [System.CLSCompliant(false)]
+        internal static int nf(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.Wordprocessing.Level lvl, DocXFilter.DocxLvl docxLvl)
+        {
+            DocumentFormat.OpenXml.OpenXmlElement element;
+            element = lvl.GetFirstChild<DocumentFormat.OpenXml.OpenXmlElement>();
+            if (element != null)
+            {
+                do
+                {
+                    if (element is DocumentFormat.OpenXml.Wordprocessing.LevelText)
+                    {
+                        docxLvl.text = lvl.LevelText.Val.Value;
+                    }
+                    else if (element is DocumentFormat.OpenXml.Wordprocessing.NumberingFormat)
+                    {
+                        docxLvl.numFrm = lvl.NumberingFormat.Val.Value;
+                    }
+                    else if (element is DocumentFormat.OpenXml.Wordprocessing.StartNumberingValue)
+                    {
+                        docxLvl.start = lvl.StartNumberingValue.Val.Value;
+                    }
+                    else if (element is DocumentFormat.OpenXml.Wordprocessing.LevelSuffix)
+                    {
+                        docxLvl.suff = lvl.LevelSuffix.Val.Value;
+                    }
+                    else if (element is DocumentFormat.OpenXml.Wordprocessing.ParagraphStyleIdInLevel)
+                    {
+                        docxLvl.pStyle = lvl.ParagraphStyleIdInLevel.Val.Value;
+                    }
+                    else if (element is DocumentFormat.OpenXml.Wordprocessing.PreviousParagraphProperties)
+                    {
+                        DocumentFormat.OpenXml.OpenXmlElement element2;
+                        element2 = ((DocumentFormat.OpenXml.Wordprocessing.PreviousParagraphProperties)element).GetFirstChild<DocumentFormat.OpenXml.OpenXmlElement>();
+                        nx(docxInfo, element2, docxInfo.docxPrgPr, null, 0);
+                    }
+                    else if (element is DocumentFormat.OpenXml.Wordprocessing.NumberingSymbolRunProperties)
+                    {
+                        docxLvl.rPrElement = ((DocumentFormat.OpenXml.Wordprocessing.NumberingSymbolRunProperties)element).GetFirstChild<DocumentFormat.OpenXml.OpenXmlElement>();
+
+                    }
+                    element = element.NextSibling();
+                }
+                while (element != null);
+            }
+            return 1;
+        }
+        #endregion Numbering  documentPage scope -------------------------------
+
+
+
+        #region Paragraph  documentPage scope -------------------------------
+
+        [System.CLSCompliant(false)]
+        internal static int nk(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxTab docxTab)
+        {
+            DocumentFormat.OpenXml.Wordprocessing.TabStop Tab;
+            Tab = (DocumentFormat.OpenXml.Wordprocessing.TabStop)element;
+
+            if (Tab.Leader != null)
+            {
+                docxTab.tabLeader = Tab.Leader.Value;
+            }
+            if (Tab.Position != null)
+            {
+                docxTab.tabPos = ia(docxInfo.pageDPI, hp(Tab.Position.InnerText));
+            }
+            if (Tab.Val != null)
+            {
+                docxTab.tabType = Tab.Val.Value;
+            }
+            return 1;
+        }
+
+        [System.CLSCompliant(false)]
+        internal static int nl(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxPrgPr docxPrs)
+        {
+            DocXFilter.DocxTab docxTab;
+            DocXFilter.DocxTab tabListFirst, currentTab;
+            if (element != null)
+            {
+                do
+                {
+                    
+                    if (element is DocumentFormat.OpenXml.Wordprocessing.TabStop )
+                    { 
+                        docxTab = new DocXFilter.DocxTab();
+                        nk(docxInfo, element, docxTab);
+
+                        if (docxTab.tabType == DocumentFormat.OpenXml.Wordprocessing.TabStopValues.Clear && docxPrs.tabs.first != null)
+                        {
+                            tabListFirst = docxPrs.tabs.first;
+                            currentTab = tabListFirst;
+                            double td = docxTab.tabPos;
+                            if (tabListFirst.tabPos == td)
+                            {
+                                docxPrs.tabs.first = tabListFirst.next;
+                                --docxPrs.tabs.count;
+                            }
+                            else if (docxPrs.tabs.last != null && docxPrs.tabs.last.tabPos == td)
+                            {
+                                tabListFirst = docxPrs.tabs.last;
+                                docxPrs.tabs.last = tabListFirst.prev;
+                                docxPrs.tabs.last.next = null;
+                                --docxPrs.tabs.count;
+                            }
+                            else if (currentTab != null)
+                            {
+                                do
+                                {
+                                    if (currentTab.tabPos == td)
+                                    {
+                                        DocXFilter.DocxTab nxt, prv;
+                                        prv = currentTab.prev;
+                                        nxt = currentTab.next;
+                                        DocXFilter.DocxTab n;
+                                        n = nxt;
+                                        prv.next = nxt;
+                                        n.prev = prv;
+                                        --docxPrs.tabs.count;
+                                        break;
+                                    }
+                                    currentTab = currentTab.next;
+                                }
+                                while (currentTab != null);
+                            }
+
+
+                        }
+                        else
+                        {
+                            tabListFirst = docxPrs.tabs.first;
+                            if (tabListFirst == null)
+                            {
+                                docxPrs.tabs.first = docxTab;
+                                docxPrs.tabs.last = docxTab;
+                            }
+                            else
+                            {
+                                tabListFirst = docxPrs.tabs.last;
+                                double dTabPos = docxTab.tabPos;
+                                if (dTabPos > tabListFirst.tabPos)
+                                {
+                                    tabListFirst.next = docxTab;
+                                    tabListFirst = docxPrs.tabs.last;
+
+                                    DocXFilter.DocxTab previous = tabListFirst;
+                                    docxPrs.tabs.last = tabListFirst.next;
+
+                                    docxPrs.tabs.last.prev = previous;
+                                }
+                                else
+                                {
+                                    tabListFirst = docxPrs.tabs.first;
+                                    if (dTabPos < tabListFirst.tabPos)
+                                    {
+                                        DocXFilter.DocxTab ft = tabListFirst;
+                                        docxPrs.tabs.first = docxTab;
+                                        docxPrs.tabs.first.next = ft;
+                                        tabListFirst = docxPrs.tabs.first;
+                                        tabListFirst.next.prev = tabListFirst;
+                                    }
+                                    else
+                                    {
+                                        currentTab = tabListFirst;
+                                        if (currentTab.tabPos < dTabPos)
+                                        {
+                                            double dd = docxTab.tabPos;
+                                            do
+                                            {
+                                                currentTab = currentTab.next;
+                                            }
+                                            while ((currentTab).tabPos < dd);
+
+                                        }
+                                        DocXFilter.DocxTab ct = currentTab.prev;
+                                        docxTab.next = currentTab;
+                                        docxTab.prev = ct;
+                                        if (ct != null)
+                                        {
+                                            ct.next = docxTab;
+                                        }
+                                        if (currentTab != null)
+                                        {
+                                            currentTab.prev = docxTab;
+                                        }
+                                    }
+                                }
+                            }
+                            ++docxPrs.tabs.count;
+                        }
+                    }
+
+                    element = element.NextSibling();
+                }
+                while (element != null);
+            }
+            return 1;
+        }
+
+        //Get indentation properties from a "Indentation" element
+
+        [System.CLSCompliant(false)]
+        internal static int nm(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxPrgPr docxPrs)
+        {
+            DocumentFormat.OpenXml.Wordprocessing.Indentation indentationElement;
+            indentationElement = (DocumentFormat.OpenXml.Wordprocessing.Indentation)element;
+            if (indentationElement.Hanging != null)
+            {
+                docxPrs.indentation.hanging = (int)ia(docxInfo.pageDPI, hp(indentationElement.Hanging.Value));
+                docxPrs.indentation.indentType = 2;
+
+            }
+            if (indentationElement.FirstLine != null)
+            {
+                docxPrs.indentation.firstLine = (int)ia(docxInfo.pageDPI, hp(indentationElement.FirstLine.Value));
+                docxPrs.indentation.indentType = 1;
+            }
+            if (indentationElement.Left != null)
+            {
+                docxPrs.indentation.left = (int)ia(docxInfo.pageDPI, hp(indentationElement.Left.Value));
+            }
+            if (indentationElement.Right != null)
+            {
+                docxPrs.indentation.right = (int)ia(docxInfo.pageDPI, hp(indentationElement.Right.Value));
+            }
+            return 1;
+        }
+
+        //Get contextual spacing        
+
+        [System.CLSCompliant(false)]
+        internal static int no(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxPrgPr docxPrs)
+        {
+            DocumentFormat.OpenXml.Wordprocessing.ContextualSpacing contextualSpacingElement;
+            contextualSpacingElement = (DocumentFormat.OpenXml.Wordprocessing.ContextualSpacing)element;
+            if (contextualSpacingElement.Val != null)
+            {
+                docxPrs.contextualSpacing = DocumentFormat.OpenXml.OnOffValue.ToBoolean(contextualSpacingElement.Val);
+            }
+            else
+            {
+                docxPrs.contextualSpacing = true;
+            }
+
+            return 1;
+        }
+
+      
+        [System.CLSCompliant(false)]
+        internal static int np(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxPrgPr docxPrs)
+        {
+            DocumentFormat.OpenXml.Wordprocessing.PageBreakBefore pgbreakbefore;
+            pgbreakbefore = (DocumentFormat.OpenXml.Wordprocessing.PageBreakBefore)element;
+
+            int n;
+            bool flag;
+            if (pgbreakbefore.Val != null)
+            {
+                flag = DocumentFormat.OpenXml.OnOffValue.ToBoolean(pgbreakbefore.Val);
+            }
+            else
+                flag = true;
+            n = docxInfo.parentElementsCount;
+
+            if (n != 0 && flag)
+            {
+                if (docxInfo.flags.isInfo)
+                {
+                    docxInfo.docxPageElements[docxInfo.curPageNum - 1].last.parent = n - 1;
+                    docxInfo.docxPageElements[docxInfo.curPageNum - 1].last.child = -1;
+                    docxInfo.docxPageElements[docxInfo.curPageNum - 1].last.prgLineNum = -1;
+                    docxInfo.curPageNum = ++docxInfo.curPageNum;
+                    docxInfo.docxPageElements[docxInfo.curPageNum - 1].first.parent = docxInfo.parentElementsCount;
+                    docxInfo.docxPageElements[docxInfo.curPageNum - 1].first.child = 0;
+                    docxInfo.docxPageElements[docxInfo.curPageNum - 1].last.prgLineNum = 0;
+                    docxInfo.docxPageElements[docxInfo.curPageNum - 1].sectPr = docxInfo.curSectPr;
+                    jq(docxInfo, DocXFilter.DocxCurrentPosition.NEW_PAGE);
+                }
+
+                if (docxInfo.flags.isLoad || docxInfo.flags.getDocxObjects)
+                {
+                    if (docxInfo.flags.isRender)
+                        jq(docxInfo, DocXFilter.DocxCurrentPosition.NEW_PAGE);
+                }
+            }
+            return 1;
+        }
+
+        [System.CLSCompliant(false)]
+        internal static int nq(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element)
+        {
+            return 1;
+        }
+
+        //Initialize conditional formatting style of a table element
+        [System.CLSCompliant(false)]     
+        internal static int nr(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxConditionalFormatStyle docxCnfStyle)
+        {
+            DocumentFormat.OpenXml.Wordprocessing.ConditionalFormatStyle condFormatStyle;
+            condFormatStyle = (DocumentFormat.OpenXml.Wordprocessing.ConditionalFormatStyle)element;
+            
+            if (condFormatStyle.Val != null)
+            {
+                char[] ss2 = condFormatStyle.Val.Value.ToLower().ToCharArray();
+                docxCnfStyle.firstRow = (ss2.Length > 0 && ss2[0] != '0');
+                docxCnfStyle.lastRow = (ss2.Length > 1 && ss2[1] != '0');
+                docxCnfStyle.firstCol = (ss2.Length > 2 && ss2[2] != '0');
+                docxCnfStyle.lastCol = (ss2.Length > 3 && ss2[3] != '0');
+                docxCnfStyle.band1Vert = (ss2.Length > 4 && ss2[4] != '0');
+                docxCnfStyle.band2Vert = (ss2.Length > 5 && ss2[5] != '0');
+                docxCnfStyle.band1Horz = (ss2.Length > 6 && ss2[6] != '0');
+                docxCnfStyle.band2Horz = (ss2.Length > 7 && ss2[7] != '0');
+                docxCnfStyle.neCell = (ss2.Length > 8 && ss2[8] != '0');
+                docxCnfStyle.nwCell = (ss2.Length > 9 && ss2[9] != '0');
+                docxCnfStyle.seCell = (ss2.Length > 10 && ss2[10] != '0');
+                docxCnfStyle.swCell = (ss2.Length > 11 && ss2[11] != '0');
+            }
+            else
+            {
+                
+
+                if (condFormatStyle.FirstRow != null)
+                {
+                    docxCnfStyle.firstRow = DocumentFormat.OpenXml.OnOffValue.ToBoolean((DocumentFormat.OpenXml.OnOffValue)condFormatStyle.FirstRow.Value);
+                }
+                if (condFormatStyle.LastRow != null)
+                {
+                    docxCnfStyle.lastRow = DocumentFormat.OpenXml.OnOffValue.ToBoolean((DocumentFormat.OpenXml.OnOffValue)condFormatStyle.LastRow.Value);
+                }
+                if (condFormatStyle.FirstColumn != null)
+                {
+                    docxCnfStyle.firstCol = DocumentFormat.OpenXml.OnOffValue.ToBoolean((DocumentFormat.OpenXml.OnOffValue)condFormatStyle.FirstColumn.Value);
+                }
+                if (condFormatStyle.LastColumn != null)
+                {
+                    docxCnfStyle.lastCol = DocumentFormat.OpenXml.OnOffValue.ToBoolean((DocumentFormat.OpenXml.OnOffValue)condFormatStyle.LastColumn.Value);
+                }
+                if (condFormatStyle.OddVerticalBand != null)
+                {
+                    docxCnfStyle.band1Vert = DocumentFormat.OpenXml.OnOffValue.ToBoolean((DocumentFormat.OpenXml.OnOffValue)condFormatStyle.OddVerticalBand.Value);
+                }
+                if (condFormatStyle.EvenVerticalBand != null)
+                {
+                    docxCnfStyle.band2Vert = DocumentFormat.OpenXml.OnOffValue.ToBoolean((DocumentFormat.OpenXml.OnOffValue)condFormatStyle.EvenVerticalBand.Value);
+                }
+                if (condFormatStyle.OddHorizontalBand != null)
+                {
+                    docxCnfStyle.band1Horz = DocumentFormat.OpenXml.OnOffValue.ToBoolean((DocumentFormat.OpenXml.OnOffValue)condFormatStyle.OddHorizontalBand.Value);
+                }
+                if (condFormatStyle.EvenHorizontalBand != null)
+                {
+                    docxCnfStyle.band2Horz = DocumentFormat.OpenXml.OnOffValue.ToBoolean((DocumentFormat.OpenXml.OnOffValue)condFormatStyle.EvenHorizontalBand.Value);
+                }
+                if (condFormatStyle.FirstRowFirstColumn != null)
+                {
+                    docxCnfStyle.nwCell = DocumentFormat.OpenXml.OnOffValue.ToBoolean((DocumentFormat.OpenXml.OnOffValue)condFormatStyle.FirstRowFirstColumn.Value);
+                }
+                if (condFormatStyle.FirstRowLastColumn != null)
+                {
+                    docxCnfStyle.neCell = DocumentFormat.OpenXml.OnOffValue.ToBoolean((DocumentFormat.OpenXml.OnOffValue)condFormatStyle.FirstRowLastColumn.Value);
+                }
+                if (condFormatStyle.LastRowFirstColumn != null)
+                {
+                    docxCnfStyle.swCell = DocumentFormat.OpenXml.OnOffValue.ToBoolean((DocumentFormat.OpenXml.OnOffValue)condFormatStyle.LastRowFirstColumn.Value);
+                }
+                if (condFormatStyle.LastRowLastColumn != null)
+                {
+                    docxCnfStyle.seCell = DocumentFormat.OpenXml.OnOffValue.ToBoolean((DocumentFormat.OpenXml.OnOffValue)condFormatStyle.LastRowLastColumn.Value);
+                }
+
+            }
+            return 1;
+        }
+
+        //Get border properties from a "Border" element(use for run borders)
+        [System.CLSCompliant(false)]
+        internal static int ns(DocumentFormat.OpenXml.Wordprocessing.Border bdr, DocXFilter.DocxPrBorder RunBorder)
+        {
+            
+
+            RunBorder.haveBorder = 1;
+            if (bdr.Color != null)
+            {
+                RunBorder.color = hv(bdr.Color.Value, 0);
+            }
+            if (bdr.Val != null)
+            {
+                RunBorder.type = bdr.Val;
+            }
+            if (bdr.Space != null)
+            {
+                RunBorder.space = (int)bdr.Space;
+            }
+            if (bdr.Size != null)
+            {
+                RunBorder.width = (int)bdr.Size;
+            }
+            return 1;
+        }
+
+        //Get border properties from a "Border" element(use for paragraph borders)
+        [System.CLSCompliant(false)]
+        internal static int nu(DocumentFormat.OpenXml.Wordprocessing.BorderType borderType, DocXFilter.DocxPrBorder PrBorder)
+        {            
+            PrBorder.haveBorder = 1;
+            if (borderType.Color != null)
+            {
+                PrBorder.color = hv(borderType.Color.Value, 0);
+            }
+            if (borderType.Val != null)
+            {
+                PrBorder.type = (DocumentFormat.OpenXml.Wordprocessing.BorderValues)borderType.Val;
+            }
+
+            if (borderType.Frame != null)
+            {
+                PrBorder.isFrame = DocumentFormat.OpenXml.OnOffValue.ToBoolean(borderType.Frame.Value);
+            }
+            if (borderType.Shadow != null)
+            {
+                PrBorder.isShadow = DocumentFormat.OpenXml.OnOffValue.ToBoolean(borderType.Shadow.Value);
+            }
+            if (borderType.Space != null)
+            {
+                PrBorder.space = (int)borderType.Space;
+            }
+            if (borderType.Size != null)
+            {
+                PrBorder.width = (int)borderType.Size;
+            }
+
+            return 1;
+        }
+
+        //Get paragraph bordering from a "paragraph_border" element
+
+        [System.CLSCompliant(false)]
+        internal static int nv(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxPrBorders prgBorders)
+        {
+            DocumentFormat.OpenXml.Wordprocessing.ParagraphBorders pBorders;
+            pBorders = (DocumentFormat.OpenXml.Wordprocessing.ParagraphBorders)element;
+
+            if (pBorders.TopBorder != null)
+            {
+                nu(pBorders.TopBorder, prgBorders.top);
+            }
+            if (pBorders.LeftBorder != null)
+            {
+                nu(pBorders.LeftBorder, prgBorders.left);
+            }
+            if (pBorders.RightBorder != null)
+            {
+                nu(pBorders.RightBorder, prgBorders.right);
+            }
+            if (pBorders.BottomBorder != null)
+            {
+                nu(pBorders.BottomBorder, prgBorders.bottom);
+            }
+            return 1;
+        }
+        #endregion Paragraph  documentPage scope -------------------------------
+
+
+        #endregion Pages scope -------------------------------
+    }
+}

@@ -1,0 +1,690 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Runtime.CompilerServices;
+using System.Runtime.ConstrainedExecution;
+using System.Runtime.InteropServices;
+using System.Security;
+using System.Threading;
+using DocumentFormat.OpenXml;
+using DocumentFormat.OpenXml.Wordprocessing;
+using DocXFilter;
+
+internal partial class Module1
+{
+	internal static double CalculateTableHeight(DocxInfo docxInfo, DocxTableHeight docxTableHeight, DocxTblPr docxTblPr, OpenXmlElement element, double prevPosY, [MarshalAs(UnmanagedType.U1)] bool isParent, int childFirst, int childLast, int rowFirst, int rowlast)
+	{
+		double tableHeight = 0d;
+		docxTableHeight.getTableHeight = true;
+		DocxFlags flags = docxInfo.flags;
+		bool wasRender = flags.isRender;
+		flags.isRender = false;
+
+		if (element != null && new List<TableGrid>(element.Parent.Descendants<TableGrid>()).Count == 0)
+		{
+			DocxTblPr measureTblPr = new DocxTblPr();
+			DocxTableHeight measureHeight = new DocxTableHeight();
+			jk(measureTblPr);
+			measureHeight.getTableHeight = true;
+			rf(docxInfo, measureHeight, measureTblPr, element, isParent, childFirst, childLast, rowFirst, rowlast);
+			for (int row = 0; row < measureHeight.rowsCount; row++)
+			{
+				DocxRowHeight rowHeight = measureHeight.rows[row];
+				double[] gridColumn = docxTblPr.gridColumn;
+				for (int cell = 0; cell < rowHeight.cellsCount; cell++)
+				{
+					double contentWidth = rowHeight.cells[cell].cellMaxContentWidth;
+					if (gridColumn[cell] < contentWidth)
+					{
+						gridColumn[cell] = contentWidth;
+					}
+				}
+			}
+			jg(docxInfo.docxRunPr, docxInfo.docxRunPrDefault);
+			je(docxInfo.docxPrgPr, docxInfo.docxPrgPrDefault);
+		}
+
+		rf(docxInfo, docxTableHeight, docxTblPr, element, isParent, childFirst, childLast, rowFirst, rowlast);
+		docxInfo.flags.isRender = wasRender;
+
+		if (rowlast == -1 || rowlast == docxTableHeight.rowsCount)
+		{
+			rowlast = docxTableHeight.rowsCount - 1;
+		}
+
+		for (int row = rowFirst; row < rowlast + 1; row++)
+		{
+			double posX = docxTblPr.tableIndent;
+			DocxRowHeight rowHeight = docxTableHeight.rows[row];
+			double height = rowHeight.rowHeight;
+			for (int cell = 0; cell < rowHeight.cellsCount; cell++)
+			{
+				DocxCellHeight cellHeight = rowHeight.cells[cell];
+				cellHeight.xCellPos = posX;
+				cellHeight.yCellPos = prevPosY;
+				posX = cellHeight.cellWidth + posX;
+			}
+			tableHeight = height + tableHeight;
+			prevPosY = height + prevPosY;
+		}
+
+		docxTableHeight.tableWidth = docxTblPr.tableWidth;
+		if (docxTblPr.tableWidth == 0d)
+		{
+			double width = 0d;
+			DocxRowHeight firstRow = docxTableHeight.rows[0];
+			for (int cell = 0; cell < firstRow.cellsCount; cell++)
+			{
+				width = firstRow.cells[cell].cellWidth + width;
+			}
+			docxTableHeight.tableWidth = width;
+			docxTblPr.tableWidth = width;
+		}
+
+		DocxFlags currentFlags = docxInfo.flags;
+		if (currentFlags.isLoad || currentFlags.getDocxObjects)
+		{
+			jg(docxInfo.docxRunPr, docxInfo.docxRunPrDefault);
+			je(docxInfo.docxPrgPr, docxInfo.docxPrgPrDefault);
+			if (!docxInfo.flags.isLoad)
+			{
+				jl(docxTblPr);
+			}
+		}
+
+		for (int row = rowFirst; row < rowlast + 1; row++)
+		{
+			for (int cell = 0; cell < docxTableHeight.rows[row].cellsCount; cell++)
+			{
+				DocxCellHeight cellHeight = docxTableHeight.rows[row].cells[cell];
+				rg(cellHeight, docxTblPr.tableBorder, cellHeight.borders);
+			}
+		}
+
+		docxInfo.docxPrgPr.prgStylesCount = 0;
+		docxTableHeight.tableHeight = tableHeight;
+		docxTableHeight.getTableHeight = false;
+		return tableHeight;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool IsTableStyleRowBandSize(OpenXmlElement element)
+	{
+		return element is TableStyleRowBandSize;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool IsTableWidth(OpenXmlElement element)
+	{
+		return element is TableWidth;
+	}
+
+	internal static uint GetHighlightColor(HighlightColorValues colorValue)
+	{
+		switch (colorValue)
+		{
+			case HighlightColorValues.Black:
+				return 0u;
+			case HighlightColorValues.Blue:
+				return 16711680u;
+			case HighlightColorValues.Cyan:
+				return 16776960u;
+			case HighlightColorValues.Green:
+				return 65280u;
+			case HighlightColorValues.Magenta:
+				return 16711935u;
+			case HighlightColorValues.Red:
+				return 255u;
+			case HighlightColorValues.Yellow:
+				return 65535u;
+			case HighlightColorValues.White:
+				return 16777215u;
+			case HighlightColorValues.DarkBlue:
+				return 9109504u;
+			case HighlightColorValues.DarkCyan:
+				return 9145088u;
+			case HighlightColorValues.DarkGreen:
+				return 25600u;
+			case HighlightColorValues.DarkMagenta:
+				return 8388736u;
+			case HighlightColorValues.DarkRed:
+				return 139u;
+			case HighlightColorValues.DarkYellow:
+				return 32896u;
+			case HighlightColorValues.DarkGray:
+				return 11119017u;
+			case HighlightColorValues.LightGray:
+				return 13882323u;
+			default:
+				return 65535u;
+		}
+	}
+
+	internal static uint GetNamedColor(string colorValue)
+	{
+		if (colorValue.Equals("Black") || colorValue.Equals("black"))
+			return 0u;
+		if (colorValue.Equals("Silver") || colorValue.Equals("silver"))
+			return 12632256u;
+		if (colorValue.Equals("Gray") || colorValue.Equals("gray"))
+			return 8421504u;
+		if (colorValue.Equals("White") || colorValue.Equals("white"))
+			return 16777215u;
+		if (colorValue.Equals("Maroon") || colorValue.Equals("maroon"))
+			return 128u;
+		if (colorValue.Equals("Red") || colorValue.Equals("red"))
+			return 255u;
+		if (colorValue.Equals("Purple") || colorValue.Equals("purple"))
+			return 8388736u;
+		if (colorValue.Equals("Fuchsia") || colorValue.Equals("fuchsia"))
+			return 16711935u;
+		if (colorValue.Equals("Green") || colorValue.Equals("green"))
+			return 32768u;
+		if (colorValue.Equals("Lime") || colorValue.Equals("lime"))
+			return 65280u;
+		if (colorValue.Equals("Olive") || colorValue.Equals("olive"))
+			return 32896u;
+		if (colorValue.Equals("Yellow") || colorValue.Equals("yellow"))
+			return 65535u;
+		if (colorValue.Equals("Navy") || colorValue.Equals("navy"))
+			return 8388608u;
+		if (colorValue.Equals("Blue") || colorValue.Equals("blue"))
+			return 16711680u;
+		if (colorValue.Equals("Teal") || colorValue.Equals("teal"))
+			return 8421376u;
+		if (colorValue.Equals("Aqua") || colorValue.Equals("aqua"))
+			return 16776960u;
+		return 0u;
+	}
+
+	internal static unsafe int DrawTextRun(DocxInfo docxInfo, HDC__* engineDispatch, DocxRunPr docxRunPr, DocxPrgShapes docxPrgShapes, char* pszWord, int textLen, uint color, double x, double y, tagRECT* dRect, uint options)
+	{
+		if (docxInfo.docxFieldChar.inTOC && docxPrgShapes != null && docxPrgShapes.useHyperlink)
+		{
+			color = 0u;
+		}
+		else if (docxPrgShapes != null && docxPrgShapes.haveShadingText)
+		{
+			color = docxPrgShapes.ShadingTextColor;
+		}
+		SetTextColor(engineDispatch, color);
+		return ExtTextOutW(engineDispatch, (int)x, (int)y, options, 0L, pszWord, (uint)textLen, 0L);
+	}
+
+	internal static unsafe int IsFirstCharLowByte(char* pszText)
+	{
+		if (pszText == null)
+		{
+			return 1;
+		}
+		return (*(ushort*)pszText & 65280) == 0 ? 1 : 0;
+	}
+
+	internal static int ProcessRuns(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes)
+	{
+		while (element != null)
+		{
+			Run run = element as Run;
+			if (run != null)
+			{
+				OpenXmlElement firstChild = run.GetFirstChild<OpenXmlElement>();
+				om(docxInfo, firstChild, docxPrgShapes, docxInfo.docxRunPr);
+			}
+			element = element.NextSibling();
+		}
+		return 1;
+	}
+
+	internal static int IgnoreElement(DocxInfo docxInfo, OpenXmlElement element)
+	{
+		return 1;
+	}
+
+	internal static unsafe double GetNextTabPosition(DocxInfo docxInfo, double startPos, double curPos, DocxPrgPr docxPrgPr, TabStopLeaderCharValues* tabLeader)
+	{
+		double position = startPos + curPos;
+		DocxPrIndentation indentation;
+		double hanging;
+		double firstLine;
+
+		DocxPrTabs tabs = docxPrgPr.tabs;
+		if (tabs.count > 0)
+		{
+			DocxTab tab = tabs.first;
+			while (tab != null && tab.tabPos <= position)
+			{
+				tab = tab.next;
+			}
+			if (tab != null)
+			{
+				double tabPos = tab.tabPos;
+				indentation = docxPrgPr.indentation;
+				hanging = indentation.hanging;
+				if (hanging < tabPos && hanging > curPos)
+				{
+					tabPos = hanging + startPos;
+				}
+				else
+				{
+					firstLine = indentation.firstLine;
+					if (firstLine < tabPos && firstLine > curPos)
+					{
+						tabPos = firstLine + startPos;
+					}
+				}
+				if (tab.tabType == TabStopValues.Right || tab.tabType == TabStopValues.End)
+				{
+					docxInfo.flags.isRightTab = true;
+				}
+				if (tabLeader != null)
+				{
+					*tabLeader = tab.tabLeader;
+				}
+				return tabPos;
+			}
+		}
+
+		double defaultTabStop = docxInfo.docxDocSettings.defaultTabStop;
+		double nextPos;
+		if (position < 0d)
+		{
+			nextPos = position / defaultTabStop * defaultTabStop;
+		}
+		else
+		{
+			nextPos = Math.Ceiling(position / defaultTabStop) * defaultTabStop;
+			if (nextPos > 0d)
+			{
+				nextPos = nextPos + 1d;
+			}
+			else
+			{
+				nextPos = defaultTabStop;
+			}
+		}
+
+		indentation = docxPrgPr.indentation;
+		hanging = indentation.hanging;
+		if (hanging < nextPos && hanging > curPos)
+		{
+			nextPos = hanging + startPos;
+		}
+		else
+		{
+			firstLine = indentation.firstLine;
+			if (firstLine < nextPos && firstLine > curPos)
+			{
+				nextPos = firstLine + startPos;
+			}
+		}
+		return nextPos;
+	}
+
+	internal static unsafe void MemorySet(int* dest, int c, ulong count)
+	{
+		L_MemorySet(dest, c, count);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool IsModuleLoadAllowed()
+	{
+		if (__native_dllmain_reason == uint.MaxValue)
+		{
+			return true;
+		}
+		if (__native_vcclrit_reason != uint.MaxValue)
+		{
+			return true;
+		}
+		return __native_dllmain_reason != 1u && __native_dllmain_reason != 0u;
+	}
+
+	internal static void ThrowNestedModuleLoadException(Exception innerException, Exception nestedException)
+	{
+		throw new e.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
+	}
+
+	internal static void ThrowModuleLoadException(string errorMessage)
+	{
+		throw new e.ModuleLoadException(errorMessage);
+	}
+
+	internal static void ThrowModuleLoadException(string errorMessage, Exception innerException)
+	{
+		throw new e.ModuleLoadException(errorMessage, innerException);
+	}
+
+	internal static void RegisterModuleUninitializer(EventHandler handler)
+	{
+		e.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
+	}
+
+	[SecuritySafeCritical]
+	internal static unsafe int KeepAliveCallback(void* cookie)
+	{
+		GC.KeepAlive(int.MaxValue);
+		return 0;
+	}
+
+	[SecuritySafeCritical]
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool NeedsNativeInitialization()
+	{
+		return sp() && !gv || sq() && !gy && __native_startup_state == __enative_startup_state.__uninitialized;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool GetInitializedFlag()
+	{
+		return gx;
+	}
+
+	internal static void ResetUninitializerRegistered()
+	{
+		gt = 0;
+	}
+
+	internal static void ResetUnloadHandled()
+	{
+		gr = 0;
+	}
+
+	internal static void ResetInitializedFlag()
+	{
+		gi = false;
+	}
+
+	internal static void ResetVtableState()
+	{
+		gg = e.Progress.State.NotStarted;
+	}
+
+	internal static void ResetNativeState()
+	{
+		go = e.Progress.State.NotStarted;
+	}
+
+	internal static void ResetPerProcessState()
+	{
+		gw = e.Progress.State.NotStarted;
+	}
+
+	internal static void ResetPerAppDomainState()
+	{
+		gl = e.Progress.State.NotStarted;
+	}
+
+	[SecurityCritical]
+	internal static unsafe void InitializeDefaultAppDomain(e.LanguageSupport* languageSupport)
+	{
+		SetHandleMessage((ac*)languageSupport, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+		st();
+	}
+
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	internal static unsafe void RegisterUnloadEvents(e.LanguageSupport* languageSupport)
+	{
+		SetHandleMessage((ac*)languageSupport, "The C++ module failed to load during registration for the unload events.\n");
+		RegisterModuleUninitializer(new EventHandler(OnDomainUnload));
+	}
+
+	[SecurityCritical]
+	internal static void RunAppExitCallback()
+	{
+		_app_exit_callback();
+	}
+
+	[SecurityCritical]
+	internal static unsafe int DomainExitCallback(void* cookie)
+	{
+		_exit_callback();
+		gv = false;
+		if (hc)
+		{
+			_cexit();
+			__native_startup_state = __enative_startup_state.__uninitialized;
+			hc = false;
+		}
+		gy = false;
+		return 0;
+	}
+
+	[PrePrepareMethod]
+	[SecurityCritical]
+	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+	internal static void OnDomainUnload(object source, EventArgs arguments)
+	{
+		if (gt != 0 && Interlocked.Exchange(ref gr, 1) == 0)
+		{
+			bool lastReference = Interlocked.Decrement(ref gz) == 0;
+			RunAppExitCallback();
+			if (lastReference)
+			{
+				tk();
+			}
+		}
+	}
+
+	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	internal static unsafe void CleanupAfterLoadFailure(e.LanguageSupport* languageSupport, Exception innerException)
+	{
+		try
+		{
+			bool lastReference = Interlocked.Decrement(ref gz) == 0;
+			RunAppExitCallback();
+			if (lastReference)
+			{
+				tk();
+			}
+		}
+		catch (Exception nestedException)
+		{
+			ThrowNestedModuleLoadException(innerException, nestedException);
+		}
+		catch
+		{
+			ThrowNestedModuleLoadException(innerException, null);
+		}
+	}
+
+	[SecurityCritical]
+	internal static unsafe e.LanguageSupport* ConstructLanguageSupport(e.LanguageSupport* languageSupport)
+	{
+		AllocHandle((ac*)languageSupport);
+		return languageSupport;
+	}
+
+	[SecurityCritical]
+	internal static unsafe void DestroyLanguageSupport(e.LanguageSupport* languageSupport)
+	{
+		FreeHandle((ac*)languageSupport);
+	}
+
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+	internal static unsafe void InitializeLanguageSupport(e.LanguageSupport* languageSupport)
+	{
+		bool referenceAdded = false;
+		RuntimeHelpers.PrepareConstrainedRegions();
+		try
+		{
+			SetHandleMessage((ac*)languageSupport, "The C++ module failed to load.\n");
+			RuntimeHelpers.PrepareConstrainedRegions();
+			try
+			{
+			}
+			finally
+			{
+				Interlocked.Increment(ref gz);
+				referenceAdded = true;
+			}
+			th(languageSupport);
+		}
+		catch (Exception ex)
+		{
+			if (referenceAdded)
+			{
+				CleanupAfterLoadFailure(languageSupport, ex);
+			}
+			ThrowModuleLoadException(GetHandleMessage((ac*)languageSupport), ex);
+		}
+		catch
+		{
+			if (referenceAdded)
+			{
+				CleanupAfterLoadFailure(languageSupport, null);
+			}
+			ThrowModuleLoadException(GetHandleMessage((ac*)languageSupport), null);
+		}
+	}
+
+	[SecuritySafeCritical]
+	[DebuggerStepThrough]
+	internal static unsafe ac* AllocHandle(ac* handleSlot)
+	{
+		IntPtr handle = GCHandle.ToIntPtr(GCHandle.Alloc(null));
+		*(long*)handleSlot = handle.ToInt64();
+		return handleSlot;
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	internal static unsafe void FreeHandle(ac* handleSlot)
+	{
+		GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(long*)handleSlot));
+		handle.Free();
+		*(long*)handleSlot = 0L;
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	internal static unsafe ac* SetHandleMessage(ac* handleSlot, string message)
+	{
+		GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(long*)handleSlot));
+		handle.Target = message;
+		return handleSlot;
+	}
+
+	[SecuritySafeCritical]
+	internal static unsafe string GetHandleMessage(ac* handleSlot)
+	{
+		GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(long*)handleSlot));
+		return (string)handle.Target;
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	internal static unsafe ValueType GetDomainHandle()
+	{
+		if (hn != null)
+		{
+			return GCHandle.FromIntPtr(new IntPtr(hn));
+		}
+		return null;
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	internal static unsafe void SetDomainHandle(object value)
+	{
+		hn = null;
+		tx(value);
+	}
+
+	[DebuggerStepThrough]
+	[SecuritySafeCritical]
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool HasDomain()
+	{
+		return ty() != null;
+	}
+
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	internal static void AddDomainReference()
+	{
+		if (!HasDomain())
+		{
+			SetDomainHandle(new object());
+			hm = 0;
+		}
+		hm = hm + 1;
+	}
+
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	internal static void ReleaseDomainReference()
+	{
+		hm = hm - 1;
+		if (hm == 0)
+		{
+			tz();
+		}
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool AcquireDomain()
+	{
+		AddDomainReference();
+		return HasDomain();
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	internal static void ReleaseDomain()
+	{
+		ReleaseDomainReference();
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	internal static unsafe int _initatexit_m()
+	{
+		int result = 0;
+		if (AcquireDomain())
+		{
+			IntPtr exitTable = Marshal.AllocHGlobal(256);
+			hk = (delegate*<void>*)EncodePointer(exitTable.ToPointer());
+			hl = hk;
+			hj = 32ul;
+			result = 1;
+		}
+		return result;
+	}
+
+	[DebuggerStepThrough]
+	[SecurityCritical]
+	internal static unsafe int _initatexit_app_domain()
+	{
+		if (AcquireDomain())
+		{
+			IntPtr exitTable = Marshal.AllocHGlobal(256);
+			__onexitbegin_app_domain = (delegate*<void>*)EncodePointer(exitTable.ToPointer());
+			__onexitend_app_domain = __onexitbegin_app_domain;
+			__exit_list_size_app_domain = 32ul;
+		}
+		return 1;
+	}
+
+	[DebuggerStepThrough]
+	internal static ModuleHandle GetThisModuleHandle()
+	{
+		return typeof(e.ThisModule).Module.ModuleHandle;
+	}
+
+	[SecurityCritical]
+	[DebuggerStepThrough]
+	internal static unsafe delegate*<void*> ResolveMethodPointer(delegate*<void*> methodToken)
+	{
+		ModuleHandle module = GetThisModuleHandle();
+		RuntimeMethodHandle method = module.ResolveMethodHandle((int)(nint)methodToken);
+		IntPtr pointer = method.GetFunctionPointer();
+		return (delegate*<void*>)pointer.ToPointer();
+	}
+}
