@@ -22,73 +22,59 @@ internal unsafe partial class Module1
     [global::System.Security.SecurityCriticalAttribute()]
     public static extern unsafe void* EncodePointer(void* Ptr);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe void L_LocalFree(void *p0, int p1, char *p2);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe void L_MemorySet(void *p0, int p1, ulong p2);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe void *L_LocalRealloc(void *p0, ulong p1, int p2, char *p3);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe void *L_MemoryCopy(void *p0, void *p1, ulong p2);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe void *@new(ulong p0);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int DeleteFileW(char *p0);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern int __CxxQueryExceptionSize();
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int __CxxDetectRethrow(void *p0);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe void L_ResourceRemove(RESOURCE_TYPE p0, void *p1, int p2, char *p3);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe void __CxxUnregisterExceptionObject(void *p0, int p1);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe void delete(void *p0);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe uint GetTempPathW(uint p0, char *p1);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int __CxxExceptionFilter(void *p0, void *p1, int p2, void *p3);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe char *ky(char *p0, char *p1);
 
@@ -97,8 +83,7 @@ internal unsafe partial class Module1
         return ky(_Str, _SubStr);
     }
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe void *L_LocalAlloc(ulong p0, ulong p1, int p2, char *p3);
 
@@ -107,143 +92,115 @@ internal unsafe partial class Module1
         GdipFree(in_pVoid);
     }
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe uint GetSysColor(int p0);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int __CxxRegisterExceptionObject(void *p0, void *p1);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe void L_ResourceAdd(RESOURCE_TYPE p0, void *p1, int p2, char *p3);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe Gdiplus.Status GdiplusStartup(ulong *p0, Gdiplus.GdiplusStartupInput *p1, Gdiplus.GdiplusStartupOutput *p2);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe Gdiplus.Status GdipCreatePen1(UInt32 p0, float p1, Gdiplus.Unit p2, Gdiplus.GpPen **p3);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe Gdiplus.Status GdipGetImageWidth(Gdiplus.GpImage *p0, uint* p1);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe Gdiplus.Status GdipImageRotateFlip(Gdiplus.GpImage *p0, Gdiplus.RotateFlipType p1);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe Gdiplus.Status GdipCloneImage(Gdiplus.GpImage *p0, Gdiplus.GpImage **p1);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe Gdiplus.Status GdipRestoreGraphics(Gdiplus.GpGraphics *p0, uint p1);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe Gdiplus.Status GdipCreateLineBrushI(Gdiplus.Point *p0, Gdiplus.Point *p1, UInt32 p2, UInt32 p3, Gdiplus.WrapMode p4, Gdiplus.GpLineGradient **p5);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe Gdiplus.Status GdipCreateFromHDC(HDC__ *p0, Gdiplus.GpGraphics **p1);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe Gdiplus.Status GdipFillRectangle(Gdiplus.GpGraphics *p0, Gdiplus.GpBrush *p1, float p2, float p3, float p4, float p5);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe Gdiplus.Status GdipDrawRectangle(Gdiplus.GpGraphics *p0, Gdiplus.GpPen *p1, float p2, float p3, float p4, float p5);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe Gdiplus.Status GdipCreateImageAttributes(Gdiplus.GpImageAttributes **p0);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe Gdiplus.Status GdipDisposeImage(Gdiplus.GpImage *p0);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe void *GdipAlloc(ulong p0);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe Gdiplus.Status GdipSaveGraphics(Gdiplus.GpGraphics *p0, UInt32 *p1);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe Gdiplus.Status GdipDisposeImageAttributes(Gdiplus.GpImageAttributes *p0);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe Gdiplus.Status GdipSetLinePresetBlend(Gdiplus.GpLineGradient *p0, UInt32 *p1, float *p2, int p3);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe Gdiplus.Status GdipLoadImageFromFile(char *p0, Gdiplus.GpImage **p1);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe Gdiplus.Status GdipDrawImageRectI(Gdiplus.GpGraphics *p0, Gdiplus.GpImage *p1, int p2, int p3, int p4, int p5);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe Gdiplus.Status GdipDeleteGraphics(Gdiplus.GpGraphics *p0);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe Gdiplus.Status GdipGetImageHeight(Gdiplus.GpImage *p0, uint* p1);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe Gdiplus.Status GdipSetImageAttributesColorMatrix(Gdiplus.GpImageAttributes *p0, Gdiplus.ColorAdjustType p1, int p2, Gdiplus.ColorMatrix *p3, Gdiplus.ColorMatrix *p4, Gdiplus.ColorMatrixFlags p5);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe Gdiplus.Status GdipCloneBrush(Gdiplus.GpBrush *p0, Gdiplus.GpBrush **p1);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe Gdiplus.Status GdipDeletePen(Gdiplus.GpPen *p0);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe void GdipFree(void *p0);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe Gdiplus.Status GdipDeleteBrush(Gdiplus.GpBrush *p0);
 
@@ -269,374 +226,361 @@ internal unsafe partial class Module1
         GdipDeleteGraphics(*((Gdiplus.GpGraphics**)a));
     }
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern void GdiplusShutdown(ulong p0);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int CreateDrawPath(HDC__ *p0);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int AddDrawImage(HDC__ *p0, _BITMAPHANDLE *p1, int p2, int p3, int p4, int p5, int p6, int p7, int p8, int p9);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe uint L_RedirectedWrite(L_HFILE__ *p0, byte *p1, uint p2);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe void FreeDrawPen(HDC__ *p0, HPEN__ *p1, HPEN__ **p2);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int wcscpy_s(char *p0, ulong p1, char *p2);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int SetGraphicsMode(HDC__ *p0, int p1);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int L_CreateBitmap(_BITMAPHANDLE *p0, uint p1, uint p2, uint p3, uint p4, uint p5, uint p6, tagRGBQUAD *p7, uint p8, byte *p9, ulong p10);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int L_FlipBitmap(_BITMAPHANDLE *p0);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int AddDrawEllipse(HDC__ *p0, HPEN__ *p1, HBRUSH__ *p2, double p3, double p4, double p5, double p6);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int L_DeleteLeadDC(HDC__ *p0);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe void DeleteDrawPath(HDC__ *p0, int p1);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int wcscat_s(char *p0, ulong p1, char *p2);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int L_RedirectedClose(L_HFILE__ *p0);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int L_ContBrightIntBitmap(_BITMAPHANDLE *p0, int p1, int p2, int p3, uint p4);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int AddDrawBezierToPath(HDC__ *p0, int p1, tagPOINT *p2, int p3);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int StrokeAndFillDrawPath(HDC__ *p0, int p1, HPEN__ *p2, HBRUSH__ *p3);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe void FreeDrawFont(HDC__ *p0, HFONT__ *p1, HFONT__ **p2);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe uint SetTextColor(HDC__ *p0, uint p1);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int AddDrawArc(HDC__ *p0, HPEN__ *p1, double p2, double p3, double p4, double p5, double p6, double p7, double p8, double p9);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int AddDrawArcToPath(HDC__ *p0, int p1, int p2, double p3, double p4, double p5, double p6, double p7, double p8, double p9, double p10);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int GetDrawTextExtent(HDC__ *p0, char *p1, int p2, tagLOGFONTW *p3, tagSIZE *p4);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe uint SetBkColor(HDC__ *p0, uint p1);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int L_CopyBitmapRect(_BITMAPHANDLE *p0, _BITMAPHANDLE *p1, uint p2, int p3, int p4, uint p5, uint p6);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int L_ReverseBitmap(_BITMAPHANDLE *p0);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe void L_FreeBitmap(_BITMAPHANDLE *p0);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int AddDrawPie(HDC__ *p0, HPEN__ *p1, HBRUSH__ *p2, double p3, double p4, double p5, double p6, double p7, double p8, double p9, double p10);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe L_HFILE__ *L_RedirectedOpen(char *p0, int p1, int p2);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int L_SizeBitmap(_BITMAPHANDLE *p0, int p1, int p2, uint p3);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern int L_GetScreenDpiY();
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int GetDrawStringPath(HDC__ *p0, tagLOGFONTW *p1, char *p2, int p3, int p4, int p5, DRAWTEXTALIGN p6, DRAWTEXTALIGN p7, int p8, _DRAWSTRINGPATH *p9);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int StrokeDrawPath(HDC__ *p0, int p1, HPEN__ *p2);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int L_SetBitmapNewPalette(_BITMAPHANDLE *p0, tagRGBQUAD *p1, int p2);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int AddDrawPolyDrawToPath(HDC__ *p0, int p1, tagPOINT *p2, byte *p3, int p4, int p5);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int SetBkMode(HDC__ *p0, int p1);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int AddDrawStringPath(HDC__ *p0, _DRAWSTRINGPATH *p1, uint p2, int p3, uint p4, uint p5, uint p6, ulong p7);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe void *SelectObject(HDC__ *p0, void *p1);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int L_GetBitmapAlpha(_BITMAPHANDLE *p0, _BITMAPHANDLE *p1, uint p2);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe HDC__ *L_CreateLeadDC(_BITMAPHANDLE *p0);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int L_RotateBitmap(_BITMAPHANDLE *p0, int p1, uint p2, uint p3);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe void *L_LocalAllocInit(ulong p0, ulong p1, int p2, char *p3);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe void FreeDrawBrush(HDC__ *p0, HBRUSH__ *p1, HBRUSH__ **p2);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int AddDrawEllipseToPath(HDC__ *p0, int p1, int p2, int p3, int p4, int p5);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern int L_IsSupportLocked(uint p0);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int L_GrayScaleBitmap(_BITMAPHANDLE *p0, int p1);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe HRGN__ *SetDrawClipRgn(HDC__ *p0, double p1, double p2, double p3, double p4);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int FillDrawPath(HDC__ *p0, int p1, HBRUSH__ *p2);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int AddDrawPolyLine(HDC__ *p0, HPEN__ *p1, tagPOINT *p2, int p3);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe HINSTANCE__ *LoadLibraryW(char *p0);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int AddDrawLineToPath(HDC__ *p0, int p1, int p2, int p3, int p4, int p5, int p6);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe uint RealizePalette(HDC__ *p0);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int AddDrawPolygon(HDC__ *p0, HPEN__ *p1, HBRUSH__ *p2, tagPOINT *p3, int p4, int p5);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe void FreeDrawClipRgn(HDC__ *p0, HRGN__ *p1);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe HPALETTE__ *SelectPalette(HDC__ *p0, HPALETTE__ *p1, int p2);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe void FreeDrawStringPath(HDC__ *p0, _DRAWSTRINGPATH *p1);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int AddDrawMovetoToPath(HDC__ *p0, int p1, int p2, int p3);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe HPEN__ *SetDrawPen(HDC__ *p0, UInt32 p1, uint p2, int p3, HPEN__ **p4);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe HPEN__ *L_WinExtCreatePen(uint p0, uint p1, tagLOGBRUSH *p2, UInt32 p3, uint *p4, int p5, char *p6);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern float cosf(float p0);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int SetWorldTransform(HDC__ *p0, tagXFORM *p1);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe double modf(double p0, double *p1);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe HFONT__ *SetDrawFont(HDC__ *p0, tagLOGFONTW *p1, HFONT__ **p2);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int Polyline(HDC__ *p0, tagPOINT *p1, int p2);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int L_FillBitmap(_BITMAPHANDLE *p0, uint p1);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int FreeLibrary(HINSTANCE__ *p0);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int AddDrawRoundRect(HDC__ *p0, HPEN__ *p1, HBRUSH__ *p2, double p3, double p4, double p5, double p6, double p7, double p8);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int L_CopyBitmapData(_BITMAPHANDLE *p0, _BITMAPHANDLE *p1);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern float tanf(float p0);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int TextOutW(HDC__ *p0, int p1, int p2, char *p3, int p4);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int AddDrawRectangle(HDC__ *p0, HPEN__ *p1, HBRUSH__ *p2, double p3, double p4, double p5, double p6);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int AddDrawLine(HDC__ *p0, HPEN__ *p1, double p2, double p3, double p4, double p5);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern float sinf(float p0);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe HBRUSH__ *SetDrawBrush(HDC__ *p0, uint p1, uint p2, ulong p3, HBRUSH__ **p4);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern int L_GetScreenDpiX();
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int wcsncpy_s(char *p0, ulong p1, char *p2, ulong p3);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int AddDrawPolyDraw(HDC__ *p0, HPEN__ *p1, HBRUSH__ *p2, tagPOINT *p3, byte *p4, int p5, int p6);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe uint GetTempFileNameW(char *p0, char *p1, uint p2, char *p3);
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe void EndDrawPath(HDC__ *p0, int p1, int p2);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe char *kz(char * p0, [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U2)] char p1);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int L_WinDeleteObject(void *p0, int p1, char *p2);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int L_AutoBinaryBitmap(_BITMAPHANDLE *p0, uint p1);
 
@@ -782,7 +726,8 @@ internal unsafe partial class Module1
         L_MemorySet(dest, c, count);
     }
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe void *_getFiberPtrId();
 
@@ -791,8 +736,7 @@ internal unsafe partial class Module1
         return kz(_Str, _Ch);
     }
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern void _amsg_exit(int p0);
 
@@ -801,27 +745,24 @@ internal unsafe partial class Module1
         return global::System.Math.Abs(_X);
     }
 
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern void __security_init_cookie();
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern void Sleep(uint p0);
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern void _cexit();
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern void terminate();
 
-    [global::System.Runtime.InteropServices.DllImport("", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
+    [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe int __FrameUnwindFilter(_EXCEPTION_POINTERS *p0);
 

@@ -10,22 +10,19 @@ using DocumentFormat.OpenXml.Spreadsheet;
 
 internal partial class Module1
 {
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe char* L_IntGetResourceDirectory(
         [MarshalAs(UnmanagedType.I4)] L_LEADResourceDirectory p0
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe double L_Matrix_GetM21(
         L_MATRIX* p0
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void L_LocalFree(
         void* p0,
@@ -33,7 +30,8 @@ internal partial class Module1
         char* p2
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int AddDrawLine(
         ltdrw.Engine* p0,
@@ -44,8 +42,7 @@ internal partial class Module1
         double p5
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int wcsncpy_s(
         char* p0,
@@ -54,7 +51,8 @@ internal partial class Module1
         ulong p3
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int AddDrawRectangle(
         ltdrw.Engine* p0,
@@ -66,15 +64,13 @@ internal partial class Module1
         double p6
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe double L_Matrix_GetOffsetY(
         L_MATRIX* p0
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int GetDateFormatW(
         uint p0,
@@ -85,7 +81,8 @@ internal partial class Module1
         int p5
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int AddDrawPolygon(
         ltdrw.Engine* p0,
@@ -96,7 +93,8 @@ internal partial class Module1
         int p5
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe ltdrw.Brush* SetDrawBrush(
         ltdrw.Engine* p0,
@@ -106,7 +104,8 @@ internal partial class Module1
         ltdrw.Brush** p4
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe ltdrw.DrawPen* SetDrawPen(
         ltdrw.Engine* p0,
@@ -117,8 +116,7 @@ internal partial class Module1
         NativeBlock80* p5
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void L_Matrix_RotateAt(
         L_MATRIX* p0,
@@ -127,8 +125,7 @@ internal partial class Module1
         double p3
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void L_Matrix_Translate(
         L_MATRIX* p0,
@@ -136,8 +133,7 @@ internal partial class Module1
         double p2
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int L_ManageMemory(
         [MarshalAs(UnmanagedType.I4)] L_MEMORY_COMMAND p0,
@@ -145,37 +141,34 @@ internal partial class Module1
         ulong* p2
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe char* wcsstr(
         char* p0,
         char* p1
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe char* wcschr(
         char* p0,
         [MarshalAs(UnmanagedType.U2)] char p1
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe double L_Matrix_GetM12(
         L_MATRIX* p0
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe double L_Matrix_GetM11(
         L_MATRIX* p0
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int AddDrawText(
         ltdrw.Engine* p0,
@@ -192,8 +185,7 @@ internal partial class Module1
         ltdrw.Alignment p11
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void* L_LocalRealloc(
         void* p0,
@@ -202,7 +194,8 @@ internal partial class Module1
         char* p3
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void FreeDrawBrush(
         ltdrw.Engine* p0,
@@ -210,8 +203,7 @@ internal partial class Module1
         ltdrw.Brush** p2
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe char* wcstok_s(
         char* p0,
@@ -219,15 +211,15 @@ internal partial class Module1
         char** p2
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void delete(
         void* p0,
         ulong p1
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void* L_LocalAllocInit(
         ulong p0,
@@ -236,8 +228,7 @@ internal partial class Module1
         char* p3
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int wcscat_s(
         char* p0,
@@ -245,8 +236,7 @@ internal partial class Module1
         char* p2
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int wcscpy_s(
         char* p0,
@@ -254,15 +244,13 @@ internal partial class Module1
         char* p2
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe double _wtof(
         char* p0
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int wcsncat_s(
         char* p0,
@@ -271,7 +259,8 @@ internal partial class Module1
         ulong p3
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int AddDrawEllipse(
         ltdrw.Engine* p0,
@@ -283,8 +272,7 @@ internal partial class Module1
         double p6
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void L_Matrix_Set(
         L_MATRIX* p0,
@@ -296,22 +284,21 @@ internal partial class Module1
         double p6
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe double L_Matrix_GetOffsetX(
         L_MATRIX* p0
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int _wcsicmp(
         char* p0,
         char* p1
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void FreeDrawPen(
         ltdrw.Engine* p0,
@@ -319,22 +306,21 @@ internal partial class Module1
         ltdrw.DrawPen** p2
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe double L_Matrix_GetM22(
         L_MATRIX* p0
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void L_Matrix_TransformPoint(
         L_MATRIX* p0,
         L_POINTD* p1
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int GetDrawTextExtent(
         ltdrw.Engine* p0,
@@ -344,15 +330,15 @@ internal partial class Module1
         L_POINTD* p4
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void DeleteArray(
         void* p0,
         ulong p1
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void L_ResourceRemove(
         [MarshalAs(UnmanagedType.I4)] RESOURCE_TYPE p0,
@@ -361,8 +347,7 @@ internal partial class Module1
         char* p3
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void L_ResourceAdd(
         [MarshalAs(UnmanagedType.I4)] RESOURCE_TYPE p0,
@@ -371,90 +356,91 @@ internal partial class Module1
         char* p3
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void* NewArray(
         ulong p0,
         std.nothrow_t* p1
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void delete(
         void* p0,
         std.nothrow_t* p1
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static uint GetSysColor(
         int p0
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void* @new(
         ulong p0,
         std.nothrow_t* p1
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static int _isnan(
         double p0
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void DeleteArray(
         void* p0,
         std.nothrow_t* p1
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void DeleteArray(
         void* p0
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void* @new(
         ulong p0
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static int L_Double_IsNaN(
         double p0
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe XlsxWindows.MYDATA* ConstructMyData(
         XlsxWindows.MYDATA* p0,
         int* p1
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int L_DeleteTempFile(
         char* p0
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void DeleteCriticalSection(
         _RTL_CRITICAL_SECTION* p0
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe L_HFILE__* L_RedirectedOpen(
         char* p0,
@@ -462,29 +448,25 @@ internal partial class Module1
         int p2
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int L_Drw_Create(
         [MarshalAs(UnmanagedType.I4)] ltdrw.EngineType p0,
         ltdrw.Engine** p1
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int L_Drw_Destroy(
         ltdrw.Engine* p0
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     [return: MarshalAs(UnmanagedType.I4)]
     internal extern static ltdrw.EngineType L_Drw_GetDefaultEngine();
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void* L_WinCreateEventW(
         _SECURITY_ATTRIBUTES* p0,
@@ -495,22 +477,19 @@ internal partial class Module1
         char* p5
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int L_RedirectedClose(
         L_HFILE__* p0
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void InitializeCriticalSection(
         _RTL_CRITICAL_SECTION* p0
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int L_WinCloseHandle(
         void* p0,
@@ -518,8 +497,7 @@ internal partial class Module1
         char* p2
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void* L_LocalAlloc(
         ulong p0,
@@ -528,107 +506,99 @@ internal partial class Module1
         char* p3
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe CAutoLockCriticalSection* AutoLockConstruct(
         CAutoLockCriticalSection* p0,
         _RTL_CRITICAL_SECTION* p1
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void AutoLockDestruct(
         CAutoLockCriticalSection* p0
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void AutoLockAcquire(
         CAutoLockCriticalSection* p0
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void AutoLockRelease(
         CAutoLockCriticalSection* p0
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static double round(
         double p0
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe long _time64(
         long* p0
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int ResetEvent(
         void* p0
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int SetEvent(
         void* p0
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static void Sleep(
         uint p0
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static int rand();
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static uint GetCurrentThreadId();
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe uint WaitForSingleObject(
         void* p0,
         uint p1
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void LeaveCriticalSection(
         _RTL_CRITICAL_SECTION* p0
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static void srand(
         uint p0
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void EnterCriticalSection(
         _RTL_CRITICAL_SECTION* p0
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void* memmove(
         void* p0,
@@ -636,7 +606,8 @@ internal partial class Module1
         ulong p2
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void EnsureLibraryLoaded(
         _RTL_CRITICAL_SECTION* p0,
@@ -644,13 +615,15 @@ internal partial class Module1
         L_LIBTYPE p2
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void InitEngine(
         ltdrw.Engine* p0
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void SetDrawClipPath(
         ltdrw.Engine* p0,
@@ -658,7 +631,8 @@ internal partial class Module1
         [MarshalAs(UnmanagedType.I4)] DRAWCOMBINEMODE p2
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int AddDrawBezierToPath(
         ltdrw.Engine* p0,
@@ -667,7 +641,8 @@ internal partial class Module1
         int p3
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int StrokeAndFillDrawPath(
         ltdrw.Engine* p0,
@@ -676,30 +651,26 @@ internal partial class Module1
         ltdrw.Brush* p3
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int L_GrayScaleBitmap(
         _BITMAPHANDLE* p0,
         int p1
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int L_FlipBitmap(
         _BITMAPHANDLE* p0
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int L_ReverseBitmap(
         _BITMAPHANDLE* p0
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int L_ContBrightIntBitmap(
         _BITMAPHANDLE* p0,
@@ -709,15 +680,13 @@ internal partial class Module1
         uint p4
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void L_FreeBitmap(
         _BITMAPHANDLE* p0
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int L_Drw_FromBitmap(
         ltdrw.EngineType p0,
@@ -725,8 +694,7 @@ internal partial class Module1
         _BITMAPHANDLE* p2
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int L_GetBitmapColorCount(
         _BITMAPHANDLE* p0,
@@ -734,7 +702,8 @@ internal partial class Module1
         uint p2
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int DrawMLShape(
         char* p0,
@@ -748,7 +717,8 @@ internal partial class Module1
         float p8
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int FillDrawPath(
         ltdrw.Engine* p0,
@@ -756,30 +726,28 @@ internal partial class Module1
         ltdrw.Brush* p2
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int L_AutoBinaryBitmap(
         _BITMAPHANDLE* p0,
         uint p1
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void FreeDrawClipRgn(
         ltdrw.Engine* p0,
         int p1
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static int L_IntFlushStartupBuffers(
         uint p0
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void L_Matrix_Scale(
         L_MATRIX* p0,
@@ -787,7 +755,8 @@ internal partial class Module1
         double p2
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int AddDrawPolyDrawToPath(
         ltdrw.Engine* p0,
@@ -798,7 +767,8 @@ internal partial class Module1
         int p5
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int GetDrawStringPath(
         ltdrw.Engine* p0,
@@ -813,13 +783,15 @@ internal partial class Module1
         _DRAWSTRINGPATH* p9
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void FreeDrawClipPath(
         ltdrw.Engine* p0
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int AddDrawImage2(
         ltdrw.Engine* p0,
@@ -828,8 +800,7 @@ internal partial class Module1
         L_RECTD* p3
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void L_Matrix_ScalePrepend(
         L_MATRIX* p0,
@@ -837,7 +808,8 @@ internal partial class Module1
         double p2
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe ltdrw.Brush* SetDrawHatchBrush(
         ltdrw.Engine* p0,
@@ -848,7 +820,8 @@ internal partial class Module1
         ltdrw.Brush** p5
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int AddDrawImage(
         ltdrw.Engine* p0,
@@ -863,7 +836,8 @@ internal partial class Module1
         double p9
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int StrokeDrawPath(
         ltdrw.Engine* p0,
@@ -871,8 +845,7 @@ internal partial class Module1
         ltdrw.DrawPen* p2
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void L_Matrix_TranslatePrepend(
         L_MATRIX* p0,
@@ -880,7 +853,8 @@ internal partial class Module1
         double p2
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int SetDrawClipRgn(
         ltdrw.Engine* p0,
@@ -890,7 +864,8 @@ internal partial class Module1
         double p4
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void FreeDrawFont(
         ltdrw.Engine* p0,
@@ -898,13 +873,15 @@ internal partial class Module1
         int* p2
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void EndEngine(
         ltdrw.Engine* p0
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int SetDrawFont(
         ltdrw.Engine* p0,
@@ -912,42 +889,44 @@ internal partial class Module1
         int* p2
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int L_FillBitmap(
         _BITMAPHANDLE* p0,
         uint p1
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe ltdrw.GraphicsPath* CreateDrawPath(
         ltdrw.Engine* p0
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void FreeDrawStringPath(
         ltdrw.Engine* p0,
         _DRAWSTRINGPATH* p1
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void L_Matrix_Identity(
         L_MATRIX* p0
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void DeleteDrawPath(
         ltdrw.Engine* p0,
         ltdrw.GraphicsPath* p1
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int AddDrawLineToPath(
         ltdrw.Engine* p0,
@@ -959,7 +938,8 @@ internal partial class Module1
         int p6
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe void EndDrawPath(
         ltdrw.Engine* p0,
@@ -967,7 +947,8 @@ internal partial class Module1
         int p2
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int AddDrawPolygonToPath(
         ltdrw.Engine* p0,
@@ -976,7 +957,8 @@ internal partial class Module1
         int p3
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int AddDrawMovetoToPath(
         ltdrw.Engine* p0,
@@ -985,8 +967,7 @@ internal partial class Module1
         int p3
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int L_SizeBitmap(
         _BITMAPHANDLE* p0,
@@ -995,14 +976,14 @@ internal partial class Module1
         uint p3
     );
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", ExactSpelling = false, SetLastError = true)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, ExactSpelling = false, SetLastError = true)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int L_Matrix_IsIdentity(
         L_MATRIX* p0
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int AddDrawStringPath(
         ltdrw.Engine* p0,
@@ -1015,7 +996,8 @@ internal partial class Module1
         ulong p7
     );
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity()]
     internal extern static unsafe int AddDrawRoundRect(
         ltdrw.Engine* p0,

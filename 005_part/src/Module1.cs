@@ -10,27 +10,27 @@ namespace AlviVik
 {
     internal class Module1
     {
-        [DllImport("", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+        [DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true), SuppressUnmanagedCodeSecurity]
         internal static extern unsafe int DeleteFileA(sbyte* p0);
 
-        [DllImport("", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+        [DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true), SuppressUnmanagedCodeSecurity]
         internal static extern unsafe void L_LocalFree(void* p0, int p1, sbyte* p2);
 
-        [DllImport("", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+        [DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true), SuppressUnmanagedCodeSecurity]
         internal static extern unsafe int L_SaveBitmapA(sbyte* p0, _BITMAPHANDLE* p1, int p2, int p3, int p4,
                                                         _SAVEFILEOPTIONA* p5);
 
-        [DllImport("", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+        [DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true), SuppressUnmanagedCodeSecurity]
         internal static extern unsafe void* L_LocalAlloc(ulong p0, ulong p1, int p2, sbyte* p3);
 
-        [DllImport("", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+        [DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true), SuppressUnmanagedCodeSecurity]
         internal static extern unsafe int WideCharToMultiByte(uint p0, uint p1, char* p2, int p3, sbyte* p4, int p5,
                                                               sbyte* p6, int* p7);
 
-        [DllImport("", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+        [DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true), SuppressUnmanagedCodeSecurity]
         internal static extern unsafe void* L_MemoryCopy(void* p0, void* p1, ulong p2);
 
-        [DllImport("", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+        [DllImport("ltnative", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true), SuppressUnmanagedCodeSecurity]
         internal static extern unsafe uint GetEnvironmentVariableW(char* p0, char* p1, uint p2);
 
         internal static int abs(int _X)
