@@ -7,42 +7,6 @@ using Gdiplus;
 
 internal unsafe partial class Module1
 {
-    [FixedAddressValueType]
-    internal static e.Progress.State gg;
-
-    [FixedAddressValueType]
-    internal static bool gi;
-
-    [FixedAddressValueType]
-    internal static e.Progress.State gl;
-
-    [FixedAddressValueType]
-    internal static e.Progress.State go;
-
-    [FixedAddressValueType]
-    internal static int gr;
-
-    [FixedAddressValueType]
-    internal static int gt;
-
-    [FixedAddressValueType]
-    internal static e.Progress.State gw;
-
-    [FixedAddressValueType]
-    internal static ulong __exit_list_size_app_domain;
-
-    [FixedAddressValueType]
-    internal static delegate*<void>* __onexitbegin_app_domain;
-
-    [FixedAddressValueType]
-    internal static delegate*<void>* __onexitend_app_domain;
-
-    [FixedAddressValueType]
-    internal static int hm;
-
-    [FixedAddressValueType]
-    internal static void* hn;
-
     [DllImport("KERNEL32.dll", EntryPoint = "DecodePointer")]
     [SecurityCritical]
     [SuppressUnmanagedCodeSecurity]

@@ -1,0 +1,24 @@
+/* The native stand-in library (libltnative): stands in for the LEADTOOLS C API, the drawing engine ltdrw
+   and the few Win32 and C runtime calls the parts reach. Shared declarations. */
+#ifndef LTNATIVE_H
+#define LTNATIVE_H
+#include <stddef.h>
+#include <stdint.h>
+
+/* Same layout as _BITMAPHANDLE in stubs/Leadtools.cs. */
+typedef struct {
+    int Width;
+    int Height;
+    int BitsPerPixel;
+    int BytesPerLine;
+    unsigned char *Data;
+} BITMAPHANDLE;
+
+/* A drawing engine of the recording stand-in: every call drawn on it is kept as one line of text. */
+typedef struct {
+    char *record;
+    size_t length, capacity;
+} Engine;
+
+void Record(Engine *engine, const char *format, ...);
+#endif
