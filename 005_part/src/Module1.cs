@@ -202,7 +202,7 @@ namespace AlviVik
                 }
             }
             DocXVar.MainPartWriter.WriteAttributeString("w:lineRule", "single");
-            DocXVar.MainPartWriter.WriteAttributeString("w:line", "");
+            DocXVar.MainPartWriter.WriteAttributeString("w:line", "240");
             DocXVar.MainPartWriter.WriteEndElement();
             DocXVar.MainPartWriter.WriteEndElement();
             return 1;
