@@ -18,3 +18,12 @@ public struct _SAVEFILEOPTIONA
     public uint uStructSize;
     public int Quality;
 }
+
+// A file handle of LEADTOOLS' redirected I/O (L_RedirectedOpen ...): opaque.
+public struct L_HFILE__ { public int unused; }
+
+// The kinds of resource LEADTOOLS' resource tracking (L_ResourceAdd / L_ResourceRemove) keeps.
+public enum RESOURCE_TYPE
+{
+    RT_GRAPHICS,
+}

@@ -28,3 +28,46 @@ public struct tagRGBQUAD
 {
     public byte rgbBlue, rgbGreen, rgbRed, rgbReserved;
 }
+
+// Handles and structures named by 003_CLR's declarations (windef.h, wingdi.h, winnt.h).
+public struct HPEN__ { public int unused; }
+public struct HBRUSH__ { public int unused; }
+public struct HFONT__ { public int unused; }
+public struct HRGN__ { public int unused; }
+public struct HPALETTE__ { public int unused; }
+public struct HINSTANCE__ { public int unused; }
+
+[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+public unsafe struct tagLOGFONTW
+{
+    public int lfHeight, lfWidth, lfEscapement, lfOrientation, lfWeight;
+    public byte lfItalic, lfUnderline, lfStrikeOut, lfCharSet, lfOutPrecision, lfClipPrecision, lfQuality, lfPitchAndFamily;
+    public fixed char lfFaceName[32];
+}
+
+[StructLayout(LayoutKind.Sequential)]
+public struct tagSIZE
+{
+    public int cx, cy;
+}
+
+[StructLayout(LayoutKind.Sequential)]
+public struct tagXFORM
+{
+    public float eM11, eM12, eM21, eM22, eDx, eDy;
+}
+
+[StructLayout(LayoutKind.Sequential)]
+public struct tagLOGBRUSH
+{
+    public uint lbStyle;
+    public uint lbColor;
+    public ulong lbHatch;
+}
+
+[StructLayout(LayoutKind.Sequential)]
+public unsafe struct _EXCEPTION_POINTERS
+{
+    public void* ExceptionRecord;
+    public void* ContextRecord;
+}

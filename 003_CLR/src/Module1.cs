@@ -643,6 +643,7 @@ internal unsafe partial class Module1
                 if (srcdocRel == null)
                 {
                     oPackage.Close();
+                    fs.Close();
                     return nRet;
                 }
                 mainPart.DeleteRelationship(srcdocRel.Id);
@@ -664,6 +665,7 @@ internal unsafe partial class Module1
                 }
             }
         }
+        fs.Close();
 
         return nRet;
     }
@@ -968,7 +970,7 @@ internal unsafe partial class Module1
     internal static uint ParseDrawingPptxColor(Pptx Pptx, DocumentFormat.OpenXml.Drawing.ColorType ClrType)
     {
         if (ClrType.HslColor != null)
-            return FromHSLA((int)ClrType.HslColor.HueValue, (int)ClrType.HslColor.SatValue, (int)ClrType.HslColor.LumValue, 1.0);
+            return FromHSLA(ClrType.HslColor.HueValue.Value * 255.0 / 21600000, ClrType.HslColor.SatValue.Value * 255.0 / 100000, ClrType.HslColor.LumValue.Value * 255.0 / 100000, 1.0);
         else
             if (ClrType.PresetColor != null)
             return RgbFromPreset(ClrType.PresetColor);
@@ -989,7 +991,7 @@ internal unsafe partial class Module1
             return ParseSchemeColor(Pptx, ClrType.SchemeColor, ClrType.SchemeColor);
         else
                             if (ClrType.SystemColor != null)
-            return GetSysColor(System.Convert.ToInt32((System.Object)ClrType.SystemColor.Val));
+            return GetSysColor(SystemColorIndex(ClrType.SystemColor.Val.Value));
         else
                                 return Pptx.MyPptxSlide.clBackColor;
     }
@@ -1059,9 +1061,9 @@ internal unsafe partial class Module1
     {
         int B, G, R;
 
-        R = System.Convert.ToInt32(pSCRGB.RedPortion) * 255 / 100000;
-        G = System.Convert.ToInt32(pSCRGB.GreenPortion) * 255 / 100000;
-        B = System.Convert.ToInt32(pSCRGB.BluePortion) * 255 / 100000;
+        R = pSCRGB.RedPortion.Value * 255 / 100000;
+        G = pSCRGB.GreenPortion.Value * 255 / 100000;
+        B = pSCRGB.BluePortion.Value * 255 / 100000;
         return ((uint)(byte)B << 16) | ((uint)(byte)G << 8) | (uint)(byte)R;
     }
 
@@ -1135,6 +1137,11 @@ internal unsafe partial class Module1
 
         ScmClrVal = DocumentFormat.OpenXml.Drawing.SchemeColorValues.Text1;
 
+        if (StrColor == "dk1")
+        {
+            ScmClrVal = DocumentFormat.OpenXml.Drawing.SchemeColorValues.Dark1;
+        }
+        else
         if (StrColor == "bg1")
         {
             ScmClrVal = DocumentFormat.OpenXml.Drawing.SchemeColorValues.Background1;
@@ -1283,19 +1290,19 @@ internal unsafe partial class Module1
     internal static uint ParsePptxColor2(Pptx Pptx, DocumentFormat.OpenXml.Drawing.Color2Type Clr2Type)
     {
         if (Clr2Type.HslColor != null)
-            return FromHSLA((int)Clr2Type.HslColor.HueValue, (int)Clr2Type.HslColor.SatValue, (int)Clr2Type.HslColor.LumValue, 1.0);
+            return FromHSLA(Clr2Type.HslColor.HueValue.Value * 255.0 / 21600000, Clr2Type.HslColor.SatValue.Value * 255.0 / 100000, Clr2Type.HslColor.LumValue.Value * 255.0 / 100000, 1.0);
         else
             if (Clr2Type.PresetColor != null)
             return RgbFromPreset(Clr2Type.PresetColor);
         else
                 if (Clr2Type.RgbColorModelHex != null)
-            return (uint)int.Parse(Clr2Type.RgbColorModelHex.Val.InnerText, System.Globalization.NumberStyles.AllowHexSpecifier);
+            return SwapRB((uint)int.Parse(Clr2Type.RgbColorModelHex.Val.InnerText, System.Globalization.NumberStyles.AllowHexSpecifier));
         else
                     if (Clr2Type.RgbColorModelPercentage != null)
             return RgbFromSCRGB(Clr2Type.RgbColorModelPercentage);
         else
                         if (Clr2Type.SystemColor != null)
-            return (uint)int.Parse(Clr2Type.SystemColor.LastColor.InnerText, System.Globalization.NumberStyles.AllowHexSpecifier);
+            return SwapRB((uint)int.Parse(Clr2Type.SystemColor.LastColor.InnerText, System.Globalization.NumberStyles.AllowHexSpecifier));
         else
                             return Pptx.MyPptxSlide.clBackColor;
     }
@@ -1303,7 +1310,7 @@ internal unsafe partial class Module1
     internal static uint ParsePptxColor(Pptx Pptx, DocumentFormat.OpenXml.Drawing.ColorType ClrType)
     {
         if (ClrType.HslColor != null)
-            return FromHSLA((int)ClrType.HslColor.HueValue, (int)ClrType.HslColor.SatValue, (int)ClrType.HslColor.LumValue, 1.0);
+            return FromHSLA(ClrType.HslColor.HueValue.Value * 255.0 / 21600000, ClrType.HslColor.SatValue.Value * 255.0 / 100000, ClrType.HslColor.LumValue.Value * 255.0 / 100000, 1.0);
         else
             if (ClrType.PresetColor != null)
             return RgbFromPreset(ClrType.PresetColor);
@@ -1323,7 +1330,7 @@ internal unsafe partial class Module1
             return ParseSchemeColor(Pptx, ClrType.SchemeColor, ClrType.SchemeColor);
         else
                             if (ClrType.SystemColor != null)
-            return GetSysColor(System.Convert.ToInt32((System.Object)ClrType.SystemColor.Val));
+            return GetSysColor(SystemColorIndex(ClrType.SystemColor.Val.Value));
         else
                                 return Pptx.MyPptxSlide.clBackColor;
     }

@@ -10,6 +10,8 @@ internal enum _PPTXCURRENTPART
 	none,
 	layout,
 	slide,
+	IS_MASTER,
+	IS_LAYOUT,
 	presentation
 }
 
