@@ -23,4 +23,4 @@ unsafe struct _MYSHAPE { long data; }
 [StructLayout(LayoutKind.Sequential, Size=8,  CharSet=CharSet.Unicode)][NativeCppClass]
 unsafe struct _MYPPTXTEXTBOX { long data; }
 [StructLayout(LayoutKind.Sequential, Size=16, CharSet=CharSet.Unicode)][NativeCppClass]
-unsafe struct tagRECTF { float left, top, right, bottom; }
+unsafe struct tagRECTF { long data; }
