@@ -18,3 +18,11 @@ public struct _SAVEFILEOPTIONA
     public uint uStructSize;
     public int Quality;
 }
+
+public enum RESOURCE_TYPE
+{
+    RESOURCE_TYPE_FILE = 0
+}
+
+// Opaque file handle of LEADTOOLS' redirected I/O: only pointers to it are passed.
+public struct L_HFILE__ { private int unused; }

@@ -28,3 +28,41 @@ public struct tagRGBQUAD
 {
     public byte rgbBlue, rgbGreen, rgbRed, rgbReserved;
 }
+
+[StructLayout(LayoutKind.Sequential)]
+public struct tagRECT
+{
+    public int left, top, right, bottom;
+}
+
+[StructLayout(LayoutKind.Sequential)]
+public struct tagSIZE
+{
+    public int cx, cy;
+}
+
+[StructLayout(LayoutKind.Sequential)]
+public struct tagXFORM
+{
+    public float eM11, eM12, eM21, eM22, eDx, eDy;
+}
+
+[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+public unsafe struct tagLOGFONTW
+{
+    public int lfHeight, lfWidth, lfEscapement, lfOrientation, lfWeight;
+    public byte lfItalic, lfUnderline, lfStrikeOut, lfCharSet, lfOutPrecision, lfClipPrecision, lfQuality, lfPitchAndFamily;
+    public fixed char lfFaceName[32];
+}
+
+[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+public struct tagTEXTMETRICW
+{
+    public int tmHeight, tmAscent, tmDescent, tmInternalLeading, tmExternalLeading, tmAveCharWidth, tmMaxCharWidth,
+        tmWeight, tmOverhang, tmDigitizedAspectX, tmDigitizedAspectY;
+    public char tmFirstChar, tmLastChar, tmDefaultChar, tmBreakChar;
+    public byte tmItalic, tmUnderlined, tmStruckOut, tmPitchAndFamily, tmCharSet;
+}
+
+// Opaque: only pointers to it are passed.
+public struct _EXCEPTION_POINTERS { private long data; }

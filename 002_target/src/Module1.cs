@@ -12,7 +12,7 @@ internal partial class Module1
 internal static int ProcessDocumentSettingsPart(DocxInfo docxInfo)
 {
     int ret = 1;
-    docxInfo.docxDocSettings.defaultTabStop = ApplyDPI(docxInfo.pageDPI, 720);
+    docxInfo.docxDocSettings.defaultTabStop = DXFromEU(docxInfo.pageDPI, 720);
     if (docxInfo.docPart.DocumentSettingsPart == null)
     {
         return ret;
@@ -26,7 +26,7 @@ internal static int ProcessDocumentSettingsPart(DocxInfo docxInfo)
             {
                 if (((DefaultTabStop)docSetting_).Val != null)
                 {
-                    docxInfo.docxDocSettings.defaultTabStop = ApplyDPI(docxInfo.pageDPI, ((DefaultTabStop)docSetting_).Val.Value);
+                    docxInfo.docxDocSettings.defaultTabStop = DXFromEU(docxInfo.pageDPI, ((DefaultTabStop)docSetting_).Val.Value);
                 }
             }
             else
@@ -331,13 +331,13 @@ internal static int ProcessStyleDefinitionsPart(DocxInfo docxInfo)
     {
         DocxPrgPr docxPrgPr = new DocxPrgPr();
         docxInfo.docxPrgPrDefault = docxPrgPr;
-        InitilizePrgPr(docxPrgPr, styleCount);
+        SetDefaultPrgPr(docxPrgPr, styleCount);
     }
     if (docxInfo.docxRunPrDefault == null)
     {
         DocxRunPr docxRunPr = new DocxRunPr();
         docxInfo.docxRunPrDefault = docxRunPr;
-        InitilizeRunPr(docxRunPr);
+        SetDefaultRunPr(docxRunPr);
     }
     OpenXmlElement rPrE, pPrE;
     if (styleDefinitionsPart != null)
@@ -347,7 +347,7 @@ internal static int ProcessStyleDefinitionsPart(DocxInfo docxInfo)
             if (styleDefinitionsPart.Styles.DocDefaults.ParagraphPropertiesDefault != null)
             {
                 pPrE = styleDefinitionsPart.Styles.DocDefaults.ParagraphPropertiesDefault.GetFirstChild<OpenXmlElement>();
-                PrgPropertiesProcess(docxInfo, pPrE, docxInfo.docxPrgPrDefault, null, 1);
+                nx(docxInfo, pPrE, docxInfo.docxPrgPrDefault, null, 1);
             }
             if (styleDefinitionsPart.Styles.DocDefaults.RunPropertiesDefault != null)
             {
@@ -366,7 +366,7 @@ internal static int ProcessStyleDefinitionsPart(DocxInfo docxInfo)
                 pPrE = tDocxStyle.pPrElement;
                 if (pPrE != null)
                 {
-                    PrgPropertiesProcess(docxInfo, pPrE, docxInfo.docxPrgPrDefault, null, 1);
+                    nx(docxInfo, pPrE, docxInfo.docxPrgPrDefault, null, 1);
                 }
                 rPrE = tDocxStyle.rPrElement;
                 if (rPrE != null)
@@ -453,11 +453,11 @@ internal static DocxTableStylePropertites processTableStyleCnf(DocxInfo docxInfo
         OpenXmlElement trPrE = tblStyleCnfPro.TableStyleConditionalFormattingTableRowProperties.GetFirstChild<OpenXmlElement>();
         if (useLocal != 0)
         {
-            ParseTrPr(docxInfo, trPrE, pro.tblPr);
+            ReadTableRowProperties(docxInfo, trPrE, pro.tblPr);
         }
         else
         {
-            ParseTrPr(docxInfo, trPrE, docxTblPr);
+            ReadTableRowProperties(docxInfo, trPrE, docxTblPr);
         }
     }
     if (tblStyleCnfPro.TableStyleConditionalFormattingTableCellProperties != null)
@@ -465,11 +465,11 @@ internal static DocxTableStylePropertites processTableStyleCnf(DocxInfo docxInfo
         OpenXmlElement tcPrE = tblStyleCnfPro.TableStyleConditionalFormattingTableCellProperties.GetFirstChild<OpenXmlElement>();
         if (useLocal != 0)
         {
-            ParseTcPr(docxInfo, tcPrE, pro.tblPr);
+            ReadTableCellProperties(docxInfo, tcPrE, pro.tblPr);
         }
         else
         {
-            ParseTcPr(docxInfo, tcPrE, docxTblPr);
+            ReadTableCellProperties(docxInfo, tcPrE, docxTblPr);
         }
     }
     if (tblStyleCnfPro.StyleParagraphProperties != null)
@@ -477,11 +477,11 @@ internal static DocxTableStylePropertites processTableStyleCnf(DocxInfo docxInfo
         OpenXmlElement pPrE = tblStyleCnfPro.StyleParagraphProperties.GetFirstChild<OpenXmlElement>();
         if (useLocal != 0)
         {
-            PrgPropertiesProcess(docxInfo, pPrE, pro.pPr, null, 1);
+            nx(docxInfo, pPrE, pro.pPr, null, 1);
         }
         else
         {
-            PrgPropertiesProcess(docxInfo, pPrE, docxPrgPr, null, 1);
+            nx(docxInfo, pPrE, docxPrgPr, null, 1);
         }
     }
     if (tblStyleCnfPro.RunPropertiesBaseStyle != null)
@@ -524,17 +524,17 @@ private static int ProcessLinkStyle(DocxInfo docxInfo, DocxStyle docxStyle, Docx
     OpenXmlElement trPrE = docxStyle.trPrElement;
     if (trPrE != null && docxTblPr != null)
     {
-        ParseTrPr(docxInfo, trPrE, docxTblPr);
+        ReadTableRowProperties(docxInfo, trPrE, docxTblPr);
     }
     OpenXmlElement tcPrE = docxStyle.tcPrElement;
     if (tcPrE != null && docxTblPr != null)
     {
-        ParseTcPr(docxInfo, tcPrE, docxTblPr);
+        ReadTableCellProperties(docxInfo, tcPrE, docxTblPr);
     }
     OpenXmlElement pPrE = docxStyle.pPrElement;
     if (pPrE != null && docxPrgPr != null)
     {
-        PrgPropertiesProcess(docxInfo, pPrE, docxPrgPr, null, 1);
+        nx(docxInfo, pPrE, docxPrgPr, null, 1);
     }
     OpenXmlElement rPrE = docxStyle.rPrElement;
     if (rPrE != null && docxRunPr != null)
@@ -578,7 +578,7 @@ private static int ProcessStyleParagraphStyleLink(DocxInfo docxInfo, DocxStyle d
     OpenXmlElement tpPrE = docxStyle.pPrElement;
     if (tpPrE != null && docxPrgPr != null)
     {
-        PrgPropertiesProcess(docxInfo, tpPrE, docxPrgPr, null, 1);
+        nx(docxInfo, tpPrE, docxPrgPr, null, 1);
     }
     OpenXmlElement trPrE = docxStyle.rPrElement;
     if (trPrE != null && docxRunPr != null)
@@ -647,7 +647,7 @@ internal static int ProcessGridElementProperties(DocxInfo docxInfo, OpenXmlEleme
         {
             if (gridChildElement is GridColumn && cellCount < docxTblPr.gridColumn.Length)
             {
-                docxTblPr.gridColumn[cellCount] = (int)(ApplyDPI(docxInfo.pageDPI, ConvertFontPointSize(((GridColumn)gridChildElement).Width.Value)) * docxInfo.curSectPr.widthScaleFactor);
+                docxTblPr.gridColumn[cellCount] = (int)(DXFromEU(docxInfo.pageDPI, CIntFromExtantion(((GridColumn)gridChildElement).Width.Value)) * docxInfo.curSectPr.widthScaleFactor);
                 cellCount += 1;
             }
             gridChildElement = gridChildElement.NextSibling();

@@ -62,7 +62,7 @@ internal partial class Module1
 					TableCellSpacing tableCellSpacing = (TableCellSpacing)element;
 					if (tableCellSpacing.Type != null && tableCellSpacing.Width != null)
 					{
-						docxTblPr.row.cellSpacing = ic(docxInfo, tableCellSpacing.Type.Value, hp(tableCellSpacing.Width.Value));
+						docxTblPr.row.cellSpacing = TableColWidthToDXPerc(docxInfo, tableCellSpacing.Type.Value, CIntFromExtantion(tableCellSpacing.Width.Value));
 					}
 				}
 				else if (element is ConditionalFormatStyle)
@@ -74,7 +74,7 @@ internal partial class Module1
 					TableRowHeight tableRowHeight = (TableRowHeight)element;
 					if ((uint)tableRowHeight.Val != 0U)
 					{
-						docxTblPr.row.height.value = ia(docxInfo.pageDPI, (int)tableRowHeight.Val.Value);
+						docxTblPr.row.height.value = DXFromEU(docxInfo.pageDPI, (int)tableRowHeight.Val.Value);
 					}
 					if (tableRowHeight.HeightType != null)
 					{
@@ -99,7 +99,7 @@ internal partial class Module1
 					WidthAfterTableRow widthAfterTableRow = (WidthAfterTableRow)element;
 					if (widthAfterTableRow.Type != null && widthAfterTableRow.Width != null)
 					{
-						docxTblPr.row.widthAfter = ic(docxInfo, widthAfterTableRow.Type.Value, hp(widthAfterTableRow.Width.Value));
+						docxTblPr.row.widthAfter = TableColWidthToDXPerc(docxInfo, widthAfterTableRow.Type.Value, CIntFromExtantion(widthAfterTableRow.Width.Value));
 					}
 				}
 				else if (element is WidthBeforeTableRow)
@@ -107,7 +107,7 @@ internal partial class Module1
 					WidthBeforeTableRow widthBeforeTableRow = (WidthBeforeTableRow)element;
 					if (widthBeforeTableRow.Type != null && widthBeforeTableRow.Width != null)
 					{
-						docxTblPr.row.widthBefore = ic(docxInfo, widthBeforeTableRow.Type.Value, hp(widthBeforeTableRow.Width.Value));
+						docxTblPr.row.widthBefore = TableColWidthToDXPerc(docxInfo, widthBeforeTableRow.Type.Value, CIntFromExtantion(widthBeforeTableRow.Width.Value));
 					}
 				}
 				else
@@ -126,10 +126,19 @@ internal partial class Module1
 		if (docxInfo.docPart.ThemePart.Theme.ThemeElements.ColorScheme != null)
 		{
 			ColorScheme colorScheme = docxInfo.docPart.ThemePart.Theme.ThemeElements.ColorScheme;
-			if (colorScheme != null && themeColor == "text2" && colorScheme.Dark2Color != null)
+			OpenXmlCompositeElement namedColor = GetThemeColorElement(colorScheme, themeColor);
+			if (colorScheme != null && namedColor != null)
 			{
-				for (OpenXmlElement openXmlElement = colorScheme.Dark2Color.GetFirstChild<OpenXmlElement>(); openXmlElement != null; openXmlElement = openXmlElement.NextSibling())
+				for (OpenXmlElement openXmlElement = namedColor.GetFirstChild<OpenXmlElement>(); openXmlElement != null; openXmlElement = openXmlElement.NextSibling())
 				{
+					if (openXmlElement is DocumentFormat.OpenXml.Drawing.RgbColorModelHex && ((DocumentFormat.OpenXml.Drawing.RgbColorModelHex)openXmlElement).Val != null)
+					{
+						return LongFromHtml(((DocumentFormat.OpenXml.Drawing.RgbColorModelHex)openXmlElement).Val.Value, 0xffffffU);
+					}
+					if (openXmlElement is DocumentFormat.OpenXml.Drawing.SystemColor && ((DocumentFormat.OpenXml.Drawing.SystemColor)openXmlElement).LastColor != null)
+					{
+						return LongFromHtml(((DocumentFormat.OpenXml.Drawing.SystemColor)openXmlElement).LastColor.Value, 0xffffffU);
+					}
 				}
 			}
 		}
@@ -211,7 +220,7 @@ internal partial class Module1
 					TableCellWidth tableCellWidth = (TableCellWidth)element;
 					if (tableCellWidth.Type != null && tableCellWidth.Width != null)
 					{
-						docxTblPr.cell.width = ic(docxInfo, tableCellWidth.Type.Value, hp(tableCellWidth.Width.Value));
+						docxTblPr.cell.width = TableColWidthToDXPerc(docxInfo, tableCellWidth.Type.Value, CIntFromExtantion(tableCellWidth.Width.Value));
 					}
 				}
 				else if (element is TextDirection)
@@ -240,24 +249,24 @@ internal partial class Module1
 							ShadingPatternValues shadingPatternValues = shading.Val;
 							if (shadingPatternValues == ShadingPatternValues.Solid)
 							{
-								docxTblPr.cell.shadingBackgroundColor = hv(shading.Fill.Value, 0U);
+								docxTblPr.cell.shadingBackgroundColor = LongFromHtml(shading.Fill.Value, 0U);
 								docxTblPr.cell.haveShading = true;
 							}
 							else if (shadingPatternValues != ShadingPatternValues.Clear && shadingPatternValues != ShadingPatternValues.Nil)
 							{
-								docxTblPr.cell.shadingBackgroundColor = hv(shading.Fill.Value, 14803425U);
+								docxTblPr.cell.shadingBackgroundColor = LongFromHtml(shading.Fill.Value, 14803425U);
 								docxTblPr.cell.haveShading = true;
 							}
 						}
 						else if (!shading.Fill.Value.Equals("auto") && !shading.Fill.Value.Equals("Auto"))
 						{
-							docxTblPr.cell.shadingBackgroundColor = hv(shading.Fill.Value, 16777215U);
+							docxTblPr.cell.shadingBackgroundColor = LongFromHtml(shading.Fill.Value, 16777215U);
 							docxTblPr.cell.haveShading = true;
 						}
 					}
 					if (shading.Color != null && !shading.Color.Value.Equals("auto") && !shading.Color.Value.Equals("Auto"))
 					{
-						docxTblPr.cell.shadingPatternColor = hv(shading.Color.Value, 16777215U);
+						docxTblPr.cell.shadingPatternColor = LongFromHtml(shading.Color.Value, 16777215U);
 					}
 					if (shading.ThemeFill != null && shading.ThemeFill.InnerText.Equals("text2"))
 					{
@@ -319,7 +328,7 @@ internal partial class Module1
 			{
 				if (docxTblPr.cell.cnfStyle.band1Vert)
 				{
-					qk(docxInfo, tblStylePr.band1Vert, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
+					processTableStyleCnf(docxInfo, tblStylePr.band1Vert, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
 				}
 			}
 			if (docxTableHeight.rows[row].cells[cell].cellFlags.band2Ver)
@@ -327,7 +336,7 @@ internal partial class Module1
 				tblStylePr = docxTblPr.tblStylePr;
 				if (tblStylePr.band2Vert != null && !docxTblPr.tableLook.noVBand && docxTblPr.cell.cnfStyle.band2Vert)
 				{
-					qk(docxInfo, tblStylePr.band2Vert, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
+					processTableStyleCnf(docxInfo, tblStylePr.band2Vert, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
 				}
 			}
 			if (docxTableHeight.rows[row].rowFlags.band1Hor)
@@ -335,7 +344,7 @@ internal partial class Module1
 				tblStylePr = docxTblPr.tblStylePr;
 				if (tblStylePr.band1Horz != null && !docxTblPr.tableLook.noHBand && docxTblPr.row.cnfStyle.band1Horz)
 				{
-					qk(docxInfo, tblStylePr.band1Horz, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
+					processTableStyleCnf(docxInfo, tblStylePr.band1Horz, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
 				}
 			}
 			if (docxTableHeight.rows[row].rowFlags.band2Hor)
@@ -343,7 +352,7 @@ internal partial class Module1
 				tblStylePr = docxTblPr.tblStylePr;
 				if (tblStylePr.band2Horz != null && !docxTblPr.tableLook.noHBand && docxTblPr.row.cnfStyle.band2Horz)
 				{
-					qk(docxInfo, tblStylePr.band2Horz, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
+					processTableStyleCnf(docxInfo, tblStylePr.band2Horz, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
 				}
 			}
 			if (docxTableHeight.rows[row].cells[cell].cellFlags.firstCol)
@@ -351,7 +360,7 @@ internal partial class Module1
 				tblStylePr = docxTblPr.tblStylePr;
 				if (tblStylePr.firstCol != null && docxTblPr.tableLook.firstColumn)
 				{
-					qk(docxInfo, tblStylePr.firstCol, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
+					processTableStyleCnf(docxInfo, tblStylePr.firstCol, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
 				}
 			}
 			if (docxTableHeight.rows[row].cells[cell].cellFlags.lastCol)
@@ -359,7 +368,7 @@ internal partial class Module1
 				tblStylePr = docxTblPr.tblStylePr;
 				if (tblStylePr.lastCol != null && docxTblPr.tableLook.lastColumn)
 				{
-					qk(docxInfo, tblStylePr.lastCol, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
+					processTableStyleCnf(docxInfo, tblStylePr.lastCol, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
 				}
 			}
 			if (docxTableHeight.rows[row].rowFlags.firstRow)
@@ -367,7 +376,7 @@ internal partial class Module1
 				tblStylePr = docxTblPr.tblStylePr;
 				if (tblStylePr.firstRow != null && docxTblPr.tableLook.firstRow)
 				{
-					qk(docxInfo, tblStylePr.firstRow, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
+					processTableStyleCnf(docxInfo, tblStylePr.firstRow, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
 				}
 			}
 			if (docxTableHeight.rows[row].rowFlags.lastRow)
@@ -375,7 +384,7 @@ internal partial class Module1
 				tblStylePr = docxTblPr.tblStylePr;
 				if (tblStylePr.lastRow != null && docxTblPr.tableLook.lastRow)
 				{
-					qk(docxInfo, tblStylePr.lastRow, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
+					processTableStyleCnf(docxInfo, tblStylePr.lastRow, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
 				}
 			}
 			if (docxTableHeight.rows[row].cells[cell].cellFlags.neCell)
@@ -383,7 +392,7 @@ internal partial class Module1
 				tblStylePr = docxTblPr.tblStylePr;
 				if (tblStylePr.neCell != null)
 				{
-					qk(docxInfo, tblStylePr.neCell, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
+					processTableStyleCnf(docxInfo, tblStylePr.neCell, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
 				}
 			}
 			if (docxTableHeight.rows[row].cells[cell].cellFlags.nwCell)
@@ -391,7 +400,7 @@ internal partial class Module1
 				tblStylePr = docxTblPr.tblStylePr;
 				if (tblStylePr.nwCell != null)
 				{
-					qk(docxInfo, tblStylePr.nwCell, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
+					processTableStyleCnf(docxInfo, tblStylePr.nwCell, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
 				}
 			}
 			if (docxTableHeight.rows[row].cells[cell].cellFlags.seCell)
@@ -399,7 +408,7 @@ internal partial class Module1
 				tblStylePr = docxTblPr.tblStylePr;
 				if (tblStylePr.seCell != null)
 				{
-					qk(docxInfo, tblStylePr.seCell, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
+					processTableStyleCnf(docxInfo, tblStylePr.seCell, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
 				}
 			}
 			if (docxTableHeight.rows[row].cells[cell].cellFlags.swCell)
@@ -407,7 +416,7 @@ internal partial class Module1
 				tblStylePr = docxTblPr.tblStylePr;
 				if (tblStylePr.swCell != null)
 				{
-					qk(docxInfo, tblStylePr.swCell, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
+					processTableStyleCnf(docxInfo, tblStylePr.swCell, 0, docxInfo.docxPrgPrDefault, docxInfo.docxRunPrDefault, docxTblPr);
 				}
 			}
 		}
@@ -442,47 +451,71 @@ internal partial class Module1
 		DocxTableBorder docxTableBorder = new DocxTableBorder();
 		if (tableBorder.haveBorders)
 		{
-			jh(docxTableBorder.top, tableBorder.insideHor);
-			jh(docxTableBorder.left, tableBorder.insideVer);
-			jh(docxTableBorder.right, tableBorder.insideVer);
-			jh(docxTableBorder.bottom, tableBorder.insideHor);
+			SetTblBorderValuesAttribsFromTblBorderValues(docxTableBorder.top, tableBorder.insideHor);
+			SetTblBorderValuesAttribsFromTblBorderValues(docxTableBorder.left, tableBorder.insideVer);
+			SetTblBorderValuesAttribsFromTblBorderValues(docxTableBorder.right, tableBorder.insideVer);
+			SetTblBorderValuesAttribsFromTblBorderValues(docxTableBorder.bottom, tableBorder.insideHor);
 			if (cell.rowFlags.firstRow)
 			{
-				jh(docxTableBorder.top, tableBorder.top);
+				SetTblBorderValuesAttribsFromTblBorderValues(docxTableBorder.top, tableBorder.top);
 			}
 			if (cell.rowFlags.lastRow)
 			{
-				jh(docxTableBorder.bottom, tableBorder.bottom);
+				SetTblBorderValuesAttribsFromTblBorderValues(docxTableBorder.bottom, tableBorder.bottom);
 			}
 			if (cell.cellFlags.firstCol)
 			{
-				jh(docxTableBorder.left, tableBorder.left);
+				SetTblBorderValuesAttribsFromTblBorderValues(docxTableBorder.left, tableBorder.left);
 			}
 			if (cell.cellFlags.lastCol)
 			{
-				jh(docxTableBorder.right, tableBorder.right);
+				SetTblBorderValuesAttribsFromTblBorderValues(docxTableBorder.right, tableBorder.right);
 			}
 		}
 		DocxTableBorderValues top = cellBorder.top;
 		if (top.haveBorder)
 		{
-			jh(docxTableBorder.top, top);
+			SetTblBorderValuesAttribsFromTblBorderValues(docxTableBorder.top, top);
 		}
 		DocxTableBorderValues left = cellBorder.left;
 		if (left.haveBorder)
 		{
-			jh(docxTableBorder.left, left);
+			SetTblBorderValuesAttribsFromTblBorderValues(docxTableBorder.left, left);
 		}
 		DocxTableBorderValues right = cellBorder.right;
 		if (right.haveBorder)
 		{
-			jh(docxTableBorder.right, right);
+			SetTblBorderValuesAttribsFromTblBorderValues(docxTableBorder.right, right);
 		}
 		DocxTableBorderValues bottom = cellBorder.bottom;
 		if (bottom.haveBorder)
 		{
-			jh(docxTableBorder.bottom, bottom);
+			SetTblBorderValuesAttribsFromTblBorderValues(docxTableBorder.bottom, bottom);
 		}
-		ji(cellBorder, docxTableBorder);
+		SetTblBorderAttribsFromTblBorder(cellBorder, docxTableBorder);
+	}
+}
+
+internal partial class Module1
+{
+	// the colour scheme's element a theme colour name (w:themeColor, w:themeFill) stands for
+	internal static OpenXmlCompositeElement GetThemeColorElement(ColorScheme colorScheme, string themeColor)
+	{
+		switch (themeColor)
+		{
+			case "dark1": case "text1": return colorScheme.Dark1Color;
+			case "light1": case "background1": return colorScheme.Light1Color;
+			case "dark2": case "text2": return colorScheme.Dark2Color;
+			case "light2": case "background2": return colorScheme.Light2Color;
+			case "accent1": return colorScheme.Accent1Color;
+			case "accent2": return colorScheme.Accent2Color;
+			case "accent3": return colorScheme.Accent3Color;
+			case "accent4": return colorScheme.Accent4Color;
+			case "accent5": return colorScheme.Accent5Color;
+			case "accent6": return colorScheme.Accent6Color;
+			case "hyperlink": return colorScheme.Hyperlink;
+			case "followedHyperlink": return colorScheme.FollowedHyperlinkColor;
+			default: return null;
+		}
 	}
 }

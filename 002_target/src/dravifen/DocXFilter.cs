@@ -1,19 +1,16 @@
+using DocXFilter;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Data.Common;
 using System.IO.Compression;
 using System.Data.Odbc;
-using System.Windows;
 using System.Security.Permissions;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Wordprocessing;
-using System.Windows.Media;
 using System.Resources;
 
-namespace Dravifen
-{
     partial class Module1
     {        
 
@@ -91,7 +88,7 @@ namespace Dravifen
                             continue;
                         }
                         
-                        sLkIndex = Module1.qj(docxInfo, docxInfo.docxAbstractNumList[i].numStyleLink);
+                        sLkIndex = Module1.getNumberingIDFromNumStyleLink(docxInfo, docxInfo.docxAbstractNumList[i].numStyleLink);
                         
                         foreach (DocumentFormat.OpenXml.Wordprocessing.NumberingInstance numberingInstance in (new List<DocumentFormat.OpenXml.Wordprocessing.NumberingInstance>(docxInfo.numPart.Numbering.Descendants<DocumentFormat.OpenXml.Wordprocessing.NumberingInstance>())))
                         {
@@ -293,7 +290,7 @@ namespace Dravifen
             }
             if (Tab.Position != null)
             {
-                docxTab.tabPos = ia(docxInfo.pageDPI, hp(Tab.Position.InnerText));
+                docxTab.tabPos = DXFromEU(docxInfo.pageDPI, CIntFromExtantion(Tab.Position.InnerText));
             }
             if (Tab.Val != null)
             {
@@ -410,6 +407,10 @@ namespace Dravifen
                                         {
                                             ct.next = docxTab;
                                         }
+                                        else
+                                        {
+                                            docxPrs.tabs.first = docxTab;
+                                        }
                                         if (currentTab != null)
                                         {
                                             currentTab.prev = docxTab;
@@ -437,22 +438,22 @@ namespace Dravifen
             indentationElement = (DocumentFormat.OpenXml.Wordprocessing.Indentation)element;
             if (indentationElement.Hanging != null)
             {
-                docxPrs.indentation.hanging = (int)ia(docxInfo.pageDPI, hp(indentationElement.Hanging.Value));
+                docxPrs.indentation.hanging = (int)DXFromEU(docxInfo.pageDPI, CIntFromExtantion(indentationElement.Hanging.Value));
                 docxPrs.indentation.indentType = 2;
 
             }
             if (indentationElement.FirstLine != null)
             {
-                docxPrs.indentation.firstLine = (int)ia(docxInfo.pageDPI, hp(indentationElement.FirstLine.Value));
+                docxPrs.indentation.firstLine = (int)DXFromEU(docxInfo.pageDPI, CIntFromExtantion(indentationElement.FirstLine.Value));
                 docxPrs.indentation.indentType = 1;
             }
             if (indentationElement.Left != null)
             {
-                docxPrs.indentation.left = (int)ia(docxInfo.pageDPI, hp(indentationElement.Left.Value));
+                docxPrs.indentation.left = (int)DXFromEU(docxInfo.pageDPI, CIntFromExtantion(indentationElement.Left.Value));
             }
             if (indentationElement.Right != null)
             {
-                docxPrs.indentation.right = (int)ia(docxInfo.pageDPI, hp(indentationElement.Right.Value));
+                docxPrs.indentation.right = (int)DXFromEU(docxInfo.pageDPI, CIntFromExtantion(indentationElement.Right.Value));
             }
             return 1;
         }
@@ -503,7 +504,7 @@ namespace Dravifen
                     docxInfo.curPageNum = ++docxInfo.curPageNum;
                     docxInfo.docxPageElements[docxInfo.curPageNum - 1].first.parent = docxInfo.parentElementsCount;
                     docxInfo.docxPageElements[docxInfo.curPageNum - 1].first.child = 0;
-                    docxInfo.docxPageElements[docxInfo.curPageNum - 1].last.prgLineNum = 0;
+                    docxInfo.docxPageElements[docxInfo.curPageNum - 1].first.prgLineNum = 0;
                     docxInfo.docxPageElements[docxInfo.curPageNum - 1].sectPr = docxInfo.curSectPr;
                     jq(docxInfo, DocXFilter.DocxCurrentPosition.NEW_PAGE);
                 }
@@ -541,10 +542,10 @@ namespace Dravifen
                 docxCnfStyle.band2Vert = (ss2.Length > 5 && ss2[5] != '0');
                 docxCnfStyle.band1Horz = (ss2.Length > 6 && ss2[6] != '0');
                 docxCnfStyle.band2Horz = (ss2.Length > 7 && ss2[7] != '0');
-                docxCnfStyle.neCell = (ss2.Length > 8 && ss2[8] != '0');
-                docxCnfStyle.nwCell = (ss2.Length > 9 && ss2[9] != '0');
-                docxCnfStyle.seCell = (ss2.Length > 10 && ss2[10] != '0');
-                docxCnfStyle.swCell = (ss2.Length > 11 && ss2[11] != '0');
+                docxCnfStyle.nwCell = (ss2.Length > 8 && ss2[8] != '0');
+                docxCnfStyle.neCell = (ss2.Length > 9 && ss2[9] != '0');
+                docxCnfStyle.swCell = (ss2.Length > 10 && ss2[10] != '0');
+                docxCnfStyle.seCell = (ss2.Length > 11 && ss2[11] != '0');
             }
             else
             {
@@ -612,7 +613,7 @@ namespace Dravifen
             RunBorder.haveBorder = 1;
             if (bdr.Color != null)
             {
-                RunBorder.color = hv(bdr.Color.Value, 0);
+                RunBorder.color = LongFromHtml(bdr.Color.Value, 0);
             }
             if (bdr.Val != null)
             {
@@ -620,11 +621,11 @@ namespace Dravifen
             }
             if (bdr.Space != null)
             {
-                RunBorder.space = (int)bdr.Space;
+                RunBorder.space = (int)bdr.Space.Value;
             }
             if (bdr.Size != null)
             {
-                RunBorder.width = (int)bdr.Size;
+                RunBorder.width = (int)bdr.Size.Value;
             }
             return 1;
         }
@@ -636,7 +637,7 @@ namespace Dravifen
             PrBorder.haveBorder = 1;
             if (borderType.Color != null)
             {
-                PrBorder.color = hv(borderType.Color.Value, 0);
+                PrBorder.color = LongFromHtml(borderType.Color.Value, 0);
             }
             if (borderType.Val != null)
             {
@@ -653,11 +654,11 @@ namespace Dravifen
             }
             if (borderType.Space != null)
             {
-                PrBorder.space = (int)borderType.Space;
+                PrBorder.space = (int)borderType.Space.Value;
             }
             if (borderType.Size != null)
             {
-                PrBorder.width = (int)borderType.Size;
+                PrBorder.width = (int)borderType.Size.Value;
             }
 
             return 1;
@@ -694,4 +695,3 @@ namespace Dravifen
 
         #endregion Pages scope -------------------------------
     }
-}

@@ -24,7 +24,7 @@ internal partial class Module1
 		{
 			DocxTblPr measureTblPr = new DocxTblPr();
 			DocxTableHeight measureHeight = new DocxTableHeight();
-			jk(measureTblPr);
+			SetTblPrAttribsClear(measureTblPr);
 			measureHeight.getTableHeight = true;
 			rf(docxInfo, measureHeight, measureTblPr, element, isParent, childFirst, childLast, rowFirst, rowlast);
 			for (int row = 0; row < measureHeight.rowsCount; row++)
@@ -40,8 +40,8 @@ internal partial class Module1
 					}
 				}
 			}
-			jg(docxInfo.docxRunPr, docxInfo.docxRunPrDefault);
-			je(docxInfo.docxPrgPr, docxInfo.docxPrgPrDefault);
+			SetRunPrAttribsFromRunPr(docxInfo.docxRunPr, docxInfo.docxRunPrDefault);
+			SetPrgPrAttribsFromPrgPr(docxInfo.docxPrgPr, docxInfo.docxPrgPrDefault);
 		}
 
 		rf(docxInfo, docxTableHeight, docxTblPr, element, isParent, childFirst, childLast, rowFirst, rowlast);
@@ -84,11 +84,11 @@ internal partial class Module1
 		DocxFlags currentFlags = docxInfo.flags;
 		if (currentFlags.isLoad || currentFlags.getDocxObjects)
 		{
-			jg(docxInfo.docxRunPr, docxInfo.docxRunPrDefault);
-			je(docxInfo.docxPrgPr, docxInfo.docxPrgPrDefault);
+			SetRunPrAttribsFromRunPr(docxInfo.docxRunPr, docxInfo.docxRunPrDefault);
+			SetPrgPrAttribsFromPrgPr(docxInfo.docxPrgPr, docxInfo.docxPrgPrDefault);
 			if (!docxInfo.flags.isLoad)
 			{
-				jl(docxTblPr);
+				SetTblDXCountZero(docxTblPr);
 			}
 		}
 
@@ -97,7 +97,7 @@ internal partial class Module1
 			for (int cell = 0; cell < docxTableHeight.rows[row].cellsCount; cell++)
 			{
 				DocxCellHeight cellHeight = docxTableHeight.rows[row].cells[cell];
-				rg(cellHeight, docxTblPr.tableBorder, cellHeight.borders);
+				MergeCellBorders(cellHeight, docxTblPr.tableBorder, cellHeight.borders);
 			}
 		}
 
@@ -208,7 +208,7 @@ internal partial class Module1
 			color = docxPrgShapes.ShadingTextColor;
 		}
 		SetTextColor(engineDispatch, color);
-		return ExtTextOutW(engineDispatch, (int)x, (int)y, options, 0L, pszWord, (uint)textLen, 0L);
+		return ExtTextOutW(engineDispatch, (int)x, (int)y, options, dRect, pszWord, (uint)textLen, null);
 	}
 
 	internal static unsafe int IsFirstCharLowByte(char* pszText)

@@ -15,8 +15,6 @@ using C = DocumentFormat.OpenXml.Drawing.Charts;
 using DocumentFormat.OpenXml.Wordprocessing;
 using DocXFilter;
 
-namespace Dravifen
-{
     internal partial class Module1
     {
         internal static int nw(DocxInfo docxInfo, OpenXmlElement element, DocxPrgPr docxPrs)
@@ -27,7 +25,7 @@ namespace Dravifen
             Shading shading = (Shading)element;
             if (shading.Fill != null)
             {
-                docxPrs.shading.fill = hv(shading.Fill.Value, 0xFFFFFF);
+                docxPrs.shading.fill = LongFromHtml(shading.Fill.Value, 0xFFFFFF);
             }
 
             return result;
@@ -79,7 +77,7 @@ namespace Dravifen
                     {
                         paragraphMarkRunProperty = (ParagraphMarkRunProperties)element;
                         el = paragraphMarkRunProperty.GetFirstChild<OpenXmlElement>();
-                        nt(docxInfo, el, docxInfo.docxRunPr, fromStyle);
+                        RunPropertiesProcess(docxInfo, el, docxInfo.docxRunPr, fromStyle);
                     }
                     else
                     {
@@ -239,7 +237,7 @@ namespace Dravifen
                                                                 {
                                                                     sectProp = (SectionProperties)element;
                                                                     docxSectPr = new DocxSectPr();
-                                                                    docxInfo.sectPrList.first = docxSectPr;
+                                                                    if (docxInfo.flags.isLoad) se(docxInfo, docxSectPr);
                                                                     py(docxInfo, (SectionProperties)element, docxSectPr, 0);
                                                                     docxInfo.flags.getNextSectPr = true;
                                                                 }
@@ -401,7 +399,7 @@ namespace Dravifen
             flags = docxInfo.flags;
             if (flags.isRender || flags.getDocxObjects)
             {
-                kf(docxInfo, element, 0, element.Parent.ChildElements.Count + 1, paragraphsBorderList);
+                GetParagraphBorderList(docxInfo, element, 0, element.Parent.ChildElements.Count + 1, paragraphsBorderList);
             }
             if (childFirst < childLast)
             {
@@ -520,11 +518,11 @@ namespace Dravifen
                         {
                             docxTableHeight = new DocxTableHeight();
                             docxTblPr = new DocxTblPr();
-                            jk(docxTblPr);
+                            SetTblPrAttribsClear(docxTblPr);
                             child = ((Table)element).GetFirstChild<OpenXmlElement>();
-                            child = jz(docxInfo, child, 0);
+                            child = MoveToFirstDocxElementWithNewSectPr(docxInfo, child, 0);
                             yPos = docxInfo.controls.yPos;
-                            rh(docxInfo, docxTableHeight, docxTblPr, child, yPos, true, 0, ((Table)element).ChildElements.Count, 0, -1);
+                            CalculateTableHeight(docxInfo, docxTableHeight, docxTblPr, child, yPos, true, 0, ((Table)element).ChildElements.Count, 0, -1);
                             tableHeight = docxTableHeight.tableHeight;
                             paragraphDeltaSpacing = tableHeight;
                             if (docxInfo.flags.isInfo)
@@ -635,27 +633,27 @@ namespace Dravifen
                                 else
                                 {
                                     c = default(byte);
-                                    if (element is DocumentFormat.OpenXml.Wordprocessing.SmartTagRun)
+                                    if (element is OpenXmlUnknownElement && element.LocalName == "smartTag")
                                     {
                                         c = 1;
                                     }
 
                                     if (c != 0)
                                     {
-                                        DocumentFormat.OpenXml.Wordprocessing.SmartTagRun pSmartTagRun;
-                                        pSmartTagRun = (DocumentFormat.OpenXml.Wordprocessing.SmartTagRun)element;
+                                        OpenXmlElement pSmartTagRun;
+                                        pSmartTagRun = element;
                                         child = pSmartTagRun.GetFirstChild<OpenXmlElement>();
                                         nj(docxInfo, child, docxPrgShapes, docxInfo.docxRunPr);
                                     }
-                                    else if (iz(element))
+                                    else if (IsInsertedRun(element))
                                     {
                                         sb(docxInfo, element, docxPrgShapes);
                                     }
-                                    else if (ja(element))
+                                    else if (IsSectionProperties(element))
                                     {
                                         sc(docxInfo, element);
                                     }
-                                    else if (ix(element))
+                                    else if (IsSdtBlock(element))
                                     {
                                         docxPrgShapesSDT = new DocxPrgShapes();
                                         docxPrgShapesSDT.drawShapes = true;
@@ -678,8 +676,8 @@ namespace Dravifen
                     }
 
                     sdtContContIterator = sdtContContIterator + 1;
-                    jg(docxInfo.docxRunPr, docxInfo.docxRunPrDefault);
-                    je(docxInfo.docxPrgPr, docxInfo.docxPrgPrDefault);
+                    SetRunPrAttribsFromRunPr(docxInfo.docxRunPr, docxInfo.docxRunPrDefault);
+                    SetPrgPrAttribsFromPrgPr(docxInfo.docxPrgPr, docxInfo.docxPrgPrDefault);
                     element = element.NextSibling();
                     paragraphsBorderList.currElement = paragraphsBorderList.currElement + 1;
                     isParentfirst = false;
@@ -713,7 +711,7 @@ namespace Dravifen
                     {
                         runProperties = (RunProperties)element;
                         el = runProperties.GetFirstChild<OpenXmlElement>();
-                        nt(docxInfo, el, docxInfo.docxRunPr, 0);
+                        RunPropertiesProcess(docxInfo, el, docxInfo.docxRunPr, 0);
                     }
 
                     element = element.NextSibling();
@@ -744,7 +742,7 @@ namespace Dravifen
                     {
                         runProperties = (RunProperties)element;
                         el = runProperties.GetFirstChild<OpenXmlElement>();
-                        nt(docxInfo, el, docxInfo.docxRunPr, 0);
+                        RunPropertiesProcess(docxInfo, el, docxInfo.docxRunPr, 0);
                     }
 
                     element = element.NextSibling();
@@ -882,7 +880,7 @@ namespace Dravifen
                                     {
                                         cell = docxTableHeight.rows[rowsIndex].cells[*cellCount];
                                         cell.cellContentHeight = cellHeight;
-                                        qp(cell.cellCnfStyle, docxTblPr.cell.cnfStyle);
+                                        applyCnfStyle(cell.cellCnfStyle, docxTblPr.cell.cnfStyle);
                                     }
 
                                     *cellCount = *cellCount + 1;
@@ -891,7 +889,7 @@ namespace Dravifen
                                         *rowHeight = cellHeight;
                                     }
 
-                                    jm(docxTblPr);
+                                    IncrementGridSpanAttribs(docxTblPr);
                                 }
 
                                 sdtContentCellChild = sdtContentCellChild.NextSibling();
@@ -907,4 +905,3 @@ namespace Dravifen
             return result;
         }
     }
-}

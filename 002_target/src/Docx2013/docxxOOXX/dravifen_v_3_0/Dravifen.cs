@@ -1,3 +1,4 @@
+using DocXFilter;
 using System;
 using System.Collections.Generic;
 
@@ -12,8 +13,6 @@ using System.Security;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Wordprocessing;
 
-namespace DocXFilter
-{
     partial class Module1
     {
         //checkbox Fields
@@ -34,7 +33,7 @@ namespace DocXFilter
                                 if (t as FormFieldSize != null)
                                 {
                                     if (((FormFieldSize)t).Val != null)
-                                        docxFieldChar.ffData.size = hp(((FormFieldSize)t).Val.Value);
+                                        docxFieldChar.ffData.size = CIntFromExtantion(((FormFieldSize)t).Val.Value);
                                 }
                                 else if (t as DocumentFormat.OpenXml.Wordprocessing.DefaultCheckBoxFormFieldState != null)
                                 {
@@ -123,7 +122,7 @@ namespace DocXFilter
             RectDimensions docxParagraphBorder = new RectDimensions();
             double siX, siY, sfX, sfY;
 
-            int ret = jw(docxInfo, docxPrgPr, xPos, yPos, paragraphBorderList, docxParagraphBorder);
+            int ret = GetStyleBorderRect(docxInfo, docxPrgPr, xPos, yPos, paragraphBorderList, docxParagraphBorder);
             if (1 != ret)
                 return ret;
 
@@ -164,9 +163,9 @@ namespace DocXFilter
             DocxRunPr docxRunPrDefault = new DocxRunPr();
             DocxRunPr docxRunPr = new DocxRunPr();
 
-            jg(docxRunPrDefault, docxInfo.docxRunPrDefault);
-            jg(docxRunPr, docxInfo.docxRunPrDefault);
-            je(docxPrgPr, docxInfo.docxPrgPrDefault);
+            SetRunPrAttribsFromRunPr(docxRunPrDefault, docxInfo.docxRunPrDefault);
+            SetRunPrAttribsFromRunPr(docxRunPr, docxInfo.docxRunPrDefault);
+            SetPrgPrAttribsFromPrgPr(docxPrgPr, docxInfo.docxPrgPrDefault);
 
             i = childFirst;
             docxInfo.flags.isRightTab = false;
@@ -185,22 +184,22 @@ namespace DocXFilter
                     {
                         OpenXmlElement curElement = ((ParagraphProperties)element).GetFirstChild<OpenXmlElement>();
                         nx(docxInfo, curElement, docxInfo.docxPrgPr, docxRunPrDefault, (int)0);
-                        jg(docxRunPr, docxInfo.docxRunPr);
-                        je(docxPrgPr, docxInfo.docxPrgPr);
+                        SetRunPrAttribsFromRunPr(docxRunPr, docxInfo.docxRunPr);
+                        SetPrgPrAttribsFromPrgPr(docxPrgPr, docxInfo.docxPrgPr);
 
                         //paragraph shading
                         if (docxInfo.flags.isRender && !docxInfo.flags.getPrgLinePr && docxPrgPr.shading.haveShading)
                         {
                             docxParagraphBorder = new RectDimensions();
-                            if (1 == jw(docxInfo, docxPrgPr, xPos, yPos, paragraphBorderList, docxParagraphBorder))
+                            if (1 == GetStyleBorderRect(docxInfo, docxPrgPr, xPos, yPos, paragraphBorderList, docxParagraphBorder))
                                 kq(docxInfo, docxPrgPr.shading.fill, docxParagraphBorder.x, docxParagraphBorder.y, docxParagraphBorder.width, docxParagraphBorder.height);
                         }
                     }
                     else if (element as Run != null)
                     {
                         child = ((Run)element).GetFirstChild<OpenXmlElement>();
-                        jg(docxInfo.docxRunPr, docxRunPrDefault);
-                        je(docxInfo.docxPrgPr, docxPrgPr);
+                        SetRunPrAttribsFromRunPr(docxInfo.docxRunPr, docxRunPrDefault);
+                        SetPrgPrAttribsFromPrgPr(docxInfo.docxPrgPr, docxPrgPr);
                         if (docxInfo.flags.isNum)
                         {
                             ny(docxInfo, docxPrgPr, docxPrgShapes, docxInfo.docxCurNum);
@@ -208,25 +207,25 @@ namespace DocXFilter
                         }
                         om(docxInfo, child, docxPrgShapes, docxInfo.docxRunPr);
                     }
-                    else if (element as SmartTagRun != null)
+                    else if (element is OpenXmlUnknownElement && element.LocalName == "smartTag")
                     {
-                        child = ((SmartTagRun)element).GetFirstChild<OpenXmlElement>();
-                        jg(docxInfo.docxRunPr, docxRunPr);
-                        je(docxInfo.docxPrgPr, docxPrgPr);
+                        child = element.GetFirstChild<OpenXmlElement>();
+                        SetRunPrAttribsFromRunPr(docxInfo.docxRunPr, docxRunPr);
+                        SetPrgPrAttribsFromPrgPr(docxInfo.docxPrgPr, docxPrgPr);
                         nj(docxInfo, child, docxPrgShapes, docxInfo.docxRunPr);
                     }
                     else if (element as SimpleField != null)
                     {
                         SimpleField simpleField = (SimpleField)element;
-                        jg(docxInfo.docxRunPr, docxRunPr);
-                        je(docxInfo.docxPrgPr, docxPrgPr);
+                        SetRunPrAttribsFromRunPr(docxInfo.docxRunPr, docxRunPr);
+                        SetPrgPrAttribsFromPrgPr(docxInfo.docxPrgPr, docxPrgPr);
                         od(docxInfo, simpleField, docxPrgShapes);
                     }
                     else if (element as Hyperlink != null)
                     {
                         child = ((Hyperlink)element).GetFirstChild<OpenXmlElement>();
-                        jg(docxInfo.docxRunPr, docxRunPr);
-                        je(docxInfo.docxPrgPr, docxPrgPr);
+                        SetRunPrAttribsFromRunPr(docxInfo.docxRunPr, docxRunPr);
+                        SetPrgPrAttribsFromPrgPr(docxInfo.docxPrgPr, docxPrgPr);
 
                         oo(docxInfo, (Hyperlink)element, docxPrgShapes, true);
                         op(docxInfo, child, docxPrgShapes);
@@ -235,11 +234,11 @@ namespace DocXFilter
                     else if (element as InsertedRun != null)
                     {
                         child = ((InsertedRun)element).GetFirstChild<OpenXmlElement>();
-                        jg(docxInfo.docxRunPr, docxRunPr);
-                        je(docxInfo.docxPrgPr, docxPrgPr);
+                        SetRunPrAttribsFromRunPr(docxInfo.docxRunPr, docxRunPr);
+                        SetPrgPrAttribsFromPrgPr(docxInfo.docxPrgPr, docxPrgPr);
                         sb(docxInfo, child, docxPrgShapes);
                     }
-                    else if (ja(element))
+                    else if (IsSectionProperties(element))
                         sc(docxInfo, element);
                     if (isParent)
                         docxInfo.childElementsCount++;
@@ -258,9 +257,9 @@ namespace DocXFilter
             docxInfo.flags.isRightTab = false;
 
             if (!docxInfo.flags.getPrgLinePr)
-                jg(docxInfo.docxRunPr, docxRunPr);
+                SetRunPrAttribsFromRunPr(docxInfo.docxRunPr, docxRunPr);
 
-            je(docxInfo.docxPrgPr, docxPrgPr);
+            SetPrgPrAttribsFromPrgPr(docxInfo.docxPrgPr, docxPrgPr);
             return 1;
         }
 
@@ -412,7 +411,7 @@ namespace DocXFilter
 
             int space = 0;
             if (element != null && columns.Space != null)
-                space = (int)DocXFilter.Module1.ia(docxInfo.pageDPI, DocXFilter.Module1.hp(columns.Space.Value));
+                space = (int)Module1.DXFromEU(docxInfo.pageDPI, Module1.CIntFromExtantion(columns.Space.Value));
 
             if (equal == true)
             {
@@ -455,10 +454,10 @@ namespace DocXFilter
                                 dSCol.space = space;
 
                                 if (column.Width != null)
-                                    docxSectPr.columns.col[sCol].width = DocXFilter.Module1.ia(docxInfo.pageDPI, DocXFilter.Module1.hp(column.Width.Value));
+                                    docxSectPr.columns.col[sCol].width = Module1.DXFromEU(docxInfo.pageDPI, Module1.CIntFromExtantion(column.Width.Value));
 
                                 if (column.Space != null)
-                                    docxSectPr.columns.col[sCol].space = DocXFilter.Module1.ia(docxInfo.pageDPI, DocXFilter.Module1.hp(column.Space.Value));
+                                    docxSectPr.columns.col[sCol].space = Module1.DXFromEU(docxInfo.pageDPI, Module1.CIntFromExtantion(column.Space.Value));
 
                                 sCol++;
                             }
@@ -514,4 +513,3 @@ namespace DocXFilter
         }
     }
 
-}

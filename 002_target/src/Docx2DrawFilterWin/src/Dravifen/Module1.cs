@@ -12,12 +12,12 @@ internal partial class Module1
 
         uint curIndex;
 
-        styleItems = ih(styleValue, ";");
+        styleItems = SplitStringBySplitterDeleteEmptyEntries(styleValue, ";");
 
         i = 0;
         if (0 < styleItems.Length)
         do {
-            keyValue = ih(styleItems[i], ":");
+            keyValue = SplitStringBySplitterDeleteEmptyEntries(styleItems[i], ":");
             if (keyValue.Length < 2) {
                 i = i + 1;
                 continue;
@@ -26,11 +26,11 @@ internal partial class Module1
 
             // height
             if (keyValue[0].Equals("height")) {
-                pictStyle.height = ii(docxInfo, keyValue[1]);
+                pictStyle.height = dbUnits(docxInfo, keyValue[1]);
             }
             // width
             else if (keyValue[0].Equals("width")) {
-                pictStyle.width = ii(docxInfo, keyValue[1]);
+                pictStyle.width = dbUnits(docxInfo, keyValue[1]);
             }
             // visibility
             else if (keyValue[0].Equals("visibility")) {
@@ -114,7 +114,7 @@ internal partial class Module1
             }
             // rotation
             else if (keyValue[0].Equals("rotation")) {
-                pictStyle.rotation = ii(docxInfo, keyValue[1]);
+                pictStyle.rotation = dbUnits(docxInfo, keyValue[1]);
             }
             // flip
             else if (keyValue[0].Equals("flip")) {
@@ -123,7 +123,7 @@ internal partial class Module1
             }
             // z-index
             else if (keyValue[0].Equals("z-index")) {
-                pictStyle.zIndex = (ulong)hp(keyValue[1]);
+                pictStyle.zIndex = (ulong)CIntFromExtantion(keyValue[1]);
 
                 if (docxInfo.flags.isLoad && docxPrgShapes != null && docxPrgShapes.drawShapes == false) {
                     if (docxPrgShapes.getPrgShapes == false) {
@@ -149,19 +149,19 @@ internal partial class Module1
             }
             // top
             else if (keyValue[0].Equals("top")) {
-                pictStyle.top = ii(docxInfo, keyValue[1]);
+                pictStyle.top = dbUnits(docxInfo, keyValue[1]);
             }
             // left
             else if (keyValue[0].Equals("left")) {
-                pictStyle.left = ii(docxInfo, keyValue[1]);
+                pictStyle.left = dbUnits(docxInfo, keyValue[1]);
             }
             // margin-top
             else if (keyValue[0].Equals("margin-top")) {
-                pictStyle.marginTop = ii(docxInfo, keyValue[1]);
+                pictStyle.marginTop = dbUnits(docxInfo, keyValue[1]);
             }
             // margin-left
             else if (keyValue[0].Equals("margin-left")) {
-                pictStyle.marginLeft = ii(docxInfo, keyValue[1]);
+                pictStyle.marginLeft = dbUnits(docxInfo, keyValue[1]);
             }
             i = i + 1;
         } while (i < styleItems.Length);
@@ -277,9 +277,11 @@ internal partial class Module1
                     char firstChar = path[pos];
                     pos = pos + 1;
                     token = token + firstChar;
+                    if (firstChar != '%') {
                     secondChar = path[pos];
                     pos = pos + 1;
                     token = token + secondChar;
+                    }
                 }
                 else {
                     token = token + path[pos];
@@ -287,7 +289,7 @@ internal partial class Module1
                 }
             }
 
-            paramerters[i] = ii(docxInfo, token);
+            paramerters[i] = dbUnits(docxInfo, token);
             i = i + 1;
         } while (i < nParamerters);
         
@@ -329,7 +331,7 @@ internal partial class Module1
         docxPrgBorderList.currElement = 0;
         docxFlags = docxInfo.flags;
         if (docxFlags.isRender || docxFlags.getDocxObjects)
-            kf(docxInfo, element, 0, element.Parent.ChildElements.Count + 1, docxPrgBorderList);
+            GetParagraphBorderList(docxInfo, element, 0, element.Parent.ChildElements.Count + 1, docxPrgBorderList);
         if (element != null)
         do {
             if (element is DocumentFormat.OpenXml.Wordprocessing.Paragraph)
@@ -399,10 +401,10 @@ internal partial class Module1
             }
 
             // Get next runproperties
-            jg(docxInfo.docxRunPr, docxInfo.docxRunPrDefault);
+            SetRunPrAttribsFromRunPr(docxInfo.docxRunPr, docxInfo.docxRunPrDefault);
             
             // Get next paragraphproperties
-            je(docxInfo.docxPrgPr, docxInfo.docxPrgPrDefault);
+            SetPrgPrAttribsFromPrgPr(docxInfo.docxPrgPr, docxInfo.docxPrgPrDefault);
 
             element = element.NextSibling();
             docxPrgBorderList.currElement = docxPrgBorderList.currElement + 1;
@@ -531,7 +533,7 @@ internal partial class Module1
         currSectPr = docxInfo.sectPrList.first;
         if (currSectPr != null)
         do {
-            currSectCols = docxInfo.curSectPr.columns;
+            currSectCols = currSectPr.columns;
             docxInfo.controls.pageLogicalWidth = currSectCols.col[currSectCols.count - 1].width;
 
             #region Header and footer

@@ -68,7 +68,7 @@ internal partial class Module1
 				docxPrgBdr.xPos = xPos;
 				docxPrgBdr.yPos = yPos;
 				docxPrgBdr = paragraphBorderList.prgBdrs[currEle];
-				docxPrgBdr.bdrHeight = Module1.Dx2Mdl(docxInfo.docxPrgPr.spacing.after / 2, docxInfo.pageDPI) + docxPrgBdr.bdrHeight;
+				docxPrgBdr.bdrHeight = Module1.DXFromTWips(docxInfo.docxPrgPr.spacing.after / 10 / 2, docxInfo.pageDPI) + docxPrgBdr.bdrHeight;
 				if (docxPrgBdr.type != DocxParagraphBorderType.DOCX_PARAGRAPH_BORDER_ENTERING_AND_EXITING)
 				{
 					return 0;
@@ -114,7 +114,7 @@ internal partial class Module1
 		{
 		case TableVerticalAlignmentValues.Center:
 			return (rowHeight - cellContentHeight) * 0.5;
-		case TableVerticalAlignmentValues.Both:
+		case TableVerticalAlignmentValues.Bottom:
 			return rowHeight - cellContentHeight;
 		default:
 			return 0.0;
@@ -235,7 +235,7 @@ internal partial class Module1
 		}
 		else
 		{
-			double num2 = Module1.Dx2Mdl(docxPrgPr.spacing.line / 10 / 2, docxInfo.pageDPI);
+			double num2 = Module1.DXFromTWips(docxPrgPr.spacing.line / 10 / 2, docxInfo.pageDPI);
 			if (Equals(docxPrgPr.spacing.lineRule, LineSpacingRuleValues.Exact))
 			{
 				num = num2;
@@ -308,7 +308,7 @@ internal partial class Module1
 										if (openXmlElement2 as ParagraphBorders != null)
 										{
 											paragraphBorderList.prgBdrs[num].havePrgBorders = true;
-											Module1.GetParagraphBorders(docxInfo, openXmlElement2, paragraphBorderList.prgBdrs[num].bdr);
+											Module1.nv(docxInfo, openXmlElement2, paragraphBorderList.prgBdrs[num].bdr);
 											if (num > 0)
 											{
 												Module1.CheckParagraphBorder(paragraphBorderList.prgBdrs, num);
@@ -410,14 +410,14 @@ internal partial class Module1
 				if (element as SdtProperties != null)
 				{
 					OpenXmlElement firstChild = ((SdtProperties)element).GetFirstChild<OpenXmlElement>();
-					Module1.GetSdtContent(docxInfo, firstChild);
+					Module1.of(docxInfo, firstChild);
 				}
 				else
 				{
 					if (element as SdtEndCharProperties != null)
 					{
 						OpenXmlElement firstChild2 = ((SdtEndCharProperties)element).GetFirstChild<OpenXmlElement>();
-						Module1.GetSdtEndCharContent(docxInfo, firstChild2);
+						Module1.og(docxInfo, firstChild2);
 					}
 					else
 					{
@@ -430,7 +430,7 @@ internal partial class Module1
 							}
 							sdtBlockHeight.sdtConts[sdtBlockHeight.countStdCont] = new DocxSdtContentBlock();
 							sdtBlockHeight.sdtConts[sdtBlockHeight.countStdCont].contents = new DocxSdtContHeight[((SdtContentBlock)element).ChildElements.Count];
-							Module1.GetSdtContentBlock(docxInfo, firstChild3, sdtBlockHeight.sdtConts[sdtBlockHeight.countStdCont], docxPrgShapes, isParent, isParentfirst, childFirst, childLast);
+							Module1.oe(docxInfo, firstChild3, sdtBlockHeight.sdtConts[sdtBlockHeight.countStdCont], docxPrgShapes, isParent, isParentfirst, childFirst, childLast);
 							DocxSdtContentBlock docxSdtContentBlock = sdtBlockHeight.sdtConts[sdtBlockHeight.countStdCont];
 							DocxSdtContHeight[] contents = docxSdtContentBlock.contents;
 							for (int i = 0; i < contents.Length; i++)
@@ -594,11 +594,11 @@ internal partial class Module1
 		DocumentFormat.OpenXml.Drawing.Wordprocessing.Extent extent = (DocumentFormat.OpenXml.Drawing.Wordprocessing.Extent)element;
 		if (extent.Cx != null)
 		{
-			docxDrawing.width = Module1.Emu2Px(docxInfo.pageDPI, ((OpenXmlSimpleValue<long>)extent.Cx).Value);
+			docxDrawing.width = Module1.DXFromEMU(docxInfo.pageDPI, ((OpenXmlSimpleValue<long>)extent.Cx).Value);
 		}
 		if (extent.Cy != null)
 		{
-			docxDrawing.height = Module1.Emu2Px(docxInfo.pageDPI, ((OpenXmlSimpleValue<long>)extent.Cy).Value);
+			docxDrawing.height = Module1.DXFromEMU(docxInfo.pageDPI, ((OpenXmlSimpleValue<long>)extent.Cy).Value);
 		}
 		return 1;
 	}
@@ -673,7 +673,7 @@ internal partial class Module1
 				break;
 			}
 			DocxDrawing docxDrawing = new DocxDrawing();
-			Module1.SetDocxDrawingProp(docxDrawing);
+			Module1.InitDxWrapParams(docxDrawing);
 			if (element as DocumentFormat.OpenXml.Drawing.Wordprocessing.Inline != null)
 			{
 				Module1.GetDocxDrawingProp_inline(docxInfo, element, docxDrawing, docxPrgShapes);

@@ -19,7 +19,7 @@ partial class Module1
             return 0;
         }
 
-        double value = Convert.ToDouble(text);
+        double value = Convert.ToDouble(text, CultureInfo.InvariantCulture);
         return Convert.ToInt32(value);
     }
 
@@ -37,7 +37,7 @@ partial class Module1
 
         if (str.Equals("dotted"))
         {
-            return BorderValues.Dashed;
+            return BorderValues.Dotted;
         }
 
         if (str.Equals("dashDotStroked"))
@@ -189,7 +189,7 @@ partial class Module1
         {
             char[] charr = new char[1];
             charr[0] = ' ';
-            return WORD_LONG(colorValue.Split(charr)[0]);
+            return GetNamedColor(colorValue.Split(charr)[0]);
         }
     }
 
@@ -272,7 +272,7 @@ partial class Module1
 
     internal static int TablePrWidthToDXUnitAuto(DocXFilter.DocxInfo docxInfo, TableWidthValues type, int value)
     {
-        if (type == TableWidthValues.Pct)
+        if (type == TableWidthValues.Dxa)
             return (int)(docxInfo.curSectPr.widthScaleFactor * (docxInfo.pageDPI * ((double)value / 1440.0)));
         return 0;
     }
@@ -322,50 +322,50 @@ partial class Module1
         if (value.Contains(str43))
         {
             valBuf = value.Split(str43.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-            return Convert.ToDouble(valBuf[0]) * (docxInfo.pageDPI / 2.54);
+            return Convert.ToDouble(valBuf[0], CultureInfo.InvariantCulture) * (docxInfo.pageDPI / 2.54);
         }
         if (value.Contains(str44))
         {
             valBuf = value.Split(str44.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-            return Convert.ToDouble(valBuf[0]) * (docxInfo.pageDPI / 25.4);
+            return Convert.ToDouble(valBuf[0], CultureInfo.InvariantCulture) * (docxInfo.pageDPI / 25.4);
         }
         if (value.Contains(str45))
         {
             valBuf = value.Split(str45.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-            return Convert.ToDouble(valBuf[0]) * docxInfo.pageDPI;
+            return Convert.ToDouble(valBuf[0], CultureInfo.InvariantCulture) * docxInfo.pageDPI;
         }
         if (value.Contains(str41))
         {
             valBuf = value.Split(str41.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-            return Convert.ToDouble(valBuf[0]) * (docxInfo.pageDPI / 72.0);
+            return Convert.ToDouble(valBuf[0], CultureInfo.InvariantCulture) * (docxInfo.pageDPI / 72.0);
         }
         if (value.Contains(str46))
         {
             valBuf = value.Split(str46.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-            return Convert.ToDouble(valBuf[0]) * (docxInfo.pageDPI / 6.0);
+            return Convert.ToDouble(valBuf[0], CultureInfo.InvariantCulture) * (docxInfo.pageDPI / 6.0);
         }
         if (value.Contains(str42))
         {
             valBuf = value.Split(str42.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-            return Convert.ToDouble(valBuf[0]) * (docxInfo.pageDPI / 96.0);
+            return Convert.ToDouble(valBuf[0], CultureInfo.InvariantCulture) * (docxInfo.pageDPI / 96.0);
         }
         if (value.Contains(str48))
         {
             valBuf = value.Split(str48.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-            return Convert.ToDouble(valBuf[0]) * (docxInfo.pageDPI / 914400.0);
+            return Convert.ToDouble(valBuf[0], CultureInfo.InvariantCulture) * (docxInfo.pageDPI / 914400.0);
         }
         if (value.Contains(str40))
         {
             valBuf = value.Split(str40.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-            return Convert.ToDouble(valBuf[0]);
+            return Convert.ToDouble(valBuf[0], CultureInfo.InvariantCulture);
         }
         if (value.Contains(str))
         {
             valBuf = SplitStringBySplitterDeleteEmptyEntries(value, str);
-            return Convert.ToDouble(valBuf[0]);
+            return Convert.ToDouble(valBuf[0], CultureInfo.InvariantCulture);
         }
         valBuf = SplitStringBySplitterDeleteEmptyEntries(value, str);
-        return Convert.ToDouble(valBuf[0]);
+        return Convert.ToDouble(valBuf[0], CultureInfo.InvariantCulture);
     }
 
     internal static double DXFromTWips(int nPoints, double dDpi)

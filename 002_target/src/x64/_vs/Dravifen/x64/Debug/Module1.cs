@@ -9,42 +9,42 @@ internal partial class Module1
                 if (((element as DocumentFormat.OpenXml.Wordprocessing.TableCellLeftMargin) != null))
                 {
                     DocumentFormat.OpenXml.Wordprocessing.TableCellLeftMargin cellLeftMargin = ((DocumentFormat.OpenXml.Wordprocessing.TableCellLeftMargin)(element));
-                    cellMargin.left = Module1.ie(docxInfo, ((DocumentFormat.OpenXml.Wordprocessing.TableWidthValues)(((DocumentFormat.OpenXml.Wordprocessing.TableWidthDxaNilType)(cellLeftMargin)).Type)), ((DocumentFormat.OpenXml.OpenXmlSimpleValue<short>)(((DocumentFormat.OpenXml.Wordprocessing.TableWidthDxaNilType)(cellLeftMargin)).Width)).Value);
+                    cellMargin.left = Module1.TablePrWidthToDXUnitAuto(docxInfo, ((DocumentFormat.OpenXml.Wordprocessing.TableWidthValues)(((DocumentFormat.OpenXml.Wordprocessing.TableWidthDxaNilType)(cellLeftMargin)).Type)), ((DocumentFormat.OpenXml.OpenXmlSimpleValue<short>)(((DocumentFormat.OpenXml.Wordprocessing.TableWidthDxaNilType)(cellLeftMargin)).Width)).Value);
                 }
                 else
                 {
                     if (((element as DocumentFormat.OpenXml.Wordprocessing.TableCellRightMargin) != null))
                     {
                         DocumentFormat.OpenXml.Wordprocessing.TableCellRightMargin cellRightMargin = ((DocumentFormat.OpenXml.Wordprocessing.TableCellRightMargin)(element));
-                        cellMargin.right = Module1.ie(docxInfo, ((DocumentFormat.OpenXml.Wordprocessing.TableWidthValues)(((DocumentFormat.OpenXml.Wordprocessing.TableWidthDxaNilType)(cellRightMargin)).Type)), ((DocumentFormat.OpenXml.OpenXmlSimpleValue<short>)(((DocumentFormat.OpenXml.Wordprocessing.TableWidthDxaNilType)(cellRightMargin)).Width)).Value);
+                        cellMargin.right = Module1.TablePrWidthToDXUnitAuto(docxInfo, ((DocumentFormat.OpenXml.Wordprocessing.TableWidthValues)(((DocumentFormat.OpenXml.Wordprocessing.TableWidthDxaNilType)(cellRightMargin)).Type)), ((DocumentFormat.OpenXml.OpenXmlSimpleValue<short>)(((DocumentFormat.OpenXml.Wordprocessing.TableWidthDxaNilType)(cellRightMargin)).Width)).Value);
                     }
                     else
                     {
                         if (((element as DocumentFormat.OpenXml.Wordprocessing.TopMargin) != null))
                         {
                             DocumentFormat.OpenXml.Wordprocessing.TopMargin topMargin = ((DocumentFormat.OpenXml.Wordprocessing.TopMargin)(element));
-                            cellMargin.top = Module1.ic(docxInfo, ((DocumentFormat.OpenXml.Wordprocessing.TableWidthUnitValues)(((DocumentFormat.OpenXml.Wordprocessing.TableWidthType)(topMargin)).Type)), Module1.hp(((DocumentFormat.OpenXml.Wordprocessing.TableWidthType)(topMargin)).Width.Value));
+                            cellMargin.top = Module1.TableColWidthToDXPerc(docxInfo, ((DocumentFormat.OpenXml.Wordprocessing.TableWidthUnitValues)(((DocumentFormat.OpenXml.Wordprocessing.TableWidthType)(topMargin)).Type)), Module1.CIntFromExtantion(((DocumentFormat.OpenXml.Wordprocessing.TableWidthType)(topMargin)).Width.Value));
                         }
                         else
                         {
                             if (((element as DocumentFormat.OpenXml.Wordprocessing.BottomMargin) != null))
                             {
                                 DocumentFormat.OpenXml.Wordprocessing.BottomMargin bottomMargin = ((DocumentFormat.OpenXml.Wordprocessing.BottomMargin)(element));
-                                cellMargin.bottom = Module1.ic(docxInfo, ((DocumentFormat.OpenXml.Wordprocessing.TableWidthUnitValues)(((DocumentFormat.OpenXml.Wordprocessing.TableWidthType)(bottomMargin)).Type)), Module1.hp(((DocumentFormat.OpenXml.Wordprocessing.TableWidthType)(bottomMargin)).Width.Value));
+                                cellMargin.bottom = Module1.TableColWidthToDXPerc(docxInfo, ((DocumentFormat.OpenXml.Wordprocessing.TableWidthUnitValues)(((DocumentFormat.OpenXml.Wordprocessing.TableWidthType)(bottomMargin)).Type)), Module1.CIntFromExtantion(((DocumentFormat.OpenXml.Wordprocessing.TableWidthType)(bottomMargin)).Width.Value));
                             }
                             else
                             {
                                 if (((element as DocumentFormat.OpenXml.Wordprocessing.StartMargin) != null))
                                 {
                                     DocumentFormat.OpenXml.Wordprocessing.StartMargin startMargin = ((DocumentFormat.OpenXml.Wordprocessing.StartMargin)(element));
-                                    cellMargin.left = Module1.ic(docxInfo, ((DocumentFormat.OpenXml.Wordprocessing.TableWidthUnitValues)(((DocumentFormat.OpenXml.Wordprocessing.TableWidthType)(startMargin)).Type)), Module1.hp(((DocumentFormat.OpenXml.Wordprocessing.TableWidthType)(startMargin)).Width.Value));
+                                    cellMargin.left = Module1.TableColWidthToDXPerc(docxInfo, ((DocumentFormat.OpenXml.Wordprocessing.TableWidthUnitValues)(((DocumentFormat.OpenXml.Wordprocessing.TableWidthType)(startMargin)).Type)), Module1.CIntFromExtantion(((DocumentFormat.OpenXml.Wordprocessing.TableWidthType)(startMargin)).Width.Value));
                                 }
                                 else
                                 {
                                     if (((element as DocumentFormat.OpenXml.Wordprocessing.EndMargin) != null))
                                     {
                                         DocumentFormat.OpenXml.Wordprocessing.EndMargin endMargin = ((DocumentFormat.OpenXml.Wordprocessing.EndMargin)(element));
-                                        cellMargin.right = Module1.ic(docxInfo, ((DocumentFormat.OpenXml.Wordprocessing.TableWidthUnitValues)(((DocumentFormat.OpenXml.Wordprocessing.TableWidthType)(endMargin)).Type)), Module1.hp(((DocumentFormat.OpenXml.Wordprocessing.TableWidthType)(endMargin)).Width.Value));
+                                        cellMargin.right = Module1.TableColWidthToDXPerc(docxInfo, ((DocumentFormat.OpenXml.Wordprocessing.TableWidthUnitValues)(((DocumentFormat.OpenXml.Wordprocessing.TableWidthType)(endMargin)).Type)), Module1.CIntFromExtantion(((DocumentFormat.OpenXml.Wordprocessing.TableWidthType)(endMargin)).Width.Value));
                                     }
                                 }
                             }
@@ -76,7 +76,7 @@ internal partial class Module1
             width = ((DocumentFormat.OpenXml.OpenXmlSimpleValue<int>)(tableIndentation.Width)).Value;
         }
         
-        docxTblPr.tableIndent = Module1.ic(docxInfo, type, width);
+        docxTblPr.tableIndent = Module1.TableColWidthToDXPerc(docxInfo, type, width);
         return 1;
     }
     
@@ -97,7 +97,7 @@ internal partial class Module1
                     
                     if ((topBorder.Color != null))
                     {
-                        tableBorder.top.color = Module1.hv(topBorder.Color.Value, 0);
+                        tableBorder.top.color = Module1.LongFromHtml(topBorder.Color.Value, 0);
                     }
                     
                     if ((topBorder.Size != null))
@@ -124,7 +124,7 @@ internal partial class Module1
                         
                         if ((bottomBorder.Color != null))
                         {
-                            tableBorder.bottom.color = Module1.hv(bottomBorder.Color.Value, 0);
+                            tableBorder.bottom.color = Module1.LongFromHtml(bottomBorder.Color.Value, 0);
                         }
                         
                         if ((bottomBorder.Size != null))
@@ -151,7 +151,7 @@ internal partial class Module1
                             
                             if ((leftBorder.Color != null))
                             {
-                                tableBorder.left.color = Module1.hv(leftBorder.Color.Value, 0);
+                                tableBorder.left.color = Module1.LongFromHtml(leftBorder.Color.Value, 0);
                             }
                             
                             if ((leftBorder.Size != null))
@@ -178,7 +178,7 @@ internal partial class Module1
                                 
                                 if ((startBorder.Color != null))
                                 {
-                                    tableBorder.left.color = Module1.hv(startBorder.Color.Value, 0);
+                                    tableBorder.left.color = Module1.LongFromHtml(startBorder.Color.Value, 0);
                                 }
                                 
                                 if ((startBorder.Size != null))
@@ -205,7 +205,7 @@ internal partial class Module1
                                     
                                     if ((rightBorder.Color != null))
                                     {
-                                        tableBorder.right.color = Module1.hv(rightBorder.Color.Value, 0);
+                                        tableBorder.right.color = Module1.LongFromHtml(rightBorder.Color.Value, 0);
                                     }
                                     
                                     if ((rightBorder.Size != null))
@@ -232,7 +232,7 @@ internal partial class Module1
                                         
                                         if ((endBorder.Color != null))
                                         {
-                                            tableBorder.right.color = Module1.hv(endBorder.Color.Value, 0);
+                                            tableBorder.right.color = Module1.LongFromHtml(endBorder.Color.Value, 0);
                                         }
                                         
                                         if ((endBorder.Size != null))
@@ -259,7 +259,7 @@ internal partial class Module1
                                             
                                             if ((insideHorizontalBorder.Color != null))
                                             {
-                                                tableBorder.insideHor.color = Module1.hv(insideHorizontalBorder.Color.Value, 0);
+                                                tableBorder.insideHor.color = Module1.LongFromHtml(insideHorizontalBorder.Color.Value, 0);
                                             }
                                             
                                             if ((insideHorizontalBorder.Size != null))
@@ -286,7 +286,7 @@ internal partial class Module1
                                                 
                                                 if ((insideVerticalBorder.Color != null))
                                                 {
-                                                    tableBorder.insideVer.color = Module1.hv(insideVerticalBorder.Color.Value, 0);
+                                                    tableBorder.insideVer.color = Module1.LongFromHtml(insideVerticalBorder.Color.Value, 0);
                                                 }
                                                 
                                                 if ((insideVerticalBorder.Size != null))
@@ -325,6 +325,8 @@ internal partial class Module1
             if ((tableLook.Val.Value != null))
             {
                 int num = System.Convert.ToInt32(tableLook.Val.Value.ToString(), 16);
+                docxTblLook.noHBand = false;
+                docxTblLook.noVBand = false;
                 if (((num | 32) 
                             == num))
                 {
@@ -352,13 +354,13 @@ internal partial class Module1
                 if (((num | 512) 
                             == num))
                 {
-                    docxTblLook.noVBand = false;
+                    docxTblLook.noHBand = true;
                 }
                 
                 if (((num | 1024) 
                             == num))
                 {
-                    docxTblLook.noHBand = false;
+                    docxTblLook.noVBand = true;
                 }
             }
         }
@@ -439,7 +441,7 @@ internal partial class Module1
         
         if ((defaultStyle != null))
         {
-            Module1.qw(docxInfo, defaultStyle.tblPrElement, docxTblPr, 1);
+            Module1.ParseTablePr(docxInfo, defaultStyle.tblPrElement, docxTblPr, 1);
         }
         
         return 1;
