@@ -146,6 +146,8 @@ internal partial class Module1
             }
             else if (element is RightToLeftText)
                 docxRunPr.RightToLeft = GetOnOffValue(docxRunPr.RightToLeft, ((RightToLeftText)element).Val);
+            else if (element is RunPropertiesBaseStyle)
+                RunPropertiesProcess(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxRunPr, fromStyle);
             element = element.NextSibling();
         }
         return 1;
@@ -535,11 +537,18 @@ internal partial class Module1
                         SetCellMarginAttribsFromCellMargin(cell.cellMargin, docxTblPr.defCellMargin);
                         if (docxTblPr.cell.cellMargin.left != 0 || docxTblPr.cell.cellMargin.right != 0 || docxTblPr.cell.cellMargin.top != 0 || docxTblPr.cell.cellMargin.bottom != 0)
                             SetCellMarginAttribsFromCellMargin(cell.cellMargin, docxTblPr.cell.cellMargin);
-                        SetTblBorderAttribsFromTblBorder(cell.borders, docxTblPr.cell.borders);
+                        // the table style's conditional formatting goes to the defaults the cell's content starts from: for this cell only
+                        DocxPrgPr prgPrDefault = new DocxPrgPr();
+                        DocxRunPr runPrDefault = new DocxRunPr();
+                        SetPrgPrAttribsFromPrgPr(prgPrDefault, docxInfo.docxPrgPrDefault);
+                        SetRunPrAttribsFromRunPr(runPrDefault, docxInfo.docxRunPrDefault);
                         ApplyCellStyle(docxInfo, docxTableHeight, docxTblPr, rowsIndex, cellCount);
+                        SetTblBorderAttribsFromTblBorder(cell.borders, docxTblPr.cell.borders);
                         applyCnfStyle(cell.cellCnfStyle, docxTblPr.cell.cnfStyle);
                         docxInfo.controls.isFirstLine = true;
                         double cellHeight = ra(docxInfo, docxTableHeight, child.GetFirstChild<OpenXmlElement>(), docxTblPr, rowsIndex, cellCount);
+                        SetPrgPrAttribsFromPrgPr(docxInfo.docxPrgPrDefault, prgPrDefault);
+                        SetRunPrAttribsFromRunPr(docxInfo.docxRunPrDefault, runPrDefault);
                         cell.cellContentHeight = cellHeight;
                         if (cellHeight > rowHeight)
                             rowHeight = cellHeight;
