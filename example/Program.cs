@@ -11,6 +11,7 @@ static partial class Program
     static readonly Dictionary<string, Func<string, int, string, int>> Filters = new Dictionary<string, Func<string, int, string, int>>(StringComparer.OrdinalIgnoreCase)
     {
         [".pptx"] = Pptx,
+        [".docx"] = Docx,
     };
 
     static int Main(string[] args)

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 namespace Gdiplus
 {
-    public enum Status { Ok, GenericError, InvalidParameter, OutOfMemory, ObjectBusy, InsufficientBuffer, NotImplemented }
+    public enum Status { Ok, GenericError, InvalidParameter, OutOfMemory, ObjectBusy, InsufficientBuffer, NotImplemented, FileNotFound = 10 }
     public enum Unit { UnitWorld, UnitDisplay, UnitPixel, UnitPoint, UnitInch, UnitDocument, UnitMillimeter }
     public enum RotateFlipType { RotateNoneFlipNone }
     public enum WrapMode { WrapModeTile, WrapModeTileFlipX, WrapModeTileFlipY, WrapModeTileFlipXY, WrapModeClamp }

@@ -25,5 +25,6 @@ public struct L_HFILE__ { public int unused; }
 // The kinds of resource LEADTOOLS' resource tracking (L_ResourceAdd / L_ResourceRemove) keeps.
 public enum RESOURCE_TYPE
 {
+    RESOURCE_TYPE_FILE = 0,
     RT_GRAPHICS,
 }

@@ -30,9 +30,6 @@ public struct tagRGBQUAD
 }
 
 // Handles and structures named by 003_CLR's declarations (windef.h, wingdi.h, winnt.h).
-public struct HPEN__ { public int unused; }
-public struct HBRUSH__ { public int unused; }
-public struct HFONT__ { public int unused; }
 public struct HRGN__ { public int unused; }
 public struct HPALETTE__ { public int unused; }
 public struct HINSTANCE__ { public int unused; }
@@ -43,6 +40,21 @@ public unsafe struct tagLOGFONTW
     public int lfHeight, lfWidth, lfEscapement, lfOrientation, lfWeight;
     public byte lfItalic, lfUnderline, lfStrikeOut, lfCharSet, lfOutPrecision, lfClipPrecision, lfQuality, lfPitchAndFamily;
     public fixed char lfFaceName[32];
+}
+
+[StructLayout(LayoutKind.Sequential)]
+public struct tagRECT
+{
+    public int left, top, right, bottom;
+}
+
+[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+public struct tagTEXTMETRICW
+{
+    public int tmHeight, tmAscent, tmDescent, tmInternalLeading, tmExternalLeading, tmAveCharWidth, tmMaxCharWidth,
+        tmWeight, tmOverhang, tmDigitizedAspectX, tmDigitizedAspectY;
+    public char tmFirstChar, tmLastChar, tmDefaultChar, tmBreakChar;
+    public byte tmItalic, tmUnderlined, tmStruckOut, tmPitchAndFamily, tmCharSet;
 }
 
 [StructLayout(LayoutKind.Sequential)]

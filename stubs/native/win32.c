@@ -1,4 +1,4 @@
-/* Stand-in for the few Win32 calls the parts reach: system colours, deleting a file, temp files.
+/* Stand-in for the few Win32 calls the parts reach: system colours, deleting a file, temp files, font resources.
    Paths are UTF-16 (C# char*), handled as uint16_t here and turned into UTF-8 for the C library. */
 #include <fcntl.h>
 #include <stdio.h>
@@ -91,5 +91,32 @@ uint32_t GetTempFileNameW(const uint16_t *path, const uint16_t *prefix, uint32_t
         if (number == 0)
             number = 1;
     }
+    return 0;
+}
+
+/* Font resources added from files: the files registered, so that RemoveFontResourceW can take them back. */
+static char **fontFiles;
+static int fontCount;
+
+int AddFontResourceW(const uint16_t *fileName)
+{
+    char file[4096];
+    Utf16ToUtf8(fileName, file, sizeof file);
+    if (access(file, R_OK) != 0) return 0;
+    fontFiles = realloc(fontFiles, (fontCount + 1) * sizeof *fontFiles);
+    fontFiles[fontCount++] = strdup(file);
+    return 1;
+}
+
+int RemoveFontResourceW(const uint16_t *fileName)
+{
+    char file[4096];
+    Utf16ToUtf8(fileName, file, sizeof file);
+    for (int i = 0; i < fontCount; i++)
+        if (strcmp(fontFiles[i], file) == 0) {
+            free(fontFiles[i]);
+            fontFiles[i] = fontFiles[--fontCount];
+            return 1;
+        }
     return 0;
 }
