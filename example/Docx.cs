@@ -1,4 +1,5 @@
-// The DOCX filter (002_target) joined to the host: reads the document and prints what was read, one line each.
+// The DOCX filter (002_target) joined to the host: reads the document and prints what was read, one line each, then
+// the page count and the drawing calls of page PAGE.
 using System;
 using System.IO;
 using DocXFilter;
@@ -15,9 +16,13 @@ static partial class Program
                 {
                     foreach (string line in filter.Read)
                         Console.WriteLine(line);
+                    // paginated, then page PAGE drawn: the engine's calls follow
+                    Console.WriteLine($"pages {filter.PageCount}");
+                    filter.DrawPage(page);
+                    Console.WriteLine($"page {page}");
                 }
             }
-            catch (Exception e) when (e is FileNotFoundException || e is InvalidDataException)
+            catch (Exception e) when (e is FileNotFoundException || e is InvalidDataException || e is ArgumentOutOfRangeException)
             {
                 Console.Error.WriteLine(e.Message);
                 return 1;

@@ -294,7 +294,7 @@ public unsafe class DocxTests
     {
         using var filter = OpenSample();
         Assert.Contains(filter.Read, l => l.StartsWith("table 1 style=Grid width=576 indent=9.6 jc=Left look=firstRow:True,lastRow:False,firstColumn:True,lastColumn:False,noHBand:False,noVBand:True")
-            && l.Contains("insideH=Dotted/4/#808080") && l.EndsWith("cellMargins=0,7,0,7 grid=192,192,192 rows=3 height=48"));
+            && l.Contains("insideH=Dotted/4/#808080") && l.EndsWith("cellMargins=0,7,0,7 grid=192,192,192 rows=3 height=101.71"));
         Assert.Contains("    cell 1,1 x=9.6 width=192 span=0 valign=Top borders=top:Single/4/#000000,left:Single/4/#000000,bottom:Double/12/#4472C4,right:Single/4/#808080 margins=0,7,0,7 text=\"A\"", filter.Read);
         Assert.Contains("    cell 2,2 x=393.6 width=192 span=0 vMerge=Restart valign=Center borders=top:Dotted/4/#808080,left:Single/4/#808080,bottom:Dotted/4/#808080,right:Single/4/#000000 margins=0,7,0,7 text=\"C23\"", filter.Read);
         Assert.Contains(filter.Read, l => l.StartsWith("    cell 2,1 x=9.6 width=384 span=2 valign=Top shading=#D9D9D9"));

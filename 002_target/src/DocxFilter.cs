@@ -412,6 +412,137 @@ namespace DocXFilter
 
         private static string Margins(DocxCellMargin m) => $"{N(m.top)},{N(m.left)},{N(m.bottom)},{N(m.right)}";
 
+        /// <summary>The number of pages (paginated on first use).</summary>
+        public int PageCount
+        {
+            get
+            {
+                if (docxInfo.totalPages == 0)
+                    Paginate();
+                return docxInfo.totalPages;
+            }
+        }
+
+        // the body laid out with flags.isInfo: each page's first and last element (and line or row) and section
+        private void Paginate()
+        {
+            DocxInfo i = docxInfo;
+            List<OpenXmlElement> body = i.docPart.Document.Body.ChildElements.ToList();
+            Restart();
+            i.docxPageElements = null;
+            Module1.jq(i, DocxCurrentPosition.iTable);
+            i.flags.isInfo = true;
+            i.curSectPr.secFirstPage = 1;
+            Module1.qb(i, 1);
+            i.docxPageElements[0].sectPr = i.curSectPr;
+            for (int k = 0; k < body.Count; k++)
+            {
+                int page = i.curPageNum;
+                i.parentElementsCount = k;
+                Module1.oe(i, body[k], null, new DocxPrgShapes(), false, i.docxPageElements[page - 1].first.parent == k, 0, 1);
+                if (i.curPageNum != page)
+                {
+                    Module1.jq(i, DocxCurrentPosition.iTable);
+                    Module1.qb(i, i.curPageNum);
+                }
+            }
+            DocxPageElementsFL last = i.docxPageElements[i.curPageNum - 1].last;
+            last.parent = body.Count - 1;
+            last.child = -1;
+            last.prgLineNum = -1;
+            i.totalPages = i.curPageNum;
+            i.flags.isInfo = false;
+        }
+
+        // back to the document's start: first section, page 1, list counters, nothing laid out
+        private void Restart()
+        {
+            DocxInfo i = docxInfo;
+            i.flags.isInfo = i.flags.isRender = i.flags.getPrgLinePr = i.flags.getNextSectPr = i.flags.isNum = false;
+            i.curSectPr = i.sectPrList.first;
+            i.curPageNum = 1;
+            i.bodyType = DocxBodyType.mainBody;
+            i.controls.yPos = i.controls.xPos = i.controls.xPrgPos = 0;
+            i.docxFieldChar.isFldChar = false;
+            i.docxFieldChar.fldText = null;
+            Module1.nb(i);
+            Module1.SetPrgLinePrList(i.docxPrgLinePr, null, 0);
+            Module1.SetPrgPrAttribsFromPrgPr(i.docxPrgPr, i.docxPrgPrDefault);
+            Module1.SetRunPrAttribsFromRunPr(i.docxRunPr, i.docxRunPrDefault);
+        }
+
+        /// <summary>Draws page PAGE (1-based) on the engine: the header, footer and body of the page's section.</summary>
+        public void DrawPage(int page)
+        {
+            if (page < 1 || page > PageCount)
+                throw new ArgumentOutOfRangeException(nameof(page), $"page {page}: the document has {PageCount} page(s)");
+            DocxInfo i = docxInfo;
+            List<OpenXmlElement> body = i.docPart.Document.Body.ChildElements.ToList();
+            DocxPageElements pageElements = i.docxPageElements[page - 1];
+            double offset = GetPageOffset(pageElements, body[pageElements.first.parent]);
+            // the list counters as the pages before leave them
+            Restart();
+            for (int k = 0; k < pageElements.first.parent; k++)
+                if (body[k] is Paragraph)
+                {
+                    i.parentElementsCount = k;
+                    Module1.oe(i, body[k], null, new DocxPrgShapes(), false, true, 0, 1);
+                }
+            i.curSectPr = pageElements.sectPr;
+            i.curPageNum = page;
+            Module1.qb(i, page);
+            DocxSectPr sectPr = i.curSectPr;
+            i.flags.isRender = true;
+            bool first = sectPr.titlePage && page == 1, even = i.docxDocSettings.isEvenAndOddHeaders && page % 2 == 0;
+            DrawHeaderFooter(DocxBodyType.header, (first ? sectPr.headerRef.first : even ? sectPr.headerRef.even : sectPr.headerRef.@default).element, sectPr.headerStartingPos);
+            DrawHeaderFooter(DocxBodyType.footer, (first ? sectPr.footerRef.first : even ? sectPr.footerRef.even : sectPr.footerRef.@default).element, sectPr.footerStartingPos);
+            i.bodyType = DocxBodyType.mainBody;
+            i.controls.yStartPos = sectPr.headerHeight;
+            i.controls.yPos = offset;
+            i.parentElementsCount = pageElements.first.parent;
+            Module1.oe(i, body[pageElements.first.parent], null, new DocxPrgShapes(), false, true, 0, pageElements.last.parent + 1 - pageElements.first.parent);
+            i.flags.isRender = false;
+        }
+
+        private void DrawHeaderFooter(DocxBodyType bodyType, OpenXmlElement element, double yStartPos)
+        {
+            DocxInfo i = docxInfo;
+            if (element == null)
+                return;
+            i.bodyType = bodyType;
+            i.controls.yStartPos = yStartPos;
+            i.controls.yPos = 0;
+            Module1.oe(i, element, null, new DocxPrgShapes(), false, true, 0, element.Parent.ChildElements.Count);
+            Module1.SetPrgLinePrList(i.docxPrgLinePr, null, 0);
+        }
+
+        // where a page that starts inside an element begins in it: minus the height of its lines or rows on the pages before
+        private double GetPageOffset(DocxPageElements pageElements, OpenXmlElement element)
+        {
+            DocxInfo i = docxInfo;
+            Restart();
+            i.curSectPr = pageElements.sectPr;
+            double offset = 0;
+            if (element is Paragraph && pageElements.first.prgLineNum > 1)
+            {
+                Paragraph paragraph = (Paragraph)element;
+                DocxSectCols cols = i.curSectPr.columns;
+                Module1.kj(i, paragraph.GetFirstChild<OpenXmlElement>(), new DocxPrgShapes(), cols.col[cols.count - 1].width, false, 0, paragraph.ChildElements.Count);
+                for (DocxPrgLinePr line = i.docxPrgLinePr.first; line != null && line.lineNum < pageElements.first.prgLineNum; line = line.next)
+                    offset -= Module1.GetLineHeight(i, i.docxPrgPr, line);
+            }
+            else if (element is Table && pageElements.first.rowNum > 1)
+            {
+                DocxTableHeight docxTableHeight = new DocxTableHeight();
+                DocxTblPr docxTblPr = new DocxTblPr();
+                Module1.SetTblPrAttribsClear(docxTblPr);
+                Module1.CalculateTableHeight(i, docxTableHeight, docxTblPr, element.GetFirstChild<OpenXmlElement>(), 0, true, 0, element.ChildElements.Count, 0, -1);
+                for (int r = 0; r < pageElements.first.rowNum - 1; r++)
+                    offset -= docxTableHeight.rows[r].rowHeight;
+            }
+            return offset;
+        }
+
         public void Dispose()
         {
             if (docxInfo.fontTable != null)

@@ -1,6 +1,7 @@
 // Functions of the part that the decompiled files call and that have no body anywhere, written from their callers
 // and the data classes they fill (shared/gaps/002_target.md §3.2).
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
 using DocumentFormat.OpenXml;
@@ -474,6 +475,10 @@ internal partial class Module1
     {
         int rowsCount = CountTableRows(element, childFirst, childLast);
         int rowsIndex = 0;
+        // drawing (a table of the page rendered): each row's cells drawn once the row's height is known
+        bool draw = docxInfo.flags.isRender && !docxTableHeight.getTableHeight;
+        List<(TableCell cell, DocxPrgPr prgPr, DocxRunPr runPr, bool shade, uint fill, TableVerticalAlignmentValues align, bool mergedAbove)> drawCells = new List<(TableCell, DocxPrgPr, DocxRunPr, bool, uint, TableVerticalAlignmentValues, bool)>();
+        docxTableHeight.curRowsHeight = 0;
         if (docxTableHeight.rows == null || docxTableHeight.rows.Length < rowsCount)
             docxTableHeight.rows = new DocxRowHeight[rowsCount];
         docxTableHeight.rowsCount = rowsCount;
@@ -546,6 +551,16 @@ internal partial class Module1
                         SetTblBorderAttribsFromTblBorder(cell.borders, docxTblPr.cell.borders);
                         applyCnfStyle(cell.cellCnfStyle, docxTblPr.cell.cnfStyle);
                         docxInfo.controls.isFirstLine = true;
+                        if (draw)
+                        {
+                            DocxPrgPr cellPrgPr = new DocxPrgPr();
+                            DocxRunPr cellRunPr = new DocxRunPr();
+                            SetPrgPrAttribsFromPrgPr(cellPrgPr, docxInfo.docxPrgPrDefault);
+                            SetRunPrAttribsFromRunPr(cellRunPr, docxInfo.docxRunPrDefault);
+                            VerticalMerge vMerge = tcPr != null ? tcPr.VerticalMerge : null;
+                            drawCells.Add(((TableCell)child, cellPrgPr, cellRunPr, docxTblPr.cell.haveShading, docxTblPr.cell.shadingBackgroundColor, docxTblPr.cell.align,
+                                vMerge != null && (vMerge.Val == null || vMerge.Val.Value == MergedCellValues.Continue)));
+                        }
                         double cellHeight = ra(docxInfo, docxTableHeight, child.GetFirstChild<OpenXmlElement>(), docxTblPr, rowsIndex, cellCount);
                         SetPrgPrAttribsFromPrgPr(docxInfo.docxPrgPrDefault, prgPrDefault);
                         SetRunPrAttribsFromRunPr(docxInfo.docxRunPrDefault, runPrDefault);
@@ -567,82 +582,17 @@ internal partial class Module1
                 else if (rowHeight < docxTblPr.row.height.value)
                     rowHeight = docxTblPr.row.height.value;
                 row.rowHeight = rowHeight;
+                if (draw)
+                    DrawTableRow(docxInfo, docxTableHeight, docxTblPr, rowsIndex, drawCells);
+                drawCells.Clear();
+                docxTableHeight.curRowsHeight += rowHeight;
                 rowsIndex++;
             }
         }
         return 1;
     }
 
-    #region Layout and drawing (DOCX 2 of 3) and pictures/shapes (DOCX 3 of 3): the smallest bodies for now
-    internal static int jq(DocxInfo docxInfo, DocxCurrentPosition position)
-    {
-        return 1;
-    }
-
-    internal static double mz(DocxInfo docxInfo, OpenXmlElement element)
-    {
-        return 0;
-    }
-
-    internal static unsafe int oq(HDC__* engine, DocxPrBorder border, double x1, double y1, double x2, double y2)
-    {
-        return 1;
-    }
-
-    internal static int kq(DocxInfo docxInfo, uint fillColor, double x, double y, double width, double height)
-    {
-        return 1;
-    }
-
-    internal static int om(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes, DocxRunPr docxRunPr)
-    {
-        return 1;
-    }
-
-    internal static int sb(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes)
-    {
-        return 1;
-    }
-
-    internal static int od(DocxInfo docxInfo, SimpleField simpleField, DocxPrgShapes docxPrgShapes)
-    {
-        return 1;
-    }
-
-    internal static int nj(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes, DocxRunPr docxRunPr)
-    {
-        return 1;
-    }
-
-    internal static int op(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes)
-    {
-        return 1;
-    }
-
-    internal static int ny(DocxInfo docxInfo, DocxPrgPr docxPrgPr, DocxPrgShapes docxPrgShapes, DocxNum docxNum)
-    {
-        return 1;
-    }
-
-    internal static double kj(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes, double width, bool isParent, int childFirst, int childLast)
-    {
-        return 0;
-    }
-
-    internal static unsafe void SetPrgLinePr(DocxInfo docxInfo, DocxPrgLinePr docxPrgLinePr, double textHeight, tagTEXTMETRICW* textMetric, DocxRunPr docxRunPr)
-    {
-    }
-
-    internal static double ra(DocxInfo docxInfo, DocxTableHeight docxTableHeight, OpenXmlElement element, DocxTblPr docxTblPr, int row, int cell)
-    {
-        return 0;
-    }
-
-    internal static int rk(DocxInfo docxInfo, DocxTableHeight docxTableHeight, DocxTblPr docxTblPr, int rowFirst, int rowLast)
-    {
-        return 1;
-    }
-
+    #region Pictures and shapes (DOCX 3 of 3): the smallest bodies for now
     internal static int GetDocxDrawingProp_inline(DocxInfo docxInfo, OpenXmlElement element, DocxDrawing docxDrawing, DocxPrgShapes docxPrgShapes)
     {
         return 1;

@@ -18,6 +18,9 @@ typedef struct {
 typedef struct {
     char *record;
     size_t length, capacity;
+    int lastHandle;          /* the last pen, brush or font id handed out */
+    int font;                /* the font selected (SetDrawFont_Hdc), 0 none */
+    uint32_t textColor;      /* COLORREF of SetTextColor */
 } Engine;
 
 void Record(Engine *engine, const char *format, ...);

@@ -555,7 +555,7 @@ using DocXFilter;
                                         docxInfo.docxPageElements[docxInfo.curPageNum - 1].last.child = ((Table)element).ChildElements.Count;
                                         docxInfo.docxPageElements[docxInfo.curPageNum - 1].last.prgLineNum = 0;
                                         docxInfo.docxPageElements[docxInfo.curPageNum - 1].last.rowNum = rowsIndex - 1;
-                                        docxInfo.controls.yPos = docxTableHeight.tableHeight - (maxRowHeight - docxTableHeight.rows[rowsIndex].rowHeight - yPos);
+                                        docxInfo.controls.yPos = docxTableHeight.tableHeight - (maxRowHeight - docxTableHeight.rows[rowsIndex - 1].rowHeight - yPos);
                                     }
                                     else
                                     {

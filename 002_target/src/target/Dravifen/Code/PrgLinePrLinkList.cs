@@ -582,6 +582,7 @@ namespace DocXFilter
     	public double lineRim;
 	    public int lineTotalSpaces;
 	    public DocxPrgLinePr next;
+        public bool havePageBreak;      // the line ends with a page break (w:br w:type="page")
     }
 
     class DocxShape

@@ -120,7 +120,7 @@ internal unsafe partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern void FreeDrawBrush(HDC__* p0, HBRUSH__* p1, HBRUSH__** p2);
 
-    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, EntryPoint = "SetDrawPen_Hdc")]
     [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern HPEN__* SetDrawPen(HDC__* p0, uint p1, uint p2, int p3, HPEN__** p4);
@@ -289,12 +289,12 @@ internal unsafe partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern int AddFontResourceW(char* p0);
 
-    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, EntryPoint = "FreeDrawFont_Hdc")]
     [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void FreeDrawFont(HDC__* p0, HFONT__* p1, HFONT__** p2);
 
-    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, EntryPoint = "SetDrawFont_Hdc")]
     [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern HFONT__* SetDrawFont(HDC__* p0, tagLOGFONTW* p1, HFONT__** p2);
@@ -323,7 +323,7 @@ internal unsafe partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern uint SetTextColor(HDC__* p0, uint p1);
 
-    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("ltnative", CallingConvention = CallingConvention.Cdecl, EntryPoint = "GetDrawTextExtent_Hdc")]
     [MethodImpl(MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern int GetDrawTextExtent(HDC__* p0, char* p1, int p2, tagLOGFONTW* p3, tagSIZE* p4);
