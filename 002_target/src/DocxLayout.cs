@@ -206,6 +206,16 @@ internal partial class Module1
             if (e is ParagraphProperties && ((ParagraphProperties)e).PageBreakBefore != null)
                 linePr.flags.havePageBreak = GetOnOffValue(false, ((ParagraphProperties)e).PageBreakBefore.Val);
         linePr.prgHeight = height;
+        // drawing a page: the lines of a body paragraph that the page's first or last line leaves out
+        if (flags.isRender && docxInfo.bodyType == DocxBodyType.mainBody && element != null && docxInfo.docxPageElements != null)
+        {
+            DocxPageElements page = docxInfo.docxPageElements[docxInfo.curPageNum - 1];
+            OpenXmlElementList body = docxInfo.docPart.Document.Body.ChildElements;
+            bool isFirst = page.first.prgLineNum > 0 && body[page.first.parent] == element.Parent;
+            bool isLast = page.last.prgLineNum > 0 && body[page.last.parent] == element.Parent;
+            for (DocxPrgLinePr line = linePr.first; line != null; line = line.next)
+                line.isOtherPage = (isFirst && line.lineNum < page.first.prgLineNum) || (isLast && line.lineNum > page.last.prgLineNum);
+        }
         docxInfo.controls.isFirstLine = true;
         docxInfo.controls.xPos = 0;
         return linePr.prgHeight;
@@ -314,6 +324,8 @@ internal partial class Module1
     {
         if (docxInfo.bodyType != DocxBodyType.mainBody)
             return true;
+        if (docxInfo.docxPrgLinePr.curr.isOtherPage)
+            return false;
         DocxControls controls = docxInfo.controls;
         double top = GetDrawnLineTop(docxInfo) - controls.yStartPos;
         return top > -0.5 && top + GetLineHeight(docxInfo, docxInfo.docxPrgPr, docxInfo.docxPrgLinePr.curr) < controls.pageLogicalHeight + 0.5;
@@ -787,11 +799,7 @@ internal partial class Module1
         string text = docxNum.text;
         for (int l = 0; l <= docxNum.ilvl; l++)
             if (levels[l].lvl != null)
-            {
-                DocxLvl docxLvl = new DocxLvl();
-                nf(docxInfo, levels[l].lvl, docxLvl);
-                text = text.Replace("%" + (l + 1), GetNumberText(levels[l].curNum - 1, docxLvl.numFrm));
-            }
+                text = text.Replace("%" + (l + 1), GetNumberText(levels[l].curNum - 1, levels[l].lvl.NumberingFormat != null ? levels[l].lvl.NumberingFormat.Val.Value : NumberFormatValues.Decimal));
         DocxRunPr labelRunPr = new DocxRunPr();
         SetRunPrAttribsFromRunPr(labelRunPr, docxInfo.docxRunPr);
         if (docxNum.rPrElement != null)

@@ -41,8 +41,8 @@ const char *L_Drw_GetRecord(Engine *engine) { return engine && engine->record ? 
 
 /* ---- The engine calls the DOCX filter (002_target) reaches, on an HDC__* that is this Engine. ----
    Pens, brushes and fonts are small ids (the handle pointer is the id) handed out in order and recorded when created.
-   Text is measured from the font's height h = |lfHeight| px: every character is 0.5 h wide, the ascent is 0.8 h and
-   the descent 0.2 h (tmHeight = h, no leading). Measuring records nothing. Functions whose parameter list differs
+   Text is measured from the font's height h = |lfHeight| px: every character is round(0.5 h) px wide (so widths add
+   up), the ascent is round(0.8 h) and the descent the rest of h (tmHeight = h, no leading). Measuring records nothing. Functions whose parameter list differs
    from 004's engine functions of the same name carry the suffix _Hdc (002 names them by EntryPoint). */
 #include <math.h>
 
@@ -151,7 +151,7 @@ int GetDrawTextExtent_Hdc(Engine *engine, const uint16_t *text, int count, const
 {
     if (!size) return 0;
     int h = FontHeight(font);
-    size->cx = (int)lround(count * 0.5 * h);
+    size->cx = count * (int)lround(0.5 * h);
     size->cy = h;
     return 1;
 }

@@ -583,6 +583,7 @@ namespace DocXFilter
 	    public int lineTotalSpaces;
 	    public DocxPrgLinePr next;
         public bool havePageBreak;      // the line ends with a page break (w:br w:type="page")
+        public bool isOtherPage;        // drawing a page: the line is on a page before or after it
     }
 
     class DocxShape
