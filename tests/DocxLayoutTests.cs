@@ -186,6 +186,17 @@ public unsafe class DocxLayoutTests
         Assert.Equal(96.0, page2[3].Y);
         Assert.True(page2.Skip(3).All(t => t.Y >= 96 && t.Y + 13 <= 1056 - 96));
         Assert.True(pages >= 3);
+
+        // a second section: on a new page, its own title page, landscape, pages numbered from 5 in roman
+        string footer = "<w:p><w:fldSimple w:instr=\" PAGE \"><w:r><w:t>1</w:t></w:r></w:fldSimple></w:p>";
+        path = DocxSample.Write(P("one", "<w:sectPr><w:footerReference w:type=\"default\" r:id=\"rIdF1\"/></w:sectPr>") + P("two") + "<w:p><w:r><w:br w:type=\"page\"/></w:r></w:p>"
+            + sect("<w:pgSz w:w=\"15840\" w:h=\"12240\" w:orient=\"landscape\"/><w:pgNumType w:fmt=\"lowerRoman\" w:start=\"5\"/><w:titlePg/>"),
+            headerFirst: P("title header"), headerDefault: header2, footerDefault: footer, theme: false);
+        Assert.Equal("1one", string.Concat(Draw(path, 1, out pages).texts.Select(t => t.Text)));
+        var second = Draw(path, 2, out _).texts;
+        Assert.Equal("title headertwo", string.Concat(second.Select(t => t.Text)));   // no first-page footer
+        var third = Draw(path, 3, out _).texts;
+        Assert.Equal(("running headersecond linevi", 3, 816 - 48 - 13.0), (string.Concat(third.Select(t => t.Text)), pages, third[2].Y));
     }
 
     [Fact]

@@ -92,6 +92,7 @@ namespace DocXFilter
             i.curSectPr = i.sectPrList.first;
             Module1.na(i);
             i.curPageNum = 1;
+            i.curSectPr.secFirstPage = 1;
             Module1.qb(i, 1);
 
             ReportParts();
@@ -493,7 +494,7 @@ namespace DocXFilter
             Module1.qb(i, page);
             DocxSectPr sectPr = i.curSectPr;
             i.flags.isRender = true;
-            bool first = sectPr.titlePage && page == 1, even = i.docxDocSettings.isEvenAndOddHeaders && page % 2 == 0;
+            bool first = sectPr.titlePage && page == sectPr.secFirstPage, even = i.docxDocSettings.isEvenAndOddHeaders && page % 2 == 0;
             DrawHeaderFooter(DocxBodyType.header, (first ? sectPr.headerRef.first : even ? sectPr.headerRef.even : sectPr.headerRef.@default).element, sectPr.headerStartingPos);
             DrawHeaderFooter(DocxBodyType.footer, (first ? sectPr.footerRef.first : even ? sectPr.footerRef.even : sectPr.footerRef.@default).element, sectPr.footerStartingPos);
             i.bodyType = DocxBodyType.mainBody;

@@ -25,6 +25,13 @@ internal partial class Module1
         {
             controls.yPos = 0;
             controls.xPos = 0;
+            // a page break on a page that holds nothing yet (a section's first paragraph with w:pageBreakBefore) adds no page
+            if (docxInfo.flags.isInfo && docxInfo.curPageNum > 1)
+            {
+                DocxPageElementsFL left = docxInfo.docxPageElements[docxInfo.curPageNum - 2].first, first = docxInfo.docxPageElements[docxInfo.curPageNum - 1].first;
+                if (left.parent == docxInfo.parentElementsCount && left.prgLineNum <= 0 && left.rowNum <= 0 && first.parent == left.parent && first.prgLineNum <= 0)
+                    docxInfo.curPageNum--;
+            }
             if (docxInfo.flags.isInfo && docxInfo.curSectPr != null)
                 qb(docxInfo, docxInfo.curPageNum);
         }
@@ -91,8 +98,10 @@ internal partial class Module1
                         page.first.rowNum = 0;
                         page.sectPr = docxInfo.curSectPr;
                         docxInfo.curSectPr.secFirstPage = docxInfo.curPageNum;
+                        jq(docxInfo, DocxCurrentPosition.NEW_PAGE);
                     }
-                    jq(docxInfo, DocxCurrentPosition.NEW_PAGE);
+                    else
+                        docxInfo.curSectPr.secFirstPage = docxInfo.curPageNum;
                 }
             }
         }
@@ -696,9 +705,16 @@ internal partial class Module1
         string[] words = instruction.Split(" ".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
         if (nz(instruction, "PAGE"))
         {
-            DocxSectPr sectPr = docxInfo.curSectPr;
-            int number = docxInfo.curPageNum - (sectPr.secFirstPage > 0 ? sectPr.secFirstPage : 1) + Math.Max(sectPr.numberStart, 1);
-            return GetNumberText(number, ob(words, sectPr.numberFormat));
+            // pages numbered on from the document's start, or from a section's own start (w:pgNumType/@w:start)
+            int number = docxInfo.curPageNum;
+            for (DocxSectPr sectPr = docxInfo.sectPrList.first; sectPr != null; sectPr = sectPr.next)
+            {
+                if (sectPr.numberStart > 0 && sectPr.secFirstPage > 0 && sectPr.secFirstPage <= docxInfo.curPageNum)
+                    number = sectPr.numberStart + docxInfo.curPageNum - sectPr.secFirstPage;
+                if (sectPr == docxInfo.curSectPr)
+                    break;
+            }
+            return GetNumberText(number, ob(words, docxInfo.curSectPr.numberFormat));
         }
         if (nz(instruction, "NUMPAGES"))
             return GetNumberText(docxInfo.totalPages, ob(words, NumberFormatValues.Decimal));

@@ -367,7 +367,7 @@ internal partial class Module1
         docxSectPr.marginTop = docxSectPr.marginBottom = docxSectPr.marginLeft = docxSectPr.marginRight = DXFromEU(dpi, 1440);
         docxSectPr.marginHeader = docxSectPr.marginFooter = DXFromEU(dpi, 720);
         docxSectPr.sectionType = SectionMarkValues.NextPage;
-        docxSectPr.numberStart = 1;
+        docxSectPr.numberStart = 0;     // none: the numbers go on from the section before
         docxSectPr.numberFormat = NumberFormatValues.Decimal;
         OpenXmlElement element = sectionProperties.GetFirstChild<OpenXmlElement>();
         while (element != null)

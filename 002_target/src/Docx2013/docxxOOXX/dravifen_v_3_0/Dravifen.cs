@@ -478,7 +478,7 @@ using DocumentFormat.OpenXml.Wordprocessing;
 
             if (curSectPr.haveHeaderFooter)
             {
-                if (curSectPr.titlePage && curPageNum == 1)
+                if (curSectPr.titlePage && curPageNum == curSectPr.secFirstPage)
                 {
                     curSectPr.headerHeight += curSectPr.headerRef.first.height;
                     curSectPr.footerHeight += curSectPr.footerRef.first.height;
