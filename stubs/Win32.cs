@@ -28,3 +28,43 @@ public struct tagRGBQUAD
 {
     public byte rgbBlue, rgbGreen, rgbRed, rgbReserved;
 }
+
+[StructLayout(LayoutKind.Sequential)]
+public struct tagLOGBRUSH
+{
+    public uint lbStyle;
+    public uint lbColor;
+    public ulong lbHatch;
+}
+
+[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+public unsafe struct tagLOGFONTW
+{
+    public int lfHeight, lfWidth, lfEscapement, lfOrientation, lfWeight;
+    public byte lfItalic, lfUnderline, lfStrikeOut, lfCharSet, lfOutPrecision, lfClipPrecision, lfQuality, lfPitchAndFamily;
+    public fixed char lfFaceName[32];
+}
+
+[StructLayout(LayoutKind.Sequential)]
+public struct _SYSTEMTIME
+{
+    public ushort wYear, wMonth, wDayOfWeek, wDay, wHour, wMinute, wSecond, wMilliseconds;
+}
+
+[StructLayout(LayoutKind.Sequential)]
+public unsafe struct _SECURITY_ATTRIBUTES
+{
+    public uint nLength;
+    public void* lpSecurityDescriptor;
+    public int bInheritHandle;
+}
+
+// Opaque here: only passed by pointer.
+[StructLayout(LayoutKind.Sequential, Size = 40)]
+public struct _RTL_CRITICAL_SECTION { long data; }
+
+// The C++ runtime's std::nothrow_t tag (operator new/delete overloads).
+namespace std
+{
+    public struct nothrow_t { }
+}

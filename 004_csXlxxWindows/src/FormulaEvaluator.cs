@@ -2137,7 +2137,7 @@ namespace XlsxWindows {
 		    *ret = InitFunctionTable();
 		if (*ret == (int)err.errOK)
 		    *ret = InitOperatorTable();
-		Module1.srand((uint)Module1.sl(0));
+		Module1.srand((uint)Module1.GetTime64(null));
 	    } catch (Exception e) {
 		*ret = (int)err.errOUTOFMEMORY;
 	    }

@@ -1503,7 +1503,7 @@ internal partial class Module1
         }
         else if (Clr2Type.PresetColor != null)
         {
-            crColor = GetChartPresetColor(Clr2Type.PresetColor);
+            crColor = GetPresetColor(Clr2Type.PresetColor);
         }
         else if (Clr2Type.RgbColorModelHex != null)
         {
@@ -1518,7 +1518,7 @@ internal partial class Module1
         }
         else if (Clr2Type.RgbColorModelPercentage != null)
         {
-            crColor = GetChartPercentageColor(Clr2Type.RgbColorModelPercentage);
+            crColor = GetPercentageColor(Clr2Type.RgbColorModelPercentage);
         }
         else if (Clr2Type.SystemColor != null && Clr2Type.SystemColor.LastColor != null)
         {
@@ -2605,7 +2605,7 @@ internal partial class Module1
         {
             if (cellFormat.ApplyBorder == null || (DocumentFormat.OpenXml.BooleanValue)cellFormat.ApplyBorder)
             {
-                Border = (DocumentFormat.OpenXml.Spreadsheet.Border)Xlsx.XlsxDoc.WorkbookPart.WorkbookStylesPart.Stylesheet.Borders.ChildElements[(int)cellFormat.BorderId];
+                Border = (DocumentFormat.OpenXml.Spreadsheet.Border)Xlsx.XlsxDoc.WorkbookPart.WorkbookStylesPart.Stylesheet.Borders.ChildElements[(int)(uint)cellFormat.BorderId];
                 if (Border.TopBorder != null)
                 {
                     if (Border.TopBorder.Style != null && Border.TopBorder.Style != DocumentFormat.OpenXml.Spreadsheet.BorderStyleValues.None)
@@ -2644,7 +2644,7 @@ internal partial class Module1
         {
             if (cellFormat.ApplyFill == null || (DocumentFormat.OpenXml.BooleanValue)cellFormat.ApplyFill)
             {
-                Fill = (DocumentFormat.OpenXml.Spreadsheet.Fill)Xlsx.XlsxDoc.WorkbookPart.WorkbookStylesPart.Stylesheet.Fills.ChildElements[(int)cellFormat.FillId];
+                Fill = (DocumentFormat.OpenXml.Spreadsheet.Fill)Xlsx.XlsxDoc.WorkbookPart.WorkbookStylesPart.Stylesheet.Fills.ChildElements[(int)(uint)cellFormat.FillId];
                 /* Check fill */
                 if (Fill.GradientFill != null)
                 {
@@ -2695,7 +2695,7 @@ internal partial class Module1
         {
             if (cellFormat.ApplyBorder == null || (DocumentFormat.OpenXml.BooleanValue)cellFormat.ApplyBorder)
             {
-                Border = (DocumentFormat.OpenXml.Spreadsheet.Border)xlsx.XlsxDoc.WorkbookPart.WorkbookStylesPart.Stylesheet.Borders.ChildElements[(int)cellFormat.BorderId];
+                Border = (DocumentFormat.OpenXml.Spreadsheet.Border)xlsx.XlsxDoc.WorkbookPart.WorkbookStylesPart.Stylesheet.Borders.ChildElements[(int)(uint)cellFormat.BorderId];
                 if (Border.TopBorder != null)
                 {
                     if (Border.TopBorder.Style != null && Border.TopBorder.Style != DocumentFormat.OpenXml.Spreadsheet.BorderStyleValues.None)
@@ -2734,7 +2734,7 @@ internal partial class Module1
         {
             if (cellFormat.ApplyFill == null || (DocumentFormat.OpenXml.BooleanValue)cellFormat.ApplyFill)
             {
-                Fill = (DocumentFormat.OpenXml.Spreadsheet.Fill)xlsx.XlsxDoc.WorkbookPart.WorkbookStylesPart.Stylesheet.Fills.ChildElements[(int)cellFormat.FillId];
+                Fill = (DocumentFormat.OpenXml.Spreadsheet.Fill)xlsx.XlsxDoc.WorkbookPart.WorkbookStylesPart.Stylesheet.Fills.ChildElements[(int)(uint)cellFormat.FillId];
                 /* Check fill */
                 if (Fill.GradientFill != null)
                 {
@@ -2807,7 +2807,7 @@ internal partial class Module1
         {
             if (((DocumentFormat.OpenXml.Spreadsheet.Cell)cellObject.Element).StyleIndex != null)
             {
-                nStyleIndex = (int)((DocumentFormat.OpenXml.Spreadsheet.Cell)cellObject.Element).StyleIndex;
+                nStyleIndex = (int)(uint)((DocumentFormat.OpenXml.Spreadsheet.Cell)cellObject.Element).StyleIndex;
             }
             else
             {
@@ -2822,7 +2822,7 @@ internal partial class Module1
         {
             if (((DocumentFormat.OpenXml.Spreadsheet.Cell)cellObject.Element).StyleIndex != null)
             {
-                nStyleIndex = (int)((DocumentFormat.OpenXml.Spreadsheet.Cell)cellObject.Element).StyleIndex;
+                nStyleIndex = (int)(uint)((DocumentFormat.OpenXml.Spreadsheet.Cell)cellObject.Element).StyleIndex;
             }
             else
             {
@@ -2940,7 +2940,7 @@ internal partial class Module1
     internal static DocumentFormat.OpenXml.Spreadsheet.CellFormat GetCellFormat(XlsxWindows.XlsxExporter xlsx, XlsxWindows.MyWorksheet sheet, int styleIndex)
     {
         DocumentFormat.OpenXml.Spreadsheet.Stylesheet stylesheet = xlsx.XlsxDoc.WorkbookPart.WorkbookStylesPart.Stylesheet;
-        if (styleIndex > -1 && styleIndex < (int)stylesheet.CellFormats.Count)
+        if (styleIndex > -1 && styleIndex < (int)(uint)stylesheet.CellFormats.Count)
         {
             return (DocumentFormat.OpenXml.Spreadsheet.CellFormat)stylesheet.CellFormats.ChildElements[styleIndex];
         }
@@ -3069,7 +3069,7 @@ internal partial class Module1
 
         if (cellFormat.FontId != null)
         {
-            CloneFont = (DocumentFormat.OpenXml.Spreadsheet.Font)((DocumentFormat.OpenXml.Spreadsheet.Font)stylesheet.Fonts.ChildElements[(int)cellFormat.FontId]).CloneNode(true);
+            CloneFont = (DocumentFormat.OpenXml.Spreadsheet.Font)((DocumentFormat.OpenXml.Spreadsheet.Font)stylesheet.Fonts.ChildElements[(int)(uint)cellFormat.FontId]).CloneNode(true);
 
             if (CloneFont.FontSize == null)
             {
@@ -3292,7 +3292,7 @@ internal partial class Module1
         {
             do
             {
-                if (rowIndex == (int)curRow.RowIndex)
+                if (rowIndex == (int)(uint)curRow.RowIndex)
                     break;
 
                 curRow = (Row)curRow.NextSibling();
@@ -3301,7 +3301,7 @@ internal partial class Module1
 
             if (curRow != null && (curRow.StyleIndex != null && curRow.CustomFormat != null) && (bool)curRow.CustomFormat == boolCopy)
             {
-                nStyleIndex = (int)curRow.StyleIndex;
+                nStyleIndex = (int)(uint)curRow.StyleIndex;
 
                 if (nStyleIndex != -1)
                     return nStyleIndex;
@@ -3329,7 +3329,7 @@ internal partial class Module1
 
             if (curColumn.Style != null)
             {
-                nStyleIndex = (int)curColumn.Style;
+                nStyleIndex = (int)(uint)curColumn.Style;
             }
         }
         return nStyleIndex;

@@ -122,6 +122,19 @@ namespace ChartsWindows
 			return 1;
 		}
 
+		public static int GenCellReference(uint col, uint row, ref string cellRef)
+		{
+			if (col == 0 || col > 16384) {
+				return (int)global::XlsxWindows.err.errINVALIDARG;
+			}
+			string letters = "";
+			for (uint value = col; value > 0; value = (value - 1) / 26) {
+				letters = (char)('A' + (value - 1) % 26) + letters;
+			}
+			cellRef = letters + row.ToString(CultureInfo.InvariantCulture);
+			return (int)global::XlsxWindows.err.errOK;
+		}
+
 		private ushort GetRowIndex(string CellReference)
 		{
 			int index = 0;
