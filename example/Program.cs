@@ -5,11 +5,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
-static class Program
+static partial class Program
 {
     // The filters joined so far, by extension: (file, 1-based page, OUT.docx or null) -> exit code.
     static readonly Dictionary<string, Func<string, int, string, int>> Filters = new Dictionary<string, Func<string, int, string, int>>(StringComparer.OrdinalIgnoreCase)
     {
+        [".xlsx"] = Xlsx,
     };
 
     static int Main(string[] args)

@@ -139,4 +139,28 @@ internal partial class Module1
                 pszDest[0] = '\0';
         }
     }
+
+    // ---------------------------------------------------------
+    // Purpose:  Convert a DrawingML system color to Microsoft's Color Type:
+    //           its last computed color when the file has one, else the
+    //           system's color of that name (GetSysColor)
+    //
+    internal static uint GetSystemColor(DocumentFormat.OpenXml.Drawing.SystemColor SysClr)
+    {
+        uint rgb;
+        string[] names = { "scrollBar", "background", "activeCaption", "inactiveCaption", "menu", "window", "windowFrame", "menuText",
+                           "windowText", "captionText", "activeBorder", "inactiveBorder", "appWorkspace", "highlight", "highlightText",
+                           "btnFace", "btnShadow", "grayText", "btnText", "inactiveCaptionText", "btnHighlight", "3dDkShadow", "3dLight",
+                           "infoText", "infoBk", "", "hotLight", "gradientActiveCaption", "gradientInactiveCaption", "menuHighlight", "menuBar" };
+
+        if (SysClr.LastColor != null && !string.IsNullOrEmpty(SysClr.LastColor.InnerText))
+        {
+            rgb = (uint)Int32.Parse(SysClr.LastColor.InnerText, System.Globalization.NumberStyles.AllowHexSpecifier);
+            return (uint)(byte)(rgb >> 8) << 8 | ((byte)rgb | 0xFFFFFF00u) << 16 | (byte)(rgb >> 16);
+        }
+
+        int index = (SysClr.Val != null) ? Array.IndexOf(names, SysClr.Val.InnerText) : -1;
+        uint sysColor = GetSysColor(index >= 0 ? index : 8);
+        return (byte)sysColor | ((byte)(sysColor >> 16) | 0xFFFFFF00u) << 16 | (uint)(byte)(sysColor >> 8) << 8;
+    }
 }

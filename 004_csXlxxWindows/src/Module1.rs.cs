@@ -1488,15 +1488,15 @@ internal partial class Module1
             uint color;
             double hueValue = 0;
             if (Clr2Type.HslColor.HueValue != null)
-                hueValue = DocumentFormat.OpenXml.Int32Value.ToInt32(Clr2Type.HslColor.HueValue);
+                hueValue = DocumentFormat.OpenXml.Int32Value.ToInt32(Clr2Type.HslColor.HueValue) / 21600000.0;
 
             double satValue = 0;
             if (Clr2Type.HslColor.SatValue != null)
-                satValue = DocumentFormat.OpenXml.Int32Value.ToInt32(Clr2Type.HslColor.SatValue);
+                satValue = DocumentFormat.OpenXml.Int32Value.ToInt32(Clr2Type.HslColor.SatValue) / 100000.0;
 
             double luminiocityValue = 0;
             if (Clr2Type.HslColor.LumValue != null)
-                luminiocityValue = DocumentFormat.OpenXml.Int32Value.ToInt32(Clr2Type.HslColor.LumValue);
+                luminiocityValue = DocumentFormat.OpenXml.Int32Value.ToInt32(Clr2Type.HslColor.LumValue) / 100000.0;
 
             color = ChartHslToRgb(hueValue, satValue, luminiocityValue, 1.0);
             return color;
@@ -2990,7 +2990,7 @@ internal partial class Module1
         if (CellXf.ApplyAlignment != null && (DocumentFormat.OpenXml.BooleanValue)CellXf.ApplyAlignment == temp)
         {
             int v1;
-            if ((CellXf.Alignment != null) && (CellXf.Alignment.WrapText != null))
+            if ((CellXf.Alignment != null) && (CellXf.Alignment.WrapText != null) && CellXf.Alignment.WrapText.Value)
                 v1 = 1;
             else
                 v1 = 0;
@@ -3009,6 +3009,8 @@ internal partial class Module1
     {
         switch (*nMonth)
         {
+            case 1:
+            case 8:
             case 2:
             case 4:
             case 6:
@@ -3170,10 +3172,10 @@ internal partial class Module1
         if (ClrType.HslColor != null)
         {
             double satValue;
-            double luminiocityValue = DocumentFormat.OpenXml.Int32Value.ToInt32(ClrType.HslColor.LumValue);
-            satValue = DocumentFormat.OpenXml.Int32Value.ToInt32(ClrType.HslColor.SatValue);
+            double luminiocityValue = DocumentFormat.OpenXml.Int32Value.ToInt32(ClrType.HslColor.LumValue) / 100000.0;
+            satValue = DocumentFormat.OpenXml.Int32Value.ToInt32(ClrType.HslColor.SatValue) / 100000.0;
 
-            return HslaToRgb(DocumentFormat.OpenXml.Int32Value.ToInt32(ClrType.HslColor.HueValue),
+            return HslaToRgb(DocumentFormat.OpenXml.Int32Value.ToInt32(ClrType.HslColor.HueValue) / 21600000.0,
                                satValue,
                                luminiocityValue, 1);
         }
@@ -3198,7 +3200,7 @@ internal partial class Module1
         else if (ClrType.SystemColor != null)
         {
             ds_culture_india = Xlsx.culture;
-            return GetSysColor(Convert.ToInt32((object)ClrType.SystemColor.Val, ds_culture_india));
+            return GetSystemColor(ClrType.SystemColor);
         }
 
         return Xlsx.mySheets[Xlsx.nCurrWorksheet].clBackColor;
@@ -3348,9 +3350,9 @@ internal partial class Module1
         if (LineRef.HslColor != null)
         {
             double satValue;
-            double luminiocityValue = DocumentFormat.OpenXml.Int32Value.ToInt32(LineRef.HslColor.LumValue);
-            satValue = DocumentFormat.OpenXml.Int32Value.ToInt32(LineRef.HslColor.SatValue);
-            return HslaToRgb(DocumentFormat.OpenXml.Int32Value.ToInt32(LineRef.HslColor.HueValue),
+            double luminiocityValue = DocumentFormat.OpenXml.Int32Value.ToInt32(LineRef.HslColor.LumValue) / 100000.0;
+            satValue = DocumentFormat.OpenXml.Int32Value.ToInt32(LineRef.HslColor.SatValue) / 100000.0;
+            return HslaToRgb(DocumentFormat.OpenXml.Int32Value.ToInt32(LineRef.HslColor.HueValue) / 21600000.0,
                                                 satValue,
                                                 luminiocityValue, 1);
         }
@@ -3360,7 +3362,8 @@ internal partial class Module1
         }
         else if (LineRef.RgbColorModelHex != null)
         {
-            return (uint)Int32.Parse(LineRef.RgbColorModelHex.Val.InnerText, System.Globalization.NumberStyles.AllowHexSpecifier);
+            uint rgb = (uint)Int32.Parse(LineRef.RgbColorModelHex.Val.InnerText, System.Globalization.NumberStyles.AllowHexSpecifier);
+            return (uint)(byte)(rgb >> 8) << 8 | ((byte)rgb | 0xFFFFFF00u) << 16 | (byte)(rgb >> 16);
         }
         else if (LineRef.RgbColorModelPercentage != null)
         {
@@ -3373,7 +3376,7 @@ internal partial class Module1
         else if (LineRef.SystemColor != null)
         {
             ds_culture_india = Xlsx.culture;
-            return GetSysColor(Convert.ToInt32((object)LineRef.SystemColor.Val, ds_culture_india));
+            return GetSystemColor(LineRef.SystemColor);
         }
 
         /* Else return the window text color as default */
@@ -3560,10 +3563,10 @@ internal partial class Module1
         {
             double luminiocityValue;
             double satValue;
-            luminiocityValue = DocumentFormat.OpenXml.Int32Value.ToInt32(Clr2Type.HslColor.LumValue);
-            satValue = DocumentFormat.OpenXml.Int32Value.ToInt32(Clr2Type.HslColor.SatValue);
+            luminiocityValue = DocumentFormat.OpenXml.Int32Value.ToInt32(Clr2Type.HslColor.LumValue) / 100000.0;
+            satValue = DocumentFormat.OpenXml.Int32Value.ToInt32(Clr2Type.HslColor.SatValue) / 100000.0;
 
-            return HslaToRgb(DocumentFormat.OpenXml.Int32Value.ToInt32(Clr2Type.HslColor.HueValue),
+            return HslaToRgb(DocumentFormat.OpenXml.Int32Value.ToInt32(Clr2Type.HslColor.HueValue) / 21600000.0,
                                                 satValue,
                                                 luminiocityValue, 1);
         }

@@ -38,3 +38,18 @@ int L_Drw_Destroy(Engine *engine)
 
 /* The calls recorded so far, one line each (UTF-8), or an empty string. */
 const char *L_Drw_GetRecord(Engine *engine) { return engine && engine->record ? engine->record : ""; }
+
+/* Text is measured from the font's height: every character is half the height wide, a line is the
+   height tall. length < 0: the text ends at its 0. */
+int GetDrawTextExtent(Engine *engine, const uint16_t *text, int length, const DOC_LOGFONT *font, POINTD *size)
+{
+    if (!engine || !text || !font || !size) return -1;
+    if (length < 0) length = (int)Utf16Length(text);
+    double height = font->lfHeight < 0 ? -(double)font->lfHeight : (double)font->lfHeight;
+    size->x = length * height / 2;
+    size->y = height;
+    char *utf8 = Utf16ToUtf8(text, length);
+    Record(engine, "GetDrawTextExtent height=%g cx=%g cy=%g text=%s", height, size->x, size->y, utf8 ? utf8 : "");
+    free(utf8);
+    return 1;
+}

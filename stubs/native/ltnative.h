@@ -21,4 +21,20 @@ typedef struct {
 } Engine;
 
 void Record(Engine *engine, const char *format, ...);
+
+/* A point of doubles (L_POINTD in stubs/Leadtools.cs). */
+typedef struct {
+    double x, y;
+} POINTD;
+
+/* A document font (_DOC_LOGFONT in stubs/Ltdrw.cs): laid out as a LOGFONTW, UTF-16 face name. */
+typedef struct {
+    int32_t lfHeight, lfWidth, lfEscapement, lfOrientation, lfWeight;
+    uint8_t lfItalic, lfUnderline, lfStrikeOut, lfCharSet, lfOutPrecision, lfClipPrecision, lfQuality, lfPitchAndFamily;
+    uint16_t lfFaceName[32];
+} DOC_LOGFONT;
+
+/* Length of a UTF-16 string, and the same string as UTF-8 in a buffer the caller frees. */
+size_t Utf16Length(const uint16_t *s);
+char *Utf16ToUtf8(const uint16_t *s, int length);
 #endif

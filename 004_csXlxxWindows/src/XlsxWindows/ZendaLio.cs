@@ -118,7 +118,7 @@ namespace XlsxWindows
             else
                 lfUnconvertedFontSize = 11;
             lfWidth = 0;
-            if ((TempFont.Bold != null) && (TempFont.Bold.Val != null) && (TempFont.Bold.Val.HasValue) && (TempFont.Bold.Val == blnTemp))
+            if ((TempFont.Bold != null) && ((TempFont.Bold.Val == null) || (TempFont.Bold.Val == blnTemp)))
                 lfWeight = 700;
             else
                 lfWeight = 400;
@@ -126,15 +126,15 @@ namespace XlsxWindows
                 lfCharSet = (byte)(int)TempFont.FontCharSet.Val;
             else
                 lfCharSet = (byte)1;
-            if ((TempFont.Italic != null) && (TempFont.Italic.Val != null) && (TempFont.Italic.Val.HasValue) && (TempFont.Italic.Val == blnTemp))
+            if ((TempFont.Italic != null) && ((TempFont.Italic.Val == null) || (TempFont.Italic.Val == blnTemp)))
                 lfItalic = (byte)1;
             else
                 lfItalic = (byte)0;
-            if ((TempFont.Strike != null) && (TempFont.Strike.Val != null) && (TempFont.Strike.Val.HasValue) && (TempFont.Strike.Val == blnTemp))
+            if ((TempFont.Strike != null) && ((TempFont.Strike.Val == null) || (TempFont.Strike.Val == blnTemp)))
                 lfStrikeOut = (byte)1;
             else
                 lfStrikeOut = (byte)0;
-            if ((TempFont.Underline != null) && (TempFont.Underline.Val != null) && (TempFont.Underline.Val.HasValue) && (TempFont.Underline.Val != UnderlineValues.None))
+            if ((TempFont.Underline != null) && ((TempFont.Underline.Val == null) || (TempFont.Underline.Val != UnderlineValues.None)))
                 lfUnderline = (byte)1;
             else
                 lfUnderline = (byte)0;
@@ -223,6 +223,94 @@ namespace XlsxWindows
         // Private default constructor for this class
         private XlsxGrid()
         {
+        }
+
+        // Builds the grid of a sheet: the default column width from the width of a digit of the normal
+        // font measured by the engine, the columns from info.cols, the rows from info.firstRow on
+        public XlsxGrid(XlsxGridInfo info)
+        {
+            m_info = new XlsxGridInfo(ref info);
+            m_bRenderEmptySpace = info.bRenderEmptySpace;
+            m_bRenderHiddenCells = info.bRenderHiddenCells;
+            m_currDpi = info.uXResolution;
+            m_dScale = 1.0;
+
+            m_dCharWidth = m_nDefaultCharWidth;
+            _DOC_LOGFONT font = new _DOC_LOGFONT();
+            double dFontSize = (info.bNormalFontExists != 0) ? info.normalFont.lfUnconvertedFontSize : 11;
+            font.lfHeight = -(int)(dFontSize * info.uYResolution / 72 + 0.5);
+            font.lfWeight = (info.bNormalFontExists != 0) ? info.normalFont.lfWeight : 400;
+            string faceName = (info.bNormalFontExists != 0 && info.normalFont.lfFaceName != null) ? info.normalFont.lfFaceName : "Calibri";
+            for (int i = 0; i < faceName.Length && i < 31; i++)
+                font.lfFaceName[i] = faceName[i];
+            L_POINTD size = new L_POINTD();
+            char* digit = stackalloc char[2];
+            digit[0] = '0';
+            digit[1] = '\0';
+            if (info.utilEngine != null && Module1.GetDrawTextExtent(info.utilEngine, digit, 1, &font, &size) > 0 && size.x > 0)
+                m_dCharWidth = size.x;
+
+            m_dDefaultColWidth = info.defColWidth * m_dCharWidth;
+            CalculateDefaultRowHeight();
+
+            m_nTotalColCount = (int)info.sheetBounds.ColLast;
+            m_cols = new List<GridData>(m_nTotalColCount);
+            for (uint c = 1; c <= info.sheetBounds.ColLast; c++)
+            {
+                GridData data = new GridData();
+                data.dDimension = m_dDefaultColWidth;
+                data.styleIndex = -1;
+                Column col = (info.cols != null) ? info.cols.GetFirstChild<Column>() : null;
+                while (col != null && (c < col.Min || c > col.Max))
+                    col = col.NextSibling<Column>();
+                if (col != null)
+                {
+                    if (col.Width != null)
+                        data.dDimension = col.Width * m_dCharWidth;
+                    if (col.Hidden != null && col.Hidden)
+                        data.bHidden = 1;
+                    if (col.Style != null)
+                        data.styleIndex = (int)(uint)col.Style;
+                }
+                if (data.bHidden != 0 && m_bRenderHiddenCells == 0)
+                    data.dDimension = 0;
+                data.dOffset = m_dTotalGridWidth;
+                m_dTotalGridWidth += data.dDimension;
+                m_cols.Add(data);
+            }
+
+            m_nTotalRowCount = (int)info.sheetBounds.RowLast;
+            m_rows = new List<GridData>(m_nTotalRowCount);
+            Row row = info.firstRow;
+            for (uint r = 1; r <= info.sheetBounds.RowLast; r++)
+            {
+                GridData data = new GridData();
+                data.dDimension = m_dDefaultRowHeight;
+                data.bAdjustHeight = 1;
+                data.styleIndex = -1;
+                while (row != null && row.RowIndex != null && row.RowIndex < r)
+                    row = row.NextSibling<Row>();
+                if (row != null && row.RowIndex != null && row.RowIndex == r)
+                {
+                    if (row.Height != null)
+                        data.dDimension = row.Height * info.uYResolution / 72;
+                    if (row.CustomHeight != null && row.CustomHeight)
+                        data.bAdjustHeight = 0;
+                    if (row.Hidden != null && row.Hidden)
+                        data.bHidden = 1;
+                    if (row.StyleIndex != null)
+                        data.styleIndex = (int)(uint)row.StyleIndex;
+                    if (row.CustomFormat != null && row.CustomFormat)
+                        data.bUseFormat = 1;
+                }
+                if (data.bHidden != 0 && m_bRenderHiddenCells == 0)
+                    data.dDimension = 0;
+                data.dOffset = m_dTotalGridHeight;
+                m_dTotalGridHeight += data.dDimension;
+                m_rows.Add(data);
+            }
+
+            m_bInitialized = 1;
         }
 
         private int CalculateDefaultRowHeight()

@@ -50,7 +50,7 @@ namespace ChartsWindows
 				if (colValue <= 16384 && colValue > 0) {
 					if (noRow == 0) {
 						rowValue = row;
-						if (rowValue > 1048576 && rowValue <= 0) {
+						if (rowValue > 1048576 || rowValue <= 0) {
 							return;
 						}
 					}
