@@ -319,6 +319,12 @@ namespace XlsxWindows
                               cellFormat != null ? Module1.GetIndent(xlsx, cellFormat) : 0, cellFormat != null && Module1.GetWrapText(xlsx, cellFormat) ? 1 : 0);
                 if (font.Color != null)
                     line += " color=" + FontColor(font.Color);
+                if (cell.StyleIndex == null)
+                    {
+                    int nDefaultStyle = Module1.GetDefaultStyleIndex(mySheet, (int)cellObject.uRow, cellObject.uCol);
+                    line += " defaultStyle=" + nDefaultStyle + " blankStyle=" + Module1.IsStyleBlank(xlsx, nDefaultStyle)
+                            + " defaultIndent=" + Module1.GetIndent(xlsx, Module1.GetCellFormat(xlsx, mySheet, nDefaultStyle));
+                    }
                 if (cellObject.empty == 0)
                     line += " " + CellValue(cell, sharedStrings);
                 Results.Add(line);
@@ -402,6 +408,8 @@ namespace XlsxWindows
                 string line = "shape " + (shape.NonVisualShapeProperties?.NonVisualDrawingProperties?.Name?.Value ?? "");
                 if (shape.ShapeStyle != null && shape.ShapeStyle.LineReference != null)
                     line += " line=" + Hex(Module1.GetLineReferenceColor(xlsx, shape.ShapeStyle.LineReference));
+                foreach (DocumentFormat.OpenXml.Drawing.ColorType color in shape.Descendants<DocumentFormat.OpenXml.Drawing.ColorType>())
+                    line += " " + color.LocalName + "=" + Hex(Module1.GetColorTypeColor(xlsx, color));
                 foreach (DocumentFormat.OpenXml.Drawing.ShapeGuide guide in shape.Descendants<DocumentFormat.OpenXml.Drawing.ShapeGuide>())
                     line += " " + guide.Name + "=" + Module1.ParseFormulaValue(xlsx, null, guide.Formula);
                 Results.Add(line);
