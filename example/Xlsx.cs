@@ -7,7 +7,7 @@ static partial class Program
     static unsafe int Xlsx(string file, int page, string outDocx)
     {
         using var engine = new RecordingEngine();
-        var filter = new XlsxWindows.XlsxFilter();
+        using var filter = new XlsxWindows.XlsxFilter();
         if (filter.LoadPage(file, page, engine.Handle) < 0)
         {
             Console.Error.WriteLine(filter.Error);

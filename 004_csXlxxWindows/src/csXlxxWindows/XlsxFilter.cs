@@ -12,8 +12,8 @@ namespace XlsxWindows
     {
     // The filter entry the host calls for one page: opens the workbook, builds every sheet (grid, cells,
     // merges, conditional formats, embedded objects) on the real XlsxExporter, finds the page's sheet and
-    // hands back what was computed, one line each in Results.
-    public unsafe class XlsxFilter
+    // hands back what was computed, one line each in Results. The workbook stays open until Dispose.
+    public unsafe class XlsxFilter : IDisposable
         {
         // Options the code reads (XlsxOptions, XlsxExporter)
         public uint                             Dpi = 96;
@@ -106,10 +106,16 @@ namespace XlsxWindows
             catch (Exception e)
                 {
                 Error = fileName + ": " + e.Message;
-                ret = -3;
+                Close();
+                return -3;
                 }
-            Close();
-            return ret < 0 ? ret : 1;
+            return 1;
+            }
+
+        public void Dispose()
+            {
+            if (xlsx != null)
+                Close();
             }
 
         private void Close()
@@ -118,6 +124,8 @@ namespace XlsxWindows
                 xlsx.XlsxDoc.Dispose();
             if (xlsx.sourceStream != null)
                 xlsx.sourceStream.Dispose();
+            xlsx.XlsxDoc      = null;
+            xlsx.sourceStream = null;
             Module1.HookDomain(0);
             }
 
