@@ -261,6 +261,9 @@ public unsafe class XlsxTests
         Assert.Equal(0xFF183E76u, M.GetColorTypeColor(xlsx, new A.ForegroundColor(new A.SchemeColor(new A.Shade { Val = 50000 }) { Val = A.SchemeColorValues.Accent2 })));
         Assert.Equal(0xFF000000u, M.GetColorTypeColor(xlsx, new A.ForegroundColor(new A.SchemeColor(new A.LuminanceModulation { Val = 0 }) { Val = A.SchemeColorValues.Accent2 })));
         Assert.Equal(0xFFFFFFFFu, M.GetColorTypeColor(xlsx, new A.ForegroundColor(new A.SchemeColor { Val = A.SchemeColorValues.Background1 })));
+        // without a theme: the system's window text and window colours, else the sheet's background
+        Assert.Equal((0xFF000000u, 0xFFFFFFFFu, 0xFFFFFFFFu), (M.GetThemeColor(new XlsxExporter(), 1), M.GetThemeColor(new XlsxExporter(), 0), M.GetThemeColor(new XlsxExporter(), 4)));
+        Assert.Equal(0xFFAACD66u, M.GetColorTypeColor(xlsx, new A.ForegroundColor(new A.PresetColor { Val = A.PresetColorValues.MediumAquamarine2010 })));
     }
 
     // Job 8: conditional formats

@@ -25,7 +25,7 @@ internal partial class Module1
             name = "dark" + name.Substring(2);
         else if (name.StartsWith("lt"))
             name = "light" + name.Substring(2);
-        else if (name.StartsWith("med"))
+        else if (name.StartsWith("med") && !name.StartsWith("medium"))
             name = "medium" + name.Substring(3);
         name = name.Replace("Grey", "Gray").Replace("grey", "gray");
 

@@ -377,13 +377,22 @@ namespace XlsxWindows
                 DocumentFormat.OpenXml.Drawing.Blip blip = picture.BlipFill != null ? picture.BlipFill.Blip : null;
                 if (blip == null || blip.Embed == null)
                     continue;
+                string pictureName = picture.NonVisualPictureProperties?.NonVisualDrawingProperties?.Name?.Value ?? "";
                 ImagePart imagePart = (ImagePart)drawingsPart.GetPartById(blip.Embed);
                 StbImageSharp.ImageResult image;
-                using (Stream stream = imagePart.GetStream())
-                using (MemoryStream bytes = new MemoryStream())
+                try
                     {
-                    stream.CopyTo(bytes);
-                    image = StbImageSharp.ImageResult.FromMemory(bytes.ToArray(), StbImageSharp.ColorComponents.RedGreenBlue);
+                    using (Stream stream = imagePart.GetStream())
+                    using (MemoryStream bytes = new MemoryStream())
+                        {
+                        stream.CopyTo(bytes);
+                        image = StbImageSharp.ImageResult.FromMemory(bytes.ToArray(), StbImageSharp.ColorComponents.RedGreenBlue);
+                        }
+                    }
+                catch (Exception e)
+                    {
+                    Results.Add("picture " + pictureName + " " + imagePart.ContentType + " not decoded: " + e.Message);
+                    continue;
                     }
 
                 _BITMAPHANDLE bitmap = new _BITMAPHANDLE();
@@ -406,7 +415,7 @@ namespace XlsxWindows
                     byte* p = bitmap.Data + x * channels;
                     pixels += (x > 0 ? "," : "") + (channels == 1 ? p[0].ToString(CultureInfo.InvariantCulture) : string.Format("#{0:X2}{1:X2}{2:X2}", p[2], p[1], p[0]));
                     }
-                Results.Add("picture " + (picture.NonVisualPictureProperties?.NonVisualDrawingProperties?.Name?.Value ?? "") + " " + bitmap.Width + "x" + bitmap.Height
+                Results.Add("picture " + pictureName + " " + bitmap.Width + "x" + bitmap.Height
                             + " effects=" + string.Join(",", blip.ChildElements.Select(e => e.LocalName)) + " ret=" + nRet + " bpp=" + bitmap.BitsPerPixel + " row0=" + pixels);
                 Module1.L_LocalFree(bitmap.Data, 0, null);
                 }
