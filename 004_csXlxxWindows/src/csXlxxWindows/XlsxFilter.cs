@@ -144,6 +144,8 @@ namespace XlsxWindows
             mySheet.sheetName = wbPart.Workbook.Sheets.Elements<Sheet>().First(s => s.Id == rId).Name;
             xlsx.sheetNames[mySheet.sheetName] = rId;
 
+            mySheet.clBackColor = Module1.GetThemeColor(xlsx, 0);   // background 1
+
             Stylesheet stylesheet = wbPart.WorkbookStylesPart.Stylesheet;
             mySheet.defaultCellXf = (CellFormat)stylesheet.CellFormats.ChildElements[0];
             if (stylesheet.Fonts != null && stylesheet.Fonts.FirstChild != null)
