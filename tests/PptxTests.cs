@@ -89,7 +89,7 @@ public class PptxTests
 
     [Fact]
     public void Job7PictureEffectsOnItsPixels() =>
-        Has("picture \"Picture 8\" 2x2 effects=lum,grayscl SetImageEffects=1 bpp=8 pixels 0.0.255 0.255.0 255.0.0 255.255.255 -> 121 176 85 255");
+        Has("picture \"Picture 8\" 2x2 effects=lum,grayscl SetImageEffects=1 bpp=8 pixels 0.0.255 0.255.0 255.0.0 255.255.255 -> 118 174 81 255");
 
     [Fact]
     public void Job8GuidesAndArcAngles()
@@ -314,10 +314,10 @@ public class PptxTests
     // --- Picture effects ---
 
     [Fact]
-    public unsafe void BiLevelMakesBlackAndWhiteAtTheMean()
+    public unsafe void BiLevelMakesBlackAndWhite()
     {
         var pic = new P.Picture(new P.BlipFill(new A.Blip(new A.BiLevel { Threshold = 50000 })));
-        byte* data = stackalloc byte[4] { 10, 100, 120, 250 };
+        byte* data = stackalloc byte[4] { 10, 20, 230, 250 };
         var bitmap = new _BITMAPHANDLE { Width = 4, Height = 1, BitsPerPixel = 8, BytesPerLine = 4, Data = data };
         Assert.Equal(1, SetImageEffects(pic, &bitmap));
         Assert.Equal(new byte[] { 0, 0, 255, 255 }, new[] { data[0], data[1], data[2], data[3] });

@@ -1488,22 +1488,22 @@ internal partial class Module1
             uint color;
             double hueValue = 0;
             if (Clr2Type.HslColor.HueValue != null)
-                hueValue = DocumentFormat.OpenXml.Int32Value.ToInt32(Clr2Type.HslColor.HueValue);
+                hueValue = DocumentFormat.OpenXml.Int32Value.ToInt32(Clr2Type.HslColor.HueValue) / 21600000.0;
 
             double satValue = 0;
             if (Clr2Type.HslColor.SatValue != null)
-                satValue = DocumentFormat.OpenXml.Int32Value.ToInt32(Clr2Type.HslColor.SatValue);
+                satValue = DocumentFormat.OpenXml.Int32Value.ToInt32(Clr2Type.HslColor.SatValue) / 100000.0;
 
             double luminiocityValue = 0;
             if (Clr2Type.HslColor.LumValue != null)
-                luminiocityValue = DocumentFormat.OpenXml.Int32Value.ToInt32(Clr2Type.HslColor.LumValue);
+                luminiocityValue = DocumentFormat.OpenXml.Int32Value.ToInt32(Clr2Type.HslColor.LumValue) / 100000.0;
 
             color = ChartHslToRgb(hueValue, satValue, luminiocityValue, 1.0);
             return color;
         }
         else if (Clr2Type.PresetColor != null)
         {
-            crColor = GetChartPresetColor(Clr2Type.PresetColor);
+            crColor = GetPresetColor(Clr2Type.PresetColor);
         }
         else if (Clr2Type.RgbColorModelHex != null)
         {
@@ -1518,7 +1518,7 @@ internal partial class Module1
         }
         else if (Clr2Type.RgbColorModelPercentage != null)
         {
-            crColor = GetChartPercentageColor(Clr2Type.RgbColorModelPercentage);
+            crColor = GetPercentageColor(Clr2Type.RgbColorModelPercentage);
         }
         else if (Clr2Type.SystemColor != null && Clr2Type.SystemColor.LastColor != null)
         {
@@ -2605,7 +2605,7 @@ internal partial class Module1
         {
             if (cellFormat.ApplyBorder == null || (DocumentFormat.OpenXml.BooleanValue)cellFormat.ApplyBorder)
             {
-                Border = (DocumentFormat.OpenXml.Spreadsheet.Border)Xlsx.XlsxDoc.WorkbookPart.WorkbookStylesPart.Stylesheet.Borders.ChildElements[(int)cellFormat.BorderId];
+                Border = (DocumentFormat.OpenXml.Spreadsheet.Border)Xlsx.XlsxDoc.WorkbookPart.WorkbookStylesPart.Stylesheet.Borders.ChildElements[(int)(uint)cellFormat.BorderId];
                 if (Border.TopBorder != null)
                 {
                     if (Border.TopBorder.Style != null && Border.TopBorder.Style != DocumentFormat.OpenXml.Spreadsheet.BorderStyleValues.None)
@@ -2644,7 +2644,7 @@ internal partial class Module1
         {
             if (cellFormat.ApplyFill == null || (DocumentFormat.OpenXml.BooleanValue)cellFormat.ApplyFill)
             {
-                Fill = (DocumentFormat.OpenXml.Spreadsheet.Fill)Xlsx.XlsxDoc.WorkbookPart.WorkbookStylesPart.Stylesheet.Fills.ChildElements[(int)cellFormat.FillId];
+                Fill = (DocumentFormat.OpenXml.Spreadsheet.Fill)Xlsx.XlsxDoc.WorkbookPart.WorkbookStylesPart.Stylesheet.Fills.ChildElements[(int)(uint)cellFormat.FillId];
                 /* Check fill */
                 if (Fill.GradientFill != null)
                 {
@@ -2695,7 +2695,7 @@ internal partial class Module1
         {
             if (cellFormat.ApplyBorder == null || (DocumentFormat.OpenXml.BooleanValue)cellFormat.ApplyBorder)
             {
-                Border = (DocumentFormat.OpenXml.Spreadsheet.Border)xlsx.XlsxDoc.WorkbookPart.WorkbookStylesPart.Stylesheet.Borders.ChildElements[(int)cellFormat.BorderId];
+                Border = (DocumentFormat.OpenXml.Spreadsheet.Border)xlsx.XlsxDoc.WorkbookPart.WorkbookStylesPart.Stylesheet.Borders.ChildElements[(int)(uint)cellFormat.BorderId];
                 if (Border.TopBorder != null)
                 {
                     if (Border.TopBorder.Style != null && Border.TopBorder.Style != DocumentFormat.OpenXml.Spreadsheet.BorderStyleValues.None)
@@ -2734,7 +2734,7 @@ internal partial class Module1
         {
             if (cellFormat.ApplyFill == null || (DocumentFormat.OpenXml.BooleanValue)cellFormat.ApplyFill)
             {
-                Fill = (DocumentFormat.OpenXml.Spreadsheet.Fill)xlsx.XlsxDoc.WorkbookPart.WorkbookStylesPart.Stylesheet.Fills.ChildElements[(int)cellFormat.FillId];
+                Fill = (DocumentFormat.OpenXml.Spreadsheet.Fill)xlsx.XlsxDoc.WorkbookPart.WorkbookStylesPart.Stylesheet.Fills.ChildElements[(int)(uint)cellFormat.FillId];
                 /* Check fill */
                 if (Fill.GradientFill != null)
                 {
@@ -2807,7 +2807,7 @@ internal partial class Module1
         {
             if (((DocumentFormat.OpenXml.Spreadsheet.Cell)cellObject.Element).StyleIndex != null)
             {
-                nStyleIndex = (int)((DocumentFormat.OpenXml.Spreadsheet.Cell)cellObject.Element).StyleIndex;
+                nStyleIndex = (int)(uint)((DocumentFormat.OpenXml.Spreadsheet.Cell)cellObject.Element).StyleIndex;
             }
             else
             {
@@ -2822,7 +2822,7 @@ internal partial class Module1
         {
             if (((DocumentFormat.OpenXml.Spreadsheet.Cell)cellObject.Element).StyleIndex != null)
             {
-                nStyleIndex = (int)((DocumentFormat.OpenXml.Spreadsheet.Cell)cellObject.Element).StyleIndex;
+                nStyleIndex = (int)(uint)((DocumentFormat.OpenXml.Spreadsheet.Cell)cellObject.Element).StyleIndex;
             }
             else
             {
@@ -2940,7 +2940,7 @@ internal partial class Module1
     internal static DocumentFormat.OpenXml.Spreadsheet.CellFormat GetCellFormat(XlsxWindows.XlsxExporter xlsx, XlsxWindows.MyWorksheet sheet, int styleIndex)
     {
         DocumentFormat.OpenXml.Spreadsheet.Stylesheet stylesheet = xlsx.XlsxDoc.WorkbookPart.WorkbookStylesPart.Stylesheet;
-        if (styleIndex > -1 && styleIndex < (int)stylesheet.CellFormats.Count)
+        if (styleIndex > -1 && styleIndex < (int)(uint)stylesheet.CellFormats.Count)
         {
             return (DocumentFormat.OpenXml.Spreadsheet.CellFormat)stylesheet.CellFormats.ChildElements[styleIndex];
         }
@@ -2990,7 +2990,7 @@ internal partial class Module1
         if (CellXf.ApplyAlignment != null && (DocumentFormat.OpenXml.BooleanValue)CellXf.ApplyAlignment == temp)
         {
             int v1;
-            if ((CellXf.Alignment != null) && (CellXf.Alignment.WrapText != null))
+            if ((CellXf.Alignment != null) && (CellXf.Alignment.WrapText != null) && CellXf.Alignment.WrapText.Value)
                 v1 = 1;
             else
                 v1 = 0;
@@ -3009,6 +3009,8 @@ internal partial class Module1
     {
         switch (*nMonth)
         {
+            case 1:
+            case 8:
             case 2:
             case 4:
             case 6:
@@ -3069,7 +3071,7 @@ internal partial class Module1
 
         if (cellFormat.FontId != null)
         {
-            CloneFont = (DocumentFormat.OpenXml.Spreadsheet.Font)((DocumentFormat.OpenXml.Spreadsheet.Font)stylesheet.Fonts.ChildElements[(int)cellFormat.FontId]).CloneNode(true);
+            CloneFont = (DocumentFormat.OpenXml.Spreadsheet.Font)((DocumentFormat.OpenXml.Spreadsheet.Font)stylesheet.Fonts.ChildElements[(int)(uint)cellFormat.FontId]).CloneNode(true);
 
             if (CloneFont.FontSize == null)
             {
@@ -3170,10 +3172,10 @@ internal partial class Module1
         if (ClrType.HslColor != null)
         {
             double satValue;
-            double luminiocityValue = DocumentFormat.OpenXml.Int32Value.ToInt32(ClrType.HslColor.LumValue);
-            satValue = DocumentFormat.OpenXml.Int32Value.ToInt32(ClrType.HslColor.SatValue);
+            double luminiocityValue = DocumentFormat.OpenXml.Int32Value.ToInt32(ClrType.HslColor.LumValue) / 100000.0;
+            satValue = DocumentFormat.OpenXml.Int32Value.ToInt32(ClrType.HslColor.SatValue) / 100000.0;
 
-            return HslaToRgb(DocumentFormat.OpenXml.Int32Value.ToInt32(ClrType.HslColor.HueValue),
+            return HslaToRgb(DocumentFormat.OpenXml.Int32Value.ToInt32(ClrType.HslColor.HueValue) / 21600000.0,
                                satValue,
                                luminiocityValue, 1);
         }
@@ -3198,7 +3200,7 @@ internal partial class Module1
         else if (ClrType.SystemColor != null)
         {
             ds_culture_india = Xlsx.culture;
-            return GetSysColor(Convert.ToInt32((object)ClrType.SystemColor.Val, ds_culture_india));
+            return GetSystemColor(ClrType.SystemColor);
         }
 
         return Xlsx.mySheets[Xlsx.nCurrWorksheet].clBackColor;
@@ -3292,7 +3294,7 @@ internal partial class Module1
         {
             do
             {
-                if (rowIndex == (int)curRow.RowIndex)
+                if (rowIndex == (int)(uint)curRow.RowIndex)
                     break;
 
                 curRow = (Row)curRow.NextSibling();
@@ -3301,7 +3303,7 @@ internal partial class Module1
 
             if (curRow != null && (curRow.StyleIndex != null && curRow.CustomFormat != null) && (bool)curRow.CustomFormat == boolCopy)
             {
-                nStyleIndex = (int)curRow.StyleIndex;
+                nStyleIndex = (int)(uint)curRow.StyleIndex;
 
                 if (nStyleIndex != -1)
                     return nStyleIndex;
@@ -3329,7 +3331,7 @@ internal partial class Module1
 
             if (curColumn.Style != null)
             {
-                nStyleIndex = (int)curColumn.Style;
+                nStyleIndex = (int)(uint)curColumn.Style;
             }
         }
         return nStyleIndex;
@@ -3348,9 +3350,9 @@ internal partial class Module1
         if (LineRef.HslColor != null)
         {
             double satValue;
-            double luminiocityValue = DocumentFormat.OpenXml.Int32Value.ToInt32(LineRef.HslColor.LumValue);
-            satValue = DocumentFormat.OpenXml.Int32Value.ToInt32(LineRef.HslColor.SatValue);
-            return HslaToRgb(DocumentFormat.OpenXml.Int32Value.ToInt32(LineRef.HslColor.HueValue),
+            double luminiocityValue = DocumentFormat.OpenXml.Int32Value.ToInt32(LineRef.HslColor.LumValue) / 100000.0;
+            satValue = DocumentFormat.OpenXml.Int32Value.ToInt32(LineRef.HslColor.SatValue) / 100000.0;
+            return HslaToRgb(DocumentFormat.OpenXml.Int32Value.ToInt32(LineRef.HslColor.HueValue) / 21600000.0,
                                                 satValue,
                                                 luminiocityValue, 1);
         }
@@ -3360,7 +3362,8 @@ internal partial class Module1
         }
         else if (LineRef.RgbColorModelHex != null)
         {
-            return (uint)Int32.Parse(LineRef.RgbColorModelHex.Val.InnerText, System.Globalization.NumberStyles.AllowHexSpecifier);
+            uint rgb = (uint)Int32.Parse(LineRef.RgbColorModelHex.Val.InnerText, System.Globalization.NumberStyles.AllowHexSpecifier);
+            return (uint)(byte)(rgb >> 8) << 8 | ((byte)rgb | 0xFFFFFF00u) << 16 | (byte)(rgb >> 16);
         }
         else if (LineRef.RgbColorModelPercentage != null)
         {
@@ -3373,7 +3376,7 @@ internal partial class Module1
         else if (LineRef.SystemColor != null)
         {
             ds_culture_india = Xlsx.culture;
-            return GetSysColor(Convert.ToInt32((object)LineRef.SystemColor.Val, ds_culture_india));
+            return GetSystemColor(LineRef.SystemColor);
         }
 
         /* Else return the window text color as default */
@@ -3560,10 +3563,10 @@ internal partial class Module1
         {
             double luminiocityValue;
             double satValue;
-            luminiocityValue = DocumentFormat.OpenXml.Int32Value.ToInt32(Clr2Type.HslColor.LumValue);
-            satValue = DocumentFormat.OpenXml.Int32Value.ToInt32(Clr2Type.HslColor.SatValue);
+            luminiocityValue = DocumentFormat.OpenXml.Int32Value.ToInt32(Clr2Type.HslColor.LumValue) / 100000.0;
+            satValue = DocumentFormat.OpenXml.Int32Value.ToInt32(Clr2Type.HslColor.SatValue) / 100000.0;
 
-            return HslaToRgb(DocumentFormat.OpenXml.Int32Value.ToInt32(Clr2Type.HslColor.HueValue),
+            return HslaToRgb(DocumentFormat.OpenXml.Int32Value.ToInt32(Clr2Type.HslColor.HueValue) / 21600000.0,
                                                 satValue,
                                                 luminiocityValue, 1);
         }

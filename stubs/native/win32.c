@@ -1,6 +1,9 @@
-/* Stand-in for the few Win32 calls the parts reach: system colours, deleting a file, temp files, font resources.
+/* Stand-in for the few Win32 calls the parts reach: system colours, deleting a file, temp files, font resources,
+   and the Windows C runtime's own names (_isnan, _time64).
    Paths are UTF-16 (C# char*), handled as uint16_t here and turned into UTF-8 for the C library. */
 #include <fcntl.h>
+#include <math.h>
+#include <time.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
@@ -8,7 +11,7 @@
 #include "ltnative.h"
 
 /* UTF-16 to UTF-8 into out (size n); returns out. */
-static char *Utf16ToUtf8(const uint16_t *s, char *out, size_t n)
+static char *Utf16ToUtf8Path(const uint16_t *s, char *out, size_t n)
 {
     size_t o = 0;
     for (; *s && o + 4 < n; s++) {
@@ -41,7 +44,7 @@ uint32_t GetSysColor(int index)
 int DeleteFileW(const uint16_t *path)
 {
     char name[4096];
-    return unlink(Utf16ToUtf8(path, name, sizeof name)) == 0;
+    return unlink(Utf16ToUtf8Path(path, name, sizeof name)) == 0;
 }
 
 /* The temp directory ($TMPDIR or /tmp) with a trailing '/'; the length in characters, or the size needed. */
@@ -82,7 +85,7 @@ uint32_t GetTempFileNameW(const uint16_t *path, const uint16_t *prefix, uint32_t
         if (unique)
             return unique;
         char name[4096];
-        int fd = open(Utf16ToUtf8(out, name, sizeof name), O_CREAT | O_EXCL | O_WRONLY, 0600);
+        int fd = open(Utf16ToUtf8Path(out, name, sizeof name), O_CREAT | O_EXCL | O_WRONLY, 0600);
         if (fd >= 0) {
             close(fd);
             return number & 0xFFFF;
@@ -101,7 +104,7 @@ static int fontCount;
 int AddFontResourceW(const uint16_t *fileName)
 {
     char file[4096];
-    Utf16ToUtf8(fileName, file, sizeof file);
+    Utf16ToUtf8Path(fileName, file, sizeof file);
     if (access(file, R_OK) != 0) return 0;
     fontFiles = realloc(fontFiles, (fontCount + 1) * sizeof *fontFiles);
     fontFiles[fontCount++] = strdup(file);
@@ -111,7 +114,7 @@ int AddFontResourceW(const uint16_t *fileName)
 int RemoveFontResourceW(const uint16_t *fileName)
 {
     char file[4096];
-    Utf16ToUtf8(fileName, file, sizeof file);
+    Utf16ToUtf8Path(fileName, file, sizeof file);
     for (int i = 0; i < fontCount; i++)
         if (strcmp(fontFiles[i], file) == 0) {
             free(fontFiles[i]);
@@ -119,4 +122,13 @@ int RemoveFontResourceW(const uint16_t *fileName)
             return 1;
         }
     return 0;
+}
+
+int _isnan(double value) { return isnan(value) ? 1 : 0; }
+
+int64_t _time64(int64_t *t)
+{
+    int64_t now = (int64_t)time(NULL);
+    if (t) *t = now;
+    return now;
 }
