@@ -1698,7 +1698,7 @@ namespace XlsxWindows {
 	    try {
 		m_operatorTable.Add(@"-x", new ExcelOperator(OperatorID.NEGATION, 1, Associativity.NONE));
 		m_operatorTable.Add(@"%", new ExcelOperator(OperatorID.PERCENTAGE, 2, Associativity.NONE));
-		m_operatorTable.Add(@"^", new ExcelOperator(OperatorID.EXPONENTIATION, 3, Associativity.RIGHT));
+		m_operatorTable.Add(@"^", new ExcelOperator(OperatorID.EXPONENTIATION, 3, Associativity.LEFT));
 		m_operatorTable.Add(@"*", new ExcelOperator(OperatorID.MULTIPLICATION, 4, Associativity.LEFT));
 		m_operatorTable.Add(@"/", new ExcelOperator(OperatorID.DIVISION, 4, Associativity.LEFT));
 		m_operatorTable.Add(@"+", new ExcelOperator(OperatorID.ADDITION, 5, Associativity.LEFT));
@@ -1848,22 +1848,22 @@ namespace XlsxWindows {
 		if (arg1.type == ValueType.STRING && arg2.type == ValueType.STRING) {
 		    switch (opId) {
 			case OperatorID.EQUAL:
-			    arg1.bVal = (arg1.strVal == arg2.strVal) ? 1 : 0;
+			    arg1.bVal = (string.Compare(arg1.strVal, arg2.strVal, true, m_culture) == 0) ? 1 : 0;
 			    break;
 			case OperatorID.GREATERTHAN:
-			    arg1.bVal = (arg1.strVal.Length > arg2.strVal.Length) ? 1 : 0;
+			    arg1.bVal = (string.Compare(arg1.strVal, arg2.strVal, true, m_culture) > 0) ? 1 : 0;
 			    break;
 			case OperatorID.GREATERTHANOREQUAL:
-			    arg1.bVal = (arg1.strVal.Length >= arg2.strVal.Length) ? 1 : 0;
+			    arg1.bVal = (string.Compare(arg1.strVal, arg2.strVal, true, m_culture) >= 0) ? 1 : 0;
 			    break;
 			case OperatorID.LESSTHAN:
-			    arg1.bVal = (arg1.strVal.Length < arg2.strVal.Length) ? 1 : 0;
+			    arg1.bVal = (string.Compare(arg1.strVal, arg2.strVal, true, m_culture) < 0) ? 1 : 0;
 			    break;
 			case OperatorID.LESSTHANOREQUAL:
-			    arg1.bVal = (arg1.strVal.Length <= arg2.strVal.Length) ? 1 : 0;
+			    arg1.bVal = (string.Compare(arg1.strVal, arg2.strVal, true, m_culture) <= 0) ? 1 : 0;
 			    break;
 			case OperatorID.NOTEQUAL:
-			    arg1.bVal = (arg1.strVal != arg2.strVal) ? 1 : 0;
+			    arg1.bVal = (string.Compare(arg1.strVal, arg2.strVal, true, m_culture) != 0) ? 1 : 0;
 			    break;
 			default:
 			    break;
@@ -2123,7 +2123,7 @@ namespace XlsxWindows {
 			    if (definedName.Name.InnerText == printArea) {
 				if (definedName.LocalSheetId != null && definedName.LocalSheetId.HasValue == true && !m_printAreaTable.ContainsKey((int)definedName.LocalSheetId.Value)) 
 				    m_printAreaTable.Add((int)definedName.LocalSheetId.Value, definedName.Text);
-				else if (!m_printAreaTable.ContainsKey(0))
+				else if ((definedName.LocalSheetId == null || definedName.LocalSheetId.HasValue == false) && !m_printAreaTable.ContainsKey(0))
                                     m_printAreaTable.Add(0, definedName.Text);
 			    } else if (!m_definedNameTable.ContainsKey((string)definedName.Name)) {
 				m_definedNameTable.Add((string)definedName.Name, definedName.Text);

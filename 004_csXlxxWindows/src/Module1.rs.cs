@@ -3009,6 +3009,8 @@ internal partial class Module1
     {
         switch (*nMonth)
         {
+            case 1:
+            case 8:
             case 2:
             case 4:
             case 6:
@@ -3039,7 +3041,7 @@ internal partial class Module1
         {
             case 1:
                 *nYear = (*nYear) + -1;
-                *nMonth = *nMonth + 12;
+                *nMonth = *nMonth + 11;
                 break;
 
             default:
