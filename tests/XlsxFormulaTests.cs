@@ -123,11 +123,15 @@ public class XlsxFormulaTests
     [Fact]
     public void CircularReferencesGiveTheCircularDependenceError()
     {
-        var result = Evaluate(new object[] { "A1", "=B1+1", "B1", "=A1", "C1", "=C1", "D1", "=E1*2", "E1", "=3" });
+        var cells = new List<object> { "A1", "=B1+1", "B1", "=A1", "C1", "=C1", "D1", "=E1*2", "E1", "=3", "F1", 1.0 };
+        for (int row = 2; row <= 40; row++)
+            cells.AddRange(new object[] { "F" + row, $"=F{row - 1}+1" });   // a chain longer than the guard's 20, evaluated in order
+        var result = Evaluate(cells.ToArray());
         Assert.Equal("errCIRCULARDEPENDENCE", result["A1"].value);
         Assert.Equal("errCIRCULARDEPENDENCE", result["B1"].value);
         Assert.Equal("errCIRCULARDEPENDENCE", result["C1"].value);
         Assert.Equal("6", result["D1"].value);
+        Assert.Equal("40", result["F40"].value);
     }
 
     [Fact]
@@ -150,10 +154,10 @@ public class XlsxFormulaTests
     [Fact]
     public void TextFunctionsAndFindVersusSearch()
     {
-        Assert.Equal(new[] { "1three2TRUE", "thr", "t", "", "#VALUE!", "5", "#VALUE!", "2", "2", "3", "#VALUE!", "1", "3", "3" },
+        Assert.Equal(new[] { "1three2TRUE", "thr", "t", "", "#VALUE!", "5", "#VALUE!", "2", "2", "3", "#VALUE!", "1", "3", "3", "0.3333333333333330.3" },
             Values("CONCATENATE(A1,A3,A2,A5)", "LEFT(A3,3)", "LEFT(A3)", "LEFT(A3,0)", "LEFT(A3,-1)",
                    "FIND(\"e\",\"three\",5)", "FIND(\"H\",\"three\")", "SEARCH(\"H\",\"three\")", "SEARCH(\"h*e\",\"three\")",
-                   "SEARCH(\"r?e\",\"three\")", "FIND(\"x\",\"three\")", "FIND(\"\",\"abc\")", "SEARCH(\"~*\",\"ab**\")", "FIND(\"c\",\"abcabc\",2)"));
+                   "SEARCH(\"r?e\",\"three\")", "FIND(\"x\",\"three\")", "FIND(\"\",\"abc\")", "SEARCH(\"~*\",\"ab**\")", "FIND(\"c\",\"abcabc\",2)", "CONCATENATE(1/3,0.1+0.2)"));
     }
 
     [Fact]

@@ -1785,7 +1785,7 @@ namespace XlsxWindows {
 					arg1.strVal = "";
 					break;
 				    case ValueType.DOUBLE:
-					arg1.strVal = Convert.ToString(arg1.dVal, m_culture);
+					arg1.strVal = arg1.dVal.ToString("G15", m_culture);
 					break;
 				    case ValueType.BOOLEAN:
 					arg1.strVal = (arg1.bVal != 0) ? "TRUE" : "FALSE";
@@ -1798,7 +1798,7 @@ namespace XlsxWindows {
 					arg2.strVal = "";
 					break;
 				    case ValueType.DOUBLE:
-					arg2.strVal = Convert.ToString(arg2.dVal, m_culture);
+					arg2.strVal = arg2.dVal.ToString("G15", m_culture);
 					break;
 				    case ValueType.BOOLEAN:
 					arg2.strVal = (arg2.bVal != 0) ? "TRUE" : "FALSE";

@@ -19,6 +19,7 @@ namespace XlsxWindows {
         static Regex m_refPattern = new Regex(@"^(\$?[A-Za-z]{1,3}\$?[0-9]+(:\$?[A-Za-z]{1,3}\$?[0-9]+)?|\$?[A-Za-z]{1,3}:\$?[A-Za-z]{1,3})$");
         static Regex m_sharedRefPattern = new Regex(@"(?<![A-Za-z0-9_.$])(\$?)([A-Z]{1,3})(\$?)([0-9]+)(?![0-9A-Za-z_(])");
         MyWorksheet m_currSheet;    // sheet of the formula being evaluated (references without a sheet name)
+        Dictionary<string, ExcelValue> m_cellValues = new Dictionary<string, ExcelValue>();  // "sheet!A1" -> value, for one EvaluateSheet
 
         // Evaluates the formula cells of the page's sheet, xlsx.mySheets[xlsx.nCurrWorksheet]: each cell reference,
         // its formula, the value evaluated ("errCIRCULARDEPENDENCE" etc. when the evaluation fails, null for a function
@@ -26,6 +27,7 @@ namespace XlsxWindows {
         internal List<(string cell, string formula, string value, string cached)> EvaluateSheet(XlsxExporter xlsx) {
             List<(string, string, string, string)> results = new List<(string, string, string, string)>();
             MyWorksheet sheet = xlsx.mySheets[xlsx.nCurrWorksheet];
+            m_cellValues.Clear();
             foreach (Cell cell in sheet.worksheet.Descendants<Cell>()) {
                 if (cell.CellFormula == null || cell.CellReference == null)
                     continue;
@@ -376,26 +378,33 @@ namespace XlsxWindows {
             return (int)err.errOK;
         }
 
-        // Evaluates a formula cell into arg (keeping its cellRef), guarded against circular references.
+        // Evaluates a formula cell into arg (keeping its cellRef), guarded against circular references; a cell already
+        // evaluated in this EvaluateSheet gives its value again (a long chain evaluated in order stays shallow).
         int EvaluateCell(XlsxExporter xlsx, MyWorksheet sheet, Cell cell, ExcelValue arg) {
-            string cellName = cell.CellReference.Value.ToUpperInvariant();
-            int cellIndex = (sheet.sheetName + "!" + cellName).GetHashCode();
-            int code = CheckRecursion(cellIndex);
-            if (code != (int)err.errOK)
-                return code;
+            string cellName = cell.CellReference.Value.ToUpperInvariant(), key = sheet.sheetName + "!" + cellName;
+            int cellIndex = key.GetHashCode(), code = (int)err.errOK;
             MyWorksheet previousSheet = m_currSheet;
             ExcelValue value = null;
+            if (!m_cellValues.TryGetValue(key, out value))
+                code = CheckRecursion(cellIndex);
+            if (code != (int)err.errOK || value != null)
+                return (value != null) ? CopyValue(value, arg) : code;
             m_currSheet = sheet;
             code = Evaluate(xlsx, FormulaText(sheet, cell), ref value, cellIndex, Module1.GetColumnIndex(cellName), Module1.GetRowIndex(cellName));
             m_currSheet = previousSheet;
             UncheckRecursion();
-            if (code == (int)err.errOK) {
-                arg.type = value.type;
-                arg.bVal = value.bVal;
-                arg.dVal = value.dVal;
-                arg.strVal = value.strVal;
-            }
-            return code;
+            if (code != (int)err.errOK)
+                return code;
+            m_cellValues[key] = value;
+            return CopyValue(value, arg);
+        }
+
+        int CopyValue(ExcelValue value, ExcelValue arg) {
+            arg.type = value.type;
+            arg.bVal = value.bVal;
+            arg.dVal = value.dVal;
+            arg.strVal = value.strVal;
+            return (int)err.errOK;
         }
 
         // The formula of a cell; a cell sharing another's formula gets it with its relative references moved.
@@ -496,7 +505,7 @@ namespace XlsxWindows {
         string FormatValue(ExcelValue value) {
             switch (value.type) {
                 case ValueType.DOUBLE:
-                    return Convert.ToString(value.dVal, m_culture);
+                    return value.dVal.ToString("G15", m_culture);     // as OpConcatenation and Excel
                 case ValueType.BOOLEAN:
                     return (value.bVal != 0) ? "TRUE" : "FALSE";
                 case ValueType.STRING: case ValueType.ERROR:
