@@ -42,9 +42,14 @@ namespace XlsxWindows {
 
         // The entry: evaluates a formula ("=" optional) for the cell at col, row (1-based) into result.
         internal int Evaluate(XlsxExporter xlsx, string formula, ref ExcelValue result, int index, int col, int row) {
-            int code = Parse(xlsx, formula, ref result, index, col, row);
-            if (code == (int)err.errOK)
-                code = ResolveValue(xlsx, result, index, col, row);
+            int code;
+            try {
+                code = Parse(xlsx, formula, ref result, index, col, row);
+                if (code == (int)err.errOK)
+                    code = ResolveValue(xlsx, result, index, col, row);
+            } catch (Exception e) {
+                return (int)err.errOUTOFMEMORY;
+            }
             if (code == (int)err.errOK && result.type == ValueType.EMPTY) {
                 result.type = ValueType.DOUBLE;
                 result.dVal = 0;
