@@ -272,10 +272,11 @@ namespace XlsxWindows {
             foreach (ExcelValue arg in fn.processedArgs) {
                 List<ExcelValue> cells = new List<ExcelValue>();
                 if (arg.cellRef != null && arg.type == ValueType.VT_Invalid) {
-                    foreach (string cellName in RangeCells(xlsx, arg.cellRef)) {
+                    MyWorksheet sheet;
+                    foreach (string cellName in RangeCells(xlsx, arg.cellRef, out sheet)) {
                         ExcelValue cellValue = new ExcelValue();
-                        cellValue.cellRef = new ChartsWindows.CellRange(cellName, cellName, arg.cellRef.sheetName);
-                        int code = ResolveCellRef(xlsx, cellValue, index, col, row);
+                        cellValue.cellRef = arg.cellRef;
+                        int code = ResolveCell(xlsx, sheet, cellName, cellValue);
                         if (code != (int)err.errOK)
                             return code;
                         cells.Add(cellValue);

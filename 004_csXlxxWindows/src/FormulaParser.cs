@@ -7,6 +7,7 @@ using ChartsWindows;
 using Cell = DocumentFormat.OpenXml.Spreadsheet.Cell;
 using CellFormula = DocumentFormat.OpenXml.Spreadsheet.CellFormula;
 using CellValues = DocumentFormat.OpenXml.Spreadsheet.CellValues;
+using Row = DocumentFormat.OpenXml.Spreadsheet.Row;
 using Sheet = DocumentFormat.OpenXml.Spreadsheet.Sheet;
 using SharedStringItem = DocumentFormat.OpenXml.Spreadsheet.SharedStringItem;
 using WorksheetPart = DocumentFormat.OpenXml.Packaging.WorksheetPart;
@@ -325,13 +326,13 @@ namespace XlsxWindows {
                 code = ResolveCellRef(xlsx, value, index, col, row);
             } else if (value.cellRef != null && value.type == ValueType.VT_Invalid && fn.functionId != FunctionID.SUM &&
                        fn.functionId != FunctionID.MAX && fn.functionId != FunctionID.MIN && fn.functionId != FunctionID.MEDIAN) {
-                foreach (string cellName in RangeCells(xlsx, value.cellRef)) {
+                MyWorksheet sheet;
+                foreach (string cellName in RangeCells(xlsx, value.cellRef, out sheet)) {
                     ExcelValue cellValue = new ExcelValue();
-                    cellValue.cellRef = new CellRange(cellName, cellName, value.cellRef.sheetName);
-                    code = ResolveCellRef(xlsx, cellValue, index, col, row);
+                    cellValue.cellRef = value.cellRef;
+                    code = ResolveCell(xlsx, sheet, cellName, cellValue);
                     if (code != (int)err.errOK)
                         return code;
-                    cellValue.cellRef = value.cellRef;
                     fn.processedArgs.Add(cellValue);
                 }
                 return code;
@@ -341,9 +342,9 @@ namespace XlsxWindows {
         }
 
         // The cells of a range, row by row (a whole column up to the sheet's last row).
-        List<string> RangeCells(XlsxExporter xlsx, CellRange range) {
+        List<string> RangeCells(XlsxExporter xlsx, CellRange range, out MyWorksheet sheet) {
             List<string> cells = new List<string>();
-            MyWorksheet sheet = FindSheet(xlsx, range.sheetName);
+            sheet = FindSheet(xlsx, range.sheetName);
             if (sheet == null || range.validRange == 0)
                 return cells;
             CellRef first = range.cellRange[0], second = range.cellRange[range.cellRange.Length - 1];
@@ -373,9 +374,13 @@ namespace XlsxWindows {
                 arg.strVal = "#REF!";
                 return (int)err.errOK;
             }
+            return ResolveCell(xlsx, sheet, arg.cellRef.cellRange[0].cellRef, arg);
+        }
+
+        int ResolveCell(XlsxExporter xlsx, MyWorksheet sheet, string cellName, ExcelValue arg) {
             CellObject2 cellObject;
             Cell cell = null;
-            if (CellTable(sheet).TryGetValue(arg.cellRef.cellRange[0].cellRef.Replace("$", "").ToUpperInvariant(), out cellObject))
+            if (CellTable(sheet).TryGetValue(cellName.Replace("$", "").ToUpperInvariant(), out cellObject))
                 cell = cellObject.Element as Cell;
             if (cell != null && cell.CellFormula != null && !string.IsNullOrEmpty(FormulaText(sheet, cell)))
                 return EvaluateCell(xlsx, sheet, cell, arg);
@@ -467,7 +472,7 @@ namespace XlsxWindows {
                     cellObject.Element = cell;
                     cellObject.ShapeType = XLSXSHAPETYPE.XLSXSHAPETYPE_CELLS;
                     cellObject.cellRef = cell.CellReference.Value.ToUpperInvariant();
-                    cellObject.uRow = Module1.GetRowIndex(cellObject.cellRef);
+                    cellObject.uRow = (cell.Parent is Row && ((Row)cell.Parent).RowIndex != null) ? ((Row)cell.Parent).RowIndex.Value : Module1.GetRowIndex(cellObject.cellRef);
                     cellObject.uCol = Module1.GetColumnIndex(cellObject.cellRef);
                     cellObject.empty = Module1.IsCellEmpty(cell);
                     sheet.cellTable[cellObject.cellRef] = cellObject;
