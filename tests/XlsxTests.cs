@@ -315,7 +315,7 @@ public unsafe class XlsxTests
     [Fact]
     public void BorrowingAMonthAddsTheDaysOfThePreviousMonth()
     {
-        int[][] cases = { new[] { 2023, 1, 5, 2022, 13, 36 }, new[] { 2023, 8, 5, 2023, 7, 36 }, new[] { 2024, 3, 5, 2024, 2, 34 }, new[] { 2023, 3, 5, 2023, 2, 33 }, new[] { 2023, 5, 5, 2023, 4, 35 } };
+        int[][] cases = { new[] { 2023, 1, 5, 2022, 12, 36 }, new[] { 2023, 8, 5, 2023, 7, 36 }, new[] { 2024, 3, 5, 2024, 2, 34 }, new[] { 2023, 3, 5, 2023, 2, 33 }, new[] { 2023, 5, 5, 2023, 4, 35 } };
         foreach (int[] c in cases)
         {
             int y = c[0], m = c[1], d = c[2];

@@ -3041,7 +3041,7 @@ internal partial class Module1
         {
             case 1:
                 *nYear = (*nYear) + -1;
-                *nMonth = *nMonth + 12;
+                *nMonth = *nMonth + 11;
                 break;
 
             default:

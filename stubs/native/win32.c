@@ -1,5 +1,5 @@
 /* Stand-in for the few Win32 calls the parts reach: system colours, deleting a file, temp files, font resources,
-   and the Windows C runtime's own names (_isnan, _time64).
+   and the Windows C runtime's own names (_isnan, _time64, srand and rand, which gives 0..32767 as there).
    Paths are UTF-16 (C# char*), handled as uint16_t here and turned into UTF-8 for the C library. */
 #include <fcntl.h>
 #include <math.h>
@@ -131,4 +131,14 @@ int64_t _time64(int64_t *t)
     int64_t now = (int64_t)time(NULL);
     if (t) *t = now;
     return now;
+}
+
+static uint32_t randState = 1;
+
+void srand(unsigned int seed) { randState = seed; }
+
+int rand(void)
+{
+    randState = randState * 1103515245u + 12345u;
+    return (int)((randState >> 16) & 0x7FFF);
 }
