@@ -38,3 +38,134 @@ int L_Drw_Destroy(Engine *engine)
 
 /* The calls recorded so far, one line each (UTF-8), or an empty string. */
 const char *L_Drw_GetRecord(Engine *engine) { return engine && engine->record ? engine->record : ""; }
+
+/* ---- The engine calls of 004_csXlxxWindows (ltdrw.Engine* first; 002/003 declare other lists under the
+   same names, HDC__* first). Pens and brushes are small ids handed out by the engine, the pointer being the
+   id; text comes as UTF-16 (C# char*), recorded as UTF-8. Colours are COLORREF 0x??BBGGRR. ---- */
+
+#define REC_RGB(c) (unsigned)((c) & 0xFF), (unsigned)(((c) >> 8) & 0xFF), (unsigned)(((c) >> 16) & 0xFF)
+#define REC_ID(h) ((int)(intptr_t)(h))
+
+/* 004's font: a LOGFONTW (lfHeight in pixels, negative for the character height). */
+typedef struct {
+    int32_t lfHeight, lfWidth, lfEscapement, lfOrientation, lfWeight;
+    uint8_t lfItalic, lfUnderline, lfStrikeOut, lfCharSet, lfOutPrecision, lfClipPrecision, lfQuality, lfPitchAndFamily;
+    uint16_t lfFaceName[32];
+} DocLogFont;
+
+typedef struct { double x, y; } PointD;
+
+/* UTF-16 (len units, or up to the terminator when len < 0) to UTF-8 in out (size bytes). */
+static const char *Utf16ToUtf8(const uint16_t *s, int len, char *out, size_t size)
+{
+    size_t n = 0;
+    int i;
+    for (i = 0; s && (len < 0 ? s[i] != 0 : i < len) && n + 5 < size; i++) {
+        uint32_t c = s[i];
+        if (c >= 0xD800 && c < 0xDC00 && (len < 0 || i + 1 < len) && s[i + 1] >= 0xDC00 && s[i + 1] < 0xE000)
+            c = 0x10000 + ((c - 0xD800) << 10) + (s[++i] - 0xDC00);
+        if (c < 0x80) out[n++] = (char)c;
+        else if (c < 0x800) { out[n++] = (char)(0xC0 | c >> 6); out[n++] = (char)(0x80 | (c & 0x3F)); }
+        else if (c < 0x10000) { out[n++] = (char)(0xE0 | c >> 12); out[n++] = (char)(0x80 | ((c >> 6) & 0x3F)); out[n++] = (char)(0x80 | (c & 0x3F)); }
+        else { out[n++] = (char)(0xF0 | c >> 18); out[n++] = (char)(0x80 | ((c >> 12) & 0x3F)); out[n++] = (char)(0x80 | ((c >> 6) & 0x3F)); out[n++] = (char)(0x80 | (c & 0x3F)); }
+    }
+    out[n] = 0;
+    return out;
+}
+
+/* 004: SetDrawPen(Engine*, uint color, uint style, double width, DrawPen** slot, NativeBlock80* ext) -> DrawPen*.
+   A new pen; the caller's slot, when given, receives it. */
+void *SetDrawPen(Engine *engine, uint32_t color, uint32_t style, double width, void **slot, void *ext)
+{
+    void *pen = (void *)(intptr_t)++engine->handles;
+    Record(engine, "SetDrawPen id=%d color=#%02X%02X%02X width=%g style=%u", REC_ID(pen), REC_RGB(color), width, style);
+    if (slot) *slot = pen;
+    return pen;
+}
+
+/* 004: FreeDrawPen(Engine*, DrawPen* pen, DrawPen** slot): the pen goes, the slot is emptied. */
+void FreeDrawPen(Engine *engine, void *pen, void **slot)
+{
+    Record(engine, "FreeDrawPen id=%d", REC_ID(pen));
+    if (slot) *slot = NULL;
+}
+
+/* 004: SetDrawBrush(Engine*, uint color, uint style, ulong hatch, Brush** slot) -> Brush* (style: 0 solid, 1 none, 2 hatched). */
+void *SetDrawBrush(Engine *engine, uint32_t color, uint32_t style, uint64_t hatch, void **slot)
+{
+    void *brush = (void *)(intptr_t)++engine->handles;
+    Record(engine, "SetDrawBrush id=%d color=#%02X%02X%02X style=%u hatch=%llu", REC_ID(brush), REC_RGB(color), style, (unsigned long long)hatch);
+    if (slot) *slot = brush;
+    return brush;
+}
+
+/* 004: FreeDrawBrush(Engine*, Brush* brush, Brush** slot). */
+void FreeDrawBrush(Engine *engine, void *brush, void **slot)
+{
+    Record(engine, "FreeDrawBrush id=%d", REC_ID(brush));
+    if (slot) *slot = NULL;
+}
+
+/* 004: AddDrawLine(Engine*, DrawPen*, double x1, double y1, double x2, double y2) -> int. */
+int AddDrawLine(Engine *engine, void *pen, double x1, double y1, double x2, double y2)
+{
+    Record(engine, "AddDrawLine pen=%d x1=%g y1=%g x2=%g y2=%g", REC_ID(pen), x1, y1, x2, y2);
+    return 1;
+}
+
+/* 004: AddDrawRectangle(Engine*, DrawPen*, Brush*, double x, double y, double w, double h) -> int (pen or brush 0: none). */
+int AddDrawRectangle(Engine *engine, void *pen, void *brush, double x, double y, double w, double h)
+{
+    Record(engine, "AddDrawRectangle pen=%d brush=%d x=%g y=%g w=%g h=%g", REC_ID(pen), REC_ID(brush), x, y, w, h);
+    return 1;
+}
+
+/* 004: AddDrawEllipse(Engine*, DrawPen*, Brush*, double x, double y, double w, double h) -> int: the ellipse in that box. */
+int AddDrawEllipse(Engine *engine, void *pen, void *brush, double x, double y, double w, double h)
+{
+    Record(engine, "AddDrawEllipse pen=%d brush=%d x=%g y=%g w=%g h=%g", REC_ID(pen), REC_ID(brush), x, y, w, h);
+    return 1;
+}
+
+/* 004: AddDrawPolygon(Engine*, DrawPen*, Brush*, L_POINTD* points, int count, int fillMode) -> int. */
+int AddDrawPolygon(Engine *engine, void *pen, void *brush, const PointD *points, int count, int fillMode)
+{
+    size_t size = 32 + (size_t)(count > 0 ? count : 0) * 64, n = 0;
+    char *list = malloc(size);
+    int i;
+    if (!list) return -1;
+    list[0] = 0;
+    for (i = 0; i < count; i++)
+        n += snprintf(list + n, size - n, "%s%g,%g", i ? ";" : "", points[i].x, points[i].y);
+    Record(engine, "AddDrawPolygon pen=%d brush=%d n=%d fill=%d points=%s", REC_ID(pen), REC_ID(brush), count, fillMode, list);
+    free(list);
+    return 1;
+}
+
+/* 004: AddDrawText(Engine*, char* text, int len, _DOC_LOGFONT*, double x, double y, double w, double h, uint color,
+   uint flags, Alignment horz, Alignment vert) -> int: the text laid in the box (0 near, 1 center, 2 far). */
+int AddDrawText(Engine *engine, const uint16_t *text, int len, const DocLogFont *font, double x, double y, double w, double h,
+                uint32_t color, uint32_t flags, int horz, int vert)
+{
+    char face[128], s[4096];
+    Record(engine, "AddDrawText x=%g y=%g w=%g h=%g face=%s height=%d weight=%d color=#%02X%02X%02X flags=%u align=%d valign=%d text=%s",
+           x, y, w, h, Utf16ToUtf8(font ? font->lfFaceName : NULL, -1, face, sizeof face), font ? font->lfHeight : 0,
+           font ? font->lfWeight : 0, REC_RGB(color), flags, horz, vert, Utf16ToUtf8(text, len, s, sizeof s));
+    return 1;
+}
+
+/* 004: GetDrawTextExtent(Engine*, char* text, int len, _DOC_LOGFONT*, L_POINTD* size) -> int: the size of one line of
+   the text, measured from the font's height (an average character is half as wide as the font is high, a line
+   1.2 times as high). */
+int GetDrawTextExtent(Engine *engine, const uint16_t *text, int len, const DocLogFont *font, PointD *size)
+{
+    char s[4096];
+    double height = font ? abs(font->lfHeight) : 16;
+    int count = 0;
+    if (len < 0) while (text && text[count]) count++;
+    else count = len;
+    size->x = count * height * (font && font->lfWeight >= 700 ? 0.55 : 0.5);
+    size->y = height * 1.2;
+    Record(engine, "GetDrawTextExtent height=%g cx=%g cy=%g text=%s", height, size->x, size->y, Utf16ToUtf8(text, len, s, sizeof s));
+    return 1;
+}

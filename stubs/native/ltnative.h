@@ -18,6 +18,7 @@ typedef struct {
 typedef struct {
     char *record;
     size_t length, capacity;
+    int handles;        /* pens, brushes and fonts handed out so far: the next one's id is handles + 1 */
 } Engine;
 
 void Record(Engine *engine, const char *format, ...);

@@ -13,3 +13,13 @@ void *L_LocalAlloc(uint64_t count, uint64_t size, int line, const char *file) { 
 void *L_LocalRealloc(void *p, uint64_t size, int line, const char *file) { return realloc(p, (size_t)size); }
 
 void L_LocalFree(void *p, int line, const char *file) { free(p); }
+
+/* The C++ operators new and delete (sized delete: the size is the object's, unused here), on the C heap. */
+void *new(uint64_t size) { return calloc(1, (size_t)size); }
+
+void delete(void *p, uint64_t size) { free(p); }
+
+/* LEADTOOLS' leak tracker follows a resource from L_ResourceAdd to L_ResourceRemove: nothing to follow here. */
+void L_ResourceAdd(int type, void *p, int line, const uint16_t *file) { }
+
+void L_ResourceRemove(int type, void *p, int line, const uint16_t *file) { }

@@ -72,16 +72,39 @@ namespace XlsxWindows
 
 namespace ChartsWindows
     {
-    [StructLayout(LayoutKind.Sequential, Size=8, CharSet=CharSet.Unicode)][NativeCppClass]
+    // An axis of a chart: its scale and its marks
+    [StructLayout(LayoutKind.Sequential, CharSet=CharSet.Unicode)][NativeCppClass]
     unsafe struct Axis
         {
-        long data;
+        public _TickMark    majorTickMark;
+        public int          deleted;
+        public int          majorGridlines;
+        public double       min, max, majorUnit;
         public enum _TickMark { NONE, CROSS, IN, OUT }
         }
+    // A chart's title: its text (L_LocalAlloc), font and colour, and where it was drawn
     [StructLayout(LayoutKind.Sequential, Size=352, CharSet=CharSet.Unicode)][NativeCppClass]
-    unsafe struct Title { long data; }
+    unsafe struct Title
+        {
+        public char*        text;
+        public int          length;
+        public uint         color;
+        public _DOC_LOGFONT font;
+        public L_RECTD      rect;
+        }
+    // The cached values of a chart group's series (arrays from L_LocalAlloc): values and x values (scatter)
+    // nSeries x nPoints, NaN where a point has none; fill colour per point, line colour per series (0: none)
     [StructLayout(LayoutKind.Sequential, Size=64, CharSet=CharSet.Unicode)][NativeCppClass]
-    unsafe struct ChartData { long data; }
+    unsafe struct ChartData
+        {
+        public int          nSeries, nPoints;
+        public double*      values;
+        public double*      xValues;
+        public char**       seriesNames;
+        public char**       categories;
+        public uint*        colors;
+        public uint*        lineColors;
+        }
 
     enum _CHARTTYPE { CHART_NONE, CHART_LINE, CHART_BAR, CHART_AREA, CHART_PIE, CHART_SCATTER, CHART_RADAR, CHART_BAR3D, CHART_LINE3D, CHART_PIE3D, CHART_DOUGHNUT, CHART_AREA3D }
 
