@@ -371,9 +371,15 @@ internal partial class Module1
         rect->height -= 14 * px;
 
         /* Title: its text, else the name of the only series, else "Chart Title"; the only series' name when auto */
-        foreach (IntPtr p in ChartDataList(datas))
-            nSeries += ((ChartsWindows.ChartData*)p)->nSeries;
-        string defText = nSeries == 1 ? new string(datas[0]->seriesNames[0]) : "Chart Title";
+        string defText = "Chart Title";
+        foreach (ChartsWindows.ChartData* data in datas)
+        {
+            if (data->nSeries > 0)
+                defText = new string(data->seriesNames[0]);
+            nSeries += data->nSeries;
+        }
+        if (nSeries != 1)
+            defText = "Chart Title";
         if (chart.GetFirstChild<C.Title>() != null)
             title = DrawChartTitle(generalProps, engine, chart.GetFirstChild<C.Title>(), defText, baseSize * 1.4, rect, 0);
         else if (nSeries == 1 && !(titleDeleted != null && titleDeleted.Val != null && titleDeleted.Val.Value))
@@ -382,14 +388,6 @@ internal partial class Module1
         if (chart.GetFirstChild<C.Legend>() != null)
             DrawChartLegend(generalProps, engine, chart.GetFirstChild<C.Legend>(), types, datas, rect);
         return title;
-    }
-
-    static unsafe List<IntPtr> ChartDataList(ChartsWindows.ChartData*[] datas)
-    {
-        List<IntPtr> list = new List<IntPtr>();
-        foreach (ChartsWindows.ChartData* p in datas)
-            list.Add((IntPtr)p);
-        return list;
     }
 
     // ---------------------------------------------------------
