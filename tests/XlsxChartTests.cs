@@ -29,8 +29,10 @@ public class XlsxChartTests
         $"<c:catAx><c:axId val=\"1\"/><c:scaling><c:orientation val=\"minMax\"/></c:scaling><c:delete val=\"0\"/><c:axPos val=\"{catPos}\"/><c:title><c:tx><c:rich><a:bodyPr/><a:p><a:r><a:t>Region</a:t></a:r></a:p></c:rich></c:tx></c:title><c:majorTickMark val=\"out\"/><c:crossAx val=\"2\"/></c:catAx>" +
         $"<c:valAx><c:axId val=\"2\"/><c:scaling><c:orientation val=\"minMax\"/></c:scaling><c:delete val=\"0\"/><c:axPos val=\"{valPos}\"/><c:majorGridlines/><c:title><c:tx><c:rich><a:bodyPr/><a:p><a:r><a:t>Units</a:t></a:r></a:p></c:rich></c:tx></c:title><c:numFmt formatCode=\"General\" sourceLinked=\"1\"/><c:majorTickMark val=\"cross\"/><c:crossAx val=\"1\"/><c:crossBetween val=\"between\"/></c:valAx>";
 
+    static int drawn;
+
     // A workbook of one sheet with the chart anchored from B2 to J16; returns the calls drawn.
-    static string[] Draw(string plotArea, string title, string legend = "<c:legend><c:legendPos val=\"r\"/></c:legend>")
+    static string[] Draw(string plotArea, string title, string legend = "<c:legend><c:legendPos val=\"r\"/></c:legend>", L_RECTD? page = null)
     {
         var stream = new MemoryStream();
         using (var doc = SpreadsheetDocument.Create(stream, DocumentFormat.OpenXml.SpreadsheetDocumentType.Workbook))
@@ -62,7 +64,8 @@ public class XlsxChartTests
         {
             var xlsx = new XlsxExporter { XlsxDoc = doc };
             var sheet = new MyWorksheet { worksheet = doc.WorkbookPart.WorksheetParts.First().Worksheet };
-            unsafe { Assert.Equal(1, XlsxModule.DrawSheetCharts(xlsx, sheet, (ltdrw.Engine*)engine.Handle, null)); }
+            L_RECTD pageRect = page ?? default;
+            unsafe { drawn = XlsxModule.DrawSheetCharts(xlsx, sheet, (ltdrw.Engine*)engine.Handle, page == null ? null : &pageRect); }
             return engine.Calls;
         }
     }
@@ -206,5 +209,18 @@ public class XlsxChartTests
         var texts = Texts(calls);
         Assert.Equal("Market", texts[0]);
         Assert.Equal(new[] { "W", "X", "Y", "Z" }, texts.Skip(1));
+    }
+
+    [Fact]
+    public void OnlyChartsMeetingThePageAreDrawnFromThePagesTopLeft()
+    {
+        const string pie = "<c:pieChart><c:varyColors val=\"1\"/><c:ser><c:idx val=\"0\"/><c:order val=\"0\"/><c:val><c:numLit><c:ptCount val=\"1\"/><c:pt idx=\"0\"><c:v>1</c:v></c:pt></c:numLit></c:val></c:ser></c:pieChart>";
+        // the chart spans x 64 to 576, y 20 to 320 on the sheet
+        var calls = Draw(pie, "", page: new L_RECTD { x = 500, y = 0, width = 400, height = 400 });
+        Assert.Equal(1, drawn);
+        var area = calls.First(c => c.StartsWith("AddDrawRectangle "));
+        Assert.Equal(new[] { -436.0, 20 }, new[] { Field(area, "x"), Field(area, "y") });
+        Assert.Empty(Draw(pie, "", page: new L_RECTD { x = 576, y = 0, width = 400, height = 400 }));
+        Assert.Equal(0, drawn);
     }
 }

@@ -238,10 +238,11 @@ internal partial class Module1
             parameters.legendValues.Add(data->nSeries > 0 ? data->values[i] : double.NaN);
         }
 
-        /* The disc: tilted by rotX, as thick as depthPercent of a quarter of its radius */
-        double radius = Math.Min(rect.width, rect.height * 1.5) / 2 * 0.9;
+        /* The disc: tilted by rotX, as thick as depthPercent of a quarter of its radius, fit in the rect */
         double tilt = Math.Sin(parameters.nXRotatAngle * Math.PI / 180);
-        parameters.nDepth = (int)(radius / 4 * (view != null && view.DepthPercent != null && view.DepthPercent.Val != null ? view.DepthPercent.Val.Value : 100) / 100 * Math.Cos(parameters.nXRotatAngle * Math.PI / 180));
+        double thickness = (view != null && view.DepthPercent != null && view.DepthPercent.Val != null ? view.DepthPercent.Val.Value : 100) / 400.0 * Math.Cos(parameters.nXRotatAngle * Math.PI / 180);
+        double radius = Math.Min(rect.width / 2, rect.height / (2 * tilt + thickness)) * 0.9;
+        parameters.nDepth = (int)(radius * thickness);
         double cx = rect.x + rect.width / 2, cy = rect.y + (rect.height - parameters.nDepth) / 2;
         double total = 0, angle;
         foreach (double v in parameters.legendValues)
