@@ -44,7 +44,7 @@ public struct L_HFILE__ { }
 public enum L_LEADResourceDirectory { L_LEAD_OEM = 0 }
 
 // The kinds of resources LEADTOOLS' leak tracker follows (L_ResourceAdd / L_ResourceRemove).
-public enum RESOURCE_TYPE { RESOURCE_CHART = 1, RESOURCE_XLSXDXF = 2 }
+public enum RESOURCE_TYPE { RESOURCE_TYPE_FILE = 0, RESOURCE_CHART = 1, RESOURCE_XLSXDXF = 2, RT_GRAPHICS = 3 }
 
 public enum L_LIBTYPE { }
 

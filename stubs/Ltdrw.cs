@@ -1,6 +1,27 @@
-// Stand-in for the drawing engine ltdrw's types: the handles a part passes to the engine (opaque: the
-// recording engine of stubs/native/engine.c behind them), its enums, and the font and text-path records.
+// Stand-in for the drawing engine ltdrw's types (stubs/native/engine.c records the calls): the engine and its
+// pen, brush and font handles are opaque (only pointers are passed: 002/003 name them HDC__, HPEN__ ..., 004 names
+// them ltdrw.Engine, ltdrw.DrawPen ...); its enums, and the font and text-path records the declarations name.
 using System.Runtime.InteropServices;
+
+public struct HDC__ { private int unused; }
+public struct HPEN__ { private int unused; }
+public struct HBRUSH__ { private int unused; }
+public struct HFONT__ { private int unused; }
+
+public enum DRAWTEXTALIGN
+{
+    DRAWTEXTALIGN_LEFT = 0,
+    DRAWTEXTALIGN_CENTER = 1,
+    DRAWTEXTALIGN_RIGHT = 2
+}
+
+[StructLayout(LayoutKind.Sequential)]
+public unsafe struct _DRAWSTRINGPATH
+{
+    public tagPOINT* points;
+    public byte* types;
+    public int count;
+}
 
 namespace ltdrw
 {
@@ -22,10 +43,5 @@ public unsafe struct _DOC_LOGFONT
     public byte lfItalic, lfUnderline, lfStrikeOut, lfCharSet, lfOutPrecision, lfClipPrecision, lfQuality, lfPitchAndFamily;
     public fixed char lfFaceName[32];
 }
-
-// A text outline made by GetDrawStringPath (opaque).
-public struct _DRAWSTRINGPATH { }
-
-public enum DRAWTEXTALIGN { Near = 0, Center = 1, Far = 2 }
 
 public enum DRAWCOMBINEMODE { Replace = 0, Intersect = 1, Union = 2, Xor = 3, Exclude = 4, Complement = 5 }

@@ -39,39 +39,27 @@ int L_Drw_Destroy(Engine *engine)
 /* The calls recorded so far, one line each (UTF-8), or an empty string. */
 const char *L_Drw_GetRecord(Engine *engine) { return engine && engine->record ? engine->record : ""; }
 
+/* Text is measured from the font's height: every character is half the height wide, a line is the
+   height tall. length < 0: the text ends at its 0. */
+int GetDrawTextExtent(Engine *engine, const uint16_t *text, int length, const DOC_LOGFONT *font, POINTD *size)
+{
+    if (!engine || !text || !font || !size) return -1;
+    if (length < 0) length = (int)Utf16Length(text);
+    double height = font->lfHeight < 0 ? -(double)font->lfHeight : (double)font->lfHeight;
+    size->x = length * height / 2;
+    size->y = height;
+    char *utf8 = Utf16ToUtf8(text, length);
+    Record(engine, "GetDrawTextExtent height=%g cx=%g cy=%g text=%s", height, size->x, size->y, utf8 ? utf8 : "");
+    free(utf8);
+    return 1;
+}
+
 /* ---- The engine calls of 004_csXlxxWindows (ltdrw.Engine* first; 002/003 declare other lists under the
    same names, HDC__* first). Pens and brushes are small ids handed out by the engine, the pointer being the
    id; text comes as UTF-16 (C# char*), recorded as UTF-8. Colours are COLORREF 0x??BBGGRR. ---- */
 
 #define REC_RGB(c) (unsigned)((c) & 0xFF), (unsigned)(((c) >> 8) & 0xFF), (unsigned)(((c) >> 16) & 0xFF)
 #define REC_ID(h) ((int)(intptr_t)(h))
-
-/* 004's font: a LOGFONTW (lfHeight in pixels, negative for the character height). */
-typedef struct {
-    int32_t lfHeight, lfWidth, lfEscapement, lfOrientation, lfWeight;
-    uint8_t lfItalic, lfUnderline, lfStrikeOut, lfCharSet, lfOutPrecision, lfClipPrecision, lfQuality, lfPitchAndFamily;
-    uint16_t lfFaceName[32];
-} DocLogFont;
-
-typedef struct { double x, y; } PointD;
-
-/* UTF-16 (len units, or up to the terminator when len < 0) to UTF-8 in out (size bytes). */
-static const char *Utf16ToUtf8(const uint16_t *s, int len, char *out, size_t size)
-{
-    size_t n = 0;
-    int i;
-    for (i = 0; s && (len < 0 ? s[i] != 0 : i < len) && n + 5 < size; i++) {
-        uint32_t c = s[i];
-        if (c >= 0xD800 && c < 0xDC00 && (len < 0 || i + 1 < len) && s[i + 1] >= 0xDC00 && s[i + 1] < 0xE000)
-            c = 0x10000 + ((c - 0xD800) << 10) + (s[++i] - 0xDC00);
-        if (c < 0x80) out[n++] = (char)c;
-        else if (c < 0x800) { out[n++] = (char)(0xC0 | c >> 6); out[n++] = (char)(0x80 | (c & 0x3F)); }
-        else if (c < 0x10000) { out[n++] = (char)(0xE0 | c >> 12); out[n++] = (char)(0x80 | ((c >> 6) & 0x3F)); out[n++] = (char)(0x80 | (c & 0x3F)); }
-        else { out[n++] = (char)(0xF0 | c >> 18); out[n++] = (char)(0x80 | ((c >> 12) & 0x3F)); out[n++] = (char)(0x80 | ((c >> 6) & 0x3F)); out[n++] = (char)(0x80 | (c & 0x3F)); }
-    }
-    out[n] = 0;
-    return out;
-}
 
 /* 004: SetDrawPen(Engine*, uint color, uint style, double width, DrawPen** slot, NativeBlock80* ext) -> DrawPen*.
    A new pen; the caller's slot, when given, receives it. */
@@ -128,7 +116,7 @@ int AddDrawEllipse(Engine *engine, void *pen, void *brush, double x, double y, d
 }
 
 /* 004: AddDrawPolygon(Engine*, DrawPen*, Brush*, L_POINTD* points, int count, int fillMode) -> int. */
-int AddDrawPolygon(Engine *engine, void *pen, void *brush, const PointD *points, int count, int fillMode)
+int AddDrawPolygon(Engine *engine, void *pen, void *brush, const POINTD *points, int count, int fillMode)
 {
     size_t size = 32 + (size_t)(count > 0 ? count : 0) * 64, n = 0;
     char *list = malloc(size);
@@ -144,28 +132,14 @@ int AddDrawPolygon(Engine *engine, void *pen, void *brush, const PointD *points,
 
 /* 004: AddDrawText(Engine*, char* text, int len, _DOC_LOGFONT*, double x, double y, double w, double h, uint color,
    uint flags, Alignment horz, Alignment vert) -> int: the text laid in the box (0 near, 1 center, 2 far). */
-int AddDrawText(Engine *engine, const uint16_t *text, int len, const DocLogFont *font, double x, double y, double w, double h,
+int AddDrawText(Engine *engine, const uint16_t *text, int len, const DOC_LOGFONT *font, double x, double y, double w, double h,
                 uint32_t color, uint32_t flags, int horz, int vert)
 {
-    char face[128], s[4096];
+    char *face = font ? Utf16ToUtf8(font->lfFaceName, (int)Utf16Length(font->lfFaceName)) : NULL;
+    char *s = Utf16ToUtf8(text, len < 0 ? (int)Utf16Length(text) : len);
     Record(engine, "AddDrawText x=%g y=%g w=%g h=%g face=%s height=%d weight=%d color=#%02X%02X%02X flags=%u align=%d valign=%d text=%s",
-           x, y, w, h, Utf16ToUtf8(font ? font->lfFaceName : NULL, -1, face, sizeof face), font ? font->lfHeight : 0,
-           font ? font->lfWeight : 0, REC_RGB(color), flags, horz, vert, Utf16ToUtf8(text, len, s, sizeof s));
-    return 1;
-}
-
-/* 004: GetDrawTextExtent(Engine*, char* text, int len, _DOC_LOGFONT*, L_POINTD* size) -> int: the size of one line of
-   the text, measured from the font's height (an average character is half as wide as the font is high, a line
-   1.2 times as high). */
-int GetDrawTextExtent(Engine *engine, const uint16_t *text, int len, const DocLogFont *font, PointD *size)
-{
-    char s[4096];
-    double height = font ? abs(font->lfHeight) : 16;
-    int count = 0;
-    if (len < 0) while (text && text[count]) count++;
-    else count = len;
-    size->x = count * height * (font && font->lfWeight >= 700 ? 0.55 : 0.5);
-    size->y = height * 1.2;
-    Record(engine, "GetDrawTextExtent height=%g cx=%g cy=%g text=%s", height, size->x, size->y, Utf16ToUtf8(text, len, s, sizeof s));
+           x, y, w, h, face ? face : "", font ? font->lfHeight : 0, font ? font->lfWeight : 0, REC_RGB(color), flags, horz, vert, s ? s : "");
+    free(face);
+    free(s);
     return 1;
 }
