@@ -33,3 +33,9 @@ int L_IntFlushStartupBuffers(unsigned int flags) { return 0; }
 
 /* C++ operator delete(void*, size_t). */
 void delete(void *p, uint64_t size) { free(p); }
+
+/* C++ operator new(size_t), on the heap delete frees. */
+void *new(uint64_t size) { return calloc(1, (size_t)size); }
+
+/* The tracker's other half: adding is a no-op too. */
+void L_ResourceAdd(int type, void *resource, int line, const uint16_t *file) { }
