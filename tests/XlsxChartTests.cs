@@ -31,14 +31,15 @@ public class XlsxChartTests
 
     static int drawn;
 
-    // A workbook of one sheet with the chart anchored from B2 to J16; returns the calls drawn.
-    static string[] Draw(string plotArea, string title, string legend = "<c:legend><c:legendPos val=\"r\"/></c:legend>", L_RECTD? page = null)
+    // A workbook of one sheet with the chart anchored from B2 to J16.
+    static MemoryStream Book(string plotArea, string title, string legend)
     {
         var stream = new MemoryStream();
         using (var doc = SpreadsheetDocument.Create(stream, DocumentFormat.OpenXml.SpreadsheetDocumentType.Workbook))
         {
             var wb = doc.AddWorkbookPart();
             wb.Workbook = new Workbook(new Sheets(new Sheet { Name = "S", SheetId = 1, Id = "rId1" }));
+            wb.AddNewPart<WorkbookStylesPart>().Stylesheet = new Stylesheet(new Fonts(new Font()), new Fills(new Fill()), new Borders(new Border()), new CellFormats(new CellFormat()) { Count = 1 });
             var theme = wb.AddNewPart<ThemePart>();
             theme.Theme = new A.Theme("<a:theme xmlns:a=\"http://schemas.openxmlformats.org/drawingml/2006/main\" name=\"T\"><a:themeElements><a:clrScheme name=\"T\">" +
                 "<a:dk1><a:srgbClr val=\"000000\"/></a:dk1><a:lt1><a:srgbClr val=\"FFFFFF\"/></a:lt1><a:dk2><a:srgbClr val=\"222222\"/></a:dk2><a:lt2><a:srgbClr val=\"EEEEEE\"/></a:lt2>" +
@@ -59,7 +60,13 @@ public class XlsxChartTests
                 "<a:graphic><a:graphicData uri=\"http://schemas.openxmlformats.org/drawingml/2006/chart\"><c:chart xmlns:c=\"http://schemas.openxmlformats.org/drawingml/2006/chart\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\" r:id=\"rId1\"/></a:graphicData></a:graphic></xdr:graphicFrame><xdr:clientData/></xdr:twoCellAnchor></xdr:wsDr>");
         }
         stream.Position = 0;
-        using (var doc = SpreadsheetDocument.Open(stream, false))
+        return stream;
+    }
+
+    // The calls drawn for the chart of Book.
+    static string[] Draw(string plotArea, string title, string legend = "<c:legend><c:legendPos val=\"r\"/></c:legend>", L_RECTD? page = null)
+    {
+        using (var doc = SpreadsheetDocument.Open(Book(plotArea, title, legend), false))
         using (var engine = new RecordingEngine())
         {
             var xlsx = new XlsxExporter { XlsxDoc = doc };
@@ -97,6 +104,26 @@ public class XlsxChartTests
     }
 
     static string[] Texts(string[] calls) => calls.Where(c => c.StartsWith("AddDrawText ")).Select(Text).ToArray();
+
+    [Fact]
+    public unsafe void TheStartDrawsTheChartsOfItsPage()
+    {
+        string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".xlsx");
+        File.WriteAllBytes(path, Book("<c:pieChart><c:varyColors val=\"1\"/>" + Series(0, "Share", new[] { "A", "B" }, new double[] { 1, 3 }) + "</c:pieChart>",
+                                      "<c:title><c:tx><c:rich><a:bodyPr/><a:p><a:r><a:t>Split</a:t></a:r></a:p></c:rich></c:tx></c:title>", "").ToArray());
+        try
+        {
+            using var engine = new RecordingEngine();
+            using var filter = new xlsx::XlsxWindows.XlsxFilter();
+            Assert.Equal(1, filter.LoadPage(path, 1, engine.Handle));
+            Assert.Contains("charts drawn=1", filter.Results);
+            Assert.Equal("Split", Texts(engine.Calls).First(t => t != "0"));
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+    }
 
     [Fact]
     public void ClusteredColumnChartDrawsOneBarPerValueInTheThemeAccentsWithAxesAndLegend()

@@ -14,14 +14,15 @@ using Xunit;
 public class XlsxFormulaTests
 {
     // Sheet1 holds the given cells ("=..." a formula, string a shared string, double, bool); 'My Sheet' holds
-    // A1 = 10, A2 = "x"; a hidden sheet Hid holds A1 = 7. Returns cell -> (value evaluated, cached value).
-    static unsafe Dictionary<string, (string value, string cached)> Evaluate(object[] cells, params (string name, string text)[] names)
+    // A1 = 10, A2 = "x"; a hidden sheet Hid holds A1 = 7.
+    static MemoryStream Book(object[] cells, params (string name, string text)[] names)
     {
         var stream = new MemoryStream();
         using (var doc = SpreadsheetDocument.Create(stream, SpreadsheetDocumentType.Workbook))
         {
             var wb = doc.AddWorkbookPart();
             wb.Workbook = new Workbook(new Sheets());
+            wb.AddNewPart<WorkbookStylesPart>().Stylesheet = new Stylesheet(new Fonts(new Font()), new Fills(new Fill()), new Borders(new Border()), new CellFormats(new CellFormat()) { Count = 1 });
             var sst = wb.AddNewPart<SharedStringTablePart>();
             sst.SharedStringTable = new SharedStringTable();
             AddSheet(doc, "Sheet1", cells, null);
@@ -31,6 +32,13 @@ public class XlsxFormulaTests
                 wb.Workbook.Append(new DefinedNames(names.Select(n => new DefinedName(n.text) { Name = n.name })));
         }
         stream.Position = 0;
+        return stream;
+    }
+
+    // Book's cells evaluated: cell -> (value evaluated, cached value).
+    static unsafe Dictionary<string, (string value, string cached)> Evaluate(object[] cells, params (string name, string text)[] names)
+    {
+        var stream = Book(cells, names);
         var xlsx = new XlsxExporter { sourceStream = stream, XlsxDoc = SpreadsheetDocument.Open(stream, false) };
         var sheets = xlsx.XlsxDoc.WorkbookPart.Workbook.Sheets.Elements<Sheet>().Where(s => s.State == null).ToArray();
         xlsx.mySheets = sheets.Select(s => new MyWorksheet { sheetName = s.Name, worksheet = ((WorksheetPart)xlsx.XlsxDoc.WorkbookPart.GetPartById(s.Id)).Worksheet }).ToArray();
@@ -39,6 +47,27 @@ public class XlsxFormulaTests
         xlsx.formulaEvaluator = new FormulaEvaluator(xlsx, &ret);
         Assert.Equal(1, ret);
         return xlsx.formulaEvaluator.EvaluateSheet(xlsx).ToDictionary(r => r.cell, r => (r.value, r.cached));
+    }
+
+    [Fact]
+    public unsafe void TheStartEvaluatesEveryFormulaOfItsPage()
+    {
+        string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".xlsx");
+        var cached = new Cell { CellReference = "B2", CellFormula = new CellFormula("'My Sheet'!A1*A1"), CellValue = new CellValue("20") };
+        File.WriteAllBytes(path, Book(new object[] { "A1", 2.0, "B1", "=SUM(A1,3)", "B2", cached, "C1", "=C2", "C2", "=B1+C1" }).ToArray());
+        try
+        {
+            using var engine = new RecordingEngine();
+            using var filter = new XlsxFilter();
+            Assert.True(filter.LoadPage(path, 1, engine.Handle) == 1, filter.Error);
+            Assert.Contains("formula B1 =SUM(A1,3) value=5 cached=", filter.Results);
+            Assert.Contains("formula B2 ='My Sheet'!A1*A1 value=20 cached=20", filter.Results);
+            Assert.Contains("formula C1 =C2 value=errCIRCULARDEPENDENCE cached=", filter.Results);
+        }
+        finally
+        {
+            File.Delete(path);
+        }
     }
 
     static void AddSheet(SpreadsheetDocument doc, string name, object[] cells, SheetStateValues? state)

@@ -102,6 +102,9 @@ namespace XlsxWindows
                 for (int i = 0; i < nSheets; i++)
                     Results.Add("sheet " + (i + 1) + " name=" + xlsx.mySheets[i].sheetName);
                 ReportSheet(pageSheet);
+                foreach (var formula in xlsx.formulaEvaluator.EvaluateSheet(xlsx))
+                    Results.Add("formula " + formula.cell + " =" + formula.formula + " value=" + formula.value + " cached=" + formula.cached);
+                Results.Add("charts drawn=" + Module1.DrawSheetCharts(xlsx, pageSheet, xlsx.utilEngine, null));
                 }
             catch (Exception e)
                 {
@@ -210,7 +213,8 @@ namespace XlsxWindows
                 cellObject.fWidth    = (float)mySheet.grid.GetColWidth(cellObject.uCol);
                 cellObject.fHeight   = (float)mySheet.grid.GetRowHeight(cellObject.uRow);
 
-                if (Module1.IsCellBlank(xlsx, mySheet, cell) != 0 && Module1.IsCellMerged(mySheet, cellObject) == 0)
+                /* A formula cell stays even with no value cached: the evaluator reads it */
+                if (cell.CellFormula == null && Module1.IsCellBlank(xlsx, mySheet, cell) != 0 && Module1.IsCellMerged(mySheet, cellObject) == 0)
                     continue;
 
                 Module1.UpdateMergeInfo(mySheet, cellObject);
