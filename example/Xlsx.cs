@@ -17,6 +17,6 @@ static partial class Program
             Console.WriteLine(line);
         foreach (string call in engine.Calls)
             Console.WriteLine("engine: " + call);
-        return 0;
+        return outDocx == null ? 0 : SaveDocx(engine.Calls, filter.PagePixelWidth, filter.PagePixelHeight, (int)filter.Dpi, outDocx);
     }
 }

@@ -24,6 +24,7 @@ namespace XlsxWindows
 
         public string                           Error;
         public readonly List<string>            Results = new List<string>();
+        public int                              PagePixelWidth, PagePixelHeight;    // the page loaded, in pixels at Dpi
 
         internal XlsxExporter                   xlsx;
         internal MyWorksheet                    pageSheet;
@@ -96,6 +97,8 @@ namespace XlsxWindows
 
                 int nWidth, nHeight;
                 Module1.GetPageSize(xlsx, pageSheet, &nWidth, &nHeight);
+                PagePixelWidth  = nWidth;
+                PagePixelHeight = nHeight;
 
                 Results.Add("workbook sheets=" + nSheets + " pages=" + xlsx.totalPageCount + " page=" + pageNumber + " sheet=" + sheetNo
                             + " pagesBefore=" + nPagesBefore + " pageInSheet=" + xlsx.nCurrPageInSheet + " pageSize=" + nWidth + "x" + nHeight);
