@@ -12,6 +12,7 @@ static partial class Program
     {
         [".pptx"] = Pptx,
         [".docx"] = Docx,
+        [".xlsx"] = Xlsx,
     };
 
     static int Main(string[] args)

@@ -19,12 +19,33 @@ public struct _SAVEFILEOPTIONA
     public int Quality;
 }
 
-// A file handle of LEADTOOLS' redirected I/O (L_RedirectedOpen ...): opaque.
-public struct L_HFILE__ { public int unused; }
-
-// The kinds of resource LEADTOOLS' resource tracking (L_ResourceAdd / L_ResourceRemove) keeps.
-public enum RESOURCE_TYPE
+// A rectangle and a point of doubles, and a 2x3 affine matrix (LEADTOOLS kernel).
+[StructLayout(LayoutKind.Sequential)]
+public struct L_RECTD
 {
-    RESOURCE_TYPE_FILE = 0,
-    RT_GRAPHICS,
+    public double x, y, width, height;
 }
+
+[StructLayout(LayoutKind.Sequential)]
+public struct L_POINTD
+{
+    public double x, y;
+}
+
+[StructLayout(LayoutKind.Sequential)]
+public struct L_MATRIX
+{
+    public double M11, M12, M21, M22, OffsetX, OffsetY;
+}
+
+// A file opened by L_RedirectedOpen (opaque).
+public struct L_HFILE__ { }
+
+public enum L_LEADResourceDirectory { L_LEAD_OEM = 0 }
+
+// The kinds of resources LEADTOOLS' leak tracker follows (L_ResourceAdd / L_ResourceRemove).
+public enum RESOURCE_TYPE { RESOURCE_TYPE_FILE = 0, RESOURCE_CHART = 1, RESOURCE_XLSXDXF = 2, RT_GRAPHICS = 3 }
+
+public enum L_LIBTYPE { }
+
+public enum L_MEMORY_COMMAND { }

@@ -83,3 +83,27 @@ public unsafe struct _EXCEPTION_POINTERS
     public void* ExceptionRecord;
     public void* ContextRecord;
 }
+
+[StructLayout(LayoutKind.Sequential)]
+public struct _SYSTEMTIME
+{
+    public ushort wYear, wMonth, wDayOfWeek, wDay, wHour, wMinute, wSecond, wMilliseconds;
+}
+
+[StructLayout(LayoutKind.Sequential)]
+public unsafe struct _SECURITY_ATTRIBUTES
+{
+    public uint nLength;
+    public void* lpSecurityDescriptor;
+    public int bInheritHandle;
+}
+
+// Opaque here: only passed by pointer.
+[StructLayout(LayoutKind.Sequential, Size = 40)]
+public struct _RTL_CRITICAL_SECTION { long data; }
+
+// The C++ runtime's std::nothrow_t tag (operator new/delete overloads).
+namespace std
+{
+    public struct nothrow_t { }
+}

@@ -153,7 +153,7 @@ public unsafe class DocxLayoutTests
         Assert.Equal(new[] { "before", "head", "down", "x", "both" }, texts.Take(5).Select(t => t.Text));
         // cells at the grid (192 px columns) and their left margin (7.2 px), rows of 13 px from y 109
         Assert.Equal((103.0, 295.0, 103.0, 109.0, 122.0), (texts[1].X, texts[2].X, texts[3].X, texts[1].Y, texts[3].Y));
-        Assert.Contains("AddDrawRectangle pen=0 brush=" + Field(calls.First(c => c.StartsWith("SetDrawBrush ") && c.Contains("color=#C0C0C0")), "id") + " x=96 y=109 width=192 height=13", calls);
+        Assert.Contains("AddDrawRectangle pen=0 brush=" + Field(calls.First(c => c.StartsWith("SetDrawBrush ") && c.Contains("color=#C0C0C0")), "id") + " x=96 y=109 w=192 h=13", calls);
         var lines = calls.Where(c => c.StartsWith("AddDrawLine ")).Select(c => (x1: Num(c, "x1"), y1: Num(c, "y1"), x2: Num(c, "x2"), y2: Num(c, "y2"))).ToList();
         Assert.Contains((96.0, 109.0, 288.0, 109.0), lines);
         Assert.Contains((288.0, 109.0, 288.0, 122.0), lines);

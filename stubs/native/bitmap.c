@@ -1,75 +1,105 @@
-/* Stand-in for the LEADTOOLS bitmap calls: real pixel work on the BITMAPHANDLE of ltnative.h
-   (8-bit grey or 24-bit BGR rows of BytesPerLine bytes; Data from L_LocalAlloc, i.e. the C heap). */
+/* Stand-in for the LEADTOOLS bitmap calls: real pixel work on the BITMAPHANDLE layout of ltnative.h.
+   Pixels: 8 bits per pixel gray, 24 BGR or 32 BGRA; rows of BytesPerLine bytes, data on the C heap. */
 #include <stdlib.h>
+#include <string.h>
 #include "ltnative.h"
 
 #define SUCCESS 1
-#define ERROR_INV_PARAMETER (-13)
+#define ERROR_INV_PARAMETER -13
 
-static int Clamp(int v) { return v < 0 ? 0 : v > 255 ? 255 : v; }
-
-static int Luminance(const unsigned char *p, int bpp)
+static int Channels(const BITMAPHANDLE *bitmap)
 {
-    return bpp == 8 ? p[0] : (p[2] * 299 + p[1] * 587 + p[0] * 114) / 1000;
+    if (!bitmap || !bitmap->Data || bitmap->Width <= 0 || bitmap->Height <= 0) return 0;
+    switch (bitmap->BitsPerPixel) {
+    case 8: return 1;
+    case 24: return 3;
+    case 32: return 4;
+    default: return 0;
+    }
 }
 
-/* Contrast and brightness from -1000 to 1000 on every channel: contrast stretches around 128, then brightness adds. */
-int L_ContBrightIntBitmap(BITMAPHANDLE *bitmap, int contrast, int brightness, int intensity, uint32_t flags)
+static unsigned char Clamp(double v) { return v < 0 ? 0 : v > 255 ? 255 : (unsigned char)(v + 0.5); }
+
+/* Contrast, brightness and intensity, each -1000..1000 (0 = unchanged), on every colour channel. */
+int L_ContBrightIntBitmap(BITMAPHANDLE *bitmap, int contrast, int brightness, int intensity, unsigned int flags)
 {
-    if (!bitmap || !bitmap->Data || contrast < -1000 || contrast > 1000 || brightness < -1000 || brightness > 1000)
-        return ERROR_INV_PARAMETER;
-    int num = contrast > 0 ? 1000 : 1000 + contrast, den = contrast > 0 ? (contrast == 1000 ? 1 : 1000 - contrast) : 1000;
-    int add = brightness * 255 / 1000;
-    int bytes = bitmap->Width * bitmap->BitsPerPixel / 8;
+    int channels = Channels(bitmap);
+    if (!channels || contrast < -1000 || contrast > 1000 || brightness < -1000 || brightness > 1000) return ERROR_INV_PARAMETER;
+    double factor = contrast >= 0 ? (contrast == 1000 ? 255.0 : 1000.0 / (1000 - contrast)) : (1000.0 + contrast) / 1000.0;
+    double scale = 1.0 + intensity / 1000.0;
     for (int y = 0; y < bitmap->Height; y++) {
-        unsigned char *p = bitmap->Data + (size_t)y * bitmap->BytesPerLine;
-        for (int x = 0; x < bytes; x++)
-            p[x] = (unsigned char)Clamp(128 + (p[x] - 128) * num / den + add);
+        unsigned char *row = bitmap->Data + (size_t)y * bitmap->BytesPerLine;
+        for (int x = 0; x < bitmap->Width; x++)
+            for (int c = 0; c < (channels == 4 ? 3 : channels); c++) {
+                unsigned char *p = row + x * channels + c;
+                double v = *p + brightness * 255.0 / 1000.0;
+                v = (v - 127.5) * factor + 127.5;
+                *p = Clamp(v * scale);
+            }
     }
     return SUCCESS;
 }
 
-/* To grey of bpp bits (8): the luminance of each pixel, in new rows. */
-int L_GrayScaleBitmap(BITMAPHANDLE *bitmap, int bpp)
+/* Converts the bitmap to gray of bitsPerPixel (8 only): luminance 0.299 R + 0.587 G + 0.114 B. */
+int L_GrayScaleBitmap(BITMAPHANDLE *bitmap, int bitsPerPixel)
 {
-    if (!bitmap || !bitmap->Data || bpp != 8 || (bitmap->BitsPerPixel != 8 && bitmap->BitsPerPixel != 24))
-        return ERROR_INV_PARAMETER;
-    int line = (bitmap->Width + 3) & ~3;
-    unsigned char *data = calloc((size_t)line, (size_t)(bitmap->Height ? bitmap->Height : 1));
-    if (!data)
-        return ERROR_INV_PARAMETER;
+    int channels = Channels(bitmap);
+    if (!channels || bitsPerPixel != 8) return ERROR_INV_PARAMETER;
+    if (channels == 1) return SUCCESS;
+    int bytesPerLine = (bitmap->Width + 3) & ~3;
+    unsigned char *gray = calloc((size_t)bytesPerLine, (size_t)bitmap->Height);
+    if (!gray) return -1;
     for (int y = 0; y < bitmap->Height; y++) {
-        unsigned char *p = bitmap->Data + (size_t)y * bitmap->BytesPerLine;
-        for (int x = 0; x < bitmap->Width; x++)
-            data[(size_t)y * line + x] = (unsigned char)Luminance(p + x * bitmap->BitsPerPixel / 8, bitmap->BitsPerPixel);
+        unsigned char *row = bitmap->Data + (size_t)y * bitmap->BytesPerLine;
+        for (int x = 0; x < bitmap->Width; x++) {
+            unsigned char *p = row + x * channels;
+            gray[(size_t)y * bytesPerLine + x] = Clamp(0.114 * p[0] + 0.587 * p[1] + 0.299 * p[2]);
+        }
     }
     free(bitmap->Data);
-    bitmap->Data = data;
+    bitmap->Data = gray;
     bitmap->BitsPerPixel = 8;
-    bitmap->BytesPerLine = line;
+    bitmap->BytesPerLine = bytesPerLine;
+    return SUCCESS;
+}
+
+static unsigned char Luminance(const unsigned char *p, int channels)
+{
+    return channels == 1 ? p[0] : Clamp(0.114 * p[0] + 0.587 * p[1] + 0.299 * p[2]);
+}
+
+/* Black and white at the threshold chosen from the bitmap's own luminance histogram (Otsu's method:
+   the threshold that best separates the dark from the light pixels). */
+int L_AutoBinaryBitmap(BITMAPHANDLE *bitmap, unsigned int flags)
+{
+    int channels = Channels(bitmap);
+    if (!channels) return ERROR_INV_PARAMETER;
+    double histogram[256] = { 0 }, total = 0, sum = 0;
+    for (int y = 0; y < bitmap->Height; y++)
+        for (int x = 0; x < bitmap->Width; x++) {
+            int v = Luminance(bitmap->Data + (size_t)y * bitmap->BytesPerLine + x * channels, channels);
+            histogram[v]++;
+            total++;
+            sum += v;
+        }
+    double below = 0, sumBelow = 0, best = -1;
+    int threshold = 0;
+    for (int t = 0; t < 256; t++) {
+        below += histogram[t];
+        sumBelow += t * histogram[t];
+        if (below == 0 || below == total) continue;
+        double meanBelow = sumBelow / below, meanAbove = (sum - sumBelow) / (total - below);
+        double between = below * (total - below) * (meanBelow - meanAbove) * (meanBelow - meanAbove);
+        if (between > best) { best = between; threshold = t; }
+    }
+    for (int y = 0; y < bitmap->Height; y++)
+        for (int x = 0; x < bitmap->Width; x++) {
+            unsigned char *p = bitmap->Data + (size_t)y * bitmap->BytesPerLine + x * channels;
+            unsigned char v = Luminance(p, channels) > threshold ? 255 : 0;
+            for (int c = 0; c < (channels == 4 ? 3 : channels); c++) p[c] = v;
+        }
     return SUCCESS;
 }
 
 /* 0: the feature is not locked (this stand-in locks nothing). */
 int L_IsSupportLocked(uint32_t type) { return 0; }
-
-/* Black and white at the image's mean luminance: each pixel at or above it becomes white, the others black. */
-int L_AutoBinaryBitmap(BITMAPHANDLE *bitmap, uint32_t flags)
-{
-    if (!bitmap || !bitmap->Data || (bitmap->BitsPerPixel != 8 && bitmap->BitsPerPixel != 24))
-        return ERROR_INV_PARAMETER;
-    int step = bitmap->BitsPerPixel / 8;
-    long long sum = 0, count = (long long)bitmap->Width * bitmap->Height;
-    for (int y = 0; y < bitmap->Height; y++)
-        for (int x = 0; x < bitmap->Width; x++)
-            sum += Luminance(bitmap->Data + (size_t)y * bitmap->BytesPerLine + x * step, bitmap->BitsPerPixel);
-    int threshold = count ? (int)(sum / count) : 128;
-    for (int y = 0; y < bitmap->Height; y++)
-        for (int x = 0; x < bitmap->Width; x++) {
-            unsigned char *p = bitmap->Data + (size_t)y * bitmap->BytesPerLine + x * step;
-            unsigned char v = Luminance(p, bitmap->BitsPerPixel) >= threshold ? 255 : 0;
-            for (int i = 0; i < step; i++)
-                p[i] = v;
-        }
-    return SUCCESS;
-}

@@ -39,115 +39,162 @@ int L_Drw_Destroy(Engine *engine)
 /* The calls recorded so far, one line each (UTF-8), or an empty string. */
 const char *L_Drw_GetRecord(Engine *engine) { return engine && engine->record ? engine->record : ""; }
 
-/* ---- The engine calls the DOCX filter (002_target) reaches, on an HDC__* that is this Engine. ----
-   Pens, brushes and fonts are small ids (the handle pointer is the id) handed out in order and recorded when created.
-   Text is measured from the font's height h = |lfHeight| px: every character is round(0.5 h) px wide (so widths add
-   up), the ascent is round(0.8 h) and the descent the rest of h (tmHeight = h, no leading). Measuring records nothing. Functions whose parameter list differs
-   from 004's engine functions of the same name carry the suffix _Hdc (002 names them by EntryPoint). */
-#include <math.h>
+/* Text is measured from the font's height: every character is half the height wide, a line is the
+   height tall. length < 0: the text ends at its 0. */
+int GetDrawTextExtent(Engine *engine, const uint16_t *text, int length, const DOC_LOGFONT *font, POINTD *size)
+{
+    if (!engine || !text || !font || !size) return -1;
+    if (length < 0) length = (int)Utf16Length(text);
+    double height = font->lfHeight < 0 ? -(double)font->lfHeight : (double)font->lfHeight;
+    size->x = length * height / 2;
+    size->y = height;
+    char *utf8 = Utf16ToUtf8(text, length);
+    Record(engine, "GetDrawTextExtent height=%g cx=%g cy=%g text=%s", height, size->x, size->y, utf8 ? utf8 : "");
+    free(utf8);
+    return 1;
+}
 
-typedef struct {
-    int32_t lfHeight, lfWidth, lfEscapement, lfOrientation, lfWeight;
-    uint8_t lfItalic, lfUnderline, lfStrikeOut, lfCharSet, lfOutPrecision, lfClipPrecision, lfQuality, lfPitchAndFamily;
-    uint16_t lfFaceName[32];
-} LogFontW;
+/* ---- The engine calls of 004_csXlxxWindows (ltdrw.Engine* first; 002/003 declare other lists under the
+   same names, HDC__* first). Pens and brushes are small ids handed out by the engine, the pointer being the
+   id; text comes as UTF-16 (C# char*), recorded as UTF-8. Colours are COLORREF 0x??BBGGRR. ---- */
+
+#define REC_RGB(c) (unsigned)((c) & 0xFF), (unsigned)(((c) >> 8) & 0xFF), (unsigned)(((c) >> 16) & 0xFF)
+#define REC_ID(h) ((int)(intptr_t)(h))
+
+/* 004: SetDrawPen(Engine*, uint color, uint style, double width, DrawPen** slot, NativeBlock80* ext) -> DrawPen*.
+   A new pen; the caller's slot, when given, receives it. */
+void *SetDrawPen(Engine *engine, uint32_t color, uint32_t style, double width, void **slot, void *ext)
+{
+    void *pen = (void *)(intptr_t)++engine->handles;
+    Record(engine, "SetDrawPen id=%d color=#%02X%02X%02X width=%g style=%u", REC_ID(pen), REC_RGB(color), width, style);
+    if (slot) *slot = pen;
+    return pen;
+}
+
+/* 004: FreeDrawPen(Engine*, DrawPen* pen, DrawPen** slot): the pen goes, the slot is emptied. */
+void FreeDrawPen(Engine *engine, void *pen, void **slot)
+{
+    Record(engine, "FreeDrawPen id=%d", REC_ID(pen));
+    if (slot) *slot = NULL;
+}
+
+/* 004: SetDrawBrush(Engine*, uint color, uint style, ulong hatch, Brush** slot) -> Brush* (style: 0 solid, 1 none, 2 hatched). */
+void *SetDrawBrush(Engine *engine, uint32_t color, uint32_t style, uint64_t hatch, void **slot)
+{
+    void *brush = (void *)(intptr_t)++engine->handles;
+    Record(engine, "SetDrawBrush id=%d color=#%02X%02X%02X style=%u hatch=%llu", REC_ID(brush), REC_RGB(color), style, (unsigned long long)hatch);
+    if (slot) *slot = brush;
+    return brush;
+}
+
+/* 004: FreeDrawBrush(Engine*, Brush* brush, Brush** slot). */
+void FreeDrawBrush(Engine *engine, void *brush, void **slot)
+{
+    Record(engine, "FreeDrawBrush id=%d", REC_ID(brush));
+    if (slot) *slot = NULL;
+}
+
+/* 004: AddDrawLine(Engine*, DrawPen*, double x1, double y1, double x2, double y2) -> int. */
+int AddDrawLine(Engine *engine, void *pen, double x1, double y1, double x2, double y2)
+{
+    Record(engine, "AddDrawLine pen=%d x1=%g y1=%g x2=%g y2=%g", REC_ID(pen), x1, y1, x2, y2);
+    return 1;
+}
+
+/* 004: AddDrawRectangle(Engine*, DrawPen*, Brush*, double x, double y, double w, double h) -> int (pen or brush 0: none). */
+int AddDrawRectangle(Engine *engine, void *pen, void *brush, double x, double y, double w, double h)
+{
+    Record(engine, "AddDrawRectangle pen=%d brush=%d x=%g y=%g w=%g h=%g", REC_ID(pen), REC_ID(brush), x, y, w, h);
+    return 1;
+}
+
+/* 004: AddDrawEllipse(Engine*, DrawPen*, Brush*, double x, double y, double w, double h) -> int: the ellipse in that box. */
+int AddDrawEllipse(Engine *engine, void *pen, void *brush, double x, double y, double w, double h)
+{
+    Record(engine, "AddDrawEllipse pen=%d brush=%d x=%g y=%g w=%g h=%g", REC_ID(pen), REC_ID(brush), x, y, w, h);
+    return 1;
+}
+
+/* 004: AddDrawPolygon(Engine*, DrawPen*, Brush*, L_POINTD* points, int count, int fillMode) -> int. */
+int AddDrawPolygon(Engine *engine, void *pen, void *brush, const POINTD *points, int count, int fillMode)
+{
+    size_t size = 32 + (size_t)(count > 0 ? count : 0) * 64, n = 0;
+    char *list = malloc(size);
+    int i;
+    if (!list) return -1;
+    list[0] = 0;
+    for (i = 0; i < count; i++)
+        n += snprintf(list + n, size - n, "%s%g,%g", i ? ";" : "", points[i].x, points[i].y);
+    Record(engine, "AddDrawPolygon pen=%d brush=%d n=%d fill=%d points=%s", REC_ID(pen), REC_ID(brush), count, fillMode, list);
+    free(list);
+    return 1;
+}
+
+/* 004: AddDrawText(Engine*, char* text, int len, _DOC_LOGFONT*, double x, double y, double w, double h, uint color,
+   uint flags, Alignment horz, Alignment vert) -> int: the text laid in the box (0 near, 1 center, 2 far). */
+int AddDrawText(Engine *engine, const uint16_t *text, int len, const DOC_LOGFONT *font, double x, double y, double w, double h,
+                uint32_t color, uint32_t flags, int horz, int vert)
+{
+    char *face = font ? Utf16ToUtf8(font->lfFaceName, (int)Utf16Length(font->lfFaceName)) : NULL;
+    char *s = Utf16ToUtf8(text, len < 0 ? (int)Utf16Length(text) : len);
+    Record(engine, "AddDrawText x=%g y=%g w=%g h=%g face=%s height=%d weight=%d color=#%02X%02X%02X flags=%u align=%d valign=%d text=%s",
+           x, y, w, h, face ? face : "", font ? font->lfHeight : 0, font ? font->lfWeight : 0, REC_RGB(color), flags, horz, vert, s ? s : "");
+    free(face);
+    free(s);
+    return 1;
+}
+
+/* ---- The engine calls of 002_target (HDC__* first: the engine). Those whose parameter list differs from 004's
+   engine calls of the same name carry the suffix _Hdc (002's declarations name them by EntryPoint); pens, brushes,
+   lines and rectangles are 004's calls above. Fonts are ids like pens; the font set is the engine's current one for
+   the text drawn after it. Text is measured from the font's height h = |lfHeight| px: every character is round(h/2)
+   px wide (so widths add up), the ascent is round(0.8 h) and the descent the rest of h (tmHeight = h, no leading).
+   Measuring records nothing. ---- */
+#include <math.h>
 
 typedef struct {
     int32_t tmHeight, tmAscent, tmDescent, tmInternalLeading, tmExternalLeading, tmAveCharWidth, tmMaxCharWidth,
         tmWeight, tmOverhang, tmDigitizedAspectX, tmDigitizedAspectY;
     uint16_t tmFirstChar, tmLastChar, tmDefaultChar, tmBreakChar;
     uint8_t tmItalic, tmUnderlined, tmStruckOut, tmPitchAndFamily, tmCharSet;
-} TextMetricW;
+} TEXTMETRICW;
 
-typedef struct { int32_t cx, cy; } SizeL;
-typedef struct { int32_t left, top, right, bottom; } RectL;
+typedef struct { int32_t cx, cy; } SIZEL;
+typedef struct { int32_t left, top, right, bottom; } RECTL;
 
-/* COLORREF 0x00BBGGRR as RRGGBB */
-static unsigned Rgb(uint32_t c) { return ((c & 0xFF) << 16) | (c & 0xFF00) | ((c >> 16) & 0xFF); }
+static int FontHeight(const DOC_LOGFONT *font) { return font ? abs(font->lfHeight) : 0; }
 
-/* count UTF-16 units (or up to the terminator when count < 0) as UTF-8, allocated */
-static char *Utf8(const uint16_t *s, int count)
-{
-    if (count < 0) for (count = 0; s && s[count]; count++) ;
-    char *out = malloc((size_t)count * 4 + 1), *o = out;
-    for (int i = 0; i < count; i++) {
-        uint32_t c = s[i];
-        if (c >= 0xD800 && c < 0xDC00 && i + 1 < count && s[i + 1] >= 0xDC00 && s[i + 1] < 0xE000) { c = 0x10000 + ((c - 0xD800) << 10) + (s[i + 1] - 0xDC00); i++; }
-        if (c < 0x80) *o++ = (char)c;
-        else if (c < 0x800) { *o++ = (char)(0xC0 | c >> 6); *o++ = (char)(0x80 | (c & 0x3F)); }
-        else if (c < 0x10000) { *o++ = (char)(0xE0 | c >> 12); *o++ = (char)(0x80 | ((c >> 6) & 0x3F)); *o++ = (char)(0x80 | (c & 0x3F)); }
-        else { *o++ = (char)(0xF0 | c >> 18); *o++ = (char)(0x80 | ((c >> 12) & 0x3F)); *o++ = (char)(0x80 | ((c >> 6) & 0x3F)); *o++ = (char)(0x80 | (c & 0x3F)); }
-    }
-    *o = 0;
-    return out;
-}
-
-static int FontHeight(const LogFontW *font) { return font ? abs(font->lfHeight) : 0; }
-
-/* a pen: selected for the lines drawn with it; *old gets none (the engine keeps no current pen) */
+/* 002: SetDrawPen(HDC__*, uint color, uint width, int style, HPEN__** old) -> HPEN__*: a new pen */
 void *SetDrawPen_Hdc(Engine *engine, uint32_t color, uint32_t width, int style, void **old)
 {
-    if (!engine) return NULL;
-    int id = ++engine->lastHandle;
+    void *pen = (void *)(intptr_t)++engine->handles;
+    Record(engine, "SetDrawPen id=%d color=#%02X%02X%02X width=%u style=%d", REC_ID(pen), REC_RGB(color), width, style);
     if (old) *old = NULL;
-    Record(engine, "SetDrawPen id=%d color=#%06X width=%u style=%d", id, Rgb(color), width, style);
-    return (void *)(intptr_t)id;
+    return pen;
 }
 
-void FreeDrawPen(Engine *engine, void *pen, void **old)
+/* 002: SetDrawFont(HDC__*, LOGFONTW*, HFONT__** old) -> HFONT__*: a new font, current from now on; OLD gets the one it replaces */
+void *SetDrawFont_Hdc(Engine *engine, const DOC_LOGFONT *font, void **old)
 {
-    Record(engine, "FreeDrawPen id=%d", (int)(intptr_t)pen);
-}
-
-void *SetDrawBrush(Engine *engine, uint32_t color, uint32_t style, unsigned long long hatch, void **old)
-{
-    if (!engine) return NULL;
-    int id = ++engine->lastHandle;
-    if (old) *old = NULL;
-    Record(engine, "SetDrawBrush id=%d color=#%06X style=%u hatch=%llu", id, Rgb(color), style, hatch);
-    return (void *)(intptr_t)id;
-}
-
-void FreeDrawBrush(Engine *engine, void *brush, void **old)
-{
-    Record(engine, "FreeDrawBrush id=%d", (int)(intptr_t)brush);
-}
-
-int AddDrawLine(Engine *engine, void *pen, double x1, double y1, double x2, double y2)
-{
-    Record(engine, "AddDrawLine pen=%d x1=%g y1=%g x2=%g y2=%g", (int)(intptr_t)pen, x1, y1, x2, y2);
-    return engine ? 1 : 0;
-}
-
-int AddDrawRectangle(Engine *engine, void *pen, void *brush, double x, double y, double width, double height)
-{
-    Record(engine, "AddDrawRectangle pen=%d brush=%d x=%g y=%g width=%g height=%g", (int)(intptr_t)pen, (int)(intptr_t)brush, x, y, width, height);
-    return engine ? 1 : 0;
-}
-
-/* a font made current for the text drawn after it; *old gets the font it replaces */
-void *SetDrawFont_Hdc(Engine *engine, const LogFontW *font, void **old)
-{
-    if (!engine || !font) return NULL;
-    int id = ++engine->lastHandle;
-    if (old) *old = (void *)(intptr_t)engine->font;
-    engine->font = id;
-    char *face = Utf8(font->lfFaceName, -1);
-    Record(engine, "SetDrawFont id=%d height=%d weight=%d italic=%d underline=%d strike=%d face=%s", id, font->lfHeight, font->lfWeight,
-        font->lfItalic, font->lfUnderline, font->lfStrikeOut, face);
+    void *id = (void *)(intptr_t)++engine->handles;
+    char *face = Utf16ToUtf8(font->lfFaceName, (int)Utf16Length(font->lfFaceName));
+    Record(engine, "SetDrawFont id=%d height=%d weight=%d italic=%d underline=%d strike=%d face=%s", REC_ID(id), font->lfHeight, font->lfWeight,
+        font->lfItalic, font->lfUnderline, font->lfStrikeOut, face ? face : "");
     free(face);
-    return (void *)(intptr_t)id;
+    if (old) *old = (void *)(intptr_t)engine->font;
+    engine->font = REC_ID(id);
+    return id;
 }
 
-/* the font freed; OLD (if given) becomes current again */
+/* 002: FreeDrawFont(HDC__*, HFONT__* font, HFONT__** old): the font goes; OLD (if given) is current again */
 void FreeDrawFont_Hdc(Engine *engine, void *font, void **old)
 {
-    if (!engine) return;
-    Record(engine, "FreeDrawFont id=%d", (int)(intptr_t)font);
-    if (engine->font == (int)(intptr_t)font) engine->font = old ? (int)(intptr_t)*old : 0;
+    Record(engine, "FreeDrawFont id=%d", REC_ID(font));
+    if (engine->font == REC_ID(font)) engine->font = old ? REC_ID(*old) : 0;
 }
 
-int GetDrawTextExtent_Hdc(Engine *engine, const uint16_t *text, int count, const LogFontW *font, SizeL *size)
+/* 002: GetDrawTextExtent(HDC__*, char* text, int count, LOGFONTW*, SIZE*) */
+int GetDrawTextExtent_Hdc(Engine *engine, const uint16_t *text, int count, const DOC_LOGFONT *font, SIZEL *size)
 {
     if (!size) return 0;
     int h = FontHeight(font);
@@ -156,7 +203,8 @@ int GetDrawTextExtent_Hdc(Engine *engine, const uint16_t *text, int count, const
     return 1;
 }
 
-int GetDrawTextMetrics(Engine *engine, const LogFontW *font, TextMetricW *metrics)
+/* 002: GetDrawTextMetrics(HDC__*, LOGFONTW*, TEXTMETRICW*) */
+int GetDrawTextMetrics(Engine *engine, const DOC_LOGFONT *font, TEXTMETRICW *metrics)
 {
     if (!metrics) return 0;
     int h = FontHeight(font);
@@ -171,24 +219,24 @@ int GetDrawTextMetrics(Engine *engine, const LogFontW *font, TextMetricW *metric
     return 1;
 }
 
+/* SetTextColor(HDC__*, COLORREF) -> the previous colour */
 uint32_t SetTextColor(Engine *engine, uint32_t color)
 {
-    if (!engine) return 0xFFFFFFFF;
     uint32_t previous = engine->textColor;
     engine->textColor = color;
     return previous;
 }
 
-/* text drawn with its top-left at (x, y) in the current font and text colour; RECT (if given) recorded */
-int ExtTextOutW(Engine *engine, int x, int y, unsigned options, const RectL *rect, const uint16_t *text, unsigned count, const int *dx)
+/* ExtTextOutW(HDC__*, int x, int y, uint options, RECT*, char* text, uint count, int* dx): COUNT UTF-16 units drawn
+   with their top-left at (x, y) in the current font and text colour; the rectangle (if given) recorded */
+int ExtTextOutW(Engine *engine, int x, int y, unsigned options, const RECTL *rect, const uint16_t *text, unsigned count, const int *dx)
 {
-    if (!engine) return 0;
-    char *s = Utf8(text, (int)count);
+    char *s = Utf16ToUtf8(text, (int)count);
     if (rect)
-        Record(engine, "ExtTextOutW x=%d y=%d font=%d color=#%06X options=%u rect=%d,%d,%d,%d text=%s", x, y, engine->font, Rgb(engine->textColor), options,
-            rect->left, rect->top, rect->right, rect->bottom, s);
+        Record(engine, "ExtTextOutW x=%d y=%d font=%d color=#%02X%02X%02X options=%u rect=%d,%d,%d,%d text=%s", x, y, engine->font, REC_RGB(engine->textColor),
+            options, rect->left, rect->top, rect->right, rect->bottom, s ? s : "");
     else
-        Record(engine, "ExtTextOutW x=%d y=%d font=%d color=#%06X options=%u text=%s", x, y, engine->font, Rgb(engine->textColor), options, s);
+        Record(engine, "ExtTextOutW x=%d y=%d font=%d color=#%02X%02X%02X options=%u text=%s", x, y, engine->font, REC_RGB(engine->textColor), options, s ? s : "");
     free(s);
     return 1;
 }
