@@ -838,7 +838,7 @@ internal partial class Module1
         DocxFlags flags = docxInfo.flags;
         bool isInfo = flags.isInfo, isRender = flags.isRender;
         flags.isInfo = flags.isRender = false;
-        double height = GetCellContent(docxInfo, docxTableHeight, element, row, cell, 0, 0);
+        double height = LayOutCellContent(docxInfo, docxTableHeight, element, row, cell, 0, 0);
         flags.isInfo = isInfo;
         flags.isRender = isRender;
         return height + cellHeight.cellMargin.top + cellHeight.cellMargin.bottom;
@@ -846,7 +846,7 @@ internal partial class Module1
 
     // a cell's content laid out (and drawn when rendering) in the cell's width from Y (relative to the body) at X
     // (relative to the column); returns its height
-    internal static double GetCellContent(DocxInfo docxInfo, DocxTableHeight docxTableHeight, OpenXmlElement element, int row, int cell, double x, double y)
+    internal static double LayOutCellContent(DocxInfo docxInfo, DocxTableHeight docxTableHeight, OpenXmlElement element, int row, int cell, double x, double y)
     {
         DocxCellHeight cellHeight = docxTableHeight.rows[row].cells[cell];
         DocxSectCols cols = docxInfo.curSectPr.columns;
@@ -950,7 +950,7 @@ internal partial class Module1
             SetPrgPrAttribsFromPrgPr(docxInfo.docxPrgPr, cells[c].prgPr);
             SetRunPrAttribsFromRunPr(docxInfo.docxRunPr, cells[c].runPr);
             double shift = GetRowShift(cells[c].align, rowHeight.rowHeight, cell.cellContentHeight);
-            GetCellContent(docxInfo, docxTableHeight, cells[c].cell.FirstChild, row, c, cellX + cell.cellMargin.left, y + cell.cellMargin.top + shift);
+            LayOutCellContent(docxInfo, docxTableHeight, cells[c].cell.FirstChild, row, c, cellX + cell.cellMargin.left, y + cell.cellMargin.top + shift);
         }
         SetPrgPrAttribsFromPrgPr(docxInfo.docxPrgPrDefault, prgPrDefault);
         SetRunPrAttribsFromRunPr(docxInfo.docxRunPrDefault, runPrDefault);
