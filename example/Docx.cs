@@ -8,6 +8,7 @@ static partial class Program
 {
     static unsafe int Docx(string file, int page, string outDocx)
     {
+        int width = 0, height = 0;
         using (var engine = new RecordingEngine())
         {
             try
@@ -20,6 +21,7 @@ static partial class Program
                     Console.WriteLine($"pages {filter.PageCount}");
                     filter.DrawPage(page);
                     Console.WriteLine($"page {page}");
+                    (width, height) = ((int)Math.Round(filter.PageWidth), (int)Math.Round(filter.PageHeight));
                 }
             }
             catch (Exception e) when (e is FileNotFoundException || e is InvalidDataException || e is ArgumentOutOfRangeException)
@@ -29,7 +31,7 @@ static partial class Program
             }
             foreach (string call in engine.Calls)
                 Console.WriteLine(call);
+            return outDocx == null ? 0 : SaveDocx(engine.Calls, width, height, 96, outDocx);
         }
-        return 0;
     }
 }

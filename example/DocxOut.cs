@@ -13,6 +13,7 @@ static partial class Program
         var page = new DocxPage { Width = width, Height = height, XDpi = dpi, YDpi = dpi };
         var pens = new Dictionary<string, Dictionary<string, string>>();
         var brushes = new Dictionary<string, Dictionary<string, string>>();
+        var fonts = new Dictionary<string, Dictionary<string, string>>();
         foreach (string call in calls)
         {
             int space = call.IndexOf(' ');
@@ -22,12 +23,20 @@ static partial class Program
             {
                 case "SetDrawPen": pens[f["id"]] = f; break;
                 case "SetDrawBrush": brushes[f["id"]] = f; break;
+                case "SetDrawFont": fonts[f["id"]] = f; break;
+                case "ExtTextOutW":
+                    var font = fonts[f["font"]];
+                    int textHeight = Math.Abs(int.Parse(font["height"]));
+                    page.Texts.Add(new DocxPageText { X = Number(f, "x"), Y = Number(f, "y"), BaseLine = (int)Math.Round(Number(f, "y") + 0.8 * textHeight), FontHeight = textHeight,
+                                                      FontName = font["face"], Bold = int.Parse(font["weight"]) >= 700, Italic = font["italic"] == "1",
+                                                      Color = ColorRef(f["color"]), Text = f["text"] });
+                    break;
                 case "AddDrawText":
                     int fontHeight = Math.Abs(int.Parse(f["height"]));
                     double textWidth = f["text"].Length * fontHeight / 2.0;
                     double x = Number(f, "x") + int.Parse(f["align"]) * (Number(f, "w") - textWidth) / 2;
                     double y = Number(f, "y") + int.Parse(f["valign"]) * (Number(f, "h") - fontHeight) / 2;
-                    page.Texts.Add(new DocxPageText { X = x, Y = y, BaseLine = (int)Math.Round(y + fontHeight), FontHeight = fontHeight, FontName = f["face"],
+                    page.Texts.Add(new DocxPageText { X = x, Y = y, BaseLine = (int)Math.Round(y + 0.8 * fontHeight), FontHeight = fontHeight, FontName = f["face"],
                                                       Bold = int.Parse(f["weight"]) >= 700, Color = ColorRef(f["color"]), Text = f["text"] });
                     break;
                 case "AddDrawLine":
@@ -73,10 +82,14 @@ static partial class Program
             result["text"] = fields.Substring(text + (text == 0 ? 5 : 6));
             fields = fields.Substring(0, text);
         }
+        string key = null;
         foreach (string field in fields.Split(' ', StringSplitOptions.RemoveEmptyEntries))
         {
             int equals = field.IndexOf('=');
-            result[field.Substring(0, equals)] = field.Substring(equals + 1);
+            if (equals < 0)
+                result[key] += " " + field;     // a value with spaces, such as "face=Calibri Light"
+            else
+                result[key = field.Substring(0, equals)] = field.Substring(equals + 1);
         }
         return result;
     }

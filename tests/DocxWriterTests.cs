@@ -78,10 +78,12 @@ public class DocxWriterTests
         page.Texts.Add(Text("far", 200, 216));
         page.Texts.Add(Text("near", 218, 234));
 
-        var before = SaveAndOpen(page).Descendants(W + "spacing").Select(s => (string)s.Attribute(W + "before")).ToList();
+        var spacing = SaveAndOpen(page).Descendants(W + "spacing").ToList();
 
         // The first line: its top in twips; then 0.6 of the gap between the previous baseline and this line's top.
-        Assert.Equal(new[] { "1440", "792", "0" }, before);
+        Assert.Equal(new[] { "1440", "792", "0" }, spacing.Select(s => (string)s.Attribute(W + "before")));
+        // single line spacing, in values a reader takes (an empty w:line hid the text, lineRule "single" is no rule)
+        Assert.All(spacing, s => Assert.Equal("auto/240", (string)s.Attribute(W + "lineRule") + "/" + (string)s.Attribute(W + "line")));
     }
 
     [Fact]

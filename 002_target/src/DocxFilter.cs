@@ -21,6 +21,9 @@ namespace DocXFilter
         /// <summary>What was read, one line each.</summary>
         public IReadOnlyList<string> Read => read;
 
+        /// <summary>The size in pixels of the page DrawPage drew last.</summary>
+        public double PageWidth, PageHeight;
+
         /// <summary>Opens PATH at DPI for drawing on ENGINE (the host's drawing engine) and reads it.</summary>
         public static DocxFilter Open(string path, double dpi, void* engine)
         {
@@ -493,6 +496,8 @@ namespace DocXFilter
             i.curPageNum = page;
             Module1.qb(i, page);
             DocxSectPr sectPr = i.curSectPr;
+            PageWidth = sectPr.pageWidth;
+            PageHeight = sectPr.pageHeight;
             i.flags.isRender = true;
             bool first = sectPr.titlePage && page == sectPr.secFirstPage, even = i.docxDocSettings.isEvenAndOddHeaders && page % 2 == 0;
             DrawHeaderFooter(DocxBodyType.header, (first ? sectPr.headerRef.first : even ? sectPr.headerRef.even : sectPr.headerRef.@default).element, sectPr.headerStartingPos);

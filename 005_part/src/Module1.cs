@@ -201,7 +201,7 @@ namespace AlviVik
                                                                                          (double)DocXVar.yDpi), cultureInfo));
                 }
             }
-            DocXVar.MainPartWriter.WriteAttributeString("w:lineRule", "single");
+            DocXVar.MainPartWriter.WriteAttributeString("w:lineRule", "auto");
             DocXVar.MainPartWriter.WriteAttributeString("w:line", "240");
             DocXVar.MainPartWriter.WriteEndElement();
             DocXVar.MainPartWriter.WriteEndElement();
