@@ -469,6 +469,7 @@ namespace DocXFilter
             i.controls.yPos = i.controls.xPos = i.controls.xPrgPos = 0;
             i.docxFieldChar.isFldChar = false;
             i.docxFieldChar.fldText = null;
+            i.wrapRects.Clear();
             Module1.nb(i);
             Module1.SetPrgLinePrList(i.docxPrgLinePr, null, 0);
             Module1.SetPrgPrAttribsFromPrgPr(i.docxPrgPr, i.docxPrgPrDefault);
@@ -503,6 +504,7 @@ namespace DocXFilter
             DrawHeaderFooter(DocxBodyType.header, (first ? sectPr.headerRef.first : even ? sectPr.headerRef.even : sectPr.headerRef.@default).element, sectPr.headerStartingPos);
             DrawHeaderFooter(DocxBodyType.footer, (first ? sectPr.footerRef.first : even ? sectPr.footerRef.even : sectPr.footerRef.@default).element, sectPr.footerStartingPos);
             i.bodyType = DocxBodyType.mainBody;
+            i.wrapRects.Clear();
             i.controls.yStartPos = sectPr.headerHeight;
             i.controls.yPos = offset;
             i.parentElementsCount = pageElements.first.parent;

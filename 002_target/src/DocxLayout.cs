@@ -25,6 +25,7 @@ internal partial class Module1
         {
             controls.yPos = 0;
             controls.xPos = 0;
+            docxInfo.wrapRects.Clear();
             // a page break on a page that holds nothing yet (a section's first paragraph with w:pageBreakBefore) adds no page
             if (docxInfo.flags.isInfo && docxInfo.curPageNum > 1)
             {
@@ -40,7 +41,7 @@ internal partial class Module1
             // the paragraph's height, then its spacing after
             if (!docxInfo.flags.isInfo)
             {
-                controls.yPos += controls.paragraphHeight + DXFromTWips(docxInfo.docxPrgPr.spacing.after / 10 / 2, docxInfo.pageDPI);
+                controls.yPos += docxInfo.docxPrgLinePr.prgHeight + DXFromTWips(docxInfo.docxPrgPr.spacing.after / 10 / 2, docxInfo.pageDPI);
                 docxInfo.flags.getNextSectPr = false;
                 return 1;
             }
@@ -271,12 +272,15 @@ internal partial class Module1
     // the line being measured, started with the run's metrics if the paragraph has none yet
     internal static unsafe DocxPrgLinePr GetMeasuredLine(DocxInfo docxInfo, DocxRunPr docxRunPr)
     {
-        if (docxInfo.docxPrgLinePr.last == null)
+        bool start = docxInfo.docxPrgLinePr.last == null;
+        if (start)
         {
             tagTEXTMETRICW textMetric;
             SetPositionalTabProp(docxInfo, true, GetRunTextMetrics(docxInfo, docxRunPr, &textMetric), &textMetric, docxRunPr, 0);
         }
         docxInfo.controls.isFirstLine = docxInfo.docxPrgLinePr.last == docxInfo.docxPrgLinePr.first;
+        if (start)
+            WrapMeasuredLine(docxInfo, docxInfo.docxPrgLinePr.last);
         return docxInfo.docxPrgLinePr.last;
     }
 
@@ -289,6 +293,7 @@ internal partial class Module1
         tagTEXTMETRICW textMetric;
         SetPositionalTabProp(docxInfo, false, GetRunTextMetrics(docxInfo, docxRunPr, &textMetric), &textMetric, docxRunPr, charIndex);
         docxInfo.controls.isFirstLine = false;
+        WrapMeasuredLine(docxInfo, linePr.last);
         return linePr.last;
     }
 
@@ -331,7 +336,7 @@ internal partial class Module1
     // whether the line being drawn is on the page: in the body, between the header and the footer
     internal static bool IsDrawnLineOnPage(DocxInfo docxInfo)
     {
-        if (docxInfo.bodyType != DocxBodyType.mainBody)
+        if (docxInfo.bodyType != DocxBodyType.mainBody || docxInfo.controls.TextType == DocxTextType.textBoxText)
             return true;
         if (docxInfo.docxPrgLinePr.curr.isOtherPage)
             return false;
@@ -344,7 +349,7 @@ internal partial class Module1
     internal static double GetDrawnLineX(DocxInfo docxInfo, DocxPrgLinePr line)
     {
         DocxSectPr curSectPr = docxInfo.curSectPr;
-        double x = curSectPr.marginLeft + curSectPr.columns.curPosX + docxInfo.controls.xPrgPos + GetIndentationWidth(docxInfo, docxInfo.docxPrgPr);
+        double x = curSectPr.marginLeft + curSectPr.columns.curPosX + docxInfo.controls.xPrgPos + GetIndentationWidth(docxInfo, docxInfo.docxPrgPr) + line.wrapLeft;
         JustificationValues jc = docxInfo.docxPrgPr.justification;
         if (jc == JustificationValues.Center)
             x += line.lineRim / 2;
@@ -646,6 +651,7 @@ internal partial class Module1
             else if (element is Drawing)
             {
                 DocxDrawing docxDrawing = new DocxDrawing();
+                InitDxWrapParams(docxDrawing);
                 OpenXmlElement drawing = element.GetFirstChild<OpenXmlElement>();
                 if (drawing is DocumentFormat.OpenXml.Drawing.Wordprocessing.Inline)
                     GetDocxDrawingProp_inline(docxInfo, drawing, docxDrawing, docxPrgShapes);

@@ -591,21 +591,4 @@ internal partial class Module1
         }
         return 1;
     }
-
-    #region Pictures and shapes (DOCX 3 of 3): the smallest bodies for now
-    internal static int GetDocxDrawingProp_inline(DocxInfo docxInfo, OpenXmlElement element, DocxDrawing docxDrawing, DocxPrgShapes docxPrgShapes)
-    {
-        return 1;
-    }
-
-    internal static int GetDocxDrawingProp_anchor(DocxInfo docxInfo, OpenXmlElement element, DocxDrawing docxDrawing, DocxPrgShapes docxPrgShapes)
-    {
-        return 1;
-    }
-
-    internal static int mn(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes, bool isParent, int childFirst, int childLast)
-    {
-        return 1;
-    }
-    #endregion
 }

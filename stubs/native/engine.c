@@ -240,3 +240,38 @@ int ExtTextOutW(Engine *engine, int x, int y, unsigned options, const RECTL *rec
     free(s);
     return 1;
 }
+
+/* ---- Shapes of 002_target (VML), HDC__* first; 003 declares the same lists. ---- */
+
+/* AddDrawRoundRect(HDC__*, HPEN__*, HBRUSH__*, double x, double y, double w, double h, double ew, double eh): a rectangle
+   whose corners are quarters of an ellipse EW wide and EH high */
+int AddDrawRoundRect(Engine *engine, void *pen, void *brush, double x, double y, double w, double h, double ew, double eh)
+{
+    Record(engine, "AddDrawRoundRect pen=%d brush=%d x=%g y=%g w=%g h=%g ew=%g eh=%g", REC_ID(pen), REC_ID(brush), x, y, w, h, ew, eh);
+    return 1;
+}
+
+/* AddDrawPolyDraw(HDC__*, HPEN__*, HBRUSH__*, POINT* points, BYTE* types, int count, int fillMode): a path as GDI's
+   PolyDraw takes it (types PT_MOVETO 6, PT_LINETO 2, PT_BEZIERTO 4 (three points), | PT_CLOSEFIGURE 1), stroked with
+   the pen and filled with the brush (0: none); recorded as its segments M x,y / L x,y / C x1,y1,x2,y2,x3,y3 / Z */
+int AddDrawPolyDraw(Engine *engine, void *pen, void *brush, const int32_t *points, const uint8_t *types, int count, int fillMode)
+{
+    size_t size = 32 + (size_t)(count > 0 ? count : 0) * 40, n = 0;
+    char *list = malloc(size);
+    int i;
+    if (!list) return 0;
+    list[0] = 0;
+    for (i = 0; i < count; i++) {
+        int type = types[i] & ~1;
+        if (type == 4 && i + 2 < count) {
+            n += snprintf(list + n, size - n, "%sC%d,%d,%d,%d,%d,%d", n ? ";" : "", points[2 * i], points[2 * i + 1],
+                points[2 * i + 2], points[2 * i + 3], points[2 * i + 4], points[2 * i + 5]);
+            i += 2;
+        } else
+            n += snprintf(list + n, size - n, "%s%c%d,%d", n ? ";" : "", type == 6 ? 'M' : 'L', points[2 * i], points[2 * i + 1]);
+        if (types[i] & 1) n += snprintf(list + n, size - n, ";Z");
+    }
+    Record(engine, "AddDrawPolyDraw pen=%d brush=%d n=%d fill=%d segments=%s", REC_ID(pen), REC_ID(brush), count, fillMode, list);
+    free(list);
+    return 1;
+}

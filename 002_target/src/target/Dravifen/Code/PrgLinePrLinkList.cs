@@ -584,6 +584,7 @@ namespace DocXFilter
 	    public DocxPrgLinePr next;
         public bool havePageBreak;      // the line ends with a page break (w:br w:type="page")
         public bool isOtherPage;        // drawing a page: the line is on a page before or after it
+        public double wrapLeft;         // the line starts right of a picture that text wraps around
     }
 
     class DocxShape
@@ -886,6 +887,8 @@ namespace DocXFilter
         public readonly DocxTextBoxLinklist docxTextBox = new DocxTextBoxLinklist();
 
         public List<PdfObject> pDocxObjects;
+
+        public readonly Dictionary<DocumentFormat.OpenXml.OpenXmlElement, RectDimensions> wrapRects = new Dictionary<DocumentFormat.OpenXml.OpenXmlElement, RectDimensions>(); // pictures text wraps around (page px)
 
         public int nCellGridIndex;
         public int bResetPos;
