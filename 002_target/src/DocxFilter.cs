@@ -518,6 +518,7 @@ namespace DocXFilter
             if (element == null)
                 return;
             i.bodyType = bodyType;
+            i.wrapRects.Clear();
             i.controls.yStartPos = yStartPos;
             i.controls.yPos = 0;
             Module1.oe(i, element, null, new DocxPrgShapes(), false, true, 0, element.Parent.ChildElements.Count);
