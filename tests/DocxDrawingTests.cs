@@ -121,6 +121,7 @@ public unsafe class DocxDrawingTests
             + Pict($"<v:shape style=\"position:absolute;margin-left:400pt;margin-top:550pt;width:75pt;height:75pt;z-index:5;{Page}\" coordsize=\"100,100\" path=\"m0,0l100,0,100,100c50,100,0,50,0,0xe\" fillcolor=\"#0000ff\"/>")
             + Pict("<v:shapetype id=\"_x0000_t4\" coordsize=\"200,200\" path=\"m100,l,100,100,200,200,100xe\"/>"
                 + $"<v:shape type=\"#_x0000_t4\" style=\"position:absolute;margin-left:0;margin-top:0;width:40px;height:40px;z-index:6;{Page}\" fillcolor=\"#ffff00\" stroked=\"f\"/>")
+            + Pict($"<v:shape style=\"position:absolute;width:100px;height:100px;z-index:7;{Page}\" coordsize=\"100,100\" path=\"m0,0qx100,100ar0,0,100,100,0,0,0,0nfe\" filled=\"f\"/>")
             + T("shapes") + "</w:p>";
         string[] calls = Draw(Write(body));
         Assert.Equal(new[] { "SetDrawPen id=1 color=#0000FF width=3 style=0", "SetDrawBrush id=2 color=#FF0000 style=0 hatch=0", "AddDrawRectangle pen=1 brush=2 x=133.333 y=666.667 w=96 h=48" }, calls.Take(3));
@@ -133,6 +134,8 @@ public unsafe class DocxDrawingTests
         Assert.Contains("AddDrawPolyDraw pen=6 brush=7 n=6 fill=0 segments=M533,733;L633,733;L633,833;C583,833,533,783,533,733;Z", calls);
         // the path of the shape type, in its coordinate space
         Assert.Contains("AddDrawPolyDraw pen=0 brush=8 n=4 fill=0 segments=M20,0;L0,20;L20,40;L40,20;Z", calls);
+        // a quadrant curve goes straight to its point, an arc is left out
+        Assert.Contains("AddDrawPolyDraw pen=9 brush=0 n=2 fill=0 segments=M0,0;L100,100", calls);
         Assert.StartsWith("ExtTextOutW x=96 y=96 ", Text(calls, "shapes"));
     }
 

@@ -501,9 +501,11 @@ internal partial class Module1
             if (ly(chars, pos))
             {
                 command = chars[pos++];
-                // the two-letter commands: nf, ns (no fill, no stroke), ae, al, at, ar, wa, wr, qx, qy, qb, ha..hi
+                // the two-letter commands: nf, ns (no fill, no stroke) and the arcs ae, al, at, ar, wa, wr, ha..hi are
+                // left out (their numbers skipped), the quadrant curves qx, qy and qb go straight to their points
                 if (command == 'n' || command == 'a' || command == 'w' || command == 'q' || command == 'h')
                 {
+                    command = command == 'q' ? 'l' : '\0';
                     pos++;
                     continue;
                 }
@@ -512,7 +514,7 @@ internal partial class Module1
                 if (command == 'x' || command == 'e')
                     continue;
             }
-            else if (command == 'x' || command == 'e' || command == 'n')
+            else if (command == 'x' || command == 'e' || command == '\0')
             {
                 pos++;
                 continue;

@@ -96,20 +96,6 @@ int GdipLoadImageFromFile(const uint16_t *file, GpImage **image)
     return Ok;
 }
 
-int GdipGetImageWidth(GpImage *image, uint32_t *width)
-{
-    if (!image || !width) return InvalidParameter;
-    *width = image->width;
-    return Ok;
-}
-
-int GdipGetImageHeight(GpImage *image, uint32_t *height)
-{
-    if (!image || !height) return InvalidParameter;
-    *height = image->height;
-    return Ok;
-}
-
 int GdipDisposeImage(GpImage *image)
 {
     free(image);
@@ -140,6 +126,3 @@ int GdipDrawImageRectI(GpGraphics *graphics, GpImage *image, int x, int y, int w
     return Ok;
 }
 
-void *GdipAlloc(size_t size) { return malloc(size); }
-
-void GdipFree(void *p) { free(p); }
