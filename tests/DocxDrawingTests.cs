@@ -90,6 +90,11 @@ public unsafe class DocxDrawingTests
         Assert.Equal(8, texts.Count(c => Y(c) < 192));
         Assert.Equal(Words(150).Split(' '), texts.SelectMany(c => c.Substring(c.IndexOf(" text=") + 6).Split(' ', StringSplitOptions.RemoveEmptyEntries)));
 
+        // a VML shape that text wraps around (w10:wrap), 48 px high at the paragraph's top: 4 lines beside it
+        calls = Draw(Write($"<w:p>{Pict("<v:rect style=\"position:absolute;width:72pt;height:36pt;z-index:1\"><w10:wrap xmlns:w10=\"urn:schemas-microsoft-com:office:word\" type=\"square\"/></v:rect>")}{T(Words(150))}</w:p>"));
+        Assert.Contains("AddDrawRectangle pen=1 brush=2 x=96 y=96 w=96 h=48", calls);
+        Assert.Equal(4, Texts(calls).Count(c => c.StartsWith("ExtTextOutW x=192 ")));
+
         // relative to the page, centred, and to the margin 20 px down, on a second paragraph; no wrapping: the text keeps the column
         calls = Draw(Write($"<w:p>{T("first")}</w:p><w:p>{Anchor("rIdPng", 100, 50, "<wp:positionH relativeFrom=\"page\"><wp:align>center</wp:align></wp:positionH>", Offset("V", "margin", 20), "<wp:wrapNone/>")}{T(Words(20))}</w:p>"));
         Assert.Equal("GdipDrawImageRectI x=358 y=116 w=100 h=50 imageWidth=40 imageHeight=20", Image(calls));

@@ -272,6 +272,23 @@ internal partial class Module1
             else if (element is V.Rectangle || element is V.Oval || element is V.RoundRectangle || element is V.Line || element is V.Shape)
             {
                 DocxPrgLinePrLinkList linePr = docxInfo.docxPrgLinePr;
+                // laying out: a shape that text wraps around (w10:wrap square, tight, through) kept for the lines beside it
+                OpenXmlElement wrap = element.ChildElements.FirstOrDefault(ms);
+                if (docxInfo.flags.getPrgLinePr && wrap != null && ((DocumentFormat.OpenXml.Vml.Wordprocessing.TextWrap)wrap).Type != null)
+                {
+                    DocumentFormat.OpenXml.Vml.Wordprocessing.WrapValues wrapType = ((DocumentFormat.OpenXml.Vml.Wordprocessing.TextWrap)wrap).Type.Value;
+                    if (wrapType == DocumentFormat.OpenXml.Vml.Wordprocessing.WrapValues.Square || wrapType == DocumentFormat.OpenXml.Vml.Wordprocessing.WrapValues.Tight || wrapType == DocumentFormat.OpenXml.Vml.Wordprocessing.WrapValues.Through)
+                    {
+                        RectDimensions rect = new RectDimensions();
+                        double x, y;
+                        DocxPictureStyle pictStyle = GetVmlShapePlace(docxInfo, element, docxPrgShapes, &x, &y);
+                        rect.x = x;
+                        rect.y = y;
+                        rect.width = pictStyle.width;
+                        rect.height = pictStyle.height;
+                        docxInfo.wrapRects[element] = rect;
+                    }
+                }
                 if (docxInfo.flags.isRender && !docxInfo.flags.getPrgLinePr && linePr.first != null)
                 {
                     GetDrawnLine(docxInfo, linePr.nextIndex);
@@ -328,19 +345,16 @@ internal partial class Module1
         return value == "t" || value == "true" || value == "1" || (value != "f" && value != "false" && value != "0" && defValue);
     }
 
-    // a VML shape drawn: its place from its style (relative to the page, margin, column, paragraph or line), its fill and
-    // stroke (attributes, then v:fill and v:stroke), its outline, and its text box
-    internal static unsafe void DrawVmlShape(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes)
+    // a VML shape's place on the page from its style (relative to the page, margin, column, paragraph or line): its
+    // top-left at (X, Y), its size in the style returned
+    internal static unsafe DocxPictureStyle GetVmlShapePlace(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes, double* x, double* y)
     {
         DocxPictureStyle pictStyle = new DocxPictureStyle();
         string style = GetVmlAttribute(element, "style");
         if (style != null)
             lp(docxInfo, docxPrgShapes, style, element, pictStyle);
-        if (!pictStyle.visibility)
-            return;
         DocxSectPr sectPr = docxInfo.curSectPr;
         DocxSectCols cols = sectPr.columns;
-        DocxControls controls = docxInfo.controls;
         double areaX = sectPr.marginLeft + cols.curPosX, areaWidth = cols.col[cols.count - 1].width;
         if (pictStyle.positionHorRel == MsoPositionRelative.msoPositionRelativePage)
         {
@@ -352,20 +366,34 @@ internal partial class Module1
             areaX = sectPr.marginLeft;
             areaWidth = sectPr.pageWidth - sectPr.marginLeft - sectPr.marginRight;
         }
-        double areaY = controls.yStartPos + controls.yPos;
+        double areaY = GetAnchorParagraphTop(docxInfo);
         if (pictStyle.positionVer == MsoPositionRelative.msoPositionRelativePage)
             areaY = 0;
         else if (pictStyle.positionVer == MsoPositionRelative.msoPositionRelativeMargin)
             areaY = sectPr.marginTop;
-        else if (pictStyle.positionVer == MsoPositionRelative.msoPositionRelativeLine)
+        else if (pictStyle.positionVer == MsoPositionRelative.msoPositionRelativeLine && !docxInfo.flags.getPrgLinePr)
             areaY = GetDrawnLineTop(docxInfo);
-        double x = areaX + pictStyle.marginLeft + pictStyle.left, y = areaY + pictStyle.marginTop + pictStyle.top;
+        else if (pictStyle.positionVer == MsoPositionRelative.msoPositionRelativeLine)
+            for (DocxPrgLinePr line = docxInfo.docxPrgLinePr.first; line != null; line = line.next)
+                areaY += GetLineHeight(docxInfo, docxInfo.docxPrgPr, line);
+        *x = areaX + pictStyle.marginLeft + pictStyle.left;
+        *y = areaY + pictStyle.marginTop + pictStyle.top;
         if (pictStyle.positionHor == MsoPositionHorizontal.msoPositionHorizontalLeft)
-            x = areaX;
+            *x = areaX;
         else if (pictStyle.positionHor == MsoPositionHorizontal.msoPositionHorizontalCenter)
-            x = areaX + (areaWidth - pictStyle.width) / 2;
+            *x = areaX + (areaWidth - pictStyle.width) / 2;
         else if (pictStyle.positionHor == MsoPositionHorizontal.msoPositionHorizontalRight)
-            x = areaX + areaWidth - pictStyle.width;
+            *x = areaX + areaWidth - pictStyle.width;
+        return pictStyle;
+    }
+
+    // a VML shape drawn at its place with its fill and stroke (attributes, then v:fill and v:stroke), its outline, and its text box
+    internal static unsafe void DrawVmlShape(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes)
+    {
+        double x, y;
+        DocxPictureStyle pictStyle = GetVmlShapePlace(docxInfo, element, docxPrgShapes, &x, &y);
+        if (!pictStyle.visibility)
+            return;
         double width = pictStyle.width, height = pictStyle.height;
 
         DocxShapeProp shapeProp = new DocxShapeProp();
