@@ -160,6 +160,10 @@ public unsafe class DocxDrawingTests
         Assert.StartsWith("ExtTextOutW x=558 y=817 ", Text(calls, "Second"));
         Assert.StartsWith("ExtTextOutW x=138 y=96 ", Text(calls, "after"));
 
+        // a box that fits its shape to its text: two lines and the inset (4 px) high
+        calls = Draw(Write($"<w:p>{Pict(type + Box("tbF", 600, 200, "mso-fit-shape-to-text:t", "<w:p><w:r><w:t>A</w:t></w:r></w:p><w:p><w:r><w:t>B</w:t></w:r></w:p>"))}</w:p>"));
+        Assert.Contains("AddDrawPolyDraw pen=1 brush=2 n=4 fill=0 segments=M400,800;L400,830;L600,830;L600,800;Z", calls);
+
         // a box too short for its text: the paragraphs that do not fit go to the box it names (mso-next-textbox)
         string paragraphs = string.Concat(Enumerable.Range(1, 4).Select(k => $"<w:p><w:r><w:t>L{k}</w:t></w:r></w:p>"));
         body = $"<w:p>{Pict(type + Box("tbA", 600, 23, "mso-next-textbox:#tbB", paragraphs))}{Pict(Box("tbB", 700, 40, "", "<w:p/>"))}</w:p>";

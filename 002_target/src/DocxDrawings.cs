@@ -395,6 +395,17 @@ internal partial class Module1
         if (!pictStyle.visibility)
             return;
         double width = pictStyle.width, height = pictStyle.height;
+        // a text box that fits its shape to its text (mso-fit-shape-to-text): the shape as high as its paragraphs and inset
+        V.TextBox textBox = element.GetFirstChild<V.TextBox>();
+        if (textBox != null && GetVmlAttribute(textBox, "style") != null)
+            lp(docxInfo, null, GetVmlAttribute(textBox, "style"), textBox, pictStyle);
+        if (textBox != null && pictStyle.fitShapeToText)
+        {
+            double textHeight = 0;
+            DrawVmlTextBox(docxInfo, element, textBox, pictStyle, x, y, &textHeight);
+            if (textHeight > 0)
+                height = pictStyle.height = textHeight;
+        }
 
         DocxShapeProp shapeProp = new DocxShapeProp();
         string value;
@@ -460,9 +471,8 @@ internal partial class Module1
         if (pen != null)
             FreeDrawPen(engine, pen, &oldPen);
 
-        V.TextBox textBox = element.GetFirstChild<V.TextBox>();
         if (textBox != null)
-            DrawVmlTextBox(docxInfo, element, textBox, pictStyle, x, y);
+            DrawVmlTextBox(docxInfo, element, textBox, pictStyle, x, y, null);
     }
 
     // a VML point "x,y" (lengths with units), default 0,0
@@ -575,12 +585,10 @@ internal partial class Module1
     }
 
     // a v:textbox's paragraphs laid out and drawn by mg inside the shape's box less the inset (a text box that goes on
-    // from one before it starts where mf left that one's text); the paragraph being drawn around it is kept
-    internal static unsafe void DrawVmlTextBox(DocxInfo docxInfo, OpenXmlElement shape, V.TextBox textBox, DocxPictureStyle pictStyle, double x, double y)
+    // from one before it starts where mf left that one's text), or only measured: their height and the inset's in
+    // PDTEXTBOXCONTENTHEIGHT; the paragraph being drawn around it is kept
+    internal static unsafe void DrawVmlTextBox(DocxInfo docxInfo, OpenXmlElement shape, V.TextBox textBox, DocxPictureStyle pictStyle, double x, double y, double* pdTextBoxContentHeight)
     {
-        string style = GetVmlAttribute(textBox, "style");
-        if (style != null)
-            lp(docxInfo, null, style, textBox, pictStyle);
         OpenXmlElement element = null;
         TextBoxContent content = textBox.GetFirstChild<TextBoxContent>();
         if (content != null)
@@ -626,8 +634,12 @@ internal partial class Module1
         SetRunPrAttribsFromRunPr(docxInfo.docxRunPr, docxInfo.docxRunPrDefault);
         DocxPrgShapes docxPrgShapesText = new DocxPrgShapes();
         docxPrgShapesText.drawShapes = true;
+        double height = pictStyle.height;
         pictStyle.height -= inset[1] + inset[3];
-        mg(docxInfo, element, docxPrgShapesText, pictStyle.width - inset[0] - inset[2], pictStyle, pictStyle.nextTextbox, null, 0);
+        mg(docxInfo, element, docxPrgShapesText, pictStyle.width - inset[0] - inset[2], pictStyle, pdTextBoxContentHeight == null ? pictStyle.nextTextbox : null, pdTextBoxContentHeight, pdTextBoxContentHeight == null ? 0 : 1);
+        pictStyle.height = height;
+        if (pdTextBoxContentHeight != null)
+            *pdTextBoxContentHeight += inset[1] + inset[3];
 
         CopyPrgLinePrList(linePr, savedLinePr);
         SetPrgPrAttribsFromPrgPr(docxInfo.docxPrgPr, savedPrgPr);
