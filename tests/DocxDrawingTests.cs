@@ -90,6 +90,10 @@ public unsafe class DocxDrawingTests
         Assert.Equal(8, texts.Count(c => Y(c) < 192));
         Assert.Equal(Words(150).Split(' '), texts.SelectMany(c => c.Substring(c.IndexOf(" text=") + 6).Split(' ', StringSplitOptions.RemoveEmptyEntries)));
 
+        // top and bottom: the text below the picture (the first line's ascent grows to its bottom)
+        calls = Draw(Write($"<w:p>{Anchor("rIdPng", 96, 50, Offset("H", "column", 200), Offset("V", "paragraph", 0), "<wp:wrapTopAndBottom/>")}{T("below")}</w:p>"));
+        Assert.StartsWith("ExtTextOutW x=96 y=146 ", Text(calls, "below"));
+
         // a VML shape that text wraps around (w10:wrap), 48 px high at the paragraph's top: 4 lines beside it
         calls = Draw(Write($"<w:p>{Pict("<v:rect style=\"position:absolute;width:72pt;height:36pt;z-index:1\"><w10:wrap xmlns:w10=\"urn:schemas-microsoft-com:office:word\" type=\"square\"/></v:rect>")}{T(Words(150))}</w:p>"));
         Assert.Contains("AddDrawRectangle pen=1 brush=2 x=96 y=96 w=96 h=48", calls);

@@ -121,12 +121,14 @@ internal partial class Module1
 
         if (measure)
         {
-            if (anchor.GetFirstChild<Wp.WrapSquare>() != null || anchor.GetFirstChild<Wp.WrapTight>() != null || anchor.GetFirstChild<Wp.WrapThrough>() != null)
+            // top and bottom: across the page, no line beside it
+            bool topAndBottom = anchor.GetFirstChild<Wp.WrapTopBottom>() != null;
+            if (anchor.GetFirstChild<Wp.WrapSquare>() != null || anchor.GetFirstChild<Wp.WrapTight>() != null || anchor.GetFirstChild<Wp.WrapThrough>() != null || topAndBottom)
             {
                 RectDimensions rect = new RectDimensions();
-                rect.x = x - docxDrawing.distLeft;
+                rect.x = topAndBottom ? 0 : x - docxDrawing.distLeft;
                 rect.y = y - docxDrawing.distTop;
-                rect.width = docxDrawing.width + docxDrawing.distLeft + docxDrawing.distRight;
+                rect.width = topAndBottom ? sectPr.pageWidth : docxDrawing.width + docxDrawing.distLeft + docxDrawing.distRight;
                 rect.height = docxDrawing.height + docxDrawing.distTop + docxDrawing.distBottom;
                 docxInfo.wrapRects[element] = rect;
             }
@@ -185,7 +187,8 @@ internal partial class Module1
         }
     }
 
-    // a line started beside pictures that text wraps around: it keeps to the wider side of each it meets
+    // a line started beside pictures that text wraps around: it keeps to the wider side of each it meets, or, with no
+    // room beside one, goes below it (its ascent grows to the picture's bottom)
     internal static void WrapMeasuredLine(DocxInfo docxInfo, DocxPrgLinePr line)
     {
         line.wrapLeft = 0;
@@ -201,6 +204,13 @@ internal partial class Module1
         {
             if (rect.y >= top + line.lineHeight || rect.y + rect.height <= top || rect.x >= right || rect.x + rect.width <= left)
                 continue;
+            if (rect.x <= left && rect.x + rect.width >= right)
+            {
+                line.lineAscent += rect.y + rect.height - top;
+                line.lineHeight = line.lineAscent + line.lineDescent;
+                top = rect.y + rect.height;
+                continue;
+            }
             if (right - (rect.x + rect.width) >= rect.x - left)
             {
                 line.wrapLeft += rect.x + rect.width - left;
