@@ -1,9 +1,9 @@
 // Pictures, VML shapes and text boxes (DOCX 3 of 3), written from their callers and the data classes they fill
 // (shared/gaps/002_target.md §3.2): GetDocxDrawingProp_inline / _anchor place a DrawingML picture (wp:inline in the
 // line, wp:anchor relative to the page, margin, column, paragraph or line; square, tight and through wrapping narrow
-// the lines beside it) and draw its image part through GDI+; mn draws the VML shapes of a w:pict (v:rect, v:oval,
-// v:roundrect, v:line, v:shape with its path or its v:shapetype's) on the engine, and a v:textbox's paragraphs in it
-// through mg (linked text boxes through mf).
+// the lines beside it, top-and-bottom puts them below it) and draw its image part through GDI+; mn draws the VML shapes
+// of a w:pict (v:rect, v:oval, v:roundrect, v:line, v:shape with its path or its v:shapetype's) on the engine, and a
+// v:textbox's paragraphs in it through mg (linked text boxes through mf).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -180,8 +180,8 @@ internal partial class Module1
             }
             else if (element is Wp.WrapSquare && ((Wp.WrapSquare)element).WrapText != null)
                 docxDrawing.anchorWrapText = ((Wp.WrapSquare)element).WrapText.Value;
-            else if (element is Wp.WrapPolygon)
-                GetDrawingWarpPolygonProp(docxInfo, (Wp.WrapPolygon)element, docxDrawing);
+            else if (element is Wp.WrapTight && ((Wp.WrapTight)element).WrapPolygon != null)
+                GetDrawingWarpPolygonProp(docxInfo, ((Wp.WrapTight)element).WrapPolygon, docxDrawing);
             else if (element is DocumentFormat.OpenXml.Drawing.Graphic && ((DocumentFormat.OpenXml.Drawing.Graphic)element).GraphicData != null)
                 GetPictureBlipProp(docxInfo, ((DocumentFormat.OpenXml.Drawing.Graphic)element).GraphicData.GetFirstChild<OpenXmlElement>(), docxDrawing);
         }
@@ -596,7 +596,7 @@ internal partial class Module1
 
     // a v:textbox's paragraphs laid out and drawn by mg inside the shape's box less the inset (a text box that goes on
     // from one before it starts where mf left that one's text), or only measured: their height and the inset's in
-    // PDTEXTBOXCONTENTHEIGHT; the paragraph being drawn around it is kept
+    // PDTEXTBOXCONTENTHEIGHT; the paragraph being drawn around it is kept, the body's wrapping pictures left outside
     internal static unsafe void DrawVmlTextBox(DocxInfo docxInfo, OpenXmlElement shape, V.TextBox textBox, DocxPictureStyle pictStyle, double x, double y, double* pdTextBoxContentHeight)
     {
         OpenXmlElement element = null;
@@ -632,6 +632,8 @@ internal partial class Module1
         double[] savedControls = { controls.xPos, controls.yPos, controls.xPrgPos, controls.yStartPos, controls.paragraphHeight };
         bool isFirstLine = controls.isFirstLine, getPrgLinePr = docxInfo.flags.getPrgLinePr, isNum = docxInfo.flags.isNum;
         DocxNum curNum = docxInfo.docxCurNum;
+        Dictionary<OpenXmlElement, RectDimensions> wrapRects = new Dictionary<OpenXmlElement, RectDimensions>(docxInfo.wrapRects);
+        docxInfo.wrapRects.Clear();
 
         DocxSectPr sectPr = docxInfo.curSectPr;
         controls.xPrgPos = x + inset[0] - sectPr.marginLeft - sectPr.columns.curPosX;
@@ -663,6 +665,9 @@ internal partial class Module1
         docxInfo.flags.getPrgLinePr = getPrgLinePr;
         docxInfo.flags.isNum = isNum;
         docxInfo.docxCurNum = curNum;
+        docxInfo.wrapRects.Clear();
+        foreach (KeyValuePair<OpenXmlElement, RectDimensions> wrapRect in wrapRects)
+            docxInfo.wrapRects[wrapRect.Key] = wrapRect.Value;
     }
 
     internal static void CopyPrgLinePrList(DocxPrgLinePrLinkList dst, DocxPrgLinePrLinkList src)
