@@ -41,13 +41,23 @@ static partial class Program
                     break;
                 case "AddDrawLine":
                 case "AddDrawRectangle":
+                case "AddDrawRoundRect":
                 case "AddDrawEllipse":
                 case "AddDrawPolygon":
-                    var shape = new DocxPageShape { Kind = name == "AddDrawLine" ? "line" : name == "AddDrawRectangle" ? "rect" : name == "AddDrawEllipse" ? "ellipse" : "polygon", PenStyle = 5 };
+                case "AddDrawPolyDraw":
+                    var shape = new DocxPageShape { Kind = name == "AddDrawLine" ? "line" : name == "AddDrawEllipse" ? "ellipse" : name.EndsWith("Rect") || name.EndsWith("Rectangle") ? "rect" : "polygon", PenStyle = 5 };
                     if (name == "AddDrawLine")
                         (shape.X, shape.Y, shape.X2, shape.Y2) = (Number(f, "x1"), Number(f, "y1"), Number(f, "x2"), Number(f, "y2"));
                     else if (name == "AddDrawPolygon")
                         shape.Points = f["points"].Split(';', ',').Select(v => double.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+                    else if (name == "AddDrawPolyDraw")
+                    {
+                        // segments "M x,y;L x,y;C x1,y1,x2,y2,x,y;Z": each segment's end point (curves as straight lines), closed by Z
+                        string[] segments = f["segments"].Split(';');
+                        shape.Kind = segments.Last() == "Z" ? "polygon" : "polyline";
+                        shape.Points = segments.Where(g => g != "Z").SelectMany(g => g.Substring(1).Split(',').TakeLast(2))
+                                               .Select(v => double.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+                    }
                     else
                         (shape.X, shape.Y, shape.Width, shape.Height) = (Number(f, "x"), Number(f, "y"), Number(f, "w"), Number(f, "h"));
                     if (pens.TryGetValue(f["pen"], out var pen))
