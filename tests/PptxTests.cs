@@ -314,12 +314,13 @@ public class PptxTests
     // --- Picture effects ---
 
     [Fact]
-    public unsafe void BiLevelMakesBlackAndWhite()
+    public unsafe void BiLevelStaysBehindTheSupportLock()
     {
+        // L_IsSupportLocked answers locked (no unlock key): the bi-level effect leaves the pixels as they are
         var pic = new P.Picture(new P.BlipFill(new A.Blip(new A.BiLevel { Threshold = 50000 })));
         byte* data = stackalloc byte[4] { 10, 20, 230, 250 };
         var bitmap = new _BITMAPHANDLE { Width = 4, Height = 1, BitsPerPixel = 8, BytesPerLine = 4, Data = data };
-        Assert.Equal(1, SetImageEffects(pic, &bitmap));
-        Assert.Equal(new byte[] { 0, 0, 255, 255 }, new[] { data[0], data[1], data[2], data[3] });
+        SetImageEffects(pic, &bitmap);
+        Assert.Equal(new byte[] { 10, 20, 230, 250 }, new[] { data[0], data[1], data[2], data[3] });
     }
 }

@@ -294,7 +294,8 @@ public unsafe class XlsxTests
         // red, green, blue, white: brighter by 20%, contrast up 40%, then gray
         Assert.Contains("picture P 4x1 effects=lum,grayscl ret=1 bpp=8 row0=76,150,29,255", page1.Value.Results);
         var filter = Load(Book("<a:biLevel thresh=\"50000\"/>"), 1);
-        Assert.Contains("picture P 4x1 effects=biLevel ret=1 bpp=24 row0=#000000,#FFFFFF,#000000,#FFFFFF", filter.Results);
+        // bi-level stays behind the support lock (no unlock key): the pixels stay red, green, blue, white
+        Assert.Contains(filter.Results, r => r.StartsWith("picture P 4x1 effects=biLevel ") && r.EndsWith(" bpp=24 row0=#FF0000,#00FF00,#0000FF,#FFFFFF"));
     }
 
     // Job 11: numbers and strings

@@ -101,5 +101,6 @@ int L_AutoBinaryBitmap(BITMAPHANDLE *bitmap, unsigned int flags)
     return SUCCESS;
 }
 
-/* 0: the feature is not locked (this stand-in locks nothing). */
-int L_IsSupportLocked(uint32_t type) { return 0; }
+/* LEADTOOLS' licence check: a feature stays locked until the product's unlock key is given, and this stand-in
+   has no key: every feature answers locked (1). */
+int L_IsSupportLocked(uint32_t type) { return 1; }

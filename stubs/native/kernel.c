@@ -28,8 +28,9 @@ const uint16_t *L_IntGetResourceDirectory(int which)
 /* The tracker of resources the filters allocate: the stand-in tracks nothing, so removing is a no-op. */
 void L_ResourceRemove(int type, void *resource, int line, const uint16_t *file) { }
 
-/* No start-up buffers to flush: 0, the caller goes on. */
-int L_IntFlushStartupBuffers(unsigned int flags) { return 0; }
+/* 004 calls it where 003 calls L_IsSupportLocked, before the same bi-level effect: the same licence check under
+   another name. No unlock key here: locked (1), the caller leaves the effect out. */
+int L_IntFlushStartupBuffers(unsigned int flags) { return 1; }
 
 /* C++ operator delete(void*, size_t). */
 void delete(void *p, uint64_t size) { free(p); }
