@@ -10,22 +10,6 @@
 #include <unistd.h>
 #include "ltnative.h"
 
-/* UTF-16 to UTF-8 into out (size n); returns out. */
-static char *Utf16ToUtf8Path(const uint16_t *s, char *out, size_t n)
-{
-    size_t o = 0;
-    for (; *s && o + 4 < n; s++) {
-        uint32_t c = *s;
-        if (c >= 0xD800 && c < 0xDC00 && s[1] >= 0xDC00 && s[1] < 0xE000) { c = 0x10000 + ((c - 0xD800) << 10) + (s[1] - 0xDC00); s++; }
-        if (c < 0x80) out[o++] = (char)c;
-        else if (c < 0x800) { out[o++] = (char)(0xC0 | c >> 6); out[o++] = (char)(0x80 | (c & 0x3F)); }
-        else if (c < 0x10000) { out[o++] = (char)(0xE0 | c >> 12); out[o++] = (char)(0x80 | ((c >> 6) & 0x3F)); out[o++] = (char)(0x80 | (c & 0x3F)); }
-        else { out[o++] = (char)(0xF0 | c >> 18); out[o++] = (char)(0x80 | ((c >> 12) & 0x3F)); out[o++] = (char)(0x80 | ((c >> 6) & 0x3F)); out[o++] = (char)(0x80 | (c & 0x3F)); }
-    }
-    out[o] = 0;
-    return out;
-}
-
 /* The default Windows colours by COLOR_* index, as 0xRRGGBB; GetSysColor returns them as COLORREF 0x00BBGGRR. */
 static const uint32_t SysColors[31] = {
     0xC8C8C8, 0x000000, 0x99B4D1, 0xBFCDDB, 0xF0F0F0, 0xFFFFFF, 0x646464, 0x000000, 0x000000, 0x000000,
@@ -43,8 +27,10 @@ uint32_t GetSysColor(int index)
 
 int DeleteFileW(const uint16_t *path)
 {
-    char name[4096];
-    return unlink(Utf16ToUtf8Path(path, name, sizeof name)) == 0;
+    char *name = Utf16ToUtf8(path, (int)Utf16Length(path));
+    int ok = name && unlink(name) == 0;
+    free(name);
+    return ok;
 }
 
 /* The temp directory ($TMPDIR or /tmp) with a trailing '/'; the length in characters, or the size needed. */
@@ -84,8 +70,9 @@ uint32_t GetTempFileNameW(const uint16_t *path, const uint16_t *prefix, uint32_t
         out[o] = 0;
         if (unique)
             return unique;
-        char name[4096];
-        int fd = open(Utf16ToUtf8Path(out, name, sizeof name), O_CREAT | O_EXCL | O_WRONLY, 0600);
+        char *name = Utf16ToUtf8(out, (int)o);
+        int fd = name ? open(name, O_CREAT | O_EXCL | O_WRONLY, 0600) : -1;
+        free(name);
         if (fd >= 0) {
             close(fd);
             return number & 0xFFFF;
@@ -103,24 +90,24 @@ static int fontCount;
 
 int AddFontResourceW(const uint16_t *fileName)
 {
-    char file[4096];
-    Utf16ToUtf8Path(fileName, file, sizeof file);
-    if (access(file, R_OK) != 0) return 0;
+    char *file = Utf16ToUtf8(fileName, (int)Utf16Length(fileName));
+    if (!file || access(file, R_OK) != 0) { free(file); return 0; }
     fontFiles = realloc(fontFiles, (fontCount + 1) * sizeof *fontFiles);
-    fontFiles[fontCount++] = strdup(file);
+    fontFiles[fontCount++] = file;
     return 1;
 }
 
 int RemoveFontResourceW(const uint16_t *fileName)
 {
-    char file[4096];
-    Utf16ToUtf8Path(fileName, file, sizeof file);
-    for (int i = 0; i < fontCount; i++)
+    char *file = Utf16ToUtf8(fileName, (int)Utf16Length(fileName));
+    for (int i = 0; file && i < fontCount; i++)
         if (strcmp(fontFiles[i], file) == 0) {
             free(fontFiles[i]);
             fontFiles[i] = fontFiles[--fontCount];
+            free(file);
             return 1;
         }
+    free(file);
     return 0;
 }
 
