@@ -1346,7 +1346,6 @@ internal partial class Module1
     internal static unsafe uint GetChartFillColor(ChartsWindows.GeneralProperties generalProps, OpenXmlElement colorElement)
     {
         uint color;
-        double h, s, l;
         if (colorElement == null)
             return 0xFF000000;
         if (colorElement is A.SchemeColor)
@@ -1354,24 +1353,7 @@ internal partial class Module1
         else
             color = GetChartColor(new A.Dark1Color(colorElement.CloneNode(false)));
 
-        foreach (OpenXmlElement mod in colorElement.ChildElements)
-        {
-            if (mod is A.Tint tint && tint.Val != null)
-                color = LightenColor(color, 255.0 * (1.0 - tint.Val.Value / 100000.0));
-            else if (mod is A.Shade shade && shade.Val != null)
-                color = DarkenColor(color, 255.0 * (1.0 - shade.Val.Value / 100000.0));
-            else if (mod is A.LuminanceModulation lumMod && lumMod.Val != null)
-            {
-                RgbToHsl(color, &h, &s, &l);
-                color = HslToRgb(h, s, Math.Min(1.0, l * lumMod.Val.Value / 100000.0), 1.0);
-            }
-            else if (mod is A.LuminanceOffset lumOff && lumOff.Val != null)
-            {
-                RgbToHsl(color, &h, &s, &l);
-                color = HslToRgb(h, s, Math.Max(0.0, Math.Min(1.0, l + lumOff.Val.Value / 100000.0)), 1.0);
-            }
-        }
-        return color;
+        return ApplyColorModifiers(color, colorElement);
     }
 
     // ---------------------------------------------------------

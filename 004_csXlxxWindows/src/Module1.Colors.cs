@@ -68,7 +68,6 @@ internal partial class Module1
     {
         int themeIndex;
         uint color;
-        double h, s, l;
 
         /* Theme color indexes of the spreadsheet: 0 lt1, 1 dk1, 2 lt2, 3 dk2, 4..9 accents, 10 hlink, 11 folHlink */
         switch (SchemeClr.Val != null ? SchemeClr.Val.InnerText : "tx1")
@@ -90,7 +89,23 @@ internal partial class Module1
 
         color = GetThemeColor(Xlsx, themeIndex);
 
-        foreach (DocumentFormat.OpenXml.OpenXmlElement mod in SchemeClr.ChildElements)
+        return ApplyColorModifiers(color, SchemeClr);
+    }
+
+    // ---------------------------------------------------------
+    // Purpose:  Applies a DrawingML colour's tint, shade, luminance
+    //           modulation and offset (its child elements) to a colour
+    //
+    // Inputs:   color         - Microsoft Color of the colour element
+    //           colorElement  - the colour element (a:schemeClr, a:srgbClr ...)
+    //
+    // Outputs:  Microsoft Color
+    //
+    internal static unsafe uint ApplyColorModifiers(uint color, DocumentFormat.OpenXml.OpenXmlElement colorElement)
+    {
+        double h, s, l;
+
+        foreach (DocumentFormat.OpenXml.OpenXmlElement mod in colorElement.ChildElements)
         {
             if (mod is DocumentFormat.OpenXml.Drawing.Tint tint && tint.Val != null)
             {
