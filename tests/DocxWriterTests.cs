@@ -77,11 +77,14 @@ public class DocxWriterTests
         page.Texts.Add(Text("top", 96, 112));
         page.Texts.Add(Text("far", 200, 216));
         page.Texts.Add(Text("near", 218, 234));
+        var next = new DocxPage { Width = 816, Height = 1056 };
+        next.Texts.Add(Text("at a third of a pixel", 29.3333, 45));
 
-        var spacing = SaveAndOpen(page).Descendants(W + "spacing").ToList();
+        var spacing = SaveAndOpen(page, next).Descendants(W + "spacing").ToList();
 
-        // The first line: its top in twips; then 0.6 of the gap between the previous baseline and this line's top.
-        Assert.Equal(new[] { "1440", "792", "0" }, spacing.Select(s => (string)s.Attribute(W + "before")));
+        // The first line: its top in twips; then 0.6 of the gap between the previous baseline and this line's top;
+        // whole twips (a fraction is no valid w:before)
+        Assert.Equal(new[] { "1440", "792", "0", "440" }, spacing.Select(s => (string)s.Attribute(W + "before")));
         // single line spacing, in values a reader takes (an empty w:line hid the text, lineRule "single" is no rule)
         Assert.All(spacing, s => Assert.Equal("auto/240", (string)s.Attribute(W + "lineRule") + "/" + (string)s.Attribute(W + "line")));
     }

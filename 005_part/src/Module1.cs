@@ -186,7 +186,7 @@ namespace AlviVik
                     {
                         float value = (float)((float)((num - (num3 + num2)) * 0.6) * 72.0 * 20.0 * dFactor /
                                               (double)DocXVar.yDpi);
-                        DocXVar.MainPartWriter.WriteAttributeString("w:before", Convert.ToString(value, cultureInfo));
+                        DocXVar.MainPartWriter.WriteAttributeString("w:before", Convert.ToString(Math.Round(value), cultureInfo));
                     }
                     else
                     {
@@ -197,7 +197,7 @@ namespace AlviVik
                 {
                     double dFactor = DocXVar.dFactor;
                     DocXVar.MainPartWriter.WriteAttributeString("w:before",
-                                                                Convert.ToString((float)((float)dY * 72.0 * 20.0 * dFactor /
+                                                                Convert.ToString(Math.Round((float)dY * 72.0 * 20.0 * dFactor /
                                                                                          (double)DocXVar.yDpi), cultureInfo));
                 }
             }
