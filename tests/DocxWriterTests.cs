@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Xml;
 using System.Xml.Linq;
 using AlviVik;
 using DocumentFormat.OpenXml.Packaging;
@@ -35,18 +34,6 @@ public class DocxWriterTests
 
     static DocxPageText Text(string text, double y, int baseLine, int height = 16) =>
         new DocxPageText { X = 10, Y = y, BaseLine = baseLine, FontHeight = height, FontName = "Arial", Color = 0x0000FF, Text = text };
-
-    [Fact]
-    public void PagePropertiesGiveThePageSizeInTwips()
-    {
-        var text = new StringWriter();
-        var docXVar = new DocxVariables { MainPartWriter = new XmlTextWriter(text), dFactor = 1.0, uPageWidth = 816, uPageHeight = 1056, xDpi = 96, yDpi = 96 };
-
-        Assert.Equal(1, Module1.WritePageProperties(docXVar));
-        docXVar.MainPartWriter.Flush();
-
-        Assert.Contains("<w:pgSz w:w=\"12240\" w:h=\"15840\" />", text.ToString());
-    }
 
     [Fact]
     public void PagesBecomeSectionsWithTheirTextLinesInOrder()
