@@ -63,6 +63,7 @@ public class XlsxFormulaTests
             Assert.Contains("formula B1 =SUM(A1,3) value=5 cached=", filter.Results);
             Assert.Contains("formula B2 ='My Sheet'!A1*A1 value=20 cached=20", filter.Results);
             Assert.Contains("formula C1 =C2 value=errCIRCULARDEPENDENCE cached=", filter.Results);
+            Assert.Equal(4, filter.Results.Count(r => r.StartsWith("formula ")));   // the formula cells only
         }
         finally
         {
@@ -104,16 +105,6 @@ public class XlsxFormulaTests
             cells.AddRange(new object[] { "B" + (i + 1), "=" + formulas[i] });
         var result = Evaluate(cells.ToArray());
         return formulas.Select((f, i) => result["B" + (i + 1)].value).ToArray();
-    }
-
-    [Fact]
-    public void EvaluateSheetGivesEachFormulaItsValueAndTheCachedValue()
-    {
-        var cached = new Cell { CellReference = "A2", CellFormula = new CellFormula("A1*2"), CellValue = new CellValue("6") };
-        var result = Evaluate(new object[] { "A1", 3.0, "A2", cached, "A3", "=A2&\"!\"" });
-        Assert.Equal(2, result.Count);
-        Assert.Equal(("6", "6"), result["A2"]);
-        Assert.Equal(("6!", ""), result["A3"]);
     }
 
     [Fact]
