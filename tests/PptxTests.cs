@@ -198,6 +198,7 @@ public class PptxTests
         Assert.Equal(0xD3D3D3u, RgbFromPreset(new A.PresetColor { Val = A.PresetColorValues.LightGray }));
         Assert.Equal(0xDB7093u, RgbFromPreset(new A.PresetColor { Val = A.PresetColorValues.MediumPurple }));
         Assert.Equal(0xA9A9A9u, RgbFromPreset(new A.PresetColor { Val = A.PresetColorValues.DarkGrey }));
+        Assert.Equal(0xAACD66u, RgbFromPreset(new A.PresetColor { Val = A.PresetColorValues.MediumAquamarine2010 }));   // "mediumAquamarine": full name
     }
 
     [Fact]

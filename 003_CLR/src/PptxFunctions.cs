@@ -32,7 +32,7 @@ internal unsafe partial class Module1
             Name = "Dark" + Name.Substring(2);
         else if (Name.StartsWith("lt"))
             Name = "Light" + Name.Substring(2);
-        else if (Name.StartsWith("med"))
+        else if (Name.StartsWith("med") && !Name.StartsWith("medium"))
             Name = "Medium" + Name.Substring(3);
         System.Drawing.Color Clr = System.Drawing.Color.FromName(Name.Replace("Grey", "Gray").Replace("grey", "gray"));
         return ((uint)Clr.B << 16) | ((uint)Clr.G << 8) | (uint)Clr.R;
