@@ -1280,8 +1280,7 @@ internal partial class Module1
             *color = GetChartThemeColor(generalProps, "tx1");
         font.lfHeight = -(int)Math.Round((size > 0 ? size : defSize) * ChartPx(generalProps));
         font.lfWeight = bold > 0 ? 700 : 400;
-        for (int i = 0; i < face.Length && i < 31; i++)
-            font.lfFaceName[i] = face[i];
+        CopyToNativeString(font.lfFaceName, 32, face);
         return font;
     }
 
@@ -1302,8 +1301,7 @@ internal partial class Module1
     internal static unsafe char* NewChartString(string text)
     {
         char* p = (char*)L_LocalAlloc((ulong)text.Length + 1, sizeof(char), 0, null);
-        for (int i = 0; i < text.Length; i++)
-            p[i] = text[i];
+        CopyToNativeString(p, text.Length + 1, text);
         return p;
     }
 

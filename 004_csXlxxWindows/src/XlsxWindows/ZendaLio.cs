@@ -241,8 +241,7 @@ namespace XlsxWindows
             font.lfHeight = -(int)(dFontSize * info.uYResolution / 72 + 0.5);
             font.lfWeight = (info.bNormalFontExists != 0) ? info.normalFont.lfWeight : 400;
             string faceName = (info.bNormalFontExists != 0 && info.normalFont.lfFaceName != null) ? info.normalFont.lfFaceName : "Calibri";
-            for (int i = 0; i < faceName.Length && i < 31; i++)
-                font.lfFaceName[i] = faceName[i];
+            Module1.CopyToNativeString(font.lfFaceName, 32, faceName);
             L_POINTD size = new L_POINTD();
             char* digit = stackalloc char[2];
             digit[0] = '0';
