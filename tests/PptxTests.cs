@@ -131,6 +131,12 @@ public class PptxTests
         Assert.Equal(-1, filter.LoadSlide(text, 1, 96));
         Assert.EndsWith("not a PowerPoint presentation", filter.Error);
         File.Delete(text);
+
+        string book = Path.GetTempFileName();
+        using (var doc = SpreadsheetDocument.Create(book, DocumentFormat.OpenXml.SpreadsheetDocumentType.Workbook))
+            doc.AddWorkbookPart().Workbook = new DocumentFormat.OpenXml.Spreadsheet.Workbook();
+        Assert.Equal(-1, new PptxFilter().LoadSlide(book, 1, 96));
+        File.Delete(book);
     }
 
     // --- Package rules ---

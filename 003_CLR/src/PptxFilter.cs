@@ -79,6 +79,9 @@ public class PptxFilter
                 return 0;
         }
         Pptx.PptxDoc = PresentationDocument.Open(TempFile, false);
+        // The SDK opens any Office package so; its main part tells a workbook or a document from a presentation.
+        if (!Pptx.PptxDoc.PresentationPart.ContentType.Contains("presentation"))
+            return 0;
         Results.Add("package printerSettings=" + Pptx.PptxDoc.PresentationPart.Parts.Count(Part => Part.OpenXmlPart.Uri.OriginalString.Contains("printerSettings")));
         return 1;
     }
