@@ -40,6 +40,12 @@ int L_ContBrightIntBitmap(BITMAPHANDLE *bitmap, int contrast, int brightness, in
     return SUCCESS;
 }
 
+/* A pixel's luminance 0.299 R + 0.587 G + 0.114 B (pixels are B, G, R). */
+static unsigned char Luminance(const unsigned char *p, int channels)
+{
+    return channels == 1 ? p[0] : Clamp(0.114 * p[0] + 0.587 * p[1] + 0.299 * p[2]);
+}
+
 /* Converts the bitmap to gray of bitsPerPixel (8 only): luminance 0.299 R + 0.587 G + 0.114 B. */
 int L_GrayScaleBitmap(BITMAPHANDLE *bitmap, int bitsPerPixel)
 {
@@ -53,7 +59,7 @@ int L_GrayScaleBitmap(BITMAPHANDLE *bitmap, int bitsPerPixel)
         unsigned char *row = bitmap->Data + (size_t)y * bitmap->BytesPerLine;
         for (int x = 0; x < bitmap->Width; x++) {
             unsigned char *p = row + x * channels;
-            gray[(size_t)y * bytesPerLine + x] = Clamp(0.114 * p[0] + 0.587 * p[1] + 0.299 * p[2]);
+            gray[(size_t)y * bytesPerLine + x] = Luminance(p, channels);
         }
     }
     free(bitmap->Data);
@@ -61,11 +67,6 @@ int L_GrayScaleBitmap(BITMAPHANDLE *bitmap, int bitsPerPixel)
     bitmap->BitsPerPixel = 8;
     bitmap->BytesPerLine = bytesPerLine;
     return SUCCESS;
-}
-
-static unsigned char Luminance(const unsigned char *p, int channels)
-{
-    return channels == 1 ? p[0] : Clamp(0.114 * p[0] + 0.587 * p[1] + 0.299 * p[2]);
 }
 
 /* Black and white at the threshold chosen from the bitmap's own luminance histogram (Otsu's method:
