@@ -40,12 +40,6 @@ int L_ContBrightIntBitmap(BITMAPHANDLE *bitmap, int contrast, int brightness, in
     return SUCCESS;
 }
 
-/* A pixel's luminance 0.299 R + 0.587 G + 0.114 B (pixels are B, G, R). */
-static unsigned char Luminance(const unsigned char *p, int channels)
-{
-    return channels == 1 ? p[0] : Clamp(0.114 * p[0] + 0.587 * p[1] + 0.299 * p[2]);
-}
-
 /* Converts the bitmap to gray of bitsPerPixel (8 only): luminance 0.299 R + 0.587 G + 0.114 B. */
 int L_GrayScaleBitmap(BITMAPHANDLE *bitmap, int bitsPerPixel)
 {
@@ -59,46 +53,13 @@ int L_GrayScaleBitmap(BITMAPHANDLE *bitmap, int bitsPerPixel)
         unsigned char *row = bitmap->Data + (size_t)y * bitmap->BytesPerLine;
         for (int x = 0; x < bitmap->Width; x++) {
             unsigned char *p = row + x * channels;
-            gray[(size_t)y * bytesPerLine + x] = Luminance(p, channels);
+            gray[(size_t)y * bytesPerLine + x] = Clamp(0.114 * p[0] + 0.587 * p[1] + 0.299 * p[2]);
         }
     }
     free(bitmap->Data);
     bitmap->Data = gray;
     bitmap->BitsPerPixel = 8;
     bitmap->BytesPerLine = bytesPerLine;
-    return SUCCESS;
-}
-
-/* Black and white at the threshold chosen from the bitmap's own luminance histogram (Otsu's method:
-   the threshold that best separates the dark from the light pixels). */
-int L_AutoBinaryBitmap(BITMAPHANDLE *bitmap, unsigned int flags)
-{
-    int channels = Channels(bitmap);
-    if (!channels) return ERROR_INV_PARAMETER;
-    double histogram[256] = { 0 }, total = 0, sum = 0;
-    for (int y = 0; y < bitmap->Height; y++)
-        for (int x = 0; x < bitmap->Width; x++) {
-            int v = Luminance(bitmap->Data + (size_t)y * bitmap->BytesPerLine + x * channels, channels);
-            histogram[v]++;
-            total++;
-            sum += v;
-        }
-    double below = 0, sumBelow = 0, best = -1;
-    int threshold = 0;
-    for (int t = 0; t < 256; t++) {
-        below += histogram[t];
-        sumBelow += t * histogram[t];
-        if (below == 0 || below == total) continue;
-        double meanBelow = sumBelow / below, meanAbove = (sum - sumBelow) / (total - below);
-        double between = below * (total - below) * (meanBelow - meanAbove) * (meanBelow - meanAbove);
-        if (between > best) { best = between; threshold = t; }
-    }
-    for (int y = 0; y < bitmap->Height; y++)
-        for (int x = 0; x < bitmap->Width; x++) {
-            unsigned char *p = bitmap->Data + (size_t)y * bitmap->BytesPerLine + x * channels;
-            unsigned char v = Luminance(p, channels) > threshold ? 255 : 0;
-            for (int c = 0; c < (channels == 4 ? 3 : channels); c++) p[c] = v;
-        }
     return SUCCESS;
 }
 
