@@ -33,7 +33,12 @@ static partial class Program
             Console.Error.WriteLine($"{args[0]}: no such file");
             return 2;
         }
-        int page = args.Length > 1 ? int.Parse(args[1]) : 1;
+        int page = 1;
+        if (args.Length > 1 && !int.TryParse(args[1], out page))
+        {
+            Console.Error.WriteLine($"{args[1]}: not a page number");
+            return 2;
+        }
         return filter(args[0], page, args.Length > 2 ? args[2] : null);
     }
 }
