@@ -135,6 +135,10 @@ public unsafe class DocxLayoutTests
         // the label at left - hanging, the text at the left indent; the space suffix puts the text after it
         Assert.Equal((120.0, 144.0, 96.0, 96 + 7 * 4.0), (texts[0].X, texts[1].X, texts[2].X, texts[3].X));
         Assert.Equal(new[] { "3.", "three" }, Draw(path, 2, out _).texts.Select(t => t.Text));
+        // in a table's cell, measured before it is drawn: each label counted once
+        string table = "<w:tbl><w:tblPr/><w:tblGrid><w:gridCol w:w=\"2880\"/></w:tblGrid><w:tr><w:tc>" + item(0, "a") + item(0, "b") + "</w:tc></w:tr></w:tbl>";
+        path = DocxSample.Write(item(0, "one") + table + item(0, "two"), numbering: numbering, theme: false);
+        Assert.Equal(new[] { "1.", "one", "2.", "a", "3.", "b", "4.", "two" }, Draw(path, 1, out _).texts.Select(t => t.Text));
     }
 
     [Fact]

@@ -844,10 +844,29 @@ internal partial class Module1
         DocxFlags flags = docxInfo.flags;
         bool isInfo = flags.isInfo, isRender = flags.isRender;
         flags.isInfo = flags.isRender = false;
+        // only measured: the list counters stay as they were (a cell's labels are counted when it is laid out to be drawn)
+        System.Collections.Generic.List<int> counters = ListCounters(docxInfo, null);
         double height = LayOutCellContent(docxInfo, docxTableHeight, element, row, cell, 0, 0);
+        ListCounters(docxInfo, counters);
         flags.isInfo = isInfo;
         flags.isRender = isRender;
         return height + cellHeight.cellMargin.top + cellHeight.cellMargin.bottom;
+    }
+
+    // each list level's current number and each level override's applied flag: read, or set back from RESTORE
+    internal static System.Collections.Generic.List<int> ListCounters(DocxInfo docxInfo, System.Collections.Generic.List<int> restore)
+    {
+        System.Collections.Generic.List<int> counters = new System.Collections.Generic.List<int>();
+        for (int n = 0; docxInfo.docxNumList != null && n < docxInfo.docxNumList.Length; n++)
+        {
+            DocxNumbering num = docxInfo.docxNumList[n];
+            DocxLevel[] levels = num.abstractNum != null ? num.abstractNum.levels : null;
+            for (int l = 0; levels != null && l < levels.Length; l++)
+                counters.Add(restore != null ? levels[l].curNum = restore[counters.Count] : levels[l].curNum);
+            for (int o = 0; num.lvlOverride != null && o < num.lvlOverride.Length; o++)
+                counters.Add(restore != null ? num.lvlOverride[o].updated = restore[counters.Count] : num.lvlOverride[o].updated);
+        }
+        return counters;
     }
 
     // a cell's content laid out (and drawn when rendering) in the cell's width from Y (relative to the body) at X
