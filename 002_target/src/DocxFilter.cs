@@ -315,7 +315,7 @@ namespace DocXFilter
 
         private void Field(string instructionText)
         {
-            string[] words = instructionText.Split(" ".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+            string[] words = Module1.SplitStringBySplitterDeleteEmptyEntries(instructionText, " ");
             read.Add($"  field \"{instructionText.Trim()}\" known={Module1.nz(instructionText, null)} format={Module1.ob(words, NumberFormatValues.Decimal)}");
         }
 

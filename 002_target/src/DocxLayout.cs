@@ -708,7 +708,7 @@ internal partial class Module1
     // a known field's value: the page number (in the section's format), the page count, the date, a check box
     internal static string GetFieldValue(DocxInfo docxInfo, string instruction)
     {
-        string[] words = instruction.Split(" ".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+        string[] words = SplitStringBySplitterDeleteEmptyEntries(instruction, " ");
         if (nz(instruction, "PAGE"))
         {
             // pages numbered on from the document's start, or from a section's own start (w:pgNumType/@w:start)
