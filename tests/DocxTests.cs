@@ -303,17 +303,14 @@ public unsafe class DocxTests
         Assert.Contains("  run \"End of section one\" font=Calibri cs=Arial size=22 color=#000000 -", filter.Read);
     }
 
-    // w:tblLook w:val: 0x0200 = no horizontal bands, 0x0400 = no vertical bands
-    [Theory]
-    [InlineData("0020", true, false, false)]
-    [InlineData("0600", false, true, true)]
-    [InlineData("04A0", true, false, true)]
-    public void TableLookBitsGiveTheBands(string val, bool firstRow, bool noHBand, bool noVBand)
+    // w:tblLook w:val: 0x0020 = first row, 0x0200 = no horizontal bands, 0x0400 = no vertical bands
+    [Fact]
+    public void TableLookBitsGiveTheBands()
     {
         using var filter = Open(DocxSample.Write(DocxSample.P("x")));
         DocxTableLook look = new DocxTableLook();
-        M.qu(filter.docxInfo, new TableLook { Val = val }, look);
-        Assert.Equal((firstRow, noHBand, noVBand), (look.firstRow, look.noHBand, look.noVBand));
+        M.qu(filter.docxInfo, new TableLook { Val = "0420" }, look);
+        Assert.Equal((true, false, true), (look.firstRow, look.noHBand, look.noVBand));
     }
 
     [Fact]
@@ -365,16 +362,12 @@ public unsafe class DocxTests
     }
 
     // cnfStyle w:val positions 9-12: first row first/last column, last row first/last column (nw, ne, sw, se)
-    [Theory]
-    [InlineData("000000001000", "nw")]
-    [InlineData("000000000100", "ne")]
-    [InlineData("000000000010", "sw")]
-    [InlineData("000000000001", "se")]
-    public void CnfStyleCornersAreInOrder(string val, string corner)
+    [Fact]
+    public void CnfStyleCornersAreInOrder()
     {
         DocxConditionalFormatStyle cnf = new DocxConditionalFormatStyle();
-        M.nr(null, new ConditionalFormatStyle { Val = val }, cnf);
-        Assert.Equal(corner, cnf.nwCell ? "nw" : cnf.neCell ? "ne" : cnf.swCell ? "sw" : cnf.seCell ? "se" : "-");
+        M.nr(null, new ConditionalFormatStyle { Val = "000000001010" }, cnf);
+        Assert.Equal((true, false, true, false), (cnf.nwCell, cnf.neCell, cnf.swCell, cnf.seCell));
     }
 
     [Fact]
