@@ -99,7 +99,6 @@ namespace DocXFilter
             Module1.qb(i, 1);
 
             ReportParts();
-            i.curSectPr = i.sectPrList.first;
             ReadBody(body.ChildElements);
             i.curSectPr = i.sectPrList.first;
         }
