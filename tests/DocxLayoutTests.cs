@@ -170,6 +170,12 @@ public unsafe class DocxLayoutTests
         var next = Draw(path, 2, out _).texts;
         Assert.Equal(("r" + (int.Parse(last.Substring(1)) + 1), 96.0), (next[0].Text, next[0].Y));
         Assert.Equal((3, "after"), (pages, Draw(path, 3, out _).texts.Last().Text));
+        // rows over more than two pages (66 rows of 13 px a page): each page goes on from the row the one before left out
+        rows = string.Concat(Enumerable.Range(0, 200).Select(r => "<w:tr>" + cell("r" + r, 2880) + "</w:tr>"));
+        path = DocxSample.Write(P("before") + "<w:tbl><w:tblPr/><w:tblGrid><w:gridCol w:w=\"2880\"/></w:tblGrid>" + rows + "</w:tbl>" + P("after"), theme: false);
+        texts = Draw(path, 3, out pages).texts;
+        var page4 = Draw(path, 4, out _).texts;
+        Assert.Equal((4, "r131", "r196", "r197", "after", 96 + 3 * 13.0), (pages, texts[0].Text, texts.Last().Text, page4[0].Text, page4.Last().Text, page4.Last().Y));
     }
 
     [Fact]

@@ -447,6 +447,8 @@ namespace DocXFilter
                 {
                     Module1.jq(i, DocxCurrentPosition.iTable);
                     Module1.qb(i, i.curPageNum);
+                    if (body[k] is Table && i.controls.yPos > i.controls.pageLogicalHeight + 0.01)
+                        PaginateTableRows(k, body[k]);
                 }
             }
             DocxPageElementsFL last = i.docxPageElements[i.curPageNum - 1].last;
@@ -455,6 +457,38 @@ namespace DocXFilter
             last.prgLineNum = -1;
             i.totalPages = i.curPageNum;
             i.flags.isInfo = false;
+        }
+
+        // the rows of table K that oe moved to a new page and that go past it: each page ends before the row that does not fit
+        private void PaginateTableRows(int k, OpenXmlElement table)
+        {
+            DocxInfo i = docxInfo;
+            DocxTableHeight docxTableHeight = new DocxTableHeight();
+            DocxTblPr docxTblPr = new DocxTblPr();
+            Module1.SetTblPrAttribsClear(docxTblPr);
+            Module1.CalculateTableHeight(i, docxTableHeight, docxTblPr, table.GetFirstChild<OpenXmlElement>(), 0, true, 0, table.ChildElements.Count, 0, -1);
+            double y = 0;
+            for (int row = Math.Max(i.docxPageElements[i.curPageNum - 1].first.rowNum, 1) - 1; row < docxTableHeight.rowsCount; row++)
+            {
+                if (y > 0 && y + docxTableHeight.rows[row].rowHeight > i.controls.pageLogicalHeight + 0.01)
+                {
+                    DocxPageElements page = i.docxPageElements[i.curPageNum - 1];
+                    page.last.parent = k;
+                    page.last.rowNum = row;
+                    i.curPageNum++;
+                    Module1.jq(i, DocxCurrentPosition.iTable);
+                    page = i.docxPageElements[i.curPageNum - 1];
+                    page.first.parent = k;
+                    page.first.child = page.first.prgLineNum = 0;
+                    page.first.rowNum = row + 1;
+                    page.last.rowNum = docxTableHeight.rowsCount;
+                    page.sectPr = i.curSectPr;
+                    Module1.qb(i, i.curPageNum);
+                    y = 0;
+                }
+                y += docxTableHeight.rows[row].rowHeight;
+            }
+            i.controls.yPos = y;
         }
 
         // back to the document's start: first section, page 1, list counters, nothing laid out
