@@ -89,6 +89,10 @@ public unsafe class DocxDrawingTests
         Assert.All(texts.Where(c => Y(c) >= 192), c => Assert.StartsWith("ExtTextOutW x=96 ", c));
         Assert.Equal(8, texts.Count(c => Y(c) < 192));
         Assert.Equal(Words(150).Split(' '), texts.SelectMany(c => c.Substring(c.IndexOf(" text=") + 6).Split(' ', StringSplitOptions.RemoveEmptyEntries)));
+        // paginating wraps the lines too: the lines the picture adds push the paragraph after onto the next page
+        string fillers = string.Concat(Enumerable.Range(0, 59).Select(k => $"<w:p>{T("f")}</w:p>"));
+        calls = Draw(Write($"{fillers}<w:p>{Anchor("rIdJpg", 200, 60, Offset("H", "column", 0), Offset("V", "paragraph", 0))}{T(Words(90))}</w:p><w:p>{T("after")}</w:p>"), 2);
+        Assert.StartsWith("ExtTextOutW x=96 y=109 ", Text(calls, "after"));
 
         // top and bottom: the text below the picture (the first line's ascent grows to its bottom)
         calls = Draw(Write($"<w:p>{Anchor("rIdPng", 96, 50, Offset("H", "column", 200), Offset("V", "paragraph", 0), "<wp:wrapTopAndBottom/>")}{T("below")}</w:p>"));

@@ -649,15 +649,7 @@ internal partial class Module1
                     PositionalTabOut(docxInfo, (PositionalTab)element, docxRunPr, docxPrgShapes);
             }
             else if (element is Drawing)
-            {
-                DocxDrawing docxDrawing = new DocxDrawing();
-                InitDxWrapParams(docxDrawing);
-                OpenXmlElement drawing = element.GetFirstChild<OpenXmlElement>();
-                if (drawing is DocumentFormat.OpenXml.Drawing.Wordprocessing.Inline)
-                    GetDocxDrawingProp_inline(docxInfo, drawing, docxDrawing, docxPrgShapes);
-                else if (drawing is DocumentFormat.OpenXml.Drawing.Wordprocessing.Anchor)
-                    GetDocxDrawingProp_anchor(docxInfo, drawing, docxDrawing, docxPrgShapes);
-            }
+                GetParagraphMultiDrawingProp_inline_anchor(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxPrgShapes, false, 0, element.ChildElements.Count);
             else if (element is Picture)
                 mn(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxPrgShapes, false, 0, element.ChildElements.Count);
             else if (pv(element))

@@ -680,7 +680,7 @@ internal partial class Module1
 			}
 			else
 			{
-				if (element as DocumentFormat.OpenXml.Drawing.Wordprocessing.Anchor != null && docxInfo.flags.isRender)
+				if (element as DocumentFormat.OpenXml.Drawing.Wordprocessing.Anchor != null)
 				{
 					Module1.GetDocxDrawingProp_anchor(docxInfo, element, docxDrawing, docxPrgShapes);
 				}
