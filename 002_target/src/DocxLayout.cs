@@ -428,7 +428,7 @@ internal partial class Module1
                 segmentWidth += fullWidth;
                 line.curPos += fullWidth;
                 if (next < text.Length && GetDrawnLine(docxInfo, linePr.nextIndex + next) == line)
-                    docxInfo.controls.xPos += (next - end) * GetJustifySpace(docxInfo, line);
+                    SetXControlPosition(docxInfo, (next - end) * GetJustifySpace(docxInfo, line));
             }
             start = next;
         }
@@ -586,7 +586,7 @@ internal partial class Module1
                 if (!hidden)
                     TabOut(docxInfo, docxRunPr, docxPrgShapes);
             }
-            else if (element is Break)
+            else if (IsBreak(element))
             {
                 Break br = (Break)element;
                 if (!hidden)
@@ -650,7 +650,7 @@ internal partial class Module1
             }
             else if (element is Drawing)
                 GetParagraphMultiDrawingProp_inline_anchor(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxPrgShapes, false, 0, element.ChildElements.Count);
-            else if (element is Picture)
+            else if (IsPicture(element))
                 mn(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxPrgShapes, false, 0, element.ChildElements.Count);
             else if (pv(element))
                 ol(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxPrgShapes);
