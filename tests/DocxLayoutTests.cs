@@ -135,6 +135,10 @@ public unsafe class DocxLayoutTests
         // the label at left - hanging, the text at the left indent; the space suffix puts the text after it
         Assert.Equal((120.0, 144.0, 96.0, 96 + 7 * 4.0), (texts[0].X, texts[1].X, texts[2].X, texts[3].X));
         Assert.Equal(new[] { "3.", "three" }, Draw(path, 2, out _).texts.Select(t => t.Text));
+        // in a table's cell, measured before it is drawn: each label counted once
+        string table = "<w:tbl><w:tblPr/><w:tblGrid><w:gridCol w:w=\"2880\"/></w:tblGrid><w:tr><w:tc>" + item(0, "a") + item(0, "b") + "</w:tc></w:tr></w:tbl>";
+        path = DocxSample.Write(item(0, "one") + table + item(0, "two"), numbering: numbering, theme: false);
+        Assert.Equal(new[] { "1.", "one", "2.", "a", "3.", "b", "4.", "two" }, Draw(path, 1, out _).texts.Select(t => t.Text));
     }
 
     [Fact]
@@ -166,6 +170,12 @@ public unsafe class DocxLayoutTests
         var next = Draw(path, 2, out _).texts;
         Assert.Equal(("r" + (int.Parse(last.Substring(1)) + 1), 96.0), (next[0].Text, next[0].Y));
         Assert.Equal((3, "after"), (pages, Draw(path, 3, out _).texts.Last().Text));
+        // rows over more than two pages (66 rows of 13 px a page): each page goes on from the row the one before left out
+        rows = string.Concat(Enumerable.Range(0, 200).Select(r => "<w:tr>" + cell("r" + r, 2880) + "</w:tr>"));
+        path = DocxSample.Write(P("before") + "<w:tbl><w:tblPr/><w:tblGrid><w:gridCol w:w=\"2880\"/></w:tblGrid>" + rows + "</w:tbl>" + P("after"), theme: false);
+        texts = Draw(path, 3, out pages).texts;
+        var page4 = Draw(path, 4, out _).texts;
+        Assert.Equal((4, "r131", "r196", "r197", "after", 96 + 3 * 13.0), (pages, texts[0].Text, texts.Last().Text, page4[0].Text, page4.Last().Text, page4.Last().Y));
     }
 
     [Fact]

@@ -428,7 +428,7 @@ internal partial class Module1
                 segmentWidth += fullWidth;
                 line.curPos += fullWidth;
                 if (next < text.Length && GetDrawnLine(docxInfo, linePr.nextIndex + next) == line)
-                    docxInfo.controls.xPos += (next - end) * GetJustifySpace(docxInfo, line);
+                    SetXControlPosition(docxInfo, (next - end) * GetJustifySpace(docxInfo, line));
             }
             start = next;
         }
@@ -586,7 +586,7 @@ internal partial class Module1
                 if (!hidden)
                     TabOut(docxInfo, docxRunPr, docxPrgShapes);
             }
-            else if (element is Break)
+            else if (IsBreak(element))
             {
                 Break br = (Break)element;
                 if (!hidden)
@@ -649,16 +649,8 @@ internal partial class Module1
                     PositionalTabOut(docxInfo, (PositionalTab)element, docxRunPr, docxPrgShapes);
             }
             else if (element is Drawing)
-            {
-                DocxDrawing docxDrawing = new DocxDrawing();
-                InitDxWrapParams(docxDrawing);
-                OpenXmlElement drawing = element.GetFirstChild<OpenXmlElement>();
-                if (drawing is DocumentFormat.OpenXml.Drawing.Wordprocessing.Inline)
-                    GetDocxDrawingProp_inline(docxInfo, drawing, docxDrawing, docxPrgShapes);
-                else if (drawing is DocumentFormat.OpenXml.Drawing.Wordprocessing.Anchor)
-                    GetDocxDrawingProp_anchor(docxInfo, drawing, docxDrawing, docxPrgShapes);
-            }
-            else if (element is Picture)
+                GetParagraphMultiDrawingProp_inline_anchor(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxPrgShapes, false, 0, element.ChildElements.Count);
+            else if (IsPicture(element))
                 mn(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxPrgShapes, false, 0, element.ChildElements.Count);
             else if (pv(element))
                 ol(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxPrgShapes);
@@ -708,7 +700,7 @@ internal partial class Module1
     // a known field's value: the page number (in the section's format), the page count, the date, a check box
     internal static string GetFieldValue(DocxInfo docxInfo, string instruction)
     {
-        string[] words = instruction.Split(" ".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+        string[] words = SplitStringBySplitterDeleteEmptyEntries(instruction, " ");
         if (nz(instruction, "PAGE"))
         {
             // pages numbered on from the document's start, or from a section's own start (w:pgNumType/@w:start)
@@ -844,10 +836,29 @@ internal partial class Module1
         DocxFlags flags = docxInfo.flags;
         bool isInfo = flags.isInfo, isRender = flags.isRender;
         flags.isInfo = flags.isRender = false;
+        // only measured: the list counters stay as they were (a cell's labels are counted when it is laid out to be drawn)
+        System.Collections.Generic.List<int> counters = ListCounters(docxInfo, null);
         double height = LayOutCellContent(docxInfo, docxTableHeight, element, row, cell, 0, 0);
+        ListCounters(docxInfo, counters);
         flags.isInfo = isInfo;
         flags.isRender = isRender;
         return height + cellHeight.cellMargin.top + cellHeight.cellMargin.bottom;
+    }
+
+    // each list level's current number and each level override's applied flag: read, or set back from RESTORE
+    internal static System.Collections.Generic.List<int> ListCounters(DocxInfo docxInfo, System.Collections.Generic.List<int> restore)
+    {
+        System.Collections.Generic.List<int> counters = new System.Collections.Generic.List<int>();
+        for (int n = 0; docxInfo.docxNumList != null && n < docxInfo.docxNumList.Length; n++)
+        {
+            DocxNumbering num = docxInfo.docxNumList[n];
+            DocxLevel[] levels = num.abstractNum != null ? num.abstractNum.levels : null;
+            for (int l = 0; levels != null && l < levels.Length; l++)
+                counters.Add(restore != null ? levels[l].curNum = restore[counters.Count] : levels[l].curNum);
+            for (int o = 0; num.lvlOverride != null && o < num.lvlOverride.Length; o++)
+                counters.Add(restore != null ? num.lvlOverride[o].updated = restore[counters.Count] : num.lvlOverride[o].updated);
+        }
+        return counters;
     }
 
     // a cell's content laid out (and drawn when rendering) in the cell's width from Y (relative to the body) at X
