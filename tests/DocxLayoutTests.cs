@@ -207,6 +207,10 @@ public unsafe class DocxLayoutTests
         Assert.Equal("title headertwo", string.Concat(second.Select(t => t.Text)));   // no first-page footer
         var third = Draw(path, 3, out _).texts;
         Assert.Equal(("running headersecond linevi", 3, 816 - 48 - 13.0), (string.Concat(third.Select(t => t.Text)), pages, third[2].Y));
+
+        // a section that gives no header or footer goes on with the section before's
+        path = DocxSample.Write(P("one", sect("")) + P("two") + "<w:sectPr/>", headerFirst: P("title header"), headerDefault: header2, footerDefault: P("footer"), theme: false);
+        Assert.Equal("running headersecond linefootertwo", string.Concat(Draw(path, 2, out _).texts.Select(t => t.Text)));
     }
 
     [Fact]

@@ -450,13 +450,23 @@ internal partial class Module1
             headerFooter.@default.id = id.Value;
     }
 
-    // a section read while loading goes at the end of the section list
+    // a section read while loading goes at the end of the section list; a header or footer it does not give
+    // goes on from the section before
     internal static void se(DocxInfo docxInfo, DocxSectPr docxSectPr)
     {
         if (docxInfo.sectPrList.first == null)
             docxInfo.sectPrList.first = docxSectPr;
         else
-            docxInfo.sectPrList.last.next = docxSectPr;
+        {
+            DocxSectPr previous = docxInfo.sectPrList.last;
+            foreach ((DocxHeaderFooter own, DocxHeaderFooter before) in new[] { (docxSectPr.headerRef, previous.headerRef), (docxSectPr.footerRef, previous.footerRef) })
+            {
+                own.first.id ??= before.first.id;
+                own.even.id ??= before.even.id;
+                own.@default.id ??= before.@default.id;
+            }
+            previous.next = docxSectPr;
+        }
         docxInfo.sectPrList.last = docxSectPr;
     }
 
