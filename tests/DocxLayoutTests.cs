@@ -69,6 +69,10 @@ public unsafe class DocxLayoutTests
         var page5 = Draw(path, 5, out _).texts;
         Assert.Equal(("D", 66, 96.0), (page4[0].Text, page4.Count, page5[0].Y));
         Assert.Equal(9, pages);   // D and 65 lines of 15 words, then 66 lines a page: 334 lines
+
+        // an empty body: one page, nothing on it
+        Assert.Empty(Draw(DocxSample.Write("", theme: false), 1, out pages).texts);
+        Assert.Equal(1, pages);
     }
 
     [Fact]

@@ -517,7 +517,8 @@ namespace DocXFilter
             DocxInfo i = docxInfo;
             List<OpenXmlElement> body = i.docPart.Document.Body.ChildElements.ToList();
             DocxPageElements pageElements = i.docxPageElements[page - 1];
-            double offset = GetPageOffset(pageElements, body[pageElements.first.parent]);
+            // an empty body has one page, with its header and footer only
+            double offset = body.Count == 0 ? 0 : GetPageOffset(pageElements, body[pageElements.first.parent]);
             // the list counters as the pages before leave them
             Restart();
             for (int k = 0; k < pageElements.first.parent; k++)
@@ -541,7 +542,8 @@ namespace DocXFilter
             i.controls.yStartPos = sectPr.headerHeight;
             i.controls.yPos = offset;
             i.parentElementsCount = pageElements.first.parent;
-            Module1.oe(i, body[pageElements.first.parent], null, new DocxPrgShapes(), false, true, 0, pageElements.last.parent + 1 - pageElements.first.parent);
+            if (body.Count > 0)
+                Module1.oe(i, body[pageElements.first.parent], null, new DocxPrgShapes(), false, true, 0, pageElements.last.parent + 1 - pageElements.first.parent);
             i.flags.isRender = false;
         }
 
