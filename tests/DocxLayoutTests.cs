@@ -183,6 +183,16 @@ public unsafe class DocxLayoutTests
     }
 
     [Fact]
+    public void ATableRowEndingOnThePageBottomIsNotDrawnAgainOnTheNextPage()
+    {
+        // 60 rows of 16 px from the body's top: r53 ends on the body's bottom (960), page 2 starts with r54
+        string rows = string.Concat(Enumerable.Range(0, 60).Select(r => "<w:tr><w:trPr><w:trHeight w:val=\"240\"/></w:trPr><w:tc>" + P("r" + r) + "</w:tc></w:tr>"));
+        string path = DocxSample.Write("<w:tbl><w:tblPr/><w:tblGrid><w:gridCol w:w=\"2880\"/></w:tblGrid>" + rows + "</w:tbl>", theme: false);
+        TextCall last = Draw(path, 1, out _).texts.Last(), next = Draw(path, 2, out _).texts[0];
+        Assert.Equal(("r53", 944.0, "r54", 96.0), (last.Text, last.Y, next.Text, next.Y));
+    }
+
+    [Fact]
     public void HeadersAndFootersOfThePageAreDrawnAboveAndBelowTheBody()
     {
         string sect(string extra) => "<w:sectPr><w:headerReference w:type=\"first\" r:id=\"rIdH1\"/><w:headerReference w:type=\"default\" r:id=\"rIdH2\"/>"

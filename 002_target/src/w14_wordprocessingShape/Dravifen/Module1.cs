@@ -540,7 +540,7 @@ using DocXFilter;
                                         rowsIndex = 0;
                                         if (0 < docxTableHeight.rowsCount - 1)
                                         {
-                                            while (docxInfo.controls.pageLogicalHeight > maxRowHeight)
+                                            while (docxInfo.controls.pageLogicalHeight >= maxRowHeight)
                                             {
                                                 maxRowHeight = rows[rowsIndex].rowHeight + maxRowHeight;
                                                 rowsIndex = rowsIndex + 1;
