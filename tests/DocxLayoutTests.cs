@@ -193,6 +193,16 @@ public unsafe class DocxLayoutTests
     }
 
     [Fact]
+    public void TableRowsArePlacedInTheColumnByTheirOwnOrTheTablesAlignment()
+    {
+        // a 160 px table centred in the 624 px column (x 328); its second row's own w:jc puts it at the right (x 560)
+        string tc(string text) => "<w:tc><w:tcPr><w:tcW w:w=\"2400\" w:type=\"dxa\"/></w:tcPr>" + P(text) + "</w:tc>";
+        string path = DocxSample.Write("<w:tbl><w:tblPr><w:jc w:val=\"center\"/></w:tblPr><w:tblGrid><w:gridCol w:w=\"2400\"/></w:tblGrid><w:tr>" + tc("a")
+            + "</w:tr><w:tr><w:trPr><w:jc w:val=\"right\"/></w:trPr>" + tc("b") + "</w:tr><w:tr>" + tc("c") + "</w:tr></w:tbl>", theme: false);
+        Assert.Equal(new[] { 328.0, 560.0, 328.0 }, Draw(path, 1, out _).texts.Select(t => t.X));
+    }
+
+    [Fact]
     public void HeadersAndFootersOfThePageAreDrawnAboveAndBelowTheBody()
     {
         string sect(string extra) => "<w:sectPr><w:headerReference w:type=\"first\" r:id=\"rIdH1\"/><w:headerReference w:type=\"default\" r:id=\"rIdH2\"/>"

@@ -929,7 +929,7 @@ internal partial class Module1
         System.Collections.Generic.List<(TableCell cell, DocxPrgPr prgPr, DocxRunPr runPr, bool shade, uint fill, TableVerticalAlignmentValues align, bool mergedAbove)> cells)
     {
         DocxRowHeight rowHeight = docxTableHeight.rows[row];
-        double x = docxTblPr.tableIndent, y = docxTableHeight.yTableStartPos + docxTableHeight.curRowsHeight;
+        double x = GetRowPosX(docxInfo, docxTblPr, rowHeight), y = docxTableHeight.yTableStartPos + docxTableHeight.curRowsHeight;
         for (int c = 0; c < rowHeight.cellsCount && c < cells.Count; c++)
         {
             DocxCellHeight cell = rowHeight.cells[c];

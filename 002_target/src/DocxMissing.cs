@@ -485,6 +485,7 @@ internal partial class Module1
     {
         int rowsCount = CountTableRows(element, childFirst, childLast);
         int rowsIndex = 0;
+        TableRowAlignmentValues tableAlign = TableRowAlignmentValues.Left;
         // drawing (a table of the page rendered): each row's cells drawn once the row's height is known
         bool draw = docxInfo.flags.isRender && !docxTableHeight.getTableHeight;
         List<(TableCell cell, DocxPrgPr prgPr, DocxRunPr runPr, bool shade, uint fill, TableVerticalAlignmentValues align, bool mergedAbove)> drawCells = new List<(TableCell, DocxPrgPr, DocxRunPr, bool, uint, TableVerticalAlignmentValues, bool)>();
@@ -498,6 +499,7 @@ internal partial class Module1
             {
                 ParseTablePr(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxTblPr, 0);
                 docxTableHeight.tableTextDirection = docxInfo.docxPrgPr.textDirection;
+                tableAlign = docxTblPr.row.align;
             }
             else if (element is TableGrid)
                 ProcessGridElementProperties(docxInfo, element, docxTblPr);
@@ -511,6 +513,7 @@ internal partial class Module1
                 row.rowFlags.band1Hor = bandRow >= 0 && bandRow % 2 == 0 && !(docxTblPr.tableLook.firstRow && row.rowFlags.firstRow);
                 row.rowFlags.band2Hor = bandRow >= 0 && bandRow % 2 == 1;
                 docxTblPr.row.height.value = 0;
+                docxTblPr.row.align = tableAlign;
                 docxTblPr.cell.gridSpanIndex = 0;
                 OpenXmlElement child = element.GetFirstChild<OpenXmlElement>();
                 row.cells = new DocxCellHeight[CountTableCells(child)];
@@ -592,6 +595,7 @@ internal partial class Module1
                 else if (rowHeight < docxTblPr.row.height.value)
                     rowHeight = docxTblPr.row.height.value;
                 row.rowHeight = rowHeight;
+                row.align = docxTblPr.row.align;
                 if (draw)
                     DrawTableRow(docxInfo, docxTableHeight, docxTblPr, rowsIndex, drawCells);
                 drawCells.Clear();

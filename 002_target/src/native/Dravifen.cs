@@ -54,8 +54,8 @@ internal partial class Module1
 
 		for (int row = rowFirst; row < rowlast + 1; row++)
 		{
-			double posX = docxTblPr.tableIndent;
 			DocxRowHeight rowHeight = docxTableHeight.rows[row];
+			double posX = GetRowPosX(docxInfo, docxTblPr, rowHeight);
 			double height = rowHeight.rowHeight;
 			for (int cell = 0; cell < rowHeight.cellsCount; cell++)
 			{

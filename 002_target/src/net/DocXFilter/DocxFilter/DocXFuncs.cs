@@ -121,6 +121,26 @@ internal partial class Module1
 		}
 	}
 
+	// where a row starts in the column: at the table's indent, or placed by its alignment (the row's w:jc over the table's)
+	internal static double GetRowPosX(DocxInfo docxInfo, DocxTblPr docxTblPr, DocxRowHeight rowHeight)
+	{
+		DocxSectCols cols = docxInfo.curSectPr.columns;
+		double width = 0.0;
+		for (int cell = 0; cell < rowHeight.cellsCount; cell++)
+		{
+			width += rowHeight.cells[cell].cellWidth;
+		}
+		switch (rowHeight.align)
+		{
+		case TableRowAlignmentValues.Center:
+			return (cols.col[cols.count - 1].width - width) * 0.5;
+		case TableRowAlignmentValues.Right:
+			return cols.col[cols.count - 1].width - width;
+		default:
+			return docxTblPr.tableIndent;
+		}
+	}
+
 	internal static OpenXmlElement MoveToFirstDocxElementOnPage(DocxInfo docxInfo, int firstElement)
 	{
 		OpenXmlElement openXmlElement = docxInfo.docPart.Document.Body.GetFirstChild<OpenXmlElement>();

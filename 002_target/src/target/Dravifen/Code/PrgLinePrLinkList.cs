@@ -684,6 +684,7 @@ namespace DocXFilter
         public double rowHeight;
         public int cellsCount;
         public double gridBefore;
+        public TableRowAlignmentValues align;
         public DocxCellHeight[] cells;
     };
 

@@ -731,7 +731,6 @@ partial class Module1
         docxTblPr.cell.shadingTextColor = 0;
         docxTblPr.cell.align = TableVerticalAlignmentValues.Top;
         docxTblPr.cell.width = 0;
-        docxTblPr.row.align = TableRowAlignmentValues.Left;
         SetClearTblBorder(docxTblPr.cell.borders);
     }
 
