@@ -203,6 +203,17 @@ public unsafe class DocxLayoutTests
     }
 
     [Fact]
+    public void ACellsOwnMarginsOverrideTheTablesOnTheSidesTheyGiveForThatCellOnly()
+    {
+        // table margins left 10 px; cell 1's tcMar top 4 px keeps the left 10; cell 2 (192 px on) gets no top, and its
+        // right 20 px ends its right-aligned 7 px "b" at 480 - 20
+        string tc(string tcMar, string p) => "<w:tc><w:tcPr><w:tcMar>" + tcMar + "</w:tcMar></w:tcPr>" + p + "</w:tc>";
+        string path = DocxSample.Write("<w:tbl><w:tblPr><w:tblCellMar><w:left w:w=\"150\" w:type=\"dxa\"/></w:tblCellMar></w:tblPr><w:tblGrid><w:gridCol w:w=\"2880\"/><w:gridCol w:w=\"2880\"/></w:tblGrid>"
+            + "<w:tr>" + tc("<w:top w:w=\"60\" w:type=\"dxa\"/>", P("a")) + tc("<w:right w:w=\"300\" w:type=\"dxa\"/>", P("b", "<w:jc w:val=\"right\"/>")) + "</w:tr></w:tbl>", theme: false);
+        Assert.Equal(new[] { (106.0, 100.0), (453.0, 96.0) }, Draw(path, 1, out _).texts.Select(t => (t.X, t.Y)));
+    }
+
+    [Fact]
     public void HeadersAndFootersOfThePageAreDrawnAboveAndBelowTheBody()
     {
         string sect(string extra) => "<w:sectPr><w:headerReference w:type=\"first\" r:id=\"rIdH1\"/><w:headerReference w:type=\"default\" r:id=\"rIdH2\"/>"

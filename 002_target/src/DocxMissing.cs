@@ -532,6 +532,7 @@ internal partial class Module1
                         DocxCellHeight cell = row.cells[cellCount] = new DocxCellHeight();
                         row.cellsCount = cellCount + 1;
                         TableCellProperties tcPr = ((TableCell)child).TableCellProperties;
+                        SetCellMarginAttribsFromCellMargin(docxTblPr.cell.cellMargin, docxTblPr.defCellMargin);
                         if (tcPr != null)
                             ReadTableCellProperties(docxInfo, tcPr.GetFirstChild<OpenXmlElement>(), docxTblPr);
                         int span = docxTblPr.cell.gridSpan == 0 ? 1 : docxTblPr.cell.gridSpan;
@@ -552,9 +553,7 @@ internal partial class Module1
                         for (int g = docxTblPr.cell.gridSpanIndex; g < docxTblPr.cell.gridSpanIndex + span && g < docxTblPr.gridColumnCount; g++)
                             width += docxTblPr.gridColumn[g];
                         cell.cellWidth = width != 0 ? width : docxTblPr.cell.width;
-                        SetCellMarginAttribsFromCellMargin(cell.cellMargin, docxTblPr.defCellMargin);
-                        if (docxTblPr.cell.cellMargin.left != 0 || docxTblPr.cell.cellMargin.right != 0 || docxTblPr.cell.cellMargin.top != 0 || docxTblPr.cell.cellMargin.bottom != 0)
-                            SetCellMarginAttribsFromCellMargin(cell.cellMargin, docxTblPr.cell.cellMargin);
+                        SetCellMarginAttribsFromCellMargin(cell.cellMargin, docxTblPr.cell.cellMargin);
                         // the table style's conditional formatting goes to the defaults the cell's content starts from: for this cell only
                         DocxPrgPr prgPrDefault = new DocxPrgPr();
                         DocxRunPr runPrDefault = new DocxRunPr();

@@ -34,16 +34,16 @@ internal partial class Module1
                             }
                             else
                             {
-                                if (((element as DocumentFormat.OpenXml.Wordprocessing.StartMargin) != null))
+                                if (((element as DocumentFormat.OpenXml.Wordprocessing.StartMargin) != null) || ((element as DocumentFormat.OpenXml.Wordprocessing.LeftMargin) != null))
                                 {
-                                    DocumentFormat.OpenXml.Wordprocessing.StartMargin startMargin = ((DocumentFormat.OpenXml.Wordprocessing.StartMargin)(element));
+                                    DocumentFormat.OpenXml.Wordprocessing.TableWidthType startMargin = ((DocumentFormat.OpenXml.Wordprocessing.TableWidthType)(element));
                                     cellMargin.left = Module1.TableColWidthToDXPerc(docxInfo, ((DocumentFormat.OpenXml.Wordprocessing.TableWidthUnitValues)(((DocumentFormat.OpenXml.Wordprocessing.TableWidthType)(startMargin)).Type)), Module1.CIntFromExtantion(((DocumentFormat.OpenXml.Wordprocessing.TableWidthType)(startMargin)).Width.Value));
                                 }
                                 else
                                 {
-                                    if (((element as DocumentFormat.OpenXml.Wordprocessing.EndMargin) != null))
+                                    if (((element as DocumentFormat.OpenXml.Wordprocessing.EndMargin) != null) || ((element as DocumentFormat.OpenXml.Wordprocessing.RightMargin) != null))
                                     {
-                                        DocumentFormat.OpenXml.Wordprocessing.EndMargin endMargin = ((DocumentFormat.OpenXml.Wordprocessing.EndMargin)(element));
+                                        DocumentFormat.OpenXml.Wordprocessing.TableWidthType endMargin = ((DocumentFormat.OpenXml.Wordprocessing.TableWidthType)(element));
                                         cellMargin.right = Module1.TableColWidthToDXPerc(docxInfo, ((DocumentFormat.OpenXml.Wordprocessing.TableWidthUnitValues)(((DocumentFormat.OpenXml.Wordprocessing.TableWidthType)(endMargin)).Type)), Module1.CIntFromExtantion(((DocumentFormat.OpenXml.Wordprocessing.TableWidthType)(endMargin)).Width.Value));
                                     }
                                 }
