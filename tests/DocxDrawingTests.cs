@@ -117,10 +117,10 @@ public unsafe class DocxDrawingTests
     [Fact]
     public void ACroppedPictureShowsItsSourceRectangleInItsExtent()
     {
-        // a quarter cut off left and right, a tenth off the top: the whole image is twice as wide, 96/0.9 high, its
-        // kept part on the 96x96 extent
+        // a quarter cut off left and right, a tenth off the top: only the kept part of the 40x20 px image (10,2 20x18)
+        // is drawn, on the 96x96 extent
         string[] calls = Draw(Write($"<w:p>{T("Crop")}{Inline("rIdPng", 96, 96, "<a:srcRect l=\"25000\" t=\"10000\" r=\"25000\"/>")}</w:p>"));
-        Assert.Equal("GdipDrawImageRectI x=76 y=85 w=192 h=107 imageWidth=40 imageHeight=20", Image(calls));
+        Assert.Equal("GdipDrawImageRectRectI x=124 y=96 w=96 h=96 srcX=10 srcY=2 srcW=20 srcH=18 imageWidth=40 imageHeight=20", calls.Single(c => c.StartsWith("GdipDrawImage")));
         Assert.StartsWith("ExtTextOutW x=96 y=182 ", Text(calls, "Crop"));
     }
 

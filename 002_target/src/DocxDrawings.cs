@@ -224,7 +224,7 @@ internal partial class Module1
     }
 
     // the picture's image part written to a temporary file, opened and drawn through GDI+ in the rectangle of its extent
-    // at (X, Y); of a cropped picture the whole image is drawn so that its source rectangle falls on that rectangle
+    // at (X, Y); of a cropped picture only its source rectangle (in the image's pixels) is drawn in that rectangle
     internal static unsafe void DrawDocxPicture(DocxInfo docxInfo, OpenXmlElement element, DocxDrawing docxDrawing, double x, double y)
     {
         // the part holding the picture: the document, a header or a footer
@@ -251,18 +251,20 @@ internal partial class Module1
         if (GdipLoadImageFromFile(tempFile, &image) == Status.Ok)
         {
             double width = docxDrawing.width, height = docxDrawing.height;
-            if (docxDrawing.cropped)
-            {
-                DocxRectF src = docxDrawing.srcRect;
-                width /= 1 - src.left - src.right;
-                height /= 1 - src.top - src.bottom;
-                x -= src.left * width;
-                y -= src.top * height;
-            }
             Graphics graphics = default(Graphics);
             if (GdipCreateFromHDC(docxInfo.engineDispatch, &graphics.nativeGraphics) == Status.Ok)
             {
-                GdipDrawImageRectI(graphics.nativeGraphics, image, (int)Math.Round(x), (int)Math.Round(y), (int)Math.Round(width), (int)Math.Round(height));
+                if (docxDrawing.cropped)
+                {
+                    DocxRectF src = docxDrawing.srcRect;
+                    uint imageWidth, imageHeight;
+                    GdipGetImageWidth(image, &imageWidth);
+                    GdipGetImageHeight(image, &imageHeight);
+                    GdipDrawImageRectRectI(graphics.nativeGraphics, image, (int)Math.Round(x), (int)Math.Round(y), (int)Math.Round(width), (int)Math.Round(height),
+                        (int)Math.Round(src.left * imageWidth), (int)Math.Round(src.top * imageHeight), (int)Math.Round((1 - src.left - src.right) * imageWidth), (int)Math.Round((1 - src.top - src.bottom) * imageHeight), Unit.UnitPixel, null, null, null);
+                }
+                else
+                    GdipDrawImageRectI(graphics.nativeGraphics, image, (int)Math.Round(x), (int)Math.Round(y), (int)Math.Round(width), (int)Math.Round(height));
                 DisposeGraphics(&graphics);
             }
             GdipDisposeImage(image);

@@ -1,6 +1,7 @@
 /* Stand-in for the GDI+ flat API (gdiplusflat.h) calls the parts reach. An image is opened from its file's header
    (PNG, JPEG, GIF, BMP): its pixel size, no pixels decoded. A graphics made on an HDC draws on that engine (the
-   recording stand-in of engine.c): an image drawn is recorded with its destination rectangle and its pixel size. */
+   recording stand-in of engine.c): an image drawn is recorded with its destination rectangle (and source rectangle,
+   of GdipDrawImageRectRectI) and its pixel size. */
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
@@ -118,6 +119,21 @@ int GdipDeleteGraphics(GpGraphics *graphics)
     return Ok;
 }
 
+/* GdipGetImageWidth(GpImage*, UINT*), GdipGetImageHeight(GpImage*, UINT*): the image's pixel size */
+int GdipGetImageWidth(GpImage *image, uint32_t *width)
+{
+    if (!image || !width) return InvalidParameter;
+    *width = image->width;
+    return Ok;
+}
+
+int GdipGetImageHeight(GpImage *image, uint32_t *height)
+{
+    if (!image || !height) return InvalidParameter;
+    *height = image->height;
+    return Ok;
+}
+
 /* GdipDrawImageRectI(GpGraphics*, GpImage*, int x, int y, int width, int height): the whole image scaled into the rectangle */
 int GdipDrawImageRectI(GpGraphics *graphics, GpImage *image, int x, int y, int width, int height)
 {
@@ -126,3 +142,14 @@ int GdipDrawImageRectI(GpGraphics *graphics, GpImage *image, int x, int y, int w
     return Ok;
 }
 
+/* GdipDrawImageRectRectI(GpGraphics*, GpImage*, int dstx, int dsty, int dstwidth, int dstheight, int srcx, int srcy,
+   int srcwidth, int srcheight, GpUnit srcUnit, GpImageAttributes*, DrawImageAbort, void*): the source rectangle of the
+   image (in srcUnit, here pixels) scaled into the destination rectangle */
+int GdipDrawImageRectRectI(GpGraphics *graphics, GpImage *image, int x, int y, int width, int height,
+                           int srcX, int srcY, int srcWidth, int srcHeight, int srcUnit, const void *attributes, void *callback, void *callbackData)
+{
+    if (!graphics || !image) return InvalidParameter;
+    Record(graphics->engine, "GdipDrawImageRectRectI x=%d y=%d w=%d h=%d srcX=%d srcY=%d srcW=%d srcH=%d imageWidth=%u imageHeight=%u",
+           x, y, width, height, srcX, srcY, srcWidth, srcHeight, image->width, image->height);
+    return Ok;
+}

@@ -240,6 +240,10 @@ internal unsafe partial class Module1
 
     [DllImport("ltnative", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
+    internal static extern Status GdipDrawImageRectRectI(GpGraphics* p0, GpImage* p1, int p2, int p3, int p4, int p5, int p6, int p7, int p8, int p9, Unit p10, GpImageAttributes* p11, void* p12, void* p13);
+
+    [DllImport("ltnative", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [SuppressUnmanagedCodeSecurity]
     internal static extern Status GdipDeleteGraphics(GpGraphics* p0);
 
     [DllImport("ltnative", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
