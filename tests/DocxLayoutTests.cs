@@ -218,6 +218,22 @@ public unsafe class DocxLayoutTests
     }
 
     [Fact]
+    public void TextFlowsThroughTheSectionsColumnsAndOnToANewPageAfterTheLast()
+    {
+        // two columns of 288 px, 48 px apart: 66 lines of 13 px in each; a column break ends the column; the header across the page
+        string body = string.Concat(Enumerable.Range(1, 140).Select(k => P("L" + k))) + "<w:p><w:r><w:t>a</w:t><w:br w:type=\"column\"/><w:t>b</w:t></w:r></w:p>"
+            + "<w:sectPr><w:headerReference w:type=\"default\" r:id=\"rIdH2\"/><w:cols w:num=\"2\" w:space=\"720\"/></w:sectPr>";
+        string path = DocxSample.Write(body, headerDefault: P(Words(10)), theme: false);
+        var page1 = Draw(path, 1, out int pages).texts;
+        var page2 = Draw(path, 2, out _).texts;
+        Assert.Equal((2, Words(10), 96.0), (pages, page1[0].Text, page1[0].X));
+        Assert.Equal(("L66", 96.0, 96 + 65 * 13.0), (page1[66].Text, page1[66].X, page1[66].Y));
+        Assert.Equal(("L67", 432.0, 96.0, "L132", 432.0), (page1[67].Text, page1[67].X, page1[67].Y, page1.Last().Text, page1.Last().X));
+        Assert.Equal(("L133", 96.0, 96.0), (page2[1].Text, page2[1].X, page2[1].Y));
+        Assert.Equal(("a", 96.0, "b", 432.0, 96.0), (page2[^2].Text, page2[^2].X, page2[^1].Text, page2[^1].X, page2[^1].Y));
+    }
+
+    [Fact]
     public void FieldsGiveThePageNumberPageCountAndCheckBoxes()
     {
         string footer = "<w:p><w:r><w:t xml:space=\"preserve\">Page </w:t></w:r><w:r><w:fldChar w:fldCharType=\"begin\"/></w:r><w:r><w:instrText xml:space=\"preserve\"> PAGE </w:instrText></w:r>"

@@ -441,9 +441,10 @@ namespace DocXFilter
             for (int k = 0; k < body.Count; k++)
             {
                 int page = i.curPageNum;
+                DocxPageElements column = i.docxPageElements[page - 1];
                 i.parentElementsCount = k;
                 Module1.oe(i, body[k], null, new DocxPrgShapes(), false, i.docxPageElements[page - 1].first.parent == k, 0, 1);
-                if (i.curPageNum != page)
+                if (i.curPageNum != page || i.docxPageElements[page - 1] != column)
                 {
                     Module1.jq(i, DocxCurrentPosition.iTable);
                     Module1.qb(i, i.curPageNum);
@@ -475,7 +476,7 @@ namespace DocXFilter
                     DocxPageElements page = i.docxPageElements[i.curPageNum - 1];
                     page.last.parent = k;
                     page.last.rowNum = row;
-                    i.curPageNum++;
+                    i.curPageNum = Module1.NextColumn(i);
                     Module1.jq(i, DocxCurrentPosition.iTable);
                     page = i.docxPageElements[i.curPageNum - 1];
                     page.first.parent = k;
@@ -516,35 +517,48 @@ namespace DocXFilter
                 throw new ArgumentOutOfRangeException(nameof(page), $"page {page}: the document has {PageCount} page(s)");
             DocxInfo i = docxInfo;
             List<OpenXmlElement> body = i.docPart.Document.Body.ChildElements.ToList();
-            DocxPageElements pageElements = i.docxPageElements[page - 1];
-            // an empty body has one page, with its header and footer only
-            double offset = body.Count == 0 ? 0 : GetPageOffset(pageElements, body[pageElements.first.parent]);
-            // the list counters as the pages before leave them
-            Restart();
-            for (int k = 0; k < pageElements.first.parent; k++)
-                if (body[k] is Paragraph)
+            // a page in columns (w:cols) is drawn a column at a time, each as a page is from its first element
+            List<DocxPageElements> columns = new List<DocxPageElements>();
+            for (DocxPageElements column = i.docxPageElements[page - 1]; column != null; column = column.column)
+                columns.Insert(0, column);
+            for (int c = 0; c < columns.Count; c++)
+            {
+                DocxPageElements pageElements = columns[c];
+                // an empty body has one page, with its header and footer only
+                double offset = body.Count == 0 ? 0 : GetPageOffset(pageElements, body[pageElements.first.parent]);
+                // the list counters as the pages before leave them
+                Restart();
+                for (int k = 0; k < pageElements.first.parent; k++)
+                    if (body[k] is Paragraph)
+                    {
+                        i.parentElementsCount = k;
+                        Module1.oe(i, body[k], null, new DocxPrgShapes(), false, true, 0, 1);
+                    }
+                i.curSectPr = pageElements.sectPr;
+                i.curPageNum = page;
+                Module1.qb(i, page);
+                DocxSectPr sectPr = i.curSectPr;
+                Module1.SetColumn(sectPr.columns, Math.Max(1, pageElements.curCol));
+                i.flags.isRender = true;
+                if (c == 0)
                 {
-                    i.parentElementsCount = k;
-                    Module1.oe(i, body[k], null, new DocxPrgShapes(), false, true, 0, 1);
+                    PageWidth = sectPr.pageWidth;
+                    PageHeight = sectPr.pageHeight;
+                    bool first = sectPr.titlePage && page == sectPr.secFirstPage, even = i.docxDocSettings.isEvenAndOddHeaders && page % 2 == 0;
+                    DrawHeaderFooter(DocxBodyType.header, (first ? sectPr.headerRef.first : even ? sectPr.headerRef.even : sectPr.headerRef.@default).element, sectPr.headerStartingPos);
+                    DrawHeaderFooter(DocxBodyType.footer, (first ? sectPr.footerRef.first : even ? sectPr.footerRef.even : sectPr.footerRef.@default).element, sectPr.footerStartingPos);
                 }
-            i.curSectPr = pageElements.sectPr;
-            i.curPageNum = page;
-            Module1.qb(i, page);
-            DocxSectPr sectPr = i.curSectPr;
-            PageWidth = sectPr.pageWidth;
-            PageHeight = sectPr.pageHeight;
-            i.flags.isRender = true;
-            bool first = sectPr.titlePage && page == sectPr.secFirstPage, even = i.docxDocSettings.isEvenAndOddHeaders && page % 2 == 0;
-            DrawHeaderFooter(DocxBodyType.header, (first ? sectPr.headerRef.first : even ? sectPr.headerRef.even : sectPr.headerRef.@default).element, sectPr.headerStartingPos);
-            DrawHeaderFooter(DocxBodyType.footer, (first ? sectPr.footerRef.first : even ? sectPr.footerRef.even : sectPr.footerRef.@default).element, sectPr.footerStartingPos);
-            i.bodyType = DocxBodyType.mainBody;
-            i.wrapRects.Clear();
-            i.controls.yStartPos = sectPr.headerHeight;
-            i.controls.yPos = offset;
-            i.parentElementsCount = pageElements.first.parent;
-            if (body.Count > 0)
-                Module1.oe(i, body[pageElements.first.parent], null, new DocxPrgShapes(), false, true, 0, pageElements.last.parent + 1 - pageElements.first.parent);
-            i.flags.isRender = false;
+                i.bodyType = DocxBodyType.mainBody;
+                i.wrapRects.Clear();
+                i.controls.yStartPos = sectPr.headerHeight;
+                i.controls.yPos = offset;
+                i.parentElementsCount = pageElements.first.parent;
+                i.docxPageElements[page - 1] = pageElements;
+                if (body.Count > 0)
+                    Module1.oe(i, body[pageElements.first.parent], null, new DocxPrgShapes(), false, true, 0, pageElements.last.parent + 1 - pageElements.first.parent);
+                i.docxPageElements[page - 1] = columns[columns.Count - 1];
+                i.flags.isRender = false;
+            }
         }
 
         private void DrawHeaderFooter(DocxBodyType bodyType, OpenXmlElement element, double yStartPos)
@@ -556,7 +570,7 @@ namespace DocXFilter
             i.wrapRects.Clear();
             i.controls.yStartPos = yStartPos;
             i.controls.yPos = 0;
-            Module1.oe(i, element, null, new DocxPrgShapes(), false, true, 0, element.Parent.ChildElements.Count);
+            Module1.HeaderFooterOut(i, element);
             Module1.SetPrgLinePrList(i.docxPrgLinePr, null, 0);
         }
 

@@ -26,6 +26,8 @@ internal partial class Module1
             controls.yPos = 0;
             controls.xPos = 0;
             docxInfo.wrapRects.Clear();
+            if (docxInfo.curSectPr != null)
+                SetColumn(docxInfo.curSectPr.columns, 1);
             // a page break on a page that holds nothing yet (a section's first paragraph with w:pageBreakBefore) adds no page
             if (docxInfo.flags.isInfo && docxInfo.curPageNum > 1)
             {
@@ -57,13 +59,14 @@ internal partial class Module1
             for (DocxPrgLinePr line = linePr.first; line != null; prev = line, line = line.next)
             {
                 double height = GetLineHeight(docxInfo, docxPrgPr, line);
-                if ((y + height > controls.pageLogicalHeight + 0.01 && y > 0.01) || (prev != null && prev.havePageBreak))
+                if ((y + height > controls.pageLogicalHeight + 0.01 && y > 0.01) || (prev != null && (prev.havePageBreak || prev.haveColumnBreak)))
                 {
                     DocxPageElements page = docxInfo.docxPageElements[docxInfo.curPageNum - 1];
                     page.last.parent = prev == null ? docxInfo.parentElementsCount - 1 : docxInfo.parentElementsCount;
                     page.last.child = -1;
                     page.last.prgLineNum = prev == null ? -1 : prev.lineNum;
-                    docxInfo.curPageNum++;
+                    int pageNum = docxInfo.curPageNum;
+                    docxInfo.curPageNum = prev != null && prev.havePageBreak ? pageNum + 1 : NextColumn(docxInfo);
                     jq(docxInfo, DocxCurrentPosition.iTable);
                     page = docxInfo.docxPageElements[docxInfo.curPageNum - 1];
                     page.first.parent = docxInfo.parentElementsCount;
@@ -71,7 +74,8 @@ internal partial class Module1
                     page.first.prgLineNum = line.lineNum;
                     page.first.rowNum = 0;
                     page.sectPr = docxInfo.curSectPr;
-                    jq(docxInfo, DocxCurrentPosition.NEW_PAGE);
+                    if (docxInfo.curPageNum != pageNum)
+                        jq(docxInfo, DocxCurrentPosition.NEW_PAGE);
                     y = 0;
                 }
                 y += height;
@@ -109,6 +113,32 @@ internal partial class Module1
         return 1;
     }
 
+    // the layout goes on at the top of the section's next column (w:cols): a new entry of the page for it, with the
+    // page's columns before; after the last column, on the next page's first: the page number it goes on
+    internal static int NextColumn(DocxInfo docxInfo)
+    {
+        DocxSectCols cols = docxInfo.curSectPr.columns;
+        if (cols.curCol >= cols.count)
+        {
+            SetColumn(cols, 1);
+            return docxInfo.curPageNum + 1;
+        }
+        SetColumn(cols, cols.curCol + 1);
+        DocxPageElements column = new DocxPageElements();
+        column.column = docxInfo.docxPageElements[docxInfo.curPageNum - 1];
+        column.curCol = cols.curCol;
+        docxInfo.docxPageElements[docxInfo.curPageNum - 1] = column;
+        return docxInfo.curPageNum;
+    }
+
+    // the section's column COLUMN (from 1): its x from the first's, each column before it with its space after
+    internal static void SetColumn(DocxSectCols cols, int column)
+    {
+        cols.curPosX = 0;
+        for (cols.curCol = 1; cols.curCol < column; cols.curCol++)
+            cols.curPosX += cols.col[cols.curCol - 1].width + cols.col[cols.curCol - 1].space;
+    }
+
     // a line's height with the paragraph's line spacing (a frame keeps the line's own)
     internal static double GetLineHeight(DocxInfo docxInfo, DocxPrgPr docxPrgPr, DocxPrgLinePr line)
     {
@@ -124,12 +154,26 @@ internal partial class Module1
         bool isInfo = flags.isInfo, isRender = flags.isRender;
         flags.isInfo = flags.isRender = false;
         docxInfo.controls.yPos = 0;
-        oe(docxInfo, element, null, new DocxPrgShapes(), false, true, 0, element.Parent.ChildElements.Count);
+        HeaderFooterOut(docxInfo, element);
         double height = docxInfo.controls.yPos;
         flags.isInfo = isInfo;
         flags.isRender = isRender;
         SetPrgLinePrList(docxInfo.docxPrgLinePr, null, 0);
         return height;
+    }
+
+    // a header's or footer's content laid out (and drawn when rendering) across the page: over the section's columns
+    // and the spaces between them (w:cols), from the first column's x
+    internal static int HeaderFooterOut(DocxInfo docxInfo, OpenXmlElement element)
+    {
+        DocxSectCols cols = docxInfo.curSectPr.columns;
+        double width = cols.col[cols.count - 1].width;
+        SetColumn(cols, cols.count);
+        cols.col[cols.count - 1].width += cols.curPosX;
+        SetColumn(cols, 1);
+        oe(docxInfo, element, null, new DocxPrgShapes(), false, true, 0, element.Parent.ChildElements.Count);
+        cols.col[cols.count - 1].width = width;
+        return 1;
     }
 
     // a border line in the border's colour, width (eighths of a point) and style
@@ -552,14 +596,15 @@ internal partial class Module1
         }
     }
 
-    // a break (one unit): the line ends; a page break also ends the page
-    internal static void BreakOut(DocxInfo docxInfo, DocxRunPr docxRunPr, bool isPageBreak)
+    // a break (one unit): the line ends; a page break also ends the page, a column break the column
+    internal static void BreakOut(DocxInfo docxInfo, DocxRunPr docxRunPr, bool isPageBreak, bool isColumnBreak)
     {
         DocxPrgLinePrLinkList linePr = docxInfo.docxPrgLinePr;
         if (docxInfo.flags.getPrgLinePr)
         {
             DocxPrgLinePr line = GetMeasuredLine(docxInfo, docxRunPr);
             line.havePageBreak = isPageBreak;
+            line.haveColumnBreak = isColumnBreak;
             line.lineTotalSpaces = 0;
             StartMeasuredLine(docxInfo, docxRunPr, 1);
         }
@@ -590,12 +635,12 @@ internal partial class Module1
             {
                 Break br = (Break)element;
                 if (!hidden)
-                    BreakOut(docxInfo, docxRunPr, br.Type != null && br.Type.Value == BreakValues.Page);
+                    BreakOut(docxInfo, docxRunPr, br.Type != null && br.Type.Value == BreakValues.Page, br.Type != null && br.Type.Value == BreakValues.Column);
             }
             else if (element is CarriageReturn)
             {
                 if (!hidden)
-                    BreakOut(docxInfo, docxRunPr, false);
+                    BreakOut(docxInfo, docxRunPr, false, false);
             }
             else if (element is NoBreakHyphen)
             {

@@ -567,7 +567,7 @@ using DocXFilter;
                                     }
 
                                     int z;
-                                    z = docxInfo.curPageNum + 1;
+                                    z = NextColumn(docxInfo);
                                     docxInfo.curPageNum = z;
                                     docxInfo.docxPageElements[z - 1].first.parent = docxInfo.parentElementsCount;
                                     docxInfo.docxPageElements[docxInfo.curPageNum - 1].first.child = 0;

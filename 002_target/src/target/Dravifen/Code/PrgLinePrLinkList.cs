@@ -508,6 +508,8 @@ namespace DocXFilter
         public readonly DocxPageElementsFL first = new DocxPageElementsFL();
         public readonly DocxPageElementsFL last = new DocxPageElementsFL();
         public DocxSectPr sectPr;
+        public DocxPageElements column; // the page's column before this one (w:cols): each column's first and last
+        public int curCol;              // the section's column it is (from 1; 0: the page's first entry, the first column)
     };
 
     class DocxTextBox
@@ -583,6 +585,7 @@ namespace DocXFilter
 	    public int lineTotalSpaces;
 	    public DocxPrgLinePr next;
         public bool havePageBreak;      // the line ends with a page break (w:br w:type="page")
+        public bool haveColumnBreak;    // the line ends with a column break (w:br w:type="column")
         public bool isOtherPage;        // drawing a page: the line is on a page before or after it
         public double wrapLeft;         // the line starts right of a picture that text wraps around
     }
