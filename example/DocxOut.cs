@@ -27,7 +27,8 @@ static partial class Program
                 case "ExtTextOutW":
                     var font = fonts[f["font"]];
                     int textHeight = Math.Abs(int.Parse(font["height"]));
-                    page.Texts.Add(new DocxPageText { X = Number(f, "x"), Y = Number(f, "y"), BaseLine = (int)Math.Round(Number(f, "y") + 0.8 * textHeight), FontHeight = textHeight,
+                    int[] rect = f["rect"].Split(',').Select(int.Parse).ToArray();
+                    page.Texts.Add(new DocxPageText { X = Number(f, "x"), Y = Number(f, "y"), Width = rect[2] - rect[0], BaseLine = (int)Math.Round(Number(f, "y") + 0.8 * textHeight), FontHeight = textHeight,
                                                       FontName = font["face"], Bold = int.Parse(font["weight"]) >= 700, Italic = font["italic"] == "1",
                                                       Color = ColorRef(f["color"]), Text = f["text"] });
                     break;
@@ -36,7 +37,7 @@ static partial class Program
                     double textWidth = f["text"].Length * fontHeight / 2.0;
                     double x = Number(f, "x") + int.Parse(f["align"]) * (Number(f, "w") - textWidth) / 2;
                     double y = Number(f, "y") + int.Parse(f["valign"]) * (Number(f, "h") - fontHeight) / 2;
-                    page.Texts.Add(new DocxPageText { X = x, Y = y, BaseLine = (int)Math.Round(y + 0.8 * fontHeight), FontHeight = fontHeight, FontName = f["face"],
+                    page.Texts.Add(new DocxPageText { X = x, Y = y, Width = textWidth, BaseLine = (int)Math.Round(y + 0.8 * fontHeight), FontHeight = fontHeight, FontName = f["face"],
                                                       Bold = int.Parse(f["weight"]) >= 700, Color = ColorRef(f["color"]), Text = f["text"] });
                     break;
                 case "AddDrawLine":

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml.Linq;
 using AlviVik;
 using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Validation;
 using Xunit;
 
 public class DocxWriterTests
@@ -11,7 +12,7 @@ public class DocxWriterTests
     static readonly XNamespace W = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
     static readonly XNamespace V = "urn:schemas-microsoft-com:vml";
 
-    // Saves the pages through the writer's start and reads the main part back with the Open XML SDK.
+    // Saves the pages through the writer's start, checks it with the Open XML SDK's validator and reads the main part back.
     static XDocument SaveAndOpen(params DocxPage[] pages)
     {
         string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".docx");
@@ -22,6 +23,7 @@ public class DocxWriterTests
             {
                 Assert.NotNull(document.MainDocumentPart.ThemePart);
                 Assert.Equal(6, document.MainDocumentPart.ImageParts.Count());
+                Assert.Empty(new OpenXmlValidator().Validate(document));
                 using (var stream = document.MainDocumentPart.GetStream())
                     return XDocument.Load(stream);
             }
@@ -33,7 +35,7 @@ public class DocxWriterTests
     }
 
     static DocxPageText Text(string text, double y, int baseLine, int height = 16) =>
-        new DocxPageText { X = 10, Y = y, BaseLine = baseLine, FontHeight = height, FontName = "Arial", Color = 0x0000FF, Text = text };
+        new DocxPageText { X = 0, Y = y, BaseLine = baseLine, FontHeight = height, FontName = "Arial", Color = 0x0000FF, Text = text };
 
     [Fact]
     public void PagesBecomeSectionsWithTheirTextLinesInOrder()
@@ -48,9 +50,13 @@ public class DocxWriterTests
 
         XDocument document = SaveAndOpen(first, second);
 
-        var paragraphs = document.Descendants(W + "p").Where(p => p.Descendants(W + "t").Any())
-            .Select(p => string.Join("|", p.Descendants(W + "t").Select(t => t.Value))).ToList();
-        Assert.Equal(new[] { "Hello|world", "Second line", "Page two" }, paragraphs);
+        // the texts that share a baseline each in a text box at its place, in the first paragraph with the next line
+        var paragraphs = document.Descendants(W + "p").Where(p => p.Elements(W + "r").Elements(W + "t").Any())
+            .Select(p => string.Join("|", p.Elements(W + "r").Elements(W + "t").Select(t => t.Value))).ToList();
+        Assert.Equal(new[] { "Second line", "world", "Hello", "Page two" }, paragraphs);
+        XElement hello = document.Descendants(V + "rect").Single(r => r.Descendants(W + "t").Single().Value == "Hello");
+        Assert.StartsWith("position:absolute;mso-position-horizontal-relative:page;mso-position-vertical-relative:page;margin-left:3.75pt;margin-top:30pt;",
+                          (string)hello.Attribute("style"));
         var sizes = document.Descendants(W + "pgSz").Select(s => (string)s.Attribute(W + "w") + "x" + (string)s.Attribute(W + "h")).ToList();
         Assert.Equal(new[] { "12240x15840", "5760x2880" }, sizes);
         Assert.Equal("ff0000", (string)document.Descendants(W + "color").First().Attribute(W + "val"));

@@ -8,10 +8,10 @@ using System.Xml;
 
 namespace AlviVik
 {
-    /// <summary>A text drawn on a page: its top-left corner and baseline in pixels, its font and colour (COLORREF).</summary>
+    /// <summary>A text drawn on a page: its top-left corner, width and baseline in pixels, its font and colour (COLORREF).</summary>
     public class DocxPageText
     {
-        public double X, Y;
+        public double X, Y, Width;
         public int BaseLine;
         public int FontHeight;
         public string FontName;
@@ -124,12 +124,16 @@ namespace AlviVik
             }
         }
 
-        // The page's shapes go into its first paragraph, anchored to the page; its texts follow, one paragraph a line
-        // (the texts that share a baseline), from the top down.
+        // The page's shapes go into its first paragraph, anchored to the page, and with them as frame text in text
+        // boxes anchored to the page the texts that a flowing paragraph would put elsewhere (a text whose left is not
+        // at the page's left edge, or that shares its baseline with another); the other texts follow, one paragraph
+        // a line, from the top down.
         static unsafe void WritePage(DocxVariables docXVar, DocxPage page)
         {
             XmlTextWriter writer = docXVar.MainPartWriter;
             var lines = page.Texts.OrderBy(t => t.BaseLine).ThenBy(t => t.X).GroupBy(t => t.BaseLine).ToList();
+            var frames = lines.Where(line => line.Count() > 1 || line.First().X != 0).SelectMany(line => line).ToList();
+            lines.RemoveAll(line => frames.Contains(line.First()));
             var logFont = new tagLOGFONTA();
             int previousBaseLine = -1;
             double previousY = 0;
@@ -143,8 +147,14 @@ namespace AlviVik
                     Module1.SetParagraphProp(docXVar, l == 0 ? first.Y : previousY, first.Y, previousBaseLine, first.BaseLine, &logFont, 0, l == 0 ? 1 : 0);
                 }
                 if (l == 0)
+                {
                     foreach (DocxPageShape shape in page.Shapes)
                         WriteShape(docXVar, page, shape);
+                    // z-index as Word numbers the shapes in front of the text
+                    for (int f = 0; f < frames.Count; f++)
+                        WriteShape(docXVar, page, new DocxPageShape { Kind = "rect", X = frames[f].X, Y = frames[f].Y, Width = frames[f].Width, Height = frames[f].FontHeight, PenStyle = 5 },
+                                   frames[f], 251659264 + 1024 * f);
+                }
                 if (l < lines.Count)
                 {
                     foreach (DocxPageText text in lines[l])
@@ -187,8 +197,9 @@ namespace AlviVik
             writer.WriteEndElement();
         }
 
-        // One VML shape, anchored to the page, with its pen as a v:stroke and its brush as a v:fill.
-        static unsafe void WriteShape(DocxVariables docXVar, DocxPage page, DocxPageShape shape)
+        // One VML shape, anchored to the page, with its pen as a v:stroke and its brush as a v:fill; a text's box
+        // with the text as its frame text (a paragraph with no inset).
+        static unsafe void WriteShape(DocxVariables docXVar, DocxPage page, DocxPageShape shape, DocxPageText text = null, int zIndex = 0)
         {
             XmlTextWriter writer = docXVar.MainPartWriter;
             CultureInfo cultureInfo = new CultureInfo("en-US");
@@ -208,7 +219,7 @@ namespace AlviVik
                     break;
                 case "rect":
                     writer.WriteStartElement("v:rect");
-                    writer.WriteAttributeString("style", box);
+                    writer.WriteAttributeString("style", text == null ? box : box + ";z-index:" + zIndex);
                     break;
                 case "ellipse":
                     writer.WriteStartElement("v:oval");
@@ -239,6 +250,19 @@ namespace AlviVik
                 writer.WriteAttributeString("r:id", "rIdHatch" + Module1.GetHatchId(docXVar, (uint)shape.Hatch));
                 writer.WriteAttributeString("type", "pattern");
                 writer.WriteAttributeString("color2", "#ffffff");
+                writer.WriteEndElement();
+            }
+            if (text != null)
+            {
+                writer.WriteStartElement("v:textbox");
+                writer.WriteAttributeString("inset", "0,0,0,0");
+                writer.WriteStartElement("w:txbxContent");
+                var logFont = new tagLOGFONTA { lfHeight = text.FontHeight };
+                Module1.BeginParagraph(docXVar);
+                Module1.SetParagraphProp(docXVar, text.Y, text.Y, -1, text.BaseLine, &logFont, 1, 1);
+                WriteRun(docXVar, page, text);
+                Module1.EndParagraph(docXVar);
+                writer.WriteEndElement();
                 writer.WriteEndElement();
             }
             writer.WriteEndElement();

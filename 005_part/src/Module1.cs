@@ -148,14 +148,6 @@ namespace AlviVik
         {
             CultureInfo cultureInfo = new CultureInfo("en-US");
             DocXVar.MainPartWriter.WriteStartElement("w:pPr");
-            if (bFrameText != 0)
-            {
-                DocXVar.MainPartWriter.WriteStartElement("w:ind");
-                DocXVar.MainPartWriter.WriteAttributeString("w:left", "0");
-                DocXVar.MainPartWriter.WriteAttributeString("w:right", "0.01");
-                DocXVar.MainPartWriter.WriteAttributeString("w:firstLine", "0");
-                DocXVar.MainPartWriter.WriteEndElement();
-            }
             DocXVar.MainPartWriter.WriteStartElement("w:spacing");
             DocXVar.MainPartWriter.WriteAttributeString("w:after", "0");
             bool flag = bFrameText != 0;
@@ -204,6 +196,14 @@ namespace AlviVik
             DocXVar.MainPartWriter.WriteAttributeString("w:lineRule", "auto");
             DocXVar.MainPartWriter.WriteAttributeString("w:line", "240");
             DocXVar.MainPartWriter.WriteEndElement();
+            if (bFrameText != 0)
+            {
+                DocXVar.MainPartWriter.WriteStartElement("w:ind");
+                DocXVar.MainPartWriter.WriteAttributeString("w:left", "0");
+                DocXVar.MainPartWriter.WriteAttributeString("w:right", "0");
+                DocXVar.MainPartWriter.WriteAttributeString("w:firstLine", "0");
+                DocXVar.MainPartWriter.WriteEndElement();
+            }
             DocXVar.MainPartWriter.WriteEndElement();
             return 1;
         }
