@@ -224,6 +224,15 @@ public class PptxTests
     }
 
     [Fact]
+    public void RedKeepsItsHueWhenDarkened()
+    {
+        // accent2 FF0000 with lumMod 50%: RGB2HSL gives red a hue of 1, FromHSLA takes it as 0 (it kept the grey lightness)
+        var filter = new PptxFilter();
+        Assert.Equal(0, filter.LoadSlide(Deck.Value, 1, 96));
+        Assert.Contains("fill schemeClr color=#7F0000 alpha=255", filter.Results);
+    }
+
+    [Fact]
     public unsafe void AlphaIsReadAndTheColourKept()
     {
         uint rgb = 0x00BD814F;

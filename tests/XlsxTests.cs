@@ -260,6 +260,7 @@ public unsafe class XlsxTests
         Assert.Equal(0xFF98BEF6u, M.GetColorTypeColor(xlsx, new A.ForegroundColor(new A.SchemeColor(new A.Tint { Val = 50000 }) { Val = A.SchemeColorValues.Accent2 })));
         Assert.Equal(0xFF183E76u, M.GetColorTypeColor(xlsx, new A.ForegroundColor(new A.SchemeColor(new A.Shade { Val = 50000 }) { Val = A.SchemeColorValues.Accent2 })));
         Assert.Equal(0xFF000000u, M.GetColorTypeColor(xlsx, new A.ForegroundColor(new A.SchemeColor(new A.LuminanceModulation { Val = 0 }) { Val = A.SchemeColorValues.Accent2 })));
+        Assert.Equal(0xFF00007Fu, M.ApplyColorModifiers(0xFF0000FFu, new A.RgbColorModelHex(new A.LuminanceModulation { Val = 50000 }) { Val = "FF0000" }));   // red's hue of 1 is 0
         Assert.Equal(0xFFFFFFFFu, M.GetColorTypeColor(xlsx, new A.ForegroundColor(new A.SchemeColor { Val = A.SchemeColorValues.Background1 })));
         // without a theme: the system's window text and window colours, else the sheet's background
         Assert.Equal((0xFF000000u, 0xFFFFFFFFu, 0xFFFFFFFFu), (M.GetThemeColor(new XlsxExporter(), 1), M.GetThemeColor(new XlsxExporter(), 0), M.GetThemeColor(new XlsxExporter(), 4)));

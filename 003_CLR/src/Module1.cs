@@ -1021,6 +1021,7 @@ internal unsafe partial class Module1
             double Mid1 = m2 - m;
             switch (sextant)
             {
+                case 6:
                 case 0:
                     r = m2;
                     g = Mid2;

@@ -1162,6 +1162,7 @@ internal partial class Module1
             tempb = temp1 - tempr;
             switch (index)
             {
+                case 6:
                 case 0:
                     r = temp1;
                     g = tempg;
