@@ -34,7 +34,7 @@ public unsafe class XlsxTests
     const string Theme = "<a:theme xmlns:a=\"http://schemas.openxmlformats.org/drawingml/2006/main\" name=\"T\"><a:themeElements><a:clrScheme name=\"T\">"
         + "<a:dk1><a:sysClr val=\"windowText\" lastClr=\"000000\"/></a:dk1><a:lt1><a:sysClr val=\"window\" lastClr=\"FFFFFF\"/></a:lt1>"
         + "<a:dk2><a:srgbClr val=\"44546A\"/></a:dk2><a:lt2><a:srgbClr val=\"E7E6E6\"/></a:lt2><a:accent1><a:srgbClr val=\"4472C4\"/></a:accent1>"
-        + "<a:accent2><a:srgbClr val=\"ED7D31\"/></a:accent2><a:accent3><a:srgbClr val=\"A5A5A5\"/></a:accent3><a:accent4><a:prstClr val=\"gold\"/></a:accent4>"
+        + "<a:accent2><a:srgbClr val=\"ED7D31\"/></a:accent2><a:accent3><a:sysClr val=\"highlight\" lastClr=\"0078D7\"/></a:accent3><a:accent4><a:prstClr val=\"gold\"/></a:accent4>"
         + "<a:accent5><a:hslClr hue=\"14400000\" sat=\"100000\" lum=\"50000\"/></a:accent5><a:accent6><a:scrgbClr r=\"50000\" g=\"100000\" b=\"0\"/></a:accent6>"
         + "<a:hlink><a:srgbClr val=\"0563C1\"/></a:hlink><a:folHlink><a:srgbClr val=\"954F72\"/></a:folHlink></a:clrScheme></a:themeElements></a:theme>";
 
@@ -242,7 +242,7 @@ public unsafe class XlsxTests
     [Fact]
     public void ThemeColoursOfEveryColourKind()
     {
-        string[] expected = { "#FFFFFF", "#000000", "#E7E6E6", "#44546A", "#4472C4", "#ED7D31", "#A5A5A5", "#FFD700", "#0000FF", "#7FFF00", "#0563C1", "#954F72" };
+        string[] expected = { "#FFFFFF", "#000000", "#E7E6E6", "#44546A", "#4472C4", "#ED7D31", "#0078D7", "#FFD700", "#0000FF", "#7FFF00", "#0563C1", "#954F72" };
         Assert.Equal(expected.Select((c, i) => "theme color " + i + " " + c), page1.Value.Results.Where(l => l.StartsWith("theme color")));
     }
 

@@ -3589,7 +3589,7 @@ internal partial class Module1
             if (Clr2Type.SystemColor.LastColor != null && !(string.IsNullOrEmpty(Clr2Type.SystemColor.LastColor.InnerText)))
             {
                 lastColor = Int32.Parse(Clr2Type.SystemColor.LastColor.InnerText, System.Globalization.NumberStyles.AllowHexSpecifier);
-                return (byte)lastColor | ((byte)(lastColor >> 16) | 0xFFFFFF00u) << 16 | (uint)(byte)(lastColor >> 8) << 8;
+                return (byte)(lastColor >> 16) | ((byte)lastColor | 0xFFFFFF00u) << 16 | (uint)(byte)(lastColor >> 8) << 8;
             }
 
             if ((Clr2Type.SystemColor.Val != null) && (Clr2Type.SystemColor.Val.HasValue == true) && !(string.IsNullOrEmpty(Clr2Type.SystemColor.Val.InnerText)))
