@@ -126,6 +126,23 @@ public class XlsxChartTests
     }
 
     [Fact]
+    public unsafe void TheStartMeasuresTheColumnsAChartPastTheCellsIsAnchoredOn()
+    {
+        // no cells, every column 20 characters wide: the chart from B2 to J16 is one column in and 8 columns wide
+        var book = Book("<c:pieChart><c:varyColors val=\"1\"/>" + Series(0, "Share", new[] { "A" }, new double[] { 1 }) + "</c:pieChart>", "", "");
+        using (var doc = SpreadsheetDocument.Open(book, true))
+            doc.WorkbookPart.WorksheetParts.First().Worksheet.InsertAt(new Columns(new Column { Min = 1, Max = 30, Width = 20, CustomWidth = true }), 0);
+        string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".xlsx");
+        File.WriteAllBytes(path, book.ToArray());
+        using var engine = new RecordingEngine();
+        using var filter = new xlsx::XlsxWindows.XlsxFilter();
+        Assert.Equal(1, filter.LoadPage(path, 1, engine.Handle));
+        File.Delete(path);
+        var area = engine.Calls.First(c => c.StartsWith("AddDrawRectangle "));
+        Assert.Equal(new[] { 150.0, 1200 }, new[] { Field(area, "x"), Field(area, "w") });
+    }
+
+    [Fact]
     public void ClusteredColumnChartDrawsOneBarPerValueInTheThemeAccentsWithAxesAndLegend()
     {
         string[] cats = { "A", "B", "C" };

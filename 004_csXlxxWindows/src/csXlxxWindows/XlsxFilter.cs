@@ -173,7 +173,7 @@ namespace XlsxWindows
 
             Module1.ReadMergedCells(xlsx, mySheet);
 
-            /* Sheet bounds: the dimension, every cell and every merge */
+            /* Sheet bounds: the dimension, every cell, every merge and every anchor of the drawing */
             SheetData sheetData = mySheet.worksheet.GetFirstChild<SheetData>();
             MyCellBounds bounds = mySheet.sheetBounds.CellsBounds;
             SheetDimension dimension = mySheet.worksheet.GetFirstChild<SheetDimension>();
@@ -183,6 +183,10 @@ namespace XlsxWindows
                 Extend(bounds, Module1.GetRowIndex(cell.CellReference), Module1.GetColumnIndex(cell.CellReference));
             foreach (MyMergedCell merge in mySheet.mergedCells)
                 Extend(bounds, merge.MergeCellsRef.RowLast, merge.MergeCellsRef.ColLast);
+            DrawingsPart drawingsPart = mySheet.worksheet.WorksheetPart.DrawingsPart;
+            if (drawingsPart != null && drawingsPart.WorksheetDrawing != null)
+                foreach (DocumentFormat.OpenXml.Drawing.Spreadsheet.MarkerType marker in drawingsPart.WorksheetDrawing.Descendants<DocumentFormat.OpenXml.Drawing.Spreadsheet.MarkerType>())
+                    Extend(bounds, Convert.ToUInt32(marker.RowId.Text) + 1, Convert.ToUInt32(marker.ColumnId.Text) + 1);
             mySheet.sheetBounds.TotalSheetBounds.op_Assign(bounds);
 
             /* Grid */
