@@ -265,6 +265,17 @@ public unsafe class DocxLayoutTests
     }
 
     [Fact]
+    public void AParagraphIsLaidOutInItsColumnsWidthAndKeepsItInTheNext()
+    {
+        // columns of 192 and 288 px, 96 px apart: 4 words a line in the first; a paragraph going on in the second keeps them
+        string body = string.Concat(Enumerable.Range(1, 64).Select(k => P("L" + k))) + P(Words(40))
+            + "<w:sectPr><w:cols w:num=\"2\" w:equalWidth=\"0\"><w:col w:w=\"2880\" w:space=\"1440\"/><w:col w:w=\"4320\"/></w:cols></w:sectPr>";
+        var texts = Draw(DocxSample.Write(body, theme: false), 1, out _).texts;
+        Assert.Equal((Words(4) + " ", Words(40)), (texts[64].Text, string.Concat(texts.Skip(64).Select(t => t.Text))));
+        Assert.Equal((384.0, 96.0), (texts[66].X, texts[66].Y));
+    }
+
+    [Fact]
     public void FieldsGiveThePageNumberPageCountAndCheckBoxes()
     {
         string footer = "<w:p><w:r><w:t xml:space=\"preserve\">Page </w:t></w:r><w:r><w:fldChar w:fldCharType=\"begin\"/></w:r><w:r><w:instrText xml:space=\"preserve\"> PAGE </w:instrText></w:r>"

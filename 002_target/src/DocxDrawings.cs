@@ -87,7 +87,7 @@ internal partial class Module1
                 areaX = sectPr.marginLeft + cols.curPosX + docxInfo.controls.xPrgPos + GetIndentationWidth(docxInfo, docxInfo.docxPrgPr) + (measure ? (linePr.last != null ? linePr.last.curPos : 0) : linePr.curr.curPos);
                 areaWidth = 0;
                 break;
-            default: areaX = sectPr.marginLeft + cols.curPosX; areaWidth = cols.col[cols.count - 1].width; break;
+            default: areaX = sectPr.marginLeft + cols.curPosX; areaWidth = cols.col[cols.curCol - 1].width; break;
         }
         switch (docxDrawing.vPosType)
         {
@@ -367,7 +367,7 @@ internal partial class Module1
             lp(docxInfo, docxPrgShapes, style, element, pictStyle);
         DocxSectPr sectPr = docxInfo.curSectPr;
         DocxSectCols cols = sectPr.columns;
-        double areaX = sectPr.marginLeft + cols.curPosX, areaWidth = cols.col[cols.count - 1].width;
+        double areaX = sectPr.marginLeft + cols.curPosX, areaWidth = cols.col[cols.curCol - 1].width;
         if (pictStyle.positionHorRel == MsoPositionRelative.msoPositionRelativePage)
         {
             areaX = 0;

@@ -584,8 +584,7 @@ namespace DocXFilter
             if (element is Paragraph && pageElements.first.prgLineNum > 1)
             {
                 Paragraph paragraph = (Paragraph)element;
-                DocxSectCols cols = i.curSectPr.columns;
-                Module1.kj(i, paragraph.GetFirstChild<OpenXmlElement>(), new DocxPrgShapes(), cols.col[cols.count - 1].width, false, 0, paragraph.ChildElements.Count);
+                Module1.kj(i, paragraph.GetFirstChild<OpenXmlElement>(), new DocxPrgShapes(), pageElements.width, false, 0, paragraph.ChildElements.Count);
                 for (DocxPrgLinePr line = i.docxPrgLinePr.first; line != null && line.lineNum < pageElements.first.prgLineNum; line = line.next)
                     offset -= Module1.GetLineHeight(i, i.docxPrgPr, line);
             }

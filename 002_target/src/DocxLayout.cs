@@ -66,6 +66,7 @@ internal partial class Module1
                     page.last.child = -1;
                     page.last.prgLineNum = prev == null ? -1 : prev.lineNum;
                     int pageNum = docxInfo.curPageNum;
+                    double width = GetColumnWidth(docxInfo);
                     docxInfo.curPageNum = prev != null && prev.havePageBreak ? pageNum + 1 : NextColumn(docxInfo);
                     jq(docxInfo, DocxCurrentPosition.iTable);
                     page = docxInfo.docxPageElements[docxInfo.curPageNum - 1];
@@ -74,6 +75,7 @@ internal partial class Module1
                     page.first.prgLineNum = line.lineNum;
                     page.first.rowNum = 0;
                     page.sectPr = docxInfo.curSectPr;
+                    page.width = prev == null ? 0 : width;
                     if (docxInfo.curPageNum != pageNum)
                         jq(docxInfo, DocxCurrentPosition.NEW_PAGE);
                     y = 0;
@@ -139,6 +141,15 @@ internal partial class Module1
             cols.curPosX += cols.col[cols.curCol - 1].width + cols.col[cols.curCol - 1].space;
     }
 
+    // the width a body paragraph is laid out in: its column's (w:cols); one that goes on from the column before keeps the
+    // width it was laid out in there, so that paginating and drawing break its lines alike
+    internal static double GetColumnWidth(DocxInfo docxInfo)
+    {
+        DocxSectCols cols = docxInfo.curSectPr.columns;
+        DocxPageElements page = docxInfo.bodyType == DocxBodyType.mainBody ? docxInfo.docxPageElements?[docxInfo.curPageNum - 1] : null;
+        return page != null && page.width > 0 && page.first.parent == docxInfo.parentElementsCount ? page.width : cols.col[cols.curCol - 1].width;
+    }
+
     // a line's height with the paragraph's line spacing (a frame keeps the line's own)
     internal static double GetLineHeight(DocxInfo docxInfo, DocxPrgPr docxPrgPr, DocxPrgLinePr line)
     {
@@ -167,12 +178,12 @@ internal partial class Module1
     internal static int HeaderFooterOut(DocxInfo docxInfo, OpenXmlElement element)
     {
         DocxSectCols cols = docxInfo.curSectPr.columns;
-        double width = cols.col[cols.count - 1].width;
+        double width = cols.col[0].width;
         SetColumn(cols, cols.count);
-        cols.col[cols.count - 1].width += cols.curPosX;
+        cols.col[0].width = cols.curPosX + cols.col[cols.count - 1].width;
         SetColumn(cols, 1);
         oe(docxInfo, element, null, new DocxPrgShapes(), false, true, 0, element.Parent.ChildElements.Count);
-        cols.col[cols.count - 1].width = width;
+        cols.col[0].width = width;
         return 1;
     }
 
@@ -912,15 +923,15 @@ internal partial class Module1
     {
         DocxCellHeight cellHeight = docxTableHeight.rows[row].cells[cell];
         DocxSectCols cols = docxInfo.curSectPr.columns;
-        double colWidth = cols.col[cols.count - 1].width, curPosX = cols.curPosX, yPos = docxInfo.controls.yPos;
+        double colWidth = cols.col[cols.curCol - 1].width, curPosX = cols.curPosX, yPos = docxInfo.controls.yPos;
         double width = cellHeight.cellWidth - cellHeight.cellMargin.left - cellHeight.cellMargin.right;
-        cols.col[cols.count - 1].width = width > 0 ? width : cellHeight.cellWidth;
+        cols.col[cols.curCol - 1].width = width > 0 ? width : cellHeight.cellWidth;
         cols.curPosX = curPosX + x;
         docxInfo.controls.yPos = y;
         oe(docxInfo, element, null, new DocxPrgShapes(), false, true, 0, element.Parent.ChildElements.Count);
         double height = docxInfo.controls.yPos - y;
         SetPrgLinePrList(docxInfo.docxPrgLinePr, null, 0);
-        cols.col[cols.count - 1].width = colWidth;
+        cols.col[cols.curCol - 1].width = colWidth;
         cols.curPosX = curPosX;
         docxInfo.controls.yPos = yPos;
         return height;

@@ -420,7 +420,7 @@ using DocXFilter;
                         child = ((DocumentFormat.OpenXml.Wordprocessing.Paragraph)element).GetFirstChild<OpenXmlElement>();
                         controlsYpos = docxInfo.controls.yPos;
                         cols = docxInfo.curSectPr.columns;
-                        kj(docxInfo, child, docxPrgShapesPrg, cols.col[cols.count - 1].width, false, 0, ((DocumentFormat.OpenXml.Wordprocessing.Paragraph)element).ChildElements.Count);
+                        kj(docxInfo, child, docxPrgShapesPrg, GetColumnWidth(docxInfo), false, 0, ((DocumentFormat.OpenXml.Wordprocessing.Paragraph)element).ChildElements.Count);
 
                         /*Для текущего абзаца электронного документа делаем форматирование*/
                         docxInfo.docxPrgLinePr.firstPrgLineNum = 0;

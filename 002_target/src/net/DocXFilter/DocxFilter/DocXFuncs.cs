@@ -52,7 +52,7 @@ internal partial class Module1
 	{
 		double x = xPos;
 		double y = yPos;
-		double index = docxInfo.curSectPr.columns.col[docxInfo.curSectPr.columns.count - 1].width;
+		double index = GetColumnWidth(docxInfo);
 		double num = docxInfo.docxPrgLinePr.prgHeight;
 		if (!Equals(docxPrgPr.spacing.lineRule, LineSpacingRuleValues.Auto))
 		{
@@ -133,9 +133,9 @@ internal partial class Module1
 		switch (rowHeight.align)
 		{
 		case TableRowAlignmentValues.Center:
-			return (cols.col[cols.count - 1].width - width) * 0.5;
+			return (cols.col[cols.curCol - 1].width - width) * 0.5;
 		case TableRowAlignmentValues.Right:
-			return cols.col[cols.count - 1].width - width;
+			return cols.col[cols.curCol - 1].width - width;
 		default:
 			return docxTblPr.tableIndent;
 		}
@@ -510,7 +510,7 @@ internal partial class Module1
 				DocxSectCols columns = curSectPr.columns;
 				DocxSectCols docxSectCols = columns;
 				DocXFilter.DocxPrgLinePr last2 = docxInfo.docxPrgLinePr.last;
-				last2.lineWidth = docxSectCols.col[columns.count - 1].width;
+				last2.lineWidth = GetColumnWidth(docxInfo);
 			}
 			else
 			{

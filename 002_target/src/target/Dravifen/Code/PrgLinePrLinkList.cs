@@ -510,6 +510,7 @@ namespace DocXFilter
         public DocxSectPr sectPr;
         public DocxPageElements column; // the page's column before this one (w:cols): each column's first and last
         public int curCol;              // the section's column it is (from 1; 0: the page's first entry, the first column)
+        public double width;            // its first paragraph going on from the column before: the width it is laid out in
     };
 
     class DocxTextBox
