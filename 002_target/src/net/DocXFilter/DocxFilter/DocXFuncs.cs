@@ -506,9 +506,6 @@ internal partial class Module1
 		{
 			if (Equals(frameProp.widthType, TextWrappingValues.Auto))
 			{
-				DocxSectPr curSectPr = docxInfo.curSectPr;
-				DocxSectCols columns = curSectPr.columns;
-				DocxSectCols docxSectCols = columns;
 				DocXFilter.DocxPrgLinePr last2 = docxInfo.docxPrgLinePr.last;
 				last2.lineWidth = GetColumnWidth(docxInfo);
 			}
