@@ -193,6 +193,16 @@ public unsafe class DocxLayoutTests
     }
 
     [Fact]
+    public void ATablesFirstRowEndingOnThePageBottomStaysOnThePage()
+    {
+        // 65 lines of 13 px (96..941), then rows of 19 px: r0 ends on the body's bottom (960) and stays; r1 starts page 2
+        string rows = string.Concat(Enumerable.Range(0, 3).Select(r => "<w:tr><w:trPr><w:trHeight w:val=\"285\"/></w:trPr><w:tc>" + P("r" + r) + "</w:tc></w:tr>"));
+        string path = DocxSample.Write(string.Concat(Enumerable.Range(1, 65).Select(k => P("L" + k))) + "<w:tbl><w:tblPr/><w:tblGrid><w:gridCol w:w=\"2880\"/></w:tblGrid>" + rows + "</w:tbl>", theme: false);
+        TextCall last = Draw(path, 1, out _).texts.Last(), next = Draw(path, 2, out _).texts[0];
+        Assert.Equal(("r0", 941.0, "r1", 96.0), (last.Text, last.Y, next.Text, next.Y));
+    }
+
+    [Fact]
     public void TableRowsArePlacedInTheColumnByTheirOwnOrTheTablesAlignment()
     {
         // a 160 px table centred in the 624 px column (x 328); its second row's own w:jc puts it at the right (x 560)
@@ -273,6 +283,19 @@ public unsafe class DocxLayoutTests
         var texts = Draw(DocxSample.Write(body, theme: false), 1, out _).texts;
         Assert.Equal((Words(4) + " ", Words(40)), (texts[64].Text, string.Concat(texts.Skip(64).Select(t => t.Text))));
         Assert.Equal((384.0, 96.0), (texts[66].X, texts[66].Y));
+    }
+
+    [Fact]
+    public void AContinuousSectionsColumnsStartWhereItStartsOnItsFirstPage()
+    {
+        // 10 lines in one column (96..226), then two columns of 56 lines from y 226; on page 2 from the body's top
+        string body = string.Concat(Enumerable.Range(1, 10).Select(k => P("H" + k, k == 10 ? "<w:sectPr/>" : ""))) + string.Concat(Enumerable.Range(1, 130).Select(k => P("L" + k)))
+            + "<w:sectPr><w:type w:val=\"continuous\"/><w:cols w:num=\"2\" w:space=\"720\"/></w:sectPr>";
+        string path = DocxSample.Write(body, theme: false);
+        var page1 = Draw(path, 1, out int pages).texts;
+        TextCall col2 = page1.First(t => t.Text == "L57"), next = Draw(path, 2, out _).texts[0];
+        Assert.Equal((2, 432.0, 226.0, "L112", 432.0), (pages, col2.X, col2.Y, page1.Last().Text, page1.Last().X));
+        Assert.Equal(("L113", 96.0, 96.0), (next.Text, next.X, next.Y));
     }
 
     [Fact]

@@ -468,7 +468,7 @@ namespace DocXFilter
             DocxTblPr docxTblPr = new DocxTblPr();
             Module1.SetTblPrAttribsClear(docxTblPr);
             Module1.CalculateTableHeight(i, docxTableHeight, docxTblPr, table.GetFirstChild<OpenXmlElement>(), 0, true, 0, table.ChildElements.Count, 0, -1);
-            double y = 0;
+            double y = Module1.GetColumnPosY(i);
             for (int row = Math.Max(i.docxPageElements[i.curPageNum - 1].first.rowNum, 1) - 1; row < docxTableHeight.rowsCount; row++)
             {
                 if (y > 0 && y + docxTableHeight.rows[row].rowHeight > i.controls.pageLogicalHeight + 0.01)
@@ -485,7 +485,7 @@ namespace DocXFilter
                     page.last.rowNum = docxTableHeight.rowsCount;
                     page.sectPr = i.curSectPr;
                     Module1.qb(i, i.curPageNum);
-                    y = 0;
+                    y = Module1.GetColumnPosY(i);
                 }
                 y += docxTableHeight.rows[row].rowHeight;
             }
@@ -550,7 +550,10 @@ namespace DocXFilter
                 }
                 i.bodyType = DocxBodyType.mainBody;
                 i.wrapRects.Clear();
-                i.controls.yStartPos = sectPr.headerHeight;
+                // a later column's body starts where the section's columns start on the page
+                double top = c > 0 ? Module1.GetColumnPosY(i) : 0;
+                i.controls.yStartPos = sectPr.headerHeight + top;
+                i.controls.pageLogicalHeight -= top;
                 i.controls.yPos = offset;
                 i.parentElementsCount = pageElements.first.parent;
                 i.docxPageElements[page - 1] = pageElements;

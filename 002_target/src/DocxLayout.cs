@@ -78,7 +78,7 @@ internal partial class Module1
                     page.width = prev == null ? 0 : width;
                     if (docxInfo.curPageNum != pageNum)
                         jq(docxInfo, DocxCurrentPosition.NEW_PAGE);
-                    y = 0;
+                    y = GetColumnPosY(docxInfo);
                 }
                 y += height;
             }
@@ -108,7 +108,10 @@ internal partial class Module1
                         jq(docxInfo, DocxCurrentPosition.NEW_PAGE);
                     }
                     else
+                    {
                         docxInfo.curSectPr.secFirstPage = docxInfo.curPageNum;
+                        docxInfo.curSectPr.columns.curPosY = controls.yPos;
+                    }
                 }
             }
         }
@@ -139,6 +142,14 @@ internal partial class Module1
         cols.curPosX = 0;
         for (cols.curCol = 1; cols.curCol < column; cols.curCol++)
             cols.curPosX += cols.col[cols.curCol - 1].width + cols.col[cols.curCol - 1].space;
+    }
+
+    // the y where the section's columns start on the current page: where a continuous section starts on its first page
+    // (w:cols curPosY), the body's top on the pages after
+    internal static double GetColumnPosY(DocxInfo docxInfo)
+    {
+        DocxSectPr sectPr = docxInfo.curSectPr;
+        return docxInfo.curPageNum == sectPr.secFirstPage ? sectPr.columns.curPosY : 0;
     }
 
     // the width a body paragraph is laid out in: its column's (w:cols); one that goes on from the column before keeps the

@@ -533,7 +533,7 @@ using DocXFilter;
                                     rowsIndex = 0;
                                     jq(docxInfo, DocxCurrentPosition.iTable);
                                     rows = docxTableHeight.rows;
-                                    if (docxInfo.controls.pageLogicalHeight > rows[0].rowHeight + yPos)
+                                    if (docxInfo.controls.pageLogicalHeight >= rows[0].rowHeight + yPos)
                                     {
                                         double maxRowHeight;
                                         maxRowHeight = yPos;
@@ -569,6 +569,7 @@ using DocXFilter;
                                     int z;
                                     z = NextColumn(docxInfo);
                                     docxInfo.curPageNum = z;
+                                    docxInfo.controls.yPos += GetColumnPosY(docxInfo);
                                     docxInfo.docxPageElements[z - 1].first.parent = docxInfo.parentElementsCount;
                                     docxInfo.docxPageElements[docxInfo.curPageNum - 1].first.child = 0;
                                     docxInfo.docxPageElements[docxInfo.curPageNum - 1].first.prgLineNum = 0;
