@@ -299,6 +299,18 @@ public unsafe class DocxLayoutTests
     }
 
     [Fact]
+    public void AContinuousSectionIsDrawnInItsOwnColumnsOnThePageWhereItStarts()
+    {
+        // a long paragraph after a one-column heading: drawn in the column's width, as it is from the page's top
+        string text = string.Join(" ", Enumerable.Range(0, 1000).Select(k => "W" + k)), cols = "<w:sectPr><w:type w:val=\"continuous\"/><w:cols w:num=\"2\" w:space=\"720\"/></w:sectPr>";
+        var alone = Draw(DocxSample.Write(P(text) + cols, theme: false), 1, out _).texts;
+        var page1 = Draw(DocxSample.Write(P("Head", "<w:sectPr/>") + P(text) + cols, theme: false), 1, out _).texts;
+        Assert.Equal((alone[0].Text, alone[1].Text), (page1[1].Text, page1[2].Text));
+        string[] words = page1.SelectMany(t => t.Text.Split(' ', StringSplitOptions.RemoveEmptyEntries)).ToArray();
+        Assert.Equal((words.Length, "W999"), (words.Distinct().Count(), words.Last()));
+    }
+
+    [Fact]
     public void FieldsGiveThePageNumberPageCountAndCheckBoxes()
     {
         string footer = "<w:p><w:r><w:t xml:space=\"preserve\">Page </w:t></w:r><w:r><w:fldChar w:fldCharType=\"begin\"/></w:r><w:r><w:instrText xml:space=\"preserve\"> PAGE </w:instrText></w:r>"

@@ -44,6 +44,12 @@ internal partial class Module1
             if (!docxInfo.flags.isInfo)
             {
                 controls.yPos += docxInfo.docxPrgLinePr.prgHeight + DXFromTWips(docxInfo.docxPrgPr.spacing.after / 10 / 2, docxInfo.pageDPI);
+                // a continuous section goes on on the same page: what follows is laid out in its first column, as paginated
+                if (docxInfo.flags.getNextSectPr && docxInfo.curSectPr.next?.sectionType == SectionMarkValues.Continuous)
+                {
+                    docxInfo.curSectPr = docxInfo.curSectPr.next;
+                    SetColumn(docxInfo.curSectPr.columns, 1);
+                }
                 docxInfo.flags.getNextSectPr = false;
                 return 1;
             }
