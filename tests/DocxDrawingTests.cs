@@ -112,6 +112,12 @@ public unsafe class DocxDrawingTests
         string path = Write($"<w:p>{T("one")}</w:p><w:p><w:pPr><w:pageBreakBefore/></w:pPr>{T("two")}{Anchor("rIdPng", 30, 10, "<wp:positionH relativeFrom=\"margin\"><wp:align>right</wp:align></wp:positionH>", Offset("V", "line", 5), "<wp:wrapNone/>")}</w:p>");
         Assert.DoesNotContain(Draw(path, 1), c => c.StartsWith("GdipDrawImageRectI"));
         Assert.Equal("GdipDrawImageRectI x=690 y=101 w=30 h=10 imageWidth=40 imageHeight=20", Image(Draw(path, 2)));
+
+        // a picture and a VML shape 26 px high anchored to their line, the second (y 109): of the lines after it, the one
+        // at 122 is beside it, the one at 135 below it
+        foreach (string shape in new[] { Anchor("rIdJpg", 96, 26, Offset("H", "column", 0), Offset("V", "line", 0)),
+            Pict("<v:rect style=\"position:absolute;width:72pt;height:19.5pt;z-index:1;mso-position-vertical-relative:line\"><w10:wrap xmlns:w10=\"urn:schemas-microsoft-com:office:word\" type=\"square\"/></v:rect>") })
+            Assert.Equal(new[] { "ExtTextOutW x=192 y=122 " }, Texts(Draw(Write($"<w:p>{T(Words(20))}{shape}{T(Words(60))}</w:p>"))).Where(c => c.StartsWith("ExtTextOutW x=192 ")).Select(c => c.Substring(0, 24)));
     }
 
     [Fact]
@@ -170,6 +176,9 @@ public unsafe class DocxDrawingTests
 
         // a box that fits its shape to its text: two lines and the inset (4 px) high
         calls = Draw(Write($"<w:p>{Pict(type + Box("tbF", 600, 200, "mso-fit-shape-to-text:t", "<w:p><w:r><w:t>A</w:t></w:r></w:p><w:p><w:r><w:t>B</w:t></w:r></w:p>"))}</w:p>"));
+        Assert.Contains("AddDrawPolyDraw pen=1 brush=2 n=4 fill=0 segments=M400,800;L400,830;L600,830;L600,800;Z", calls);
+        // a table in it, which a box does not lay out, adds no height
+        calls = Draw(Write($"<w:p>{Pict(type + Box("tbF", 600, 200, "mso-fit-shape-to-text:t", "<w:p><w:r><w:t>A</w:t></w:r></w:p><w:tbl><w:tr><w:tc><w:p/></w:tc></w:tr></w:tbl><w:p><w:r><w:t>B</w:t></w:r></w:p>"))}</w:p>"));
         Assert.Contains("AddDrawPolyDraw pen=1 brush=2 n=4 fill=0 segments=M400,800;L400,830;L600,830;L600,800;Z", calls);
 
         // a box too short for its text: the paragraphs that do not fit go to the box it names (mso-next-textbox)

@@ -73,6 +73,8 @@ public unsafe class DocxLayoutTests
         // an empty body: one page, nothing on it
         Assert.Empty(Draw(DocxSample.Write("", theme: false), 1, out pages).texts);
         Assert.Equal(1, pages);
+        // an empty content control takes no place
+        Assert.Equal(new[] { (96.0, "a"), (109.0, "b") }, Draw(DocxSample.Write(P("a") + "<w:sdt><w:sdtContent/></w:sdt>" + P("b"), theme: false), 1, out _).texts.Select(t => (t.Y, t.Text)));
     }
 
     [Fact]

@@ -200,6 +200,13 @@ public unsafe class DocxTests
         Assert.Contains(filter.Read, l => l.StartsWith("paragraph 4 ") && l.Contains("ind=left96,right0,hanging24") && l.EndsWith("list=1/1 \"%2)\" Space cur1"));
         using var plain = Open(DocxSample.Write(DocxSample.P("x", "<w:numPr><w:ilvl w:val=\"0\"/><w:numId w:val=\"0\"/></w:numPr>"), DocxSample.Styles, DocxSample.Numbering));
         Assert.False(plain.docxInfo.flags.isNum);
+        // w:num 2's abstract numbering links to the style that w:num 1 numbers with, and has no levels of its own;
+        // abstract numberings with no w:multiLevelType
+        string numbering = DocxSample.Numbering.Replace("<w:multiLevelType w:val=\"hybridMultilevel\"/>", "").Replace("</w:abstractNum>", "</w:abstractNum><w:abstractNum w:abstractNumId=\"3\"><w:numStyleLink w:val=\"L\"/></w:abstractNum>")
+            .Replace("<w:abstractNumId w:val=\"0\"/><w:lvlOverride", "<w:abstractNumId w:val=\"3\"/><w:lvlOverride");
+        string style = "<w:style w:type=\"numbering\" w:styleId=\"L\"><w:name w:val=\"L\"/><w:pPr><w:numPr><w:numId w:val=\"1\"/></w:numPr></w:pPr></w:style>";
+        using var linked = Open(DocxSample.Write(DocxSample.P("x", "<w:numPr><w:ilvl w:val=\"1\"/><w:numId w:val=\"2\"/></w:numPr>"), DocxSample.Styles + style, numbering));
+        Assert.Contains(linked.Read, l => l.StartsWith("paragraph 1 ") && l.EndsWith("list=2/1 \"%2)\" Space cur1"));
     }
 
     // w:lvlOverride/w:startOverride: applied once to the levels of its w:num (nd -> nc)
@@ -216,9 +223,10 @@ public unsafe class DocxTests
         Assert.Equal(7, levels[0].curNum);
         Assert.Equal(0, M.nd(i, 9, ref levels));
         levels = new[] { new DocxLevel { curNum = 1 }, new DocxLevel { curNum = 1 } };
-        DocxLevelOverride[] overrides = { new DocxLevelOverride { lvlIndex = 1, startOverride = 3 }, new DocxLevelOverride { lvlIndex = 4, startOverride = 9 } };
+        DocxLevelOverride[] overrides = { new DocxLevelOverride { lvlIndex = 1, startOverride = 3 }, new DocxLevelOverride { lvlIndex = 4, startOverride = 9 }, new DocxLevelOverride() };
         M.nc(levels, overrides);
         Assert.Equal(("a", "BB", "Z"), (M.IntToLetter(1, false), M.IntToLetter(28, true), M.IntToLetter(26, true)));
+        // an override with no w:startOverride (a w:lvl alone) leaves its level's number
         Assert.Equal((1, 3, 1, 0), (levels[0].curNum, levels[1].curNum, overrides[0].updated, overrides[1].updated));
     }
 
@@ -301,6 +309,9 @@ public unsafe class DocxTests
         Assert.Contains(filter.Read, l => l.StartsWith("    cell 3,1 ") && l.Contains("themeText=#44546A"));
         Assert.Contains(filter.Read, l => l.StartsWith("    cell 3,2 ") && l.Contains("right:Dashed/8/#FF0000"));
         Assert.Contains("  run \"End of section one\" font=Calibri cs=Arial size=22 color=#000000 -", filter.Read);
+        // a theme fill with no theme part, a row height with a rule and no value
+        using var plain = Open(DocxSample.Write(DocxSample.Table.Replace("w:val=\"720\" w:hRule", "w:hRule"), DocxSample.Styles, theme: false));
+        Assert.Contains(plain.Read, l => l.StartsWith("    cell 3,1 ") && l.Contains("themeText=#FFFFFF"));
     }
 
     // w:tblLook w:val: 0x0020 = first row, 0x0200 = no horizontal bands, 0x0400 = no vertical bands
@@ -391,5 +402,11 @@ public unsafe class DocxTests
         string text = Path.GetTempFileName();
         File.WriteAllText(text, "not a zip");
         Assert.Contains("not a DOCX document", Assert.Throws<InvalidDataException>(() => Open(text)).Message);
+        // a main part that is no XML: the package is closed again
+        string bad = DocxSample.Write("");
+        using (var zip = System.IO.Compression.ZipFile.Open(bad, System.IO.Compression.ZipArchiveMode.Update))
+            using (var writer = new StreamWriter(zip.GetEntry("word/document.xml").Open())) { writer.BaseStream.SetLength(0); writer.Write("<w:document"); }
+        Assert.Throws<InvalidDataException>(() => Open(bad));
+        new FileStream(bad, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
     }
 }

@@ -69,7 +69,7 @@ internal partial class Module1
         double lineTop = measure ? top : GetDrawnLineTop(docxInfo);
         double lineHeight = measure || linePr.curr == null ? 0 : GetLineHeight(docxInfo, docxInfo.docxPrgPr, linePr.curr);
         if (measure)
-            for (DocxPrgLinePr line = linePr.first; line != null; line = line.next)
+            for (DocxPrgLinePr line = linePr.first; line != null && line != linePr.last; line = line.next)
                 lineTop += GetLineHeight(docxInfo, docxInfo.docxPrgPr, line);
 
         double areaX, areaWidth, areaY, areaHeight;
@@ -386,7 +386,7 @@ internal partial class Module1
         else if (pictStyle.positionVer == MsoPositionRelative.msoPositionRelativeLine && !docxInfo.flags.getPrgLinePr)
             areaY = GetDrawnLineTop(docxInfo);
         else if (pictStyle.positionVer == MsoPositionRelative.msoPositionRelativeLine)
-            for (DocxPrgLinePr line = docxInfo.docxPrgLinePr.first; line != null; line = line.next)
+            for (DocxPrgLinePr line = docxInfo.docxPrgLinePr.first; line != null && line != docxInfo.docxPrgLinePr.last; line = line.next)
                 areaY += GetLineHeight(docxInfo, docxInfo.docxPrgPr, line);
         *x = areaX + pictStyle.marginLeft + pictStyle.left;
         *y = areaY + pictStyle.marginTop + pictStyle.top;

@@ -29,7 +29,7 @@ namespace DocXFilter
         {
             if (!File.Exists(path))
                 throw new FileNotFoundException(path + ": no such file", path);
-            WordprocessingDocument wordDoc;
+            WordprocessingDocument wordDoc = null;
             try
             {
                 wordDoc = WordprocessingDocument.Open(path, false);
@@ -41,6 +41,7 @@ namespace DocXFilter
             }
             catch (Exception e) when (!(e is FileNotFoundException))
             {
+                wordDoc?.Dispose();
                 throw new InvalidDataException(path + ": not a DOCX document (" + e.Message + ")", e);
             }
             DocxFilter filter = new DocxFilter();

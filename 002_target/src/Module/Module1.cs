@@ -72,7 +72,7 @@ internal partial class Module1
 				else if (element is TableRowHeight)
 				{
 					TableRowHeight tableRowHeight = (TableRowHeight)element;
-					if ((uint)tableRowHeight.Val != 0U)
+					if ((tableRowHeight.Val?.Value ?? 0U) != 0U)
 					{
 						docxTblPr.row.height.value = DXFromEU(docxInfo.pageDPI, (int)tableRowHeight.Val.Value);
 					}
@@ -80,7 +80,7 @@ internal partial class Module1
 					{
 						docxTblPr.row.height.rule = tableRowHeight.HeightType.Value;
 					}
-					else if ((uint)tableRowHeight.Val != 0U)
+					else if ((tableRowHeight.Val?.Value ?? 0U) != 0U)
 					{
 						docxTblPr.row.height.rule = HeightRuleValues.Exact;
 					}
@@ -123,7 +123,7 @@ internal partial class Module1
 
 	internal static uint GetThemeColor(DocxInfo docxInfo, string themeColor)
 	{
-		if (docxInfo.docPart.ThemePart.Theme.ThemeElements.ColorScheme != null)
+		if (docxInfo.docPart.ThemePart?.Theme.ThemeElements.ColorScheme != null)
 		{
 			ColorScheme colorScheme = docxInfo.docPart.ThemePart.Theme.ThemeElements.ColorScheme;
 			OpenXmlCompositeElement namedColor = GetThemeColorElement(colorScheme, themeColor);

@@ -51,8 +51,9 @@ using System.Resources;
                         docxInfo.docxAbstractNumList[abstractNumbering].numStyleLink = abstractNum.NumberingStyleLink.Val.Value;
                         sLkIndex = 1;
                     }
-                    int numberOfLevels = (abstractNum.MultiLevelType.Val.Value != DocumentFormat.OpenXml.Wordprocessing.MultiLevelValues.SingleLevel) ? 9 : 1;
+                    int numberOfLevels = (abstractNum.MultiLevelType?.Val?.Value != DocumentFormat.OpenXml.Wordprocessing.MultiLevelValues.SingleLevel) ? 9 : 1;
                     levelsList = (new List<DocumentFormat.OpenXml.Wordprocessing.Level>(abstractNum.Descendants<DocumentFormat.OpenXml.Wordprocessing.Level>()));
+                    docxInfo.docxAbstractNumList[abstractNumbering].abstractNumId = abstractNum.AbstractNumberId.Value;
                     if (levelsList.Count > 0)
                     {
                         docxInfo.docxAbstractNumList[abstractNumbering].levels = new DocXFilter.DocxLevel[numberOfLevels];
@@ -61,7 +62,6 @@ using System.Resources;
                         {
                             docxInfo.docxAbstractNumList[abstractNumbering].levels[i] = new DocXFilter.DocxLevel();
                         }
-                        docxInfo.docxAbstractNumList[abstractNumbering].abstractNumId = abstractNum.AbstractNumberId.Value;
                         
                         
                         foreach (DocumentFormat.OpenXml.Wordprocessing.Level lvl in levelsList)
@@ -149,7 +149,7 @@ using System.Resources;
             for (i = 0; i < lvlOverride.Length; i++)
             {
                 DocXFilter.DocxLevelOverride DocxLevelOverride = lvlOverride[i];
-                if (DocxLevelOverride.updated != 0)
+                if (DocxLevelOverride.updated != 0 || DocxLevelOverride.startOverride == 0)
                 {
                     continue;
                 }

@@ -397,7 +397,7 @@ using DocXFilter;
             paragraphsBorderList = new DocxParagraphBorderList();
             paragraphsBorderList.currElement = 0;
             flags = docxInfo.flags;
-            if (flags.isRender || flags.getDocxObjects)
+            if ((flags.isRender || flags.getDocxObjects) && element != null)
             {
                 GetParagraphBorderList(docxInfo, element, 0, element.Parent.ChildElements.Count + 1, paragraphsBorderList);
             }

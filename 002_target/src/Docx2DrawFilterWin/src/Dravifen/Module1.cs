@@ -330,7 +330,7 @@ internal partial class Module1
         docxPrgBorderList = new DocXFilter.DocxParagraphBorderList();
         docxPrgBorderList.currElement = 0;
         docxFlags = docxInfo.flags;
-        if (docxFlags.isRender || docxFlags.getDocxObjects)
+        if ((docxFlags.isRender || docxFlags.getDocxObjects) && element != null)
             GetParagraphBorderList(docxInfo, element, 0, element.Parent.ChildElements.Count + 1, docxPrgBorderList);
         if (element != null)
         do {
@@ -395,7 +395,7 @@ internal partial class Module1
                 }
             }
 
-            if (pdTextBoxContentHeight != null)
+            if (pdTextBoxContentHeight != null && element is DocumentFormat.OpenXml.Wordprocessing.Paragraph)
             {
                 *pdTextBoxContentHeight = docxInfo.docxPrgLinePr.prgHeight + *pdTextBoxContentHeight;
             }
