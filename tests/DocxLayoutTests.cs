@@ -112,14 +112,15 @@ public unsafe class DocxLayoutTests
         string body = "<w:p><w:pPr><w:tabs><w:tab w:val=\"left\" w:pos=\"2880\" w:leader=\"dot\"/><w:tab w:val=\"right\" w:pos=\"8640\" w:leader=\"hyphen\"/></w:tabs></w:pPr>"
             + "<w:r><w:t>Name</w:t><w:tab/><w:t>Value</w:t><w:tab/><w:t>42</w:t></w:r></w:p>"
             + "<w:p><w:r><w:t>a</w:t><w:tab/><w:t>b</w:t><w:tab/><w:t>c</w:t></w:r></w:p>"
-            + "<w:p><w:r><w:t>left</w:t><w:ptab w:relativeTo=\"margin\" w:alignment=\"right\" w:leader=\"none\"/><w:t>right</w:t></w:r></w:p>";
+            + "<w:p><w:r><w:t>left</w:t><w:ptab w:relativeTo=\"margin\" w:alignment=\"right\" w:leader=\"none\"/><w:t>right</w:t></w:r></w:p>"
+            + "<w:p><w:r><w:tab/><w:tab/><w:t>d</w:t></w:r></w:p>";
         var texts = Draw(DocxSample.Write(body, settings: "<w:defaultTabStop w:val=\"720\"/>", theme: false), 1, out _).texts;
-        Assert.Equal(new[] { "Name", new string('.', 23), "Value", new string('-', 47), "42", "a", "b", "c", "left", "right" }, texts.Select(t => t.Text));
+        Assert.Equal(new[] { "Name", new string('.', 23), "Value", new string('-', 47), "42", "a", "b", "c", "left", "right", "d" }, texts.Select(t => t.Text));
         // the left stop at 2" (192 px), the dots ending there; the right stop at 6": "42" ends at 96 + 576
         Assert.Equal((96 + 192.0, 96 + 192.0), (texts[2].X, texts[1].X + 23 * 7));
         Assert.Equal((96 + 576.0, texts[4].X), (texts[4].X + 14, texts[3].X + 47 * 7));
-        // no stops: the default grid of 0.5" (48 px, one past the stop)
-        Assert.Equal((145.0, 193.0), (texts[6].X, texts[7].X));
+        // no stops: the default grid of 0.5" (48 px); a tab from a stop goes on to the next
+        Assert.Equal((144.0, 192.0, 192.0), (texts[6].X, texts[7].X, texts[10].X));
         // a positional tab to the right margin
         Assert.Equal(720.0, texts[9].X + 5 * 7);
     }

@@ -288,14 +288,14 @@ internal partial class Module1
 		double nextPos;
 		if (position < 0d)
 		{
-			nextPos = position / defaultTabStop * defaultTabStop;
+			nextPos = (Math.Floor(position / defaultTabStop) + 1d) * defaultTabStop;
 		}
 		else
 		{
-			nextPos = Math.Ceiling(position / defaultTabStop) * defaultTabStop;
+			nextPos = Math.Floor(position / defaultTabStop) * defaultTabStop;
 			if (nextPos > 0d)
 			{
-				nextPos = nextPos + 1d;
+				nextPos = nextPos + defaultTabStop;
 			}
 			else
 			{
