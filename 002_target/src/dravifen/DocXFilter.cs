@@ -322,6 +322,14 @@ using System.Resources;
                             if (tabListFirst.tabPos == td)
                             {
                                 docxPrs.tabs.first = tabListFirst.next;
+                                if (docxPrs.tabs.first != null)
+                                {
+                                    docxPrs.tabs.first.prev = null;
+                                }
+                                else
+                                {
+                                    docxPrs.tabs.last = null;
+                                }
                                 --docxPrs.tabs.count;
                             }
                             else if (docxPrs.tabs.last != null && docxPrs.tabs.last.tabPos == td)
@@ -354,7 +362,7 @@ using System.Resources;
 
 
                         }
-                        else
+                        else if (docxTab.tabType != DocumentFormat.OpenXml.Wordprocessing.TabStopValues.Clear)
                         {
                             tabListFirst = docxPrs.tabs.first;
                             if (tabListFirst == null)
