@@ -620,7 +620,8 @@ internal unsafe partial class Module1
         bool bHas;
         byte[] readfsBytes = br.ReadBytes((int)fs.Length);
         memStream.Write(readfsBytes, 0, (int)fs.Length);
-        oPackage = System.IO.Packaging.Package.Open(memStream, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite);
+        try { oPackage = System.IO.Packaging.Package.Open(memStream, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite); }
+        catch { fs.Close(); throw; }
         if (oPackage != null)
         {
             printerPartUri = new System.Uri(global::PptxOfficeResource.PrinterBinPart, System.UriKind.Relative);
@@ -690,6 +691,7 @@ internal unsafe partial class Module1
                 Reader = new global::System.Xml.XmlTextReader(oPackage.GetPart(uri).GetStream());
             }
         }
+        catch { oPackage.Close(); throw; }
         finally
         { if (RelEnumerator != null) RelEnumerator.Dispose(); }
         if (Reader == null)
@@ -1836,7 +1838,9 @@ internal unsafe partial class Module1
         PptDoc = part.Annotation<System.Xml.Linq.XDocument>();
         if (PptDoc == null)
         {
-            PptDoc = System.Xml.Linq.XDocument.Load(System.Xml.XmlReader.Create(new System.IO.StreamReader(part.GetStream())));
+            using (var streamReader = new System.IO.StreamReader(part.GetStream()))
+            using (var xmlReader = System.Xml.XmlReader.Create(streamReader))
+                PptDoc = System.Xml.Linq.XDocument.Load(xmlReader);
             part.AddAnnotation(PptDoc);
         }
 

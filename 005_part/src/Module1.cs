@@ -617,6 +617,7 @@ namespace AlviVik
                     *intPtr = num4;
                 }
                 while (*pdStart > 360.0);
+                num2 = *pdStart;
             }
             double num5 = *pdSweep;
             bool flag2 = num5 < 0.0;
