@@ -110,9 +110,9 @@ public class XlsxFormulaTests
     [Fact]
     public void OperatorsFollowExcelsPrecedenceAndAssociativity()
     {
-        Assert.Equal(new[] { "7", "4", "-4", "64", "0.5", "-0.05", "18", "9", "3", "TRUE", "12TRUE", "FALSE", "a\"b", "3", "y", "1" },
+        Assert.Equal(new[] { "7", "4", "-4", "64", "0.5", "-0.05", "18", "9", "3", "TRUE", "12TRUE", "FALSE", "a\"b", "3", "y", "1", "5" },
             Values("1+2*3", "-2^2", "0-2^2", "2^3^2", "50%", "-5%", "2*-3^2", "(1+2)*3", "+3", "1+2=3", "1&2&TRUE", "1+1<>2",
-                   "\"a\"\"b\"", "SUM( A1 , (A2) )", "IF((A1+1)*2>3,\"y\",\"n\")", "--A1"));
+                   "\"a\"\"b\"", "SUM( A1 , (A2) )", "IF((A1+1)*2>3,\"y\",\"n\")", "--A1", "A9+5"));
     }
 
     [Fact]

@@ -1729,6 +1729,10 @@ namespace XlsxWindows {
 				    arg2.type = ValueType.DOUBLE;
 				    arg2.dVal = arg2.bVal;
 				}
+				if (arg1.type == ValueType.EMPTY) {
+				    arg1.type = ValueType.DOUBLE;
+				    arg1.dVal = 0;
+				}
 				switch (opId) {
                                     case OperatorID.EXPONENTIATION:
 					arg1.dVal = Math.Pow(arg1.dVal, arg2.dVal);
@@ -1831,8 +1835,8 @@ namespace XlsxWindows {
         }
         int OpLogical(OperatorID opId, ExcelValue arg1, ExcelValue arg2) {
 	    if (arg1 != null && arg2 != null) {
-		// Any comparison with an empty value is FALSE.
-		if (arg1.type == ValueType.EMPTY || arg2.type == ValueType.EMPTY) {
+		// Any comparison of an empty value with a value that is no error is FALSE.
+		if ((arg1.type == ValueType.EMPTY || arg2.type == ValueType.EMPTY) && arg1.type != ValueType.ERROR && arg2.type != ValueType.ERROR) {
 		    arg1.type = ValueType.BOOLEAN;
 		    arg1.bVal = 0;
 		    return 1;

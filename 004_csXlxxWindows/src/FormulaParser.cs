@@ -49,7 +49,7 @@ namespace XlsxWindows {
                 if (code == (int)err.errOK)
                     code = ResolveValue(xlsx, result, index, col, row);
             } catch (Exception e) {
-                return (int)err.errOUTOFMEMORY;
+                return (e is OutOfMemoryException) ? (int)err.errOUTOFMEMORY : (int)err.errINVALIDARG;
             }
             if (code == (int)err.errOK && result.type == ValueType.EMPTY) {
                 result.type = ValueType.DOUBLE;
