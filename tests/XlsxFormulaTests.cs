@@ -128,10 +128,10 @@ public class XlsxFormulaTests
         var result = Evaluate(new object[] { "A1", 1.0, "B1", 2.0, "A2", 3.0, "B2", 4.0, "A3", 5.0,
             "C1", "='My Sheet'!A1*2", "C2", "='My Sheet'!A2&Hid!$A$1", "C3", "=Rate+1", "C4", "=SUM(Vals)",
             "C5", "=SUM(A1:B3 B1:B2)", "C6", "=A1:B2 B2", "C7", "=A1:B1 A2:B2", "D2", "=A1:A3*10", "C9", "=-A2+A9",
-            "D9", "=A1:A3" },
+            "D9", "=A1:A3", "C10", "=ROW(A70000)", "B70000", "=ROW()" },
             ("Rate", "'My Sheet'!$A$1"), ("Vals", "Sheet1!$A$1:$A$3"));
-        Assert.Equal(new[] { "20", "x7", "11", "9", "6", "4", "#NULL!", "30", "-3", "#VALUE!" },
-            new[] { "C1", "C2", "C3", "C4", "C5", "C6", "C7", "D2", "C9", "D9" }.Select(c => result[c].value));
+        Assert.Equal(new[] { "20", "x7", "11", "9", "6", "4", "#NULL!", "30", "-3", "#VALUE!", "70000", "70000" },
+            new[] { "C1", "C2", "C3", "C4", "C5", "C6", "C7", "D2", "C9", "D9", "C10", "B70000" }.Select(c => result[c].value));
     }
 
     [Fact]

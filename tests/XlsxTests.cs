@@ -155,8 +155,8 @@ public unsafe class XlsxTests
     [Fact]
     public void CellReferencesAndTheirInverse()
     {
-        Assert.Equal(10, M.GetRowIndex("B10"));
-        Assert.Equal(0, M.GetRowIndex("AB"));
+        Assert.Equal(10u, M.GetRowIndex("B10"));
+        Assert.Equal(0u, M.GetRowIndex("AB"));
         Assert.Equal(28, M.GetColumnIndex("$AB$10"));
         string cellRef = null;
         Assert.Equal(1, CellRef.GenCellReference(28, 10, ref cellRef));

@@ -400,7 +400,7 @@ namespace XlsxWindows {
             if (code != (int)err.errOK || value != null)
                 return (value != null) ? CopyValue(value, arg) : code;
             m_currSheet = sheet;
-            code = Evaluate(xlsx, FormulaText(sheet, cell), ref value, cellIndex, Module1.GetColumnIndex(cellName), Module1.GetRowIndex(cellName));
+            code = Evaluate(xlsx, FormulaText(sheet, cell), ref value, cellIndex, Module1.GetColumnIndex(cellName), (int)Module1.GetRowIndex(cellName));
             m_currSheet = previousSheet;
             UncheckRecursion();
             if (code != (int)err.errOK)
@@ -426,7 +426,7 @@ namespace XlsxWindows {
                 CellFormula master = (cellObject.Element as Cell)?.CellFormula;
                 if (master != null && master.SharedIndex != null && master.SharedIndex.Value == formula.SharedIndex.Value && !string.IsNullOrEmpty(master.Text)) {
                     string masterRef = ((Cell)cellObject.Element).CellReference.Value, cellRef = cell.CellReference.Value;
-                    int dRow = Module1.GetRowIndex(cellRef) - Module1.GetRowIndex(masterRef), dCol = Module1.GetColumnIndex(cellRef) - Module1.GetColumnIndex(masterRef);
+                    int dRow = (int)Module1.GetRowIndex(cellRef) - (int)Module1.GetRowIndex(masterRef), dCol = Module1.GetColumnIndex(cellRef) - Module1.GetColumnIndex(masterRef);
                     string[] parts = master.Text.Split('"');
                     for (int i = 0; i < parts.Length; i += 2) {     // outside the strings
                         parts[i] = m_sharedRefPattern.Replace(parts[i], m => {

@@ -2323,7 +2323,7 @@ internal partial class Module1
     //
     // Outputs:  Row index (e.g. B10 -> 10), 0 for a column-only reference
     //
-    internal static ushort GetRowIndex(string CellReference)
+    internal static uint GetRowIndex(string CellReference)
     {
         if (string.IsNullOrEmpty(CellReference))
         {
@@ -2355,10 +2355,9 @@ internal partial class Module1
         if (itemp != 0)
         {
             row = Convert.ToUInt32(CellReference.Substring(index), ds_culture_india);
-            row = (65535 < row) ? 65535 : row;
         }
 
-        return (Convert.ToUInt16(row, ds_culture_india));
+        return row;
     }
 
     // ---------------------------------------------------------
@@ -2468,7 +2467,7 @@ internal partial class Module1
         Bounds.RowFirst = GetRowIndex(startCell);
         Bounds.ColFirst = GetColumnIndex(startCell);
 
-        ushort dtemp = GetRowIndex(endCell);
+        uint dtemp = GetRowIndex(endCell);
         xval = Bounds.RowFirst;
         uint rowLast;
         if (dtemp > xval)

@@ -135,7 +135,7 @@ namespace ChartsWindows
 			return (int)global::XlsxWindows.err.errOK;
 		}
 
-		private ushort GetRowIndex(string CellReference)
+		private uint GetRowIndex(string CellReference)
 		{
 			int index = 0;
 			global::System.Globalization.CultureInfo culture;
@@ -157,14 +157,7 @@ namespace ChartsWindows
 			} else {
 				rowNumber = 0;
 			}
-			uint clamped;
-			if (rowNumber > 65535) {
-				clamped = 65535;
-			} else {
-				clamped = rowNumber;
-			}
-			ushort result = global::System.Convert.ToUInt16((object)clamped, culture);
-			return result;
+			return rowNumber;
 		}
 
 		private ushort GetColIndex(string CellReference)
