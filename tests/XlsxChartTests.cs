@@ -175,6 +175,11 @@ public class XlsxChartTests
         var label50 = calls.First(c => c.StartsWith("AddDrawText ") && Text(c) == "50");
         var label0 = calls.First(c => c.StartsWith("AddDrawText ") && Text(c) == "0");
         Assert.Equal(50 * unit, (Field(label0, "y") - Field(label50, "y")), 2);
+
+        // a line group after the bars with one point more: its category labels that point
+        texts = Texts(Draw("<c:barChart><c:barDir val=\"col\"/>" + Series(0, "N", new[] { "A", "B" }, new double[] { 1, 2 }) + "</c:barChart><c:lineChart>" +
+                           Series(1, "L", cats, new double[] { 3, 1, 2 }) + "</c:lineChart>" + Axes("b", "l"), ""));
+        Assert.Contains("C", texts);
     }
 
     [Fact]

@@ -786,7 +786,10 @@ internal partial class Module1
             }
         else
             for (i = 0; i < nCat; i++)
-                catLabels.Add(new string(datas[0]->categories[i]));
+            {
+                for (g = 0; datas[g]->nPoints <= i; g++) { }     // the first group that has the category
+                catLabels.Add(new string(datas[g]->categories[i]));
+            }
 
         /* Layout: axis titles, then the labels' room on the left and at the bottom */
         OpenXmlCompositeElement leftEl = horizontal ? catEl : valEl, bottomEl = horizontal ? valEl : catEl;
