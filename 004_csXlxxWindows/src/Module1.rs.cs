@@ -3380,7 +3380,7 @@ internal partial class Module1
         }
 
         /* Else return the window text color as default */
-        return GetSysColor(8);
+        return GetSysColor(8) | 0xFF000000u;
     }
 
     // ---------------------------------------------------------
