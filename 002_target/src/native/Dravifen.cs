@@ -285,23 +285,8 @@ internal partial class Module1
 		}
 
 		double defaultTabStop = docxInfo.docxDocSettings.defaultTabStop;
-		double nextPos;
-		if (position < 0d)
-		{
-			nextPos = (Math.Floor(position / defaultTabStop) + 1d) * defaultTabStop;
-		}
-		else
-		{
-			nextPos = Math.Floor(position / defaultTabStop) * defaultTabStop;
-			if (nextPos > 0d)
-			{
-				nextPos = nextPos + defaultTabStop;
-			}
-			else
-			{
-				nextPos = defaultTabStop;
-			}
-		}
+		// the next default stop to the right, from a negative position too
+		double nextPos = (Math.Floor(position / defaultTabStop) + 1d) * defaultTabStop;
 
 		indentation = docxPrgPr.indentation;
 		hanging = indentation.hanging;
