@@ -19,7 +19,6 @@ namespace SOLTATRO.FieldWorks.Lfxpsx
 			var package = Package.Open(m_FileName, FileMode.Open, FileAccess.ReadWrite);
 			var doc = new XpsDocument(package);
 			var rdrFDs = doc.FixedDocumentSequenceReader;
-			int nrFDs = rdrFDs.FixedDocuments.Count;
 
 			// process the first FD
 			var rdrFD = rdrFDs.FixedDocuments[0];

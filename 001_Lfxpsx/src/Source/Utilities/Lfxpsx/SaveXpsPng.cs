@@ -52,7 +52,6 @@ namespace SOLTATRO.FieldWorks.Lfxpsx
 			}
 			image.Stretch = Stretch.Fill;
 			myFP.Children.Add(image);
-			image.Stretch = Stretch.Fill;
 			writer.Write(myFP);
 			doc.Close();
 
