@@ -46,13 +46,13 @@ namespace SOLTATRO.FieldWorks.Lfxpsx
 			xw.WriteEndDocument();
 			xw.Flush();
 			xw.Close();
-			byte[] docSeqBuffer = ms.ToArray();
+			byte[] fixedDocBuffer = ms.ToArray();
 			ms.Close();
 
 			var fdPart = package.GetPart(rdrFD.Uri);
-			var docSeqStream = fdPart.GetStream(FileMode.Create);
-			docSeqStream.Write(docSeqBuffer, 0, docSeqBuffer.Length);
-			docSeqStream.Close();
+			var fixedDocStream = fdPart.GetStream(FileMode.Create);
+			fixedDocStream.Write(fixedDocBuffer, 0, fixedDocBuffer.Length);
+			fixedDocStream.Close();
 			package.Close();
 			return 1;
 		}
