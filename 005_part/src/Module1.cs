@@ -150,23 +150,20 @@ namespace AlviVik
             DocXVar.MainPartWriter.WriteStartElement("w:pPr");
             DocXVar.MainPartWriter.WriteStartElement("w:spacing");
             DocXVar.MainPartWriter.WriteAttributeString("w:after", "0");
-            bool flag = bFrameText != 0;
-            if (flag)
+            if (bFrameText != 0)
             {
                 DocXVar.MainPartWriter.WriteAttributeString("w:before", "0");
             }
             else
             {
-                bool flag2 = bFirstPar == 0;
-                if (flag2)
+                if (bFirstPar == 0)
                 {
                     bool flag4 = false;
                     double num = 0.0;
                     double num2 = 0.0;
                     double num3 = 0.0;
                     double dFactor = 0.0;
-                    bool flag3 = nBaseLine2 != -1;
-                    if (flag3)
+                    if (nBaseLine2 != -1)
                     {
                         num = (double)nBaseLine2;
                         dFactor = DocXVar.dFactor;
@@ -219,8 +216,7 @@ namespace AlviVik
             int result = 1;
             try
             {
-                bool flag = pPen == null;
-                if (flag)
+                if (pPen == null)
                 {
                     return 1;
                 }
@@ -264,8 +260,7 @@ namespace AlviVik
             int result = 1;
             try
             {
-                bool flag = ThemePartWriter == null;
-                if (flag)
+                if (ThemePartWriter == null)
                 {
                     return -13;
                 }
@@ -557,36 +552,31 @@ namespace AlviVik
             }
             else
             {
-                bool flag2 = uHatch == 1U;
-                if (flag2)
+                if (uHatch == 1U)
                 {
                     result = (uint)DocXVar.arrHatchIds[1];
                 }
                 else
                 {
-                    bool flag3 = uHatch == 2U;
-                    if (flag3)
+                    if (uHatch == 2U)
                     {
                         result = (uint)DocXVar.arrHatchIds[2];
                     }
                     else
                     {
-                        bool flag4 = uHatch == 3U;
-                        if (flag4)
+                        if (uHatch == 3U)
                         {
                             result = (uint)DocXVar.arrHatchIds[3];
                         }
                         else
                         {
-                            bool flag5 = uHatch == 4U;
-                            if (flag5)
+                            if (uHatch == 4U)
                             {
                                 result = (uint)DocXVar.arrHatchIds[4];
                             }
                             else
                             {
-                                bool flag6 = uHatch == 5U;
-                                if (flag6)
+                                if (uHatch == 5U)
                                 {
                                     result = (uint)DocXVar.arrHatchIds[5];
                                 }
@@ -607,8 +597,7 @@ namespace AlviVik
             double num = *pdStart;
             double num2 = num;
             double num3 = *pdSweep;
-            bool flag = num > 360.0;
-            if (flag)
+            if (num > 360.0)
             {
                 do
                 {
@@ -620,14 +609,12 @@ namespace AlviVik
                 num2 = *pdStart;
             }
             double num5 = *pdSweep;
-            bool flag2 = num5 < 0.0;
-            if (flag2)
+            if (num5 < 0.0)
             {
                 num2 = *pdStart + num5;
                 num3 = num5 * -1.0;
             }
-            bool flag3 = num2 < 0.0;
-            if (flag3)
+            if (num2 < 0.0)
             {
                 do
                 {
@@ -700,15 +687,13 @@ namespace AlviVik
         internal static string ToHexString(int num)
         {
             string text = "";
-            bool flag = num > 0;
-            if (flag)
+            if (num > 0)
             {
                 do
                 {
                     int num2 = num % 16;
                     string str = Convert.ToString(num2);
-                    bool flag2 = num2 < 10;
-                    if (flag2)
+                    if (num2 < 10)
                     {
                         text = str + text;
                     }
@@ -740,8 +725,7 @@ namespace AlviVik
                 }
                 while (num > 0);
             }
-            bool flag3 = text.Length < 6;
-            if (flag3)
+            if (text.Length < 6)
             {
                 do
                 {
