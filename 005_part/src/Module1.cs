@@ -594,36 +594,32 @@ namespace AlviVik
 
         internal static unsafe void FixStartAndSweepAngles(double* pdStart, double* pdSweep)
         {
-            double num = *pdStart;
-            double num2 = num;
-            double num3 = *pdSweep;
-            if (num > 360.0)
+            double start = *pdStart;
+            double sweep = *pdSweep;
+            if (start > 360.0)
             {
                 do
                 {
-                    double* intPtr = pdStart;
-                    double num4 = *intPtr - 360.0;
-                    *intPtr = num4;
+                    *pdStart -= 360.0;
                 }
                 while (*pdStart > 360.0);
-                num2 = *pdStart;
+                start = *pdStart;
             }
-            double num5 = *pdSweep;
-            if (num5 < 0.0)
+            if (sweep < 0.0)
             {
-                num2 = *pdStart + num5;
-                num3 = num5 * -1.0;
+                start = *pdStart + sweep;
+                sweep = sweep * -1.0;
             }
-            if (num2 < 0.0)
+            if (start < 0.0)
             {
                 do
                 {
-                    num2 += 360.0;
+                    start += 360.0;
                 }
-                while (num2 < 0.0);
+                while (start < 0.0);
             }
-            *pdStart = num2;
-            *pdSweep = num3;
+            *pdStart = start;
+            *pdSweep = sweep;
         }
 
         internal static unsafe void FixStartAndEndAngles(double* pdStart, double* pdEnd)
