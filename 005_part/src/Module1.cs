@@ -158,22 +158,22 @@ namespace AlviVik
             {
                 if (bFirstPar == 0)
                 {
-                    bool flag4 = false;
-                    double num = 0.0;
-                    double num2 = 0.0;
-                    double num3 = 0.0;
+                    bool hasGap = false;
+                    double baseLine = 0.0;
+                    double fontHeight = 0.0;
+                    double previousBaseLine = 0.0;
                     double dFactor = 0.0;
                     if (nBaseLine2 != -1)
                     {
-                        num = (double)nBaseLine2;
+                        baseLine = nBaseLine2;
                         dFactor = DocXVar.dFactor;
-                        num2 = (double)(*(int*)pLogFont) * dFactor;
-                        num3 = (double)nBaseLine1;
-                        flag4 = num - num2 - num3 > 3.0 && dY2 - dY > 3.0;
+                        fontHeight = pLogFont->lfHeight * dFactor;
+                        previousBaseLine = nBaseLine1;
+                        hasGap = baseLine - fontHeight - previousBaseLine > 3.0 && dY2 - dY > 3.0;
                     }
-                    if (flag4)
+                    if (hasGap)
                     {
-                        float value = (float)((float)((num - (num3 + num2)) * 0.6) * 72.0 * 20.0 * dFactor /
+                        float value = (float)((float)((baseLine - (previousBaseLine + fontHeight)) * 0.6) * 72.0 * 20.0 * dFactor /
                                               (double)DocXVar.yDpi);
                         DocXVar.MainPartWriter.WriteAttributeString("w:before", Convert.ToString(Math.Round(value), cultureInfo));
                     }
