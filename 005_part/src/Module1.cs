@@ -221,8 +221,7 @@ namespace AlviVik
                     return 1;
                 }
                 DocXVar.MainPartWriter.WriteStartElement("v:stroke");
-                int num = *(int*)pPen;
-                switch (num)
+                switch (pPen->lopnStyle)
                 {
                     case 0:
                         DocXVar.MainPartWriter.WriteAttributeString("dashstyle", "solid");
