@@ -686,15 +686,15 @@ namespace AlviVik
             {
                 do
                 {
-                    int num2 = num % 16;
-                    string str = Convert.ToString(num2);
-                    if (num2 < 10)
+                    int digit = num % 16;
+                    string str = Convert.ToString(digit);
+                    if (digit < 10)
                     {
                         text = str + text;
                     }
                     else
                     {
-                        switch (num2)
+                        switch (digit)
                         {
                             case 10:
                                 text = "a" + text;
