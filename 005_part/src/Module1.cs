@@ -150,33 +150,30 @@ namespace AlviVik
             DocXVar.MainPartWriter.WriteStartElement("w:pPr");
             DocXVar.MainPartWriter.WriteStartElement("w:spacing");
             DocXVar.MainPartWriter.WriteAttributeString("w:after", "0");
-            bool flag = bFrameText != 0;
-            if (flag)
+            if (bFrameText != 0)
             {
                 DocXVar.MainPartWriter.WriteAttributeString("w:before", "0");
             }
             else
             {
-                bool flag2 = bFirstPar == 0;
-                if (flag2)
+                if (bFirstPar == 0)
                 {
-                    bool flag4 = false;
-                    double num = 0.0;
-                    double num2 = 0.0;
-                    double num3 = 0.0;
+                    bool hasGap = false;
+                    double baseLine = 0.0;
+                    double fontHeight = 0.0;
+                    double previousBaseLine = 0.0;
                     double dFactor = 0.0;
-                    bool flag3 = nBaseLine2 != -1;
-                    if (flag3)
+                    if (nBaseLine2 != -1)
                     {
-                        num = (double)nBaseLine2;
+                        baseLine = nBaseLine2;
                         dFactor = DocXVar.dFactor;
-                        num2 = (double)(*(int*)pLogFont) * dFactor;
-                        num3 = (double)nBaseLine1;
-                        flag4 = num - num2 - num3 > 3.0 && dY2 - dY > 3.0;
+                        fontHeight = pLogFont->lfHeight * dFactor;
+                        previousBaseLine = nBaseLine1;
+                        hasGap = baseLine - fontHeight - previousBaseLine > 3.0 && dY2 - dY > 3.0;
                     }
-                    if (flag4)
+                    if (hasGap)
                     {
-                        float value = (float)((float)((num - (num3 + num2)) * 0.6) * 72.0 * 20.0 * dFactor /
+                        float value = (float)((float)((baseLine - (previousBaseLine + fontHeight)) * 0.6) * 72.0 * 20.0 * dFactor /
                                               (double)DocXVar.yDpi);
                         DocXVar.MainPartWriter.WriteAttributeString("w:before", Convert.ToString(Math.Round(value), cultureInfo));
                     }
@@ -219,14 +216,12 @@ namespace AlviVik
             int result = 1;
             try
             {
-                bool flag = pPen == null;
-                if (flag)
+                if (pPen == null)
                 {
                     return 1;
                 }
                 DocXVar.MainPartWriter.WriteStartElement("v:stroke");
-                int num = *(int*)pPen;
-                switch (num)
+                switch (pPen->lopnStyle)
                 {
                     case 0:
                         DocXVar.MainPartWriter.WriteAttributeString("dashstyle", "solid");
@@ -264,8 +259,7 @@ namespace AlviVik
             int result = 1;
             try
             {
-                bool flag = ThemePartWriter == null;
-                if (flag)
+                if (ThemePartWriter == null)
                 {
                     return -13;
                 }
@@ -557,36 +551,31 @@ namespace AlviVik
             }
             else
             {
-                bool flag2 = uHatch == 1U;
-                if (flag2)
+                if (uHatch == 1U)
                 {
                     result = (uint)DocXVar.arrHatchIds[1];
                 }
                 else
                 {
-                    bool flag3 = uHatch == 2U;
-                    if (flag3)
+                    if (uHatch == 2U)
                     {
                         result = (uint)DocXVar.arrHatchIds[2];
                     }
                     else
                     {
-                        bool flag4 = uHatch == 3U;
-                        if (flag4)
+                        if (uHatch == 3U)
                         {
                             result = (uint)DocXVar.arrHatchIds[3];
                         }
                         else
                         {
-                            bool flag5 = uHatch == 4U;
-                            if (flag5)
+                            if (uHatch == 4U)
                             {
                                 result = (uint)DocXVar.arrHatchIds[4];
                             }
                             else
                             {
-                                bool flag6 = uHatch == 5U;
-                                if (flag6)
+                                if (uHatch == 5U)
                                 {
                                     result = (uint)DocXVar.arrHatchIds[5];
                                 }
@@ -604,39 +593,32 @@ namespace AlviVik
 
         internal static unsafe void FixStartAndSweepAngles(double* pdStart, double* pdSweep)
         {
-            double num = *pdStart;
-            double num2 = num;
-            double num3 = *pdSweep;
-            bool flag = num > 360.0;
-            if (flag)
+            double start = *pdStart;
+            double sweep = *pdSweep;
+            if (start > 360.0)
             {
                 do
                 {
-                    double* intPtr = pdStart;
-                    double num4 = *intPtr - 360.0;
-                    *intPtr = num4;
+                    *pdStart -= 360.0;
                 }
                 while (*pdStart > 360.0);
-                num2 = *pdStart;
+                start = *pdStart;
             }
-            double num5 = *pdSweep;
-            bool flag2 = num5 < 0.0;
-            if (flag2)
+            if (sweep < 0.0)
             {
-                num2 = *pdStart + num5;
-                num3 = num5 * -1.0;
+                start = *pdStart + sweep;
+                sweep = sweep * -1.0;
             }
-            bool flag3 = num2 < 0.0;
-            if (flag3)
+            if (start < 0.0)
             {
                 do
                 {
-                    num2 += 360.0;
+                    start += 360.0;
                 }
-                while (num2 < 0.0);
+                while (start < 0.0);
             }
-            *pdStart = num2;
-            *pdSweep = num3;
+            *pdStart = start;
+            *pdSweep = sweep;
         }
 
         internal static unsafe void FixStartAndEndAngles(double* pdStart, double* pdEnd)
@@ -700,21 +682,19 @@ namespace AlviVik
         internal static string ToHexString(int num)
         {
             string text = "";
-            bool flag = num > 0;
-            if (flag)
+            if (num > 0)
             {
                 do
                 {
-                    int num2 = num % 16;
-                    string str = Convert.ToString(num2);
-                    bool flag2 = num2 < 10;
-                    if (flag2)
+                    int digit = num % 16;
+                    string str = Convert.ToString(digit);
+                    if (digit < 10)
                     {
                         text = str + text;
                     }
                     else
                     {
-                        switch (num2)
+                        switch (digit)
                         {
                             case 10:
                                 text = "a" + text;
@@ -740,8 +720,7 @@ namespace AlviVik
                 }
                 while (num > 0);
             }
-            bool flag3 = text.Length < 6;
-            if (flag3)
+            if (text.Length < 6)
             {
                 do
                 {
