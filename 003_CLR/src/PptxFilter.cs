@@ -61,7 +61,7 @@ public class PptxFilter
         }
     }
 
-    // Job 1: check the package, repair the temp copy, open it.
+    // Check the package, repair the temp copy, open it.
     unsafe int OpenPackage(Pptx Pptx, string FileName, string TempFile)
     {
         fixed (char* pszTemp = TempFile, pszFile = FileName)
@@ -146,12 +146,12 @@ public class PptxFilter
 
     void RunJobs(Pptx Pptx)
     {
-        // Job 2: the theme's colours.
+        // The theme's colours.
         A.ColorScheme Scheme = Pptx.MyPptxSlide.PptxSlideMasterPart.ThemePart.Theme.ThemeElements.ColorScheme;
         foreach (A.Color2Type Clr2 in Scheme.Elements<A.Color2Type>())
             Results.Add("theme " + Clr2.LocalName + " " + Clr2.FirstChild.LocalName + " color=" + Hex(Module1.ParsePptxColor2(Pptx, Clr2)));
 
-        // Job 10: the master's and the layout's shape trees, then the slide's, each as the current part.
+        // The master's and the layout's shape trees, then the slide's, each as the current part.
         foreach (_PPTXCURRENTPART Part in new[] { _PPTXCURRENTPART.IS_MASTER, _PPTXCURRENTPART.IS_LAYOUT, _PPTXCURRENTPART.slide })
         {
             Pptx.CurrentPart = Part;
@@ -162,7 +162,7 @@ public class PptxFilter
         }
         WalkShapeTree(Pptx, Pptx.MyPptxSlide.PptxSlidePart.Slide.CommonSlideData.ShapeTree);
 
-        // Job 9: the slide's run texts, spaces kept.
+        // The slide's run texts, spaces kept.
         Module1.FixSpaceRuns(Pptx, Module1.GetCurrentPart(Pptx));
         foreach (string Text in Pptx.AllRunTexts)
             Results.Add("text \"" + Text + "\"");
@@ -187,7 +187,7 @@ public class PptxFilter
             }
             else if (Element is P.GroupShape)
             {
-                // Job 5: the group's place and its children's coordinate space.
+                // The group's place and its children's coordinate space.
                 int bFound = Module1.GetGrpDimensions(Pptx, Element, Pptx.GrpSpDimensions, Pptx.GrpSpChDimensions, 0);
                 Results.Add("group \"" + Name(Element) + "\" found=" + bFound + " rect=" + Rect(Pptx.GrpSpDimensions) + " child=" + Rect(Pptx.GrpSpChDimensions));
                 Pptx.bIsGroupShape = 1;
@@ -203,7 +203,7 @@ public class PptxFilter
 
     unsafe void RunShapeJobs(Pptx Pptx, P.Shape Shape)
     {
-        // Job 2: the shape's fill colour and alpha.
+        // The shape's fill colour and alpha.
         A.SolidFill Fill = Shape.ShapeProperties != null ? Shape.ShapeProperties.GetFirstChild<A.SolidFill>() : null;
         if (Fill != null && Fill.FirstChild != null)
         {
@@ -213,7 +213,7 @@ public class PptxFilter
             Results.Add("fill " + Fill.FirstChild.LocalName + " color=" + Hex(Rgb) + " alpha=" + Alpha);
         }
 
-        // Job 8: the guides of the preset geometry; an arc's angles on its ellipse.
+        // The guides of the preset geometry; an arc's angles on its ellipse.
         A.PresetGeometry Geom = Shape.ShapeProperties != null ? Shape.ShapeProperties.GetFirstChild<A.PresetGeometry>() : null;
         if (Geom != null && Geom.AdjustValueList != null)
         {
@@ -236,7 +236,7 @@ public class PptxFilter
         Pptx.bIsPlaceholder = Ph != null ? DrawTypes.TRUE : DrawTypes.FALSE;
         foreach (A.Paragraph Paragraph in Shape.TextBody.Elements<A.Paragraph>())
         {
-            // Job 3: the paragraph's properties, inherited by level and placeholder type, then its own.
+            // The paragraph's properties, inherited by level and placeholder type, then its own.
             Pptx.nCurrentParagraphLevel = (Paragraph.ParagraphProperties != null && Paragraph.ParagraphProperties.Level != null ? Paragraph.ParagraphProperties.Level.Value : 0) + 1;
             MyParagraphProperties MyParagProp = new MyParagraphProperties();
             Module1.GetUpperParagraphStyles(Pptx, MyParagProp);
@@ -256,7 +256,7 @@ public class PptxFilter
                 Line += " autonum=" + MyParagProp.BulletAutoNum.Type.InnerText;
             Results.Add(Line);
 
-            // Job 4: each run's properties, inherited, then its own a:rPr.
+            // Each run's properties, inherited, then its own a:rPr.
             _MYRUNPROPERTIES UpperRunProp;
             Module1.GetUpperRunStyles(Pptx, &UpperRunProp);
             foreach (A.Run Run in Paragraph.Elements<A.Run>())
@@ -272,7 +272,7 @@ public class PptxFilter
         Pptx.bIsPlaceholder = DrawTypes.FALSE;
     }
 
-    // Job 6: the table style's borders as pens, and each cell's table-style flags.
+    // The table style's borders as pens, and each cell's table-style flags.
     void RunTableJobs(Pptx Pptx, A.Table Table)
     {
         string StyleId = Table.TableProperties != null && Table.TableProperties.GetFirstChild<A.TableStyleId>() != null ? Table.TableProperties.GetFirstChild<A.TableStyleId>().Text : null;
@@ -299,7 +299,7 @@ public class PptxFilter
         }
     }
 
-    // Job 7: the picture's effects on its own pixels.
+    // The picture's effects on its own pixels.
     unsafe void RunPictureJobs(Pptx Pptx, P.Picture Picture)
     {
         A.Blip Blip = Picture.BlipFill != null ? Picture.BlipFill.Blip : null;

@@ -1,4 +1,4 @@
-// The PPTX filter's functions that the code calls and that were missing: the temp-copy check, the preset and
+// The PPTX filter's functions the code calls: the temp-copy check, the preset and
 // scheme colours, a:defRPr onto the run properties, and a:ln onto a LOGPEN.
 using A = DocumentFormat.OpenXml.Drawing;
 
