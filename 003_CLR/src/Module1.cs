@@ -954,10 +954,10 @@ internal unsafe partial class Module1
     {
         if (null == (object)element)
             return 1;
-        uint Rgb = (uint)(*((int*)rgb));
-        byte B= (byte)Rgb, R, G;
-        G = (byte)(Rgb >> 16);
-        R = (byte)((UInt16)Rgb >> 8);
+        uint Rgb = *rgb;
+        byte R = (byte)Rgb, G, B;
+        B = (byte)(Rgb >> 16);
+        G = (byte)((UInt16)Rgb >> 8);
 
         global::DocumentFormat.OpenXml.Drawing.Alpha AlphaEff = element.GetFirstChild<global::DocumentFormat.OpenXml.Drawing.Alpha>();
         if (AlphaEff != null)
@@ -965,7 +965,7 @@ internal unsafe partial class Module1
             *AlphaVal = (byte)(((int)(uint)(((double)AlphaEff.Val) / 100000.0 * 255.0)) & 0xFF);
         }
 
-        *((int*)rgb) = ((R << 8) | (G << 16) | B);
+        *((int*)rgb) = ((G << 8) | (B << 16) | R);
         return 1;
     }
 
