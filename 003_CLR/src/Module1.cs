@@ -1743,8 +1743,8 @@ internal unsafe partial class Module1
             var BulletFontText = SrcPfProp.GetFirstChild<global::DocumentFormat.OpenXml.Drawing.BulletFontText>();
             var BulletColor = SrcPfProp.GetFirstChild<global::DocumentFormat.OpenXml.Drawing.BulletColor>();
             var BulletColorText = SrcPfProp.GetFirstChild<global::DocumentFormat.OpenXml.Drawing.BulletColorText>();
-            var BPercent = SrcPfProp.GetFirstChild<global::DocumentFormat.OpenXml.Drawing.BulletSizePoints>();
-            var BPts = SrcPfProp.GetFirstChild<global::DocumentFormat.OpenXml.Drawing.BulletSizePercentage>();
+            var BPts = SrcPfProp.GetFirstChild<global::DocumentFormat.OpenXml.Drawing.BulletSizePoints>();
+            var BPercent = SrcPfProp.GetFirstChild<global::DocumentFormat.OpenXml.Drawing.BulletSizePercentage>();
             var BAutoNum = SrcPfProp.GetFirstChild<global::DocumentFormat.OpenXml.Drawing.AutoNumberedBullet>();
 
             if (NoBullet != null) MyPfProp.NoBullet = NoBullet;
@@ -1753,8 +1753,8 @@ internal unsafe partial class Module1
             if (BulletFontText != null) MyPfProp.BulletFontText = BulletFontText;
             if (BulletColor != null) MyPfProp.BulletColor = BulletColor;
             if (BulletColorText != null) MyPfProp.BulletColorText = BulletColorText;
-            if (BPercent != null) MyPfProp.BulletSizePoints = BPercent;
-            if (BPts != null) MyPfProp.BulletSizePercentage = BPts;
+            if (BPts != null) MyPfProp.BulletSizePoints = BPts;
+            if (BPercent != null) MyPfProp.BulletSizePercentage = BPercent;
             if (BAutoNum != null) MyPfProp.BulletAutoNum = BAutoNum;
         }
 
