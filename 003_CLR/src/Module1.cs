@@ -777,26 +777,15 @@ internal unsafe partial class Module1
             DocumentFormat.OpenXml.Presentation.GroupShapeProperties PrGrpSP = Element.GetFirstChild<global::DocumentFormat.OpenXml.Presentation.GroupShapeProperties>();
             if (PrGrpSP.TransformGroup.ChildOffset != null && PrGrpSP.TransformGroup.ChildExtents != null)
             {
-                GrpSpDimensions.Top = (long)global::System.Convert.ToDouble((long)PrGrpSP.TransformGroup.Offset.Y) * (int)Pptx.Options.uYResolution / 914400d;
-                GrpSpDimensions.Left = (long)global::System.Convert.ToDouble((long)PrGrpSP.TransformGroup.Offset.X) * (int)Pptx.Options.uXResolution / 914400d;
-                GrpSpDimensions.Width = (long)global::System.Convert.ToDouble((long)PrGrpSP.TransformGroup.Extents.Cx) * (int)Pptx.Options.uXResolution / 914400d;
-                GrpSpDimensions.Height = (long)global::System.Convert.ToDouble((long)PrGrpSP.TransformGroup.Extents.Cy) * (int)Pptx.Options.uYResolution / 914400d;
+                GrpSpDimensions.Top = (long)PrGrpSP.TransformGroup.Offset.Y * (int)Pptx.Options.uYResolution / 914400d;
+                GrpSpDimensions.Left = (long)PrGrpSP.TransformGroup.Offset.X * (int)Pptx.Options.uXResolution / 914400d;
+                GrpSpDimensions.Width = (long)PrGrpSP.TransformGroup.Extents.Cx * (int)Pptx.Options.uXResolution / 914400d;
+                GrpSpDimensions.Height = (long)PrGrpSP.TransformGroup.Extents.Cy * (int)Pptx.Options.uYResolution / 914400d;
 
-                global::DocumentFormat.OpenXml.OpenXmlAttribute GrpSPchYa;
-                GrpSPchYa = PrGrpSP.TransformGroup.ChildOffset.GetAttribute("y", "");
-                GrpSpChDimensions.Top = (long)System.Convert.ToInt64(GrpSPchYa.Value) * (int)Pptx.Options.uYResolution / 914400d;
-
-                global::DocumentFormat.OpenXml.OpenXmlAttribute GrpSPchXa;
-                GrpSPchXa = PrGrpSP.TransformGroup.ChildOffset.GetAttribute("x", "");
-                GrpSpChDimensions.Left = (long)global::System.Convert.ToInt64(GrpSPchXa.Value) * (int)Pptx.Options.uXResolution / 914400d;
-
-                global::DocumentFormat.OpenXml.OpenXmlAttribute GrpSPchCxa;
-                GrpSPchCxa = PrGrpSP.TransformGroup.ChildExtents.GetAttribute("cx", "");
-                GrpSpChDimensions.Width = (long)global::System.Convert.ToInt64(GrpSPchCxa.Value) * (int)Pptx.Options.uXResolution / 914400d;
-
-                global::DocumentFormat.OpenXml.OpenXmlAttribute GrpSPchCya;
-                GrpSPchCya = PrGrpSP.TransformGroup.ChildExtents.GetAttribute("cy", "");
-                GrpSpChDimensions.Height = (long)global::System.Convert.ToInt64(GrpSPchCya.Value) * (int)Pptx.Options.uYResolution / 914400d;
+                GrpSpChDimensions.Top = System.Convert.ToInt64(PrGrpSP.TransformGroup.ChildOffset.GetAttribute("y", "").Value) * (int)Pptx.Options.uYResolution / 914400d;
+                GrpSpChDimensions.Left = System.Convert.ToInt64(PrGrpSP.TransformGroup.ChildOffset.GetAttribute("x", "").Value) * (int)Pptx.Options.uXResolution / 914400d;
+                GrpSpChDimensions.Width = System.Convert.ToInt64(PrGrpSP.TransformGroup.ChildExtents.GetAttribute("cx", "").Value) * (int)Pptx.Options.uXResolution / 914400d;
+                GrpSpChDimensions.Height = System.Convert.ToInt64(PrGrpSP.TransformGroup.ChildExtents.GetAttribute("cy", "").Value) * (int)Pptx.Options.uYResolution / 914400d;
 
                 return 1;
             }
