@@ -941,7 +941,7 @@ internal unsafe partial class Module1
 
     internal static unsafe int UpdateColorValues(DocumentFormat.OpenXml.OpenXmlElement element, uint *rgb, byte* AlphaVal)
     {
-        if (null == (object)element)
+        if (null == element)
             return 1;
         uint Rgb = *rgb;
         byte R = (byte)Rgb, G, B;
@@ -1333,7 +1333,7 @@ internal unsafe partial class Module1
         DocumentFormat.OpenXml.Drawing.ListStyle ListStyle = null;
         DocumentFormat.OpenXml.Presentation.TextListStyleType DefaultTextStyle = null;
 
-        DocumentFormat.OpenXml.Presentation.Presentation sPres = (DocumentFormat.OpenXml.Presentation.Presentation)Pptx.PptxDoc.PresentationPart.Presentation;
+        DocumentFormat.OpenXml.Presentation.Presentation sPres = Pptx.PptxDoc.PresentationPart.Presentation;
 
         L_MemorySet(pMyRunProp, 0, 144);
         if (Pptx.bIsPlaceholder == global::DrawTypes.FALSE)
@@ -1368,7 +1368,7 @@ internal unsafe partial class Module1
             {
                 if ((global::DocumentFormat.OpenXml.Presentation.PlaceholderValues)Pptx.CurrentPlaceholder.Type == global::DocumentFormat.OpenXml.Presentation.PlaceholderValues.SubTitle)
                 {
-                    *((int*)pMyRunProp) = -32;
+                    pMyRunProp->LogFont.lfHeight = -32;
                 }
             }
         }
@@ -1523,7 +1523,7 @@ internal unsafe partial class Module1
         DocumentFormat.OpenXml.Drawing.ListStyle ListStyle = null;
         DocumentFormat.OpenXml.Presentation.TextListStyleType DefaultTextStyle = null;
 
-        DocumentFormat.OpenXml.Presentation.Presentation sPres = (DocumentFormat.OpenXml.Presentation.Presentation)Pptx.PptxDoc.PresentationPart.Presentation;
+        DocumentFormat.OpenXml.Presentation.Presentation sPres = Pptx.PptxDoc.PresentationPart.Presentation;
 
         if (Pptx.bIsPlaceholder == global::DrawTypes.FALSE)
         {
