@@ -76,12 +76,7 @@ internal unsafe partial class Module1
 
     [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
-    internal static extern unsafe char *ky(char *p0, char *p1);
-
-    internal static unsafe char *wcsstr(char *_Str, char *_SubStr)
-    {
-        return ky(_Str, _SubStr);
-    }
+    internal static extern unsafe char *wcsstr(char *p0, char *p1);
 
     [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
@@ -574,7 +569,7 @@ internal unsafe partial class Module1
 
     [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
-    internal static extern unsafe char *kz(char * p0, [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U2)] char p1);
+    internal static extern unsafe char *wcschr(char * p0, [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U2)] char p1);
 
     [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
@@ -734,11 +729,6 @@ internal unsafe partial class Module1
     [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe void *_getFiberPtrId();
-
-    internal static unsafe char *wcschr(char *_Str, [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U2)] char _Ch)
-    {
-        return kz(_Str, _Ch);
-    }
 
     [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
