@@ -167,9 +167,9 @@ internal class Pptx
 
 	public int bHasLayoutShapes;
 
-	public PptxManagedRect GrpSpDimensions; // in EMU
+	public PptxManagedRect GrpSpDimensions; // in pixels
 
-	public PptxManagedRect GrpSpChDimensions; // in EMU
+	public PptxManagedRect GrpSpChDimensions; // in pixels
 
 	public int bIsGroupShape;
 }
