@@ -599,9 +599,8 @@ internal unsafe partial class Module1
         global::System.IO.Packaging.Package oPackage = null;
         global::System.Collections.Generic.IEnumerator<global::System.IO.Packaging.PackageRelationship> RelEnumerator;
         global::System.IO.FileStream fs;
-        var memStream = default(global::System.IO.MemoryStream);
+        var memStream = new global::System.IO.MemoryStream();
         var nRet = default(int);
-        memStream = new global::System.IO.MemoryStream();
         global::System.IO.FileStream tempfs;
         System.IO.Packaging.PackageRelationship srcdocRel;
         System.IO.Packaging.PackagePart mainPart;
@@ -914,8 +913,6 @@ internal unsafe partial class Module1
     {
         string[] FormulaCompArray;
         char[] SplitChars = new char[1];
-        int iReturnVal;
-
         SplitChars[0] = ' ';
 
         FormulaCompArray = FormulaString.Split(SplitChars);
@@ -923,10 +920,7 @@ internal unsafe partial class Module1
         if (FormulaCompArray[0] == "val")
             return System.Convert.ToInt32(FormulaCompArray[1]);
 
-        iReturnVal = -1;
-
-
-        return (iReturnVal);
+        return -1;
     }
 
     internal static unsafe int UpdateColorValues(DocumentFormat.OpenXml.OpenXmlElement element, uint *rgb, byte* AlphaVal)
@@ -984,9 +978,7 @@ internal unsafe partial class Module1
         L = (L / 255.0);
 
         double m1, m2;
-        var r = default(double);
-        var g = default(double);
-        var b = default(double);
+        double r, g, b;
         r = g = b = L;
         if (L <= 0.5f)
             m2 = ((S + 1.0) * L);
