@@ -199,10 +199,10 @@ internal unsafe partial class Module1
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe Gdiplus.Status GdipDeleteBrush(Gdiplus.GpBrush *p0);
 
-    internal static unsafe Gdiplus.Color *MakeColor(Gdiplus.Color *a, byte r, byte g, byte b)
+    internal static unsafe Gdiplus.Color *MakeColor(Gdiplus.Color *c, byte r, byte g, byte b)
     {
-        *((int*) a) = ( ( ( ( ((0xFF << 8) | (int) r) << 8 ) | g ) << 8 ) | b );
-        return a;
+        *((int*) c) = ( ( ( ( ((0xFF << 8) | (int) r) << 8 ) | g ) << 8 ) | b );
+        return c;
     }
 
     internal static unsafe Gdiplus.Color *MakeColor(Gdiplus.Color *c, byte a, byte r, byte g, byte b)
