@@ -1817,16 +1817,16 @@ internal unsafe partial class Module1
 
         if ((PptDoc.Root.FirstNode as System.Xml.Linq.XElement) != null)
         {
-            var document = (System.Xml.Linq.XElement)PptDoc.Root.FirstNode;
+            var Csld = (System.Xml.Linq.XElement)PptDoc.Root.FirstNode;
             System.Xml.Linq.XElement Txbd;
-            if (document != null)
+            if (Csld != null)
             {
-                for (; document != null; document = (System.Xml.Linq.XElement)document.NextNode)
+                for (; Csld != null; Csld = (System.Xml.Linq.XElement)Csld.NextNode)
                 {
-                    if (document.Name.LocalName == "cSld")
+                    if (Csld.Name.LocalName == "cSld")
                     {
                         System.Xml.Linq.XElement Spte;
-                        Spte = (System.Xml.Linq.XElement)document.FirstNode;
+                        Spte = (System.Xml.Linq.XElement)Csld.FirstNode;
                         if (Spte != null)
                         {
                             for (; Spte != null; Spte = (System.Xml.Linq.XElement)Spte.NextNode)
