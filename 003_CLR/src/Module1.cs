@@ -76,12 +76,7 @@ internal unsafe partial class Module1
 
     [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
-    internal static extern unsafe char *ky(char *p0, char *p1);
-
-    internal static unsafe char *wcsstr(char *_Str, char *_SubStr)
-    {
-        return ky(_Str, _SubStr);
-    }
+    internal static extern unsafe char *wcsstr(char *p0, char *p1);
 
     [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
@@ -204,10 +199,10 @@ internal unsafe partial class Module1
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe Gdiplus.Status GdipDeleteBrush(Gdiplus.GpBrush *p0);
 
-    internal static unsafe Gdiplus.Color *MakeColor(Gdiplus.Color *a, byte r, byte g, byte b)
+    internal static unsafe Gdiplus.Color *MakeColor(Gdiplus.Color *c, byte r, byte g, byte b)
     {
-        *((int*) a) = ( ( ( ( ((0xFF << 8) | (int) r) << 8 ) | g ) << 8 ) | b );
-        return a;
+        *((int*) c) = ( ( ( ( ((0xFF << 8) | (int) r) << 8 ) | g ) << 8 ) | b );
+        return c;
     }
 
     internal static unsafe Gdiplus.Color *MakeColor(Gdiplus.Color *c, byte a, byte r, byte g, byte b)
@@ -574,7 +569,7 @@ internal unsafe partial class Module1
 
     [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
-    internal static extern unsafe char *kz(char * p0, [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U2)] char p1);
+    internal static extern unsafe char *wcschr(char * p0, [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U2)] char p1);
 
     [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
@@ -604,9 +599,8 @@ internal unsafe partial class Module1
         global::System.IO.Packaging.Package oPackage = null;
         global::System.Collections.Generic.IEnumerator<global::System.IO.Packaging.PackageRelationship> RelEnumerator;
         global::System.IO.FileStream fs;
-        var memStream = default(global::System.IO.MemoryStream);
+        var memStream = new global::System.IO.MemoryStream();
         var nRet = default(int);
-        memStream = new global::System.IO.MemoryStream();
         global::System.IO.FileStream tempfs;
         System.IO.Packaging.PackageRelationship srcdocRel;
         System.IO.Packaging.PackagePart mainPart;
@@ -735,11 +729,6 @@ internal unsafe partial class Module1
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern unsafe void *_getFiberPtrId();
 
-    internal static unsafe char *wcschr(char *_Str, [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U2)] char _Ch)
-    {
-        return kz(_Str, _Ch);
-    }
-
     [global::System.Runtime.InteropServices.DllImport("ltnative", SetLastError=true, CallingConvention=global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [global::System.Security.SuppressUnmanagedCodeSecurityAttribute()]
     internal static extern void _amsg_exit(int p0);
@@ -777,26 +766,15 @@ internal unsafe partial class Module1
             DocumentFormat.OpenXml.Presentation.GroupShapeProperties PrGrpSP = Element.GetFirstChild<global::DocumentFormat.OpenXml.Presentation.GroupShapeProperties>();
             if (PrGrpSP.TransformGroup.ChildOffset != null && PrGrpSP.TransformGroup.ChildExtents != null)
             {
-                GrpSpDimensions.Top = (long)global::System.Convert.ToDouble((long)PrGrpSP.TransformGroup.Offset.Y) * (int)Pptx.Options.uYResolution / 914400d;
-                GrpSpDimensions.Left = (long)global::System.Convert.ToDouble((long)PrGrpSP.TransformGroup.Offset.X) * (int)Pptx.Options.uXResolution / 914400d;
-                GrpSpDimensions.Width = (long)global::System.Convert.ToDouble((long)PrGrpSP.TransformGroup.Extents.Cx) * (int)Pptx.Options.uXResolution / 914400d;
-                GrpSpDimensions.Height = (long)global::System.Convert.ToDouble((long)PrGrpSP.TransformGroup.Extents.Cy) * (int)Pptx.Options.uYResolution / 914400d;
+                GrpSpDimensions.Top = (long)PrGrpSP.TransformGroup.Offset.Y * (int)Pptx.Options.uYResolution / 914400d;
+                GrpSpDimensions.Left = (long)PrGrpSP.TransformGroup.Offset.X * (int)Pptx.Options.uXResolution / 914400d;
+                GrpSpDimensions.Width = (long)PrGrpSP.TransformGroup.Extents.Cx * (int)Pptx.Options.uXResolution / 914400d;
+                GrpSpDimensions.Height = (long)PrGrpSP.TransformGroup.Extents.Cy * (int)Pptx.Options.uYResolution / 914400d;
 
-                global::DocumentFormat.OpenXml.OpenXmlAttribute GrpSPchYa;
-                GrpSPchYa = PrGrpSP.TransformGroup.ChildOffset.GetAttribute("y", "");
-                GrpSpChDimensions.Top = (long)System.Convert.ToInt64(GrpSPchYa.Value) * (int)Pptx.Options.uYResolution / 914400d;
-
-                global::DocumentFormat.OpenXml.OpenXmlAttribute GrpSPchXa;
-                GrpSPchXa = PrGrpSP.TransformGroup.ChildOffset.GetAttribute("x", "");
-                GrpSpChDimensions.Left = (long)global::System.Convert.ToInt64(GrpSPchXa.Value) * (int)Pptx.Options.uXResolution / 914400d;
-
-                global::DocumentFormat.OpenXml.OpenXmlAttribute GrpSPchCxa;
-                GrpSPchCxa = PrGrpSP.TransformGroup.ChildExtents.GetAttribute("cx", "");
-                GrpSpChDimensions.Width = (long)global::System.Convert.ToInt64(GrpSPchCxa.Value) * (int)Pptx.Options.uXResolution / 914400d;
-
-                global::DocumentFormat.OpenXml.OpenXmlAttribute GrpSPchCya;
-                GrpSPchCya = PrGrpSP.TransformGroup.ChildExtents.GetAttribute("cy", "");
-                GrpSpChDimensions.Height = (long)global::System.Convert.ToInt64(GrpSPchCya.Value) * (int)Pptx.Options.uYResolution / 914400d;
+                GrpSpChDimensions.Top = System.Convert.ToInt64(PrGrpSP.TransformGroup.ChildOffset.GetAttribute("y", "").Value) * (int)Pptx.Options.uYResolution / 914400d;
+                GrpSpChDimensions.Left = System.Convert.ToInt64(PrGrpSP.TransformGroup.ChildOffset.GetAttribute("x", "").Value) * (int)Pptx.Options.uXResolution / 914400d;
+                GrpSpChDimensions.Width = System.Convert.ToInt64(PrGrpSP.TransformGroup.ChildExtents.GetAttribute("cx", "").Value) * (int)Pptx.Options.uXResolution / 914400d;
+                GrpSpChDimensions.Height = System.Convert.ToInt64(PrGrpSP.TransformGroup.ChildExtents.GetAttribute("cy", "").Value) * (int)Pptx.Options.uYResolution / 914400d;
 
                 return 1;
             }
@@ -935,8 +913,6 @@ internal unsafe partial class Module1
     {
         string[] FormulaCompArray;
         char[] SplitChars = new char[1];
-        int iReturnVal;
-
         SplitChars[0] = ' ';
 
         FormulaCompArray = FormulaString.Split(SplitChars);
@@ -944,20 +920,17 @@ internal unsafe partial class Module1
         if (FormulaCompArray[0] == "val")
             return System.Convert.ToInt32(FormulaCompArray[1]);
 
-        iReturnVal = -1;
-
-
-        return (iReturnVal);
+        return -1;
     }
 
     internal static unsafe int UpdateColorValues(DocumentFormat.OpenXml.OpenXmlElement element, uint *rgb, byte* AlphaVal)
     {
-        if (null == (object)element)
+        if (null == element)
             return 1;
-        uint Rgb = (uint)(*((int*)rgb));
-        byte B= (byte)Rgb, R, G;
-        G = (byte)(Rgb >> 16);
-        R = (byte)((UInt16)Rgb >> 8);
+        uint Rgb = *rgb;
+        byte R = (byte)Rgb, G, B;
+        B = (byte)(Rgb >> 16);
+        G = (byte)((UInt16)Rgb >> 8);
 
         global::DocumentFormat.OpenXml.Drawing.Alpha AlphaEff = element.GetFirstChild<global::DocumentFormat.OpenXml.Drawing.Alpha>();
         if (AlphaEff != null)
@@ -965,7 +938,7 @@ internal unsafe partial class Module1
             *AlphaVal = (byte)(((int)(uint)(((double)AlphaEff.Val) / 100000.0 * 255.0)) & 0xFF);
         }
 
-        *((int*)rgb) = ((R << 8) | (G << 16) | B);
+        *((int*)rgb) = ((G << 8) | (B << 16) | R);
         return 1;
     }
 
@@ -1005,9 +978,7 @@ internal unsafe partial class Module1
         L = (L / 255.0);
 
         double m1, m2;
-        var r = default(double);
-        var g = default(double);
-        var b = default(double);
+        double r, g, b;
         r = g = b = L;
         if (L <= 0.5f)
             m2 = ((S + 1.0) * L);
@@ -1344,7 +1315,7 @@ internal unsafe partial class Module1
         DocumentFormat.OpenXml.Drawing.ListStyle ListStyle = null;
         DocumentFormat.OpenXml.Presentation.TextListStyleType DefaultTextStyle = null;
 
-        DocumentFormat.OpenXml.Presentation.Presentation sPres = (DocumentFormat.OpenXml.Presentation.Presentation)Pptx.PptxDoc.PresentationPart.Presentation;
+        DocumentFormat.OpenXml.Presentation.Presentation sPres = Pptx.PptxDoc.PresentationPart.Presentation;
 
         L_MemorySet(pMyRunProp, 0, 144);
         if (Pptx.bIsPlaceholder == global::DrawTypes.FALSE)
@@ -1379,7 +1350,7 @@ internal unsafe partial class Module1
             {
                 if ((global::DocumentFormat.OpenXml.Presentation.PlaceholderValues)Pptx.CurrentPlaceholder.Type == global::DocumentFormat.OpenXml.Presentation.PlaceholderValues.SubTitle)
                 {
-                    *((int*)pMyRunProp) = -32;
+                    pMyRunProp->LogFont.lfHeight = -32;
                 }
             }
         }
@@ -1534,7 +1505,7 @@ internal unsafe partial class Module1
         DocumentFormat.OpenXml.Drawing.ListStyle ListStyle = null;
         DocumentFormat.OpenXml.Presentation.TextListStyleType DefaultTextStyle = null;
 
-        DocumentFormat.OpenXml.Presentation.Presentation sPres = (DocumentFormat.OpenXml.Presentation.Presentation)Pptx.PptxDoc.PresentationPart.Presentation;
+        DocumentFormat.OpenXml.Presentation.Presentation sPres = Pptx.PptxDoc.PresentationPart.Presentation;
 
         if (Pptx.bIsPlaceholder == global::DrawTypes.FALSE)
         {
@@ -1743,8 +1714,8 @@ internal unsafe partial class Module1
             var BulletFontText = SrcPfProp.GetFirstChild<global::DocumentFormat.OpenXml.Drawing.BulletFontText>();
             var BulletColor = SrcPfProp.GetFirstChild<global::DocumentFormat.OpenXml.Drawing.BulletColor>();
             var BulletColorText = SrcPfProp.GetFirstChild<global::DocumentFormat.OpenXml.Drawing.BulletColorText>();
-            var BPercent = SrcPfProp.GetFirstChild<global::DocumentFormat.OpenXml.Drawing.BulletSizePoints>();
-            var BPts = SrcPfProp.GetFirstChild<global::DocumentFormat.OpenXml.Drawing.BulletSizePercentage>();
+            var BPts = SrcPfProp.GetFirstChild<global::DocumentFormat.OpenXml.Drawing.BulletSizePoints>();
+            var BPercent = SrcPfProp.GetFirstChild<global::DocumentFormat.OpenXml.Drawing.BulletSizePercentage>();
             var BAutoNum = SrcPfProp.GetFirstChild<global::DocumentFormat.OpenXml.Drawing.AutoNumberedBullet>();
 
             if (NoBullet != null) MyPfProp.NoBullet = NoBullet;
@@ -1753,8 +1724,8 @@ internal unsafe partial class Module1
             if (BulletFontText != null) MyPfProp.BulletFontText = BulletFontText;
             if (BulletColor != null) MyPfProp.BulletColor = BulletColor;
             if (BulletColorText != null) MyPfProp.BulletColorText = BulletColorText;
-            if (BPercent != null) MyPfProp.BulletSizePoints = BPercent;
-            if (BPts != null) MyPfProp.BulletSizePercentage = BPts;
+            if (BPts != null) MyPfProp.BulletSizePoints = BPts;
+            if (BPercent != null) MyPfProp.BulletSizePercentage = BPercent;
             if (BAutoNum != null) MyPfProp.BulletAutoNum = BAutoNum;
         }
 
@@ -1846,16 +1817,16 @@ internal unsafe partial class Module1
 
         if ((PptDoc.Root.FirstNode as System.Xml.Linq.XElement) != null)
         {
-            var document = (System.Xml.Linq.XElement)PptDoc.Root.FirstNode;
+            var Csld = (System.Xml.Linq.XElement)PptDoc.Root.FirstNode;
             System.Xml.Linq.XElement Txbd;
-            if (document != null)
+            if (Csld != null)
             {
-                for (; document != null; document = (System.Xml.Linq.XElement)document.NextNode)
+                for (; Csld != null; Csld = (System.Xml.Linq.XElement)Csld.NextNode)
                 {
-                    if (document.Name.LocalName == "cSld")
+                    if (Csld.Name.LocalName == "cSld")
                     {
                         System.Xml.Linq.XElement Spte;
-                        Spte = (System.Xml.Linq.XElement)document.FirstNode;
+                        Spte = (System.Xml.Linq.XElement)Csld.FirstNode;
                         if (Spte != null)
                         {
                             for (; Spte != null; Spte = (System.Xml.Linq.XElement)Spte.NextNode)
