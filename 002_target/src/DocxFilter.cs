@@ -276,7 +276,7 @@ namespace DocXFilter
                     text += ((Text)child).Text;
                 else if (child is TabChar)
                     text += "\t";
-                else if (Module1.pq(child))
+                else if (Module1.IsFieldChar(child))
                 {
                     FieldChar fieldChar = (FieldChar)child;
                     if (fieldChar.FieldCharType?.Value == FieldCharValues.Begin)

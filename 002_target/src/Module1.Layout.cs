@@ -675,7 +675,7 @@ internal partial class Module1
                 if (!hidden)
                     TextOut(docxInfo, "-", docxRunPr, docxPrgShapes, false);
             }
-            else if (pq(element))
+            else if (IsFieldChar(element))
             {
                 FieldChar fldChar = (FieldChar)element;
                 FieldCharValues type = fldChar.FieldCharType != null ? fldChar.FieldCharType.Value : FieldCharValues.Begin;
@@ -703,7 +703,7 @@ internal partial class Module1
                 if (fieldChar.isFldChar)
                     fieldChar.fldText += ((FieldCode)element).Text;
             }
-            else if (pu(element))
+            else if (IsSymbolChar(element))
             {
                 SymbolChar sym = (SymbolChar)element;
                 if (!hidden && sym.Char != null)
@@ -716,7 +716,7 @@ internal partial class Module1
                     TextOut(docxInfo, ((char)(code >= 0xF000 ? code - 0xF000 : code)).ToString(), symRunPr, docxPrgShapes, true);
                 }
             }
-            else if (pw(element))
+            else if (IsPositionalTab(element))
             {
                 if (!hidden)
                     PositionalTabOut(docxInfo, (PositionalTab)element, docxRunPr, docxPrgShapes);
@@ -725,7 +725,7 @@ internal partial class Module1
                 GetParagraphMultiDrawingProp_inline_anchor(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxPrgShapes, false, 0, element.ChildElements.Count);
             else if (IsPicture(element))
                 mn(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxPrgShapes, false, 0, element.ChildElements.Count);
-            else if (pv(element))
+            else if (IsAlternateContent(element))
                 ol(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxPrgShapes);
         }
         return 1;

@@ -268,7 +268,7 @@ using DocXFilter;
                                                                             paragraphBorders = (ParagraphBorders)element;
                                                                             nv(docxInfo, element, docxPrs.prgBorders);
                                                                         }
-                                                                        else if (po(element))
+                                                                        else if (IsBiDi(element))
                                                                         {
                                                                             if (((BiDi)element).Val != null)
                                                                             {
@@ -279,11 +279,11 @@ using DocXFilter;
                                                                                 docxPrs.textDirection = true;
                                                                             }
                                                                         }
-                                                                        else if (pp(element))
+                                                                        else if (IsPageBreakBefore(element))
                                                                         {
                                                                             np(docxInfo, element, docxPrs);
                                                                         }
-                                                                        else if (pn(element))
+                                                                        else if (IsShading(element))
                                                                         {
                                                                             nw(docxInfo, element, docxPrs);
                                                                         }

@@ -263,103 +263,103 @@ using DocumentFormat.OpenXml.Wordprocessing;
             return 1;
         }
 
-        internal static bool ou(OpenXmlElement u)
+        internal static bool IsColor(OpenXmlElement u)
         {
             return u as DocumentFormat.OpenXml.Wordprocessing.Color != null;
         }
-        internal static bool ov(OpenXmlElement u)
+        internal static bool IsHighlight(OpenXmlElement u)
         {
             return u as DocumentFormat.OpenXml.Wordprocessing.Highlight != null;
         }
-        internal static bool ow(OpenXmlElement u)
+        internal static bool IsVerticalTextAlignment(OpenXmlElement u)
         {
             return u as VerticalTextAlignment != null;
         }
-        internal static bool ox(OpenXmlElement u)
+        internal static bool IsPosition(OpenXmlElement u)
         {
             return u as Position != null;
         }
-        internal static bool oy(OpenXmlElement u)
+        internal static bool IsCharacterScale(OpenXmlElement u)
         {
             return u as CharacterScale != null;
         }
-        internal static bool oz(OpenXmlElement u)
+        internal static bool IsShadow(OpenXmlElement u)
         {
             return u as Shadow != null;
         }
-        internal static bool pa(OpenXmlElement u)
+        internal static bool IsOutline(OpenXmlElement u)
         {
             return u as Outline != null;
         }
-        internal static bool pb(OpenXmlElement u)
+        internal static bool IsEmboss(OpenXmlElement u)
         {
             return u as Emboss != null;
         }
-        internal static bool pc(OpenXmlElement u)
+        internal static bool IsImprint(OpenXmlElement u)
         {
             return u as Imprint != null;
         }
-        internal static bool pd(OpenXmlElement u)
+        internal static bool IsFitText(OpenXmlElement u)
         {
             return u as FitText != null;
         }
-        internal static bool pe(OpenXmlElement u)
+        internal static bool IsRunFonts(OpenXmlElement u)
         {
             return u as RunFonts != null;
         }
-        internal static bool pf(OpenXmlElement u)
+        internal static bool IsComplexScript(OpenXmlElement u)
         {
             return u as ComplexScript != null;
         }
-        internal static bool pg(OpenXmlElement u)
+        internal static bool IsBoldComplexScript(OpenXmlElement u)
         {
             return u as BoldComplexScript != null;
         }
-        internal static bool ph(OpenXmlElement u)
+        internal static bool IsItalicComplexScript(OpenXmlElement u)
         {
             return u as ItalicComplexScript != null;
         }
-        internal static bool pi(OpenXmlElement u)
+        internal static bool IsFontSizeComplexScript(OpenXmlElement u)
         {
             return u as FontSizeComplexScript != null;
         }
-        internal static bool pj(OpenXmlElement u)
+        internal static bool IsSpacing(OpenXmlElement u)
         {
             return u as Spacing != null;
         }
-        internal static bool pk(OpenXmlElement u)
+        internal static bool IsRunStyle(OpenXmlElement u)
         {
             return u as RunStyle != null;
         }
-        internal static bool pm(OpenXmlElement u)
+        internal static bool IsBorder(OpenXmlElement u)
         {
             return u as Border != null;
         }
-        internal static bool pn(OpenXmlElement u)
+        internal static bool IsShading(OpenXmlElement u)
         {
             return u as Shading != null;
         }
-        internal static bool po(OpenXmlElement u)
+        internal static bool IsBiDi(OpenXmlElement u)
         {
             return u as BiDi != null;
         }
-        internal static bool pp(OpenXmlElement u)
+        internal static bool IsPageBreakBefore(OpenXmlElement u)
         {
             return u as PageBreakBefore != null;
         }
-        internal static bool pq(OpenXmlElement u)
+        internal static bool IsFieldChar(OpenXmlElement u)
         {
             return u as FieldChar != null;
         }
-        internal static bool pu(OpenXmlElement u)
+        internal static bool IsSymbolChar(OpenXmlElement u)
         {
             return u as SymbolChar != null;
         }
-        internal static bool pv(OpenXmlElement u)
+        internal static bool IsAlternateContent(OpenXmlElement u)
         {
             return u as AlternateContent != null;
         }
-        internal static bool pw(OpenXmlElement u)
+        internal static bool IsPositionalTab(OpenXmlElement u)
         {
             return u as PositionalTab != null;
         }

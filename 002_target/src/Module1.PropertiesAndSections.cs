@@ -25,14 +25,14 @@ internal partial class Module1
                 if (((FontSize)element).Val != null)
                     docxRunPr.fontSize = CIntFromExtantion(((FontSize)element).Val.Value);
             }
-            else if (pi(element))
+            else if (IsFontSizeComplexScript(element))
             {
                 if (((FontSizeComplexScript)element).Val != null)
                     docxRunPr.fontSizeCs = CIntFromExtantion(((FontSizeComplexScript)element).Val.Value);
             }
             else if (element is Underline)
                 docxRunPr.underline = ((Underline)element).Val != null ? ((Underline)element).Val.Value : UnderlineValues.Single;
-            else if (pe(element))
+            else if (IsRunFonts(element))
             {
                 RunFonts runFonts = (RunFonts)element;
                 if (runFonts.Ascii != null)
@@ -53,40 +53,40 @@ internal partial class Module1
                         docxRunPr.fontCs = mt(docxInfo, runFonts.ComplexScriptTheme.Value, docxRunPr.fontCs);
                 }
             }
-            else if (ou(element))
+            else if (IsColor(element))
             {
                 if (((Color)element).Val != null)
                     docxRunPr.color = LongFromHtml(((Color)element).Val.Value, 0);
             }
-            else if (ov(element))
+            else if (IsHighlight(element))
             {
                 if (((Highlight)element).Val != null)
                     docxRunPr.highlight = ((Highlight)element).Val.Value;
             }
-            else if (ow(element))
+            else if (IsVerticalTextAlignment(element))
             {
                 if (((VerticalTextAlignment)element).Val != null)
                     docxRunPr.VerticalPosition = ((VerticalTextAlignment)element).Val.Value;
             }
-            else if (ox(element))
+            else if (IsPosition(element))
             {
                 if (((Position)element).Val != null)
                     docxRunPr.position = CIntFromExtantion(((Position)element).Val.Value);
             }
-            else if (oy(element))
+            else if (IsCharacterScale(element))
             {
                 if (((CharacterScale)element).Val != null)
                     docxRunPr.characterScale = ((CharacterScale)element).Val.Value;
             }
-            else if (oz(element))
+            else if (IsShadow(element))
                 docxRunPr.shadow = GetOnOffValue(docxRunPr.shadow, ((Shadow)element).Val);
-            else if (pa(element))
+            else if (IsOutline(element))
                 docxRunPr.outline = GetOnOffValue(docxRunPr.outline, ((Outline)element).Val);
-            else if (pb(element))
+            else if (IsEmboss(element))
                 docxRunPr.emboss = GetOnOffValue(docxRunPr.emboss, ((Emboss)element).Val);
-            else if (pc(element))
+            else if (IsImprint(element))
                 docxRunPr.imprint = GetOnOffValue(docxRunPr.imprint, ((Imprint)element).Val);
-            else if (pd(element))
+            else if (IsFitText(element))
             {
                 FitText fitText = (FitText)element;
                 if (fitText.Val != null)
@@ -94,18 +94,18 @@ internal partial class Module1
                 if (fitText.Id != null)
                     docxRunPr.fitText.id = fitText.Id.Value;
             }
-            else if (pf(element))
+            else if (IsComplexScript(element))
                 docxRunPr.cs = GetOnOffValue(docxRunPr.cs, ((ComplexScript)element).Val);
-            else if (pg(element))
+            else if (IsBoldComplexScript(element))
                 docxRunPr.boldCs = GetOnOffValue(docxRunPr.boldCs, ((BoldComplexScript)element).Val);
-            else if (ph(element))
+            else if (IsItalicComplexScript(element))
                 docxRunPr.italicCs = GetOnOffValue(docxRunPr.italicCs, ((ItalicComplexScript)element).Val);
-            else if (pj(element))
+            else if (IsSpacing(element))
             {
                 if (((Spacing)element).Val != null)
                     docxRunPr.spacing = ((Spacing)element).Val.Value;
             }
-            else if (pk(element))
+            else if (IsRunStyle(element))
             {
                 if (((RunStyle)element).Val != null)
                 {
@@ -114,9 +114,9 @@ internal partial class Module1
                         ProcessStyleCharacterStyleLink(docxInfo, docxStyle, null, docxRunPr);
                 }
             }
-            else if (pm(element))
+            else if (IsBorder(element))
                 ns((Border)element, docxRunPr.boxText);
-            else if (pn(element))
+            else if (IsShading(element))
             {
                 Shading shading = (Shading)element;
                 docxRunPr.shade = true;
