@@ -145,7 +145,7 @@ public unsafe class DocxTests
         Assert.Contains("  run \"Sample document\" font=Calibri Light cs=Arial size=32 color=#2F5496 bold", filter.Read);
     }
 
-    // based-on, linked and cyclic style chains, resolved by qo (a paragraph style by id)
+    // based-on, linked and cyclic style chains, resolved by ApplyParagraphStyle (a paragraph style by id)
     [Fact]
     public void StyleChainsFollowBasedOnAndLinkedStylesAndStopAtCycles()
     {
@@ -172,7 +172,7 @@ public unsafe class DocxTests
         DocxRunPr r = new DocxRunPr();
         M.SetPrgPrAttribsFromPrgPr(p, i.docxPrgPrDefault);
         M.SetRunPrAttribsFromRunPr(r, i.docxRunPrDefault);
-        Assert.Equal(1, M.qo(i, id, null, p, r));
+        Assert.Equal(1, M.ApplyParagraphStyle(i, id, null, p, r));
         return r;
     }
 
@@ -209,22 +209,22 @@ public unsafe class DocxTests
         Assert.Contains(linked.Read, l => l.StartsWith("paragraph 1 ") && l.EndsWith("list=2/1 \"%2)\" Space cur1"));
     }
 
-    // w:lvlOverride/w:startOverride: applied once to the levels of its w:num (nd -> nc)
+    // w:lvlOverride/w:startOverride: applied once to the levels of its w:num (GetNumberingLevels -> ApplyLevelOverrides)
     [Fact]
     public void NumberingOverridesSetTheStartOnce()
     {
         using var filter = Open(DocxSample.Write(DocxSample.P("x"), DocxSample.Styles, DocxSample.Numbering));
         DocxInfo i = filter.docxInfo;
         DocxLevel[] levels = null;
-        Assert.Equal(1, M.nd(i, 2, ref levels));
+        Assert.Equal(1, M.GetNumberingLevels(i, 2, ref levels));
         Assert.Equal((5, 1, 1), (levels[0].curNum, levels[1].curNum, i.docxNumList[1].lvlOverride[0].updated));
         levels[0].curNum = 7;
-        M.nd(i, 2, ref levels);
+        M.GetNumberingLevels(i, 2, ref levels);
         Assert.Equal(7, levels[0].curNum);
-        Assert.Equal(0, M.nd(i, 9, ref levels));
+        Assert.Equal(0, M.GetNumberingLevels(i, 9, ref levels));
         levels = new[] { new DocxLevel { curNum = 1 }, new DocxLevel { curNum = 1 } };
         DocxLevelOverride[] overrides = { new DocxLevelOverride { lvlIndex = 1, startOverride = 3 }, new DocxLevelOverride { lvlIndex = 4, startOverride = 9 }, new DocxLevelOverride() };
-        M.nc(levels, overrides);
+        M.ApplyLevelOverrides(levels, overrides);
         Assert.Equal(("a", "BB", "Z"), (M.IntToLetter(1, false), M.IntToLetter(28, true), M.IntToLetter(26, true)));
         // an override with no w:startOverride (a w:lvl alone) leaves its level's number
         Assert.Equal((1, 3, 1, 0), (levels[0].curNum, levels[1].curNum, overrides[0].updated, overrides[1].updated));
@@ -377,7 +377,7 @@ public unsafe class DocxTests
     public void CnfStyleCornersAreInOrder()
     {
         DocxConditionalFormatStyle cnf = new DocxConditionalFormatStyle();
-        M.nr(null, new ConditionalFormatStyle { Val = "000000001010" }, cnf);
+        M.GetConditionalFormatStyle(null, new ConditionalFormatStyle { Val = "000000001010" }, cnf);
         Assert.Equal((true, false, true, false), (cnf.nwCell, cnf.neCell, cnf.swCell, cnf.seCell));
     }
 
@@ -391,7 +391,7 @@ public unsafe class DocxTests
         i.flags.isInfo = true;
         i.docxPageElements[1].first.prgLineNum = 7;
         i.docxPageElements[1].last.prgLineNum = 5;
-        M.np(i, new PageBreakBefore(), new DocxPrgPr());
+        M.ProcessPageBreakBefore(i, new PageBreakBefore(), new DocxPrgPr());
         Assert.Equal((2, 2, -1, 0, 5), (i.curPageNum, i.docxPageElements[0].last.parent, i.docxPageElements[0].last.prgLineNum, i.docxPageElements[1].first.prgLineNum, i.docxPageElements[1].last.prgLineNum));
     }
 

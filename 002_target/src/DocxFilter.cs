@@ -77,16 +77,16 @@ namespace DocXFilter
             Module1.ProcessStyleDefinitionsPart(i);
             Module1.SetPrgPrAttribsFromPrgPr(i.docxPrgPr, i.docxPrgPrDefault);
             Module1.SetRunPrAttribsFromRunPr(i.docxRunPr, i.docxRunPrDefault);
-            Module1.nb(i);
+            Module1.ProcessNumberingDefinitionsPart(i);
             Module1.mx(i);
 
-            // the section list: paragraph sections (nx) and the body's section (sc), read while loading
+            // the section list: paragraph sections (PrgPropertiesProcess) and the body's section (sc), read while loading
             Body body = i.docPart.Document.Body;
             i.flags.isLoad = true;
             foreach (OpenXmlElement element in body.ChildElements)
             {
                 if (element is Paragraph && ((Paragraph)element).ParagraphProperties != null)
-                    Module1.nx(i, ((Paragraph)element).ParagraphProperties.GetFirstChild<OpenXmlElement>(), i.docxPrgPr, null, 0);
+                    Module1.PrgPropertiesProcess(i, ((Paragraph)element).ParagraphProperties.GetFirstChild<OpenXmlElement>(), i.docxPrgPr, null, 0);
                 else if (Module1.IsSectionProperties(element))
                     Module1.sc(i, element);
             }
@@ -120,7 +120,7 @@ namespace DocXFilter
                 string resolved = "";
                 if (s.styleType == StyleValues.Paragraph)
                 {
-                    Module1.qo(i, s.styleId, null, pPr, rPr);
+                    Module1.ApplyParagraphStyle(i, s.styleId, null, pPr, rPr);
                     resolved = $" -> {Run(rPr)} {Prg(pPr)}";
                 }
                 else if (s.styleType == StyleValues.Character)
@@ -135,13 +135,13 @@ namespace DocXFilter
                 {
                     DocxLevel[] levels = null;
                     string text = "";
-                    if (Module1.nd(i, num.numId, ref levels) != 0)
+                    if (Module1.GetNumberingLevels(i, num.numId, ref levels) != 0)
                         for (int l = 0; l < levels.Length; l++)
                         {
                             if (levels[l].lvl == null)
                                 continue;
                             DocxLvl lvl = new DocxLvl();
-                            Module1.nf(i, levels[l].lvl, lvl);
+                            Module1.GetNumberingLevel(i, levels[l].lvl, lvl);
                             text += $" lvl{l}=\"{lvl.text}\"/{lvl.numFrm}/start{lvl.start}/cur{levels[l].curNum}";
                         }
                     Module1.SetPrgPrAttribsFromPrgPr(i.docxPrgPr, i.docxPrgPrDefault);
@@ -212,12 +212,12 @@ namespace DocXFilter
             Module1.SetRunPrAttribsFromRunPr(i.docxRunPr, i.docxRunPrDefault);
             i.flags.isNum = false;
             if (paragraph.ParagraphProperties != null)
-                Module1.nx(i, paragraph.ParagraphProperties.GetFirstChild<OpenXmlElement>(), i.docxPrgPr, null, 0);
+                Module1.PrgPropertiesProcess(i, paragraph.ParagraphProperties.GetFirstChild<OpenXmlElement>(), i.docxPrgPr, null, 0);
             string num = "";
             if (i.flags.isNum)
             {
                 DocxLevel[] levels = null;
-                Module1.nd(i, i.docxCurNum.numId, ref levels);
+                Module1.GetNumberingLevels(i, i.docxCurNum.numId, ref levels);
                 num = $" list={i.docxCurNum.numId}/{i.docxCurNum.ilvl} \"{i.docxCurNum.text}\" {i.docxCurNum.suff} cur{levels[i.docxCurNum.ilvl].curNum}";
             }
             read.Add($"paragraph {paragraphCount}{(i.docxPrgPr.pStyle != null ? " style=" + i.docxPrgPr.pStyle : "")} {Prg(i.docxPrgPr)}{num}");
@@ -505,7 +505,7 @@ namespace DocXFilter
             i.docxFieldChar.isFldChar = false;
             i.docxFieldChar.fldText = null;
             i.wrapRects.Clear();
-            Module1.nb(i);
+            Module1.ProcessNumberingDefinitionsPart(i);
             Module1.SetPrgLinePrList(i.docxPrgLinePr, null, 0);
             Module1.SetPrgPrAttribsFromPrgPr(i.docxPrgPr, i.docxPrgPrDefault);
             Module1.SetRunPrAttribsFromRunPr(i.docxRunPr, i.docxRunPrDefault);

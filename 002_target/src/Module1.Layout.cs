@@ -873,7 +873,7 @@ internal partial class Module1
     internal static unsafe int ny(DocxInfo docxInfo, DocxPrgPr docxPrgPr, DocxPrgShapes docxPrgShapes, DocxNum docxNum)
     {
         DocxLevel[] levels = null;
-        if (docxNum == null || docxNum.text == null || nd(docxInfo, docxNum.numId, ref levels) == 0 || docxNum.ilvl >= levels.Length)
+        if (docxNum == null || docxNum.text == null || GetNumberingLevels(docxInfo, docxNum.numId, ref levels) == 0 || docxNum.ilvl >= levels.Length)
             return 0;
         if (docxInfo.flags.getPrgLinePr)
         {

@@ -328,7 +328,7 @@ internal partial class Module1
 										if (openXmlElement2 as ParagraphBorders != null)
 										{
 											paragraphBorderList.prgBdrs[num].havePrgBorders = true;
-											Module1.nv(docxInfo, openXmlElement2, paragraphBorderList.prgBdrs[num].bdr);
+											Module1.GetParagraphBorders(docxInfo, openXmlElement2, paragraphBorderList.prgBdrs[num].bdr);
 											if (num > 0)
 											{
 												Module1.CheckParagraphBorder(paragraphBorderList.prgBdrs, num);

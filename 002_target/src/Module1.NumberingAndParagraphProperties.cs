@@ -23,7 +23,7 @@ using System.Resources;
         #region Numbering  documentPage scope -------------------------------
 
         [System.CLSCompliant(false)]       
-        internal static int nb(DocXFilter.DocxInfo docxInfo)
+        internal static int ProcessNumberingDefinitionsPart(DocXFilter.DocxInfo docxInfo)
         {
             int abstractNumbering;
             int sLkIndex;
@@ -119,7 +119,7 @@ using System.Resources;
                     numbering = numberingInstance;
                     docxInfo.docxNumList[i] = new DocXFilter.DocxNumbering();
                     docxInfo.docxNumList[i].numId = numbering.NumberID.Value;
-                    ne(docxInfo, numbering, docxInfo.docxNumList[i]);
+                    GetNumberingInstance(docxInfo, numbering, docxInfo.docxNumList[i]);
 
                     for (j = 0; j < docxInfo.docxAbstractNumList.Length; j++)
                     {
@@ -142,7 +142,7 @@ using System.Resources;
 
         //Set a level's value based on exising data
         [System.CLSCompliant(false)]       
-        internal static void nc(DocXFilter.DocxLevel[] levels, DocXFilter.DocxLevelOverride[] lvlOverride)
+        internal static void ApplyLevelOverrides(DocXFilter.DocxLevel[] levels, DocXFilter.DocxLevelOverride[] lvlOverride)
         {
             int i;
 
@@ -165,7 +165,7 @@ using System.Resources;
 
         //Get WmlLevel ptr from numId
         [System.CLSCompliant(false)]       
-        internal static int nd(DocXFilter.DocxInfo docxInfo, int numId, ref DocXFilter.DocxLevel[] levels)
+        internal static int GetNumberingLevels(DocXFilter.DocxInfo docxInfo, int numId, ref DocXFilter.DocxLevel[] levels)
         {
             int i;
             var docxNumList = docxInfo.docxNumList;
@@ -187,7 +187,7 @@ using System.Resources;
                         numbering = docxInfo.docxNumList[i];
                         if (numbering.lvlOverride != null)
                         {
-                            nc(Levels, numbering.lvlOverride);
+                            ApplyLevelOverrides(Levels, numbering.lvlOverride);
                         }
                         return 1;
                     }
@@ -199,7 +199,7 @@ using System.Resources;
 
         //Initialize a "DocxNumbering" from a "NumberingInstance"
         [System.CLSCompliant(false)]       
-        internal static int ne(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.Wordprocessing.NumberingInstance numIns, DocXFilter.DocxNumbering num)
+        internal static int GetNumberingInstance(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.Wordprocessing.NumberingInstance numIns, DocXFilter.DocxNumbering num)
         {
             DocumentFormat.OpenXml.Wordprocessing.LevelOverride levelOverride;           
             int i;
@@ -227,7 +227,7 @@ using System.Resources;
 
         //Initialize a "DocxLvl" from a "lvl"
         [System.CLSCompliant(false)]
-        internal static int nf(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.Wordprocessing.Level lvl, DocXFilter.DocxLvl docxLvl)
+        internal static int GetNumberingLevel(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.Wordprocessing.Level lvl, DocXFilter.DocxLvl docxLvl)
         {
             DocumentFormat.OpenXml.OpenXmlElement element;
             element = lvl.GetFirstChild<DocumentFormat.OpenXml.OpenXmlElement>();
@@ -259,7 +259,7 @@ using System.Resources;
                     {
                         DocumentFormat.OpenXml.OpenXmlElement element2;
                         element2 = ((DocumentFormat.OpenXml.Wordprocessing.PreviousParagraphProperties)element).GetFirstChild<DocumentFormat.OpenXml.OpenXmlElement>();
-                        nx(docxInfo, element2, docxInfo.docxPrgPr, null, 0);
+                        PrgPropertiesProcess(docxInfo, element2, docxInfo.docxPrgPr, null, 0);
                     }
                     else if (element is DocumentFormat.OpenXml.Wordprocessing.NumberingSymbolRunProperties)
                     {
@@ -279,7 +279,7 @@ using System.Resources;
         #region Paragraph  documentPage scope -------------------------------
 
         [System.CLSCompliant(false)]
-        internal static int nk(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxTab docxTab)
+        internal static int GetTabStop(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxTab docxTab)
         {
             DocumentFormat.OpenXml.Wordprocessing.TabStop Tab;
             Tab = (DocumentFormat.OpenXml.Wordprocessing.TabStop)element;
@@ -300,7 +300,7 @@ using System.Resources;
         }
 
         [System.CLSCompliant(false)]
-        internal static int nl(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxPrgPr docxPrs)
+        internal static int GetTabs(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxPrgPr docxPrs)
         {
             DocXFilter.DocxTab docxTab;
             DocXFilter.DocxTab tabListFirst, currentTab;
@@ -312,7 +312,7 @@ using System.Resources;
                     if (element is DocumentFormat.OpenXml.Wordprocessing.TabStop )
                     { 
                         docxTab = new DocXFilter.DocxTab();
-                        nk(docxInfo, element, docxTab);
+                        GetTabStop(docxInfo, element, docxTab);
 
                         if (docxTab.tabType == DocumentFormat.OpenXml.Wordprocessing.TabStopValues.Clear && docxPrs.tabs.first != null)
                         {
@@ -440,7 +440,7 @@ using System.Resources;
         //Get indentation properties from a "Indentation" element
 
         [System.CLSCompliant(false)]
-        internal static int nm(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxPrgPr docxPrs)
+        internal static int GetIndentation(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxPrgPr docxPrs)
         {
             DocumentFormat.OpenXml.Wordprocessing.Indentation indentationElement;
             indentationElement = (DocumentFormat.OpenXml.Wordprocessing.Indentation)element;
@@ -469,7 +469,7 @@ using System.Resources;
         //Get contextual spacing        
 
         [System.CLSCompliant(false)]
-        internal static int no(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxPrgPr docxPrs)
+        internal static int GetContextualSpacing(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxPrgPr docxPrs)
         {
             DocumentFormat.OpenXml.Wordprocessing.ContextualSpacing contextualSpacingElement;
             contextualSpacingElement = (DocumentFormat.OpenXml.Wordprocessing.ContextualSpacing)element;
@@ -487,7 +487,7 @@ using System.Resources;
 
       
         [System.CLSCompliant(false)]
-        internal static int np(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxPrgPr docxPrs)
+        internal static int ProcessPageBreakBefore(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxPrgPr docxPrs)
         {
             DocumentFormat.OpenXml.Wordprocessing.PageBreakBefore pgbreakbefore;
             pgbreakbefore = (DocumentFormat.OpenXml.Wordprocessing.PageBreakBefore)element;
@@ -534,7 +534,7 @@ using System.Resources;
 
         //Initialize conditional formatting style of a table element
         [System.CLSCompliant(false)]     
-        internal static int nr(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxConditionalFormatStyle docxCnfStyle)
+        internal static int GetConditionalFormatStyle(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxConditionalFormatStyle docxCnfStyle)
         {
             DocumentFormat.OpenXml.Wordprocessing.ConditionalFormatStyle condFormatStyle;
             condFormatStyle = (DocumentFormat.OpenXml.Wordprocessing.ConditionalFormatStyle)element;
@@ -614,7 +614,7 @@ using System.Resources;
 
         //Get border properties from a "Border" element(use for run borders)
         [System.CLSCompliant(false)]
-        internal static int ns(DocumentFormat.OpenXml.Wordprocessing.Border bdr, DocXFilter.DocxPrBorder RunBorder)
+        internal static int GetRunBorder(DocumentFormat.OpenXml.Wordprocessing.Border bdr, DocXFilter.DocxPrBorder RunBorder)
         {
             
 
@@ -640,7 +640,7 @@ using System.Resources;
 
         //Get border properties from a "Border" element(use for paragraph borders)
         [System.CLSCompliant(false)]
-        internal static int nu(DocumentFormat.OpenXml.Wordprocessing.BorderType borderType, DocXFilter.DocxPrBorder PrBorder)
+        internal static int GetParagraphBorder(DocumentFormat.OpenXml.Wordprocessing.BorderType borderType, DocXFilter.DocxPrBorder PrBorder)
         {            
             PrBorder.haveBorder = 1;
             if (borderType.Color != null)
@@ -675,26 +675,26 @@ using System.Resources;
         //Get paragraph bordering from a "paragraph_border" element
 
         [System.CLSCompliant(false)]
-        internal static int nv(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxPrBorders prgBorders)
+        internal static int GetParagraphBorders(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxPrBorders prgBorders)
         {
             DocumentFormat.OpenXml.Wordprocessing.ParagraphBorders pBorders;
             pBorders = (DocumentFormat.OpenXml.Wordprocessing.ParagraphBorders)element;
 
             if (pBorders.TopBorder != null)
             {
-                nu(pBorders.TopBorder, prgBorders.top);
+                GetParagraphBorder(pBorders.TopBorder, prgBorders.top);
             }
             if (pBorders.LeftBorder != null)
             {
-                nu(pBorders.LeftBorder, prgBorders.left);
+                GetParagraphBorder(pBorders.LeftBorder, prgBorders.left);
             }
             if (pBorders.RightBorder != null)
             {
-                nu(pBorders.RightBorder, prgBorders.right);
+                GetParagraphBorder(pBorders.RightBorder, prgBorders.right);
             }
             if (pBorders.BottomBorder != null)
             {
-                nu(pBorders.BottomBorder, prgBorders.bottom);
+                GetParagraphBorder(pBorders.BottomBorder, prgBorders.bottom);
             }
             return 1;
         }

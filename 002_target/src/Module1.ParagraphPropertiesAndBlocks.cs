@@ -17,7 +17,7 @@ using DocXFilter;
 
     internal partial class Module1
     {
-        internal static int nw(DocxInfo docxInfo, OpenXmlElement element, DocxPrgPr docxPrs)
+        internal static int GetParagraphShading(DocxInfo docxInfo, OpenXmlElement element, DocxPrgPr docxPrs)
         {
             int result = 1;
 
@@ -31,7 +31,7 @@ using DocXFilter;
             return result;
         }
 
-        internal static int nx(DocxInfo docxInfo, OpenXmlElement element, DocxPrgPr docxPrs, DocxRunPr styleRunPr, int fromStyle)
+        internal static int PrgPropertiesProcess(DocxInfo docxInfo, OpenXmlElement element, DocxPrgPr docxPrs, DocxRunPr styleRunPr, int fromStyle)
         {
             int result = 1;
             OpenXmlElement el = default(OpenXmlElement);
@@ -63,7 +63,7 @@ using DocXFilter;
                 if (c != 0)
                 {
                     frameProps = (FrameProperties)element;
-                    ni(docxInfo, element, docxPrs);
+                    GetFrameProperties(docxInfo, element, docxPrs);
                 }
                 else
                 {
@@ -91,7 +91,7 @@ using DocXFilter;
                         {
                             tabs = (Tabs)element;
                             el = tabs.GetFirstChild<OpenXmlElement>();
-                            nl(docxInfo, el, docxPrs);
+                            GetTabs(docxInfo, el, docxPrs);
                         }
                         else
                         {
@@ -104,7 +104,7 @@ using DocXFilter;
                             if (c != 0)
                             {
                                 indent = (Indentation)element;
-                                nm(docxInfo, element, docxPrs);
+                                GetIndentation(docxInfo, element, docxPrs);
                             }
                             else
                             {
@@ -133,7 +133,7 @@ using DocXFilter;
                                     if (c != 0)
                                     {
                                         spacing = (SpacingBetweenLines)element;
-                                        nn(docxInfo, element, docxPrs);
+                                        GetSpacing(docxInfo, element, docxPrs);
                                     }
                                     else
                                     {
@@ -146,7 +146,7 @@ using DocXFilter;
                                         if (c != 0)
                                         {
                                             spacing = (SpacingBetweenLines)element;
-                                            nn(docxInfo, element, docxPrs);
+                                            GetSpacing(docxInfo, element, docxPrs);
                                         }
                                         else
                                         {
@@ -159,7 +159,7 @@ using DocXFilter;
                                             if (c != 0)
                                             {
                                                 conSpacing = (ContextualSpacing)element;
-                                                no(docxInfo, element, docxPrs);
+                                                GetContextualSpacing(docxInfo, element, docxPrs);
                                             }
                                             else
                                             {
@@ -192,11 +192,11 @@ using DocXFilter;
                                                         docxPrs.pStyle = pStyle;
                                                         if (styleRunPr == null)
                                                         {
-                                                            qo(docxInfo, pStyle, null, docxPrs, docxInfo.docxRunPr);
+                                                            ApplyParagraphStyle(docxInfo, pStyle, null, docxPrs, docxInfo.docxRunPr);
                                                         }
                                                         else
                                                         {
-                                                            qo(docxInfo, pStyle, null, docxPrs, styleRunPr);
+                                                            ApplyParagraphStyle(docxInfo, pStyle, null, docxPrs, styleRunPr);
                                                         }
                                                     }
                                                     else
@@ -210,7 +210,7 @@ using DocXFilter;
                                                         if (c != 0)
                                                         {
                                                             numberingProperties = (NumberingProperties)element;
-                                                            nh(docxInfo, element);
+                                                            GetNumberingProperties(docxInfo, element);
                                                         }
                                                         else
                                                         {
@@ -223,7 +223,7 @@ using DocXFilter;
                                                             if (c != 0)
                                                             {
                                                                 cnfStyle = (ConditionalFormatStyle)element;
-                                                                nr(docxInfo, element, docxPrs.cnfStyle);
+                                                                GetConditionalFormatStyle(docxInfo, element, docxPrs.cnfStyle);
                                                             }
                                                             else
                                                             {
@@ -253,7 +253,7 @@ using DocXFilter;
                                                                     {
                                                                         paragraphPropertiesBaseStyle = (ParagraphPropertiesBaseStyle)element;
                                                                         el = paragraphPropertiesBaseStyle.GetFirstChild<OpenXmlElement>();
-                                                                        nx(docxInfo, el, docxPrs, null, fromStyle);
+                                                                        PrgPropertiesProcess(docxInfo, el, docxPrs, null, fromStyle);
                                                                     }
                                                                     else
                                                                     {
@@ -266,7 +266,7 @@ using DocXFilter;
                                                                         if (c != 0)
                                                                         {
                                                                             paragraphBorders = (ParagraphBorders)element;
-                                                                            nv(docxInfo, element, docxPrs.prgBorders);
+                                                                            GetParagraphBorders(docxInfo, element, docxPrs.prgBorders);
                                                                         }
                                                                         else if (IsBiDi(element))
                                                                         {
@@ -281,11 +281,11 @@ using DocXFilter;
                                                                         }
                                                                         else if (IsPageBreakBefore(element))
                                                                         {
-                                                                            np(docxInfo, element, docxPrs);
+                                                                            ProcessPageBreakBefore(docxInfo, element, docxPrs);
                                                                         }
                                                                         else if (IsShading(element))
                                                                         {
-                                                                            nw(docxInfo, element, docxPrs);
+                                                                            GetParagraphShading(docxInfo, element, docxPrs);
                                                                         }
                                                                     }
                                                                 }

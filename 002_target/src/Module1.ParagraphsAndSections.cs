@@ -183,7 +183,7 @@ using DocumentFormat.OpenXml.Wordprocessing;
                     if (element as ParagraphProperties != null)
                     {
                         OpenXmlElement curElement = ((ParagraphProperties)element).GetFirstChild<OpenXmlElement>();
-                        nx(docxInfo, curElement, docxInfo.docxPrgPr, docxRunPrDefault, (int)0);
+                        PrgPropertiesProcess(docxInfo, curElement, docxInfo.docxPrgPr, docxRunPrDefault, (int)0);
                         SetRunPrAttribsFromRunPr(docxRunPr, docxInfo.docxRunPr);
                         SetPrgPrAttribsFromPrgPr(docxPrgPr, docxInfo.docxPrgPr);
 

@@ -115,7 +115,7 @@ internal partial class Module1
                 }
             }
             else if (IsBorder(element))
-                ns((Border)element, docxRunPr.boxText);
+                GetRunBorder((Border)element, docxRunPr.boxText);
             else if (IsShading(element))
             {
                 Shading shading = (Shading)element;
@@ -155,7 +155,7 @@ internal partial class Module1
     }
 
     // apply a paragraph style by id
-    internal static int qo(DocxInfo docxInfo, string styleId, string linkedStyle, DocxPrgPr docxPrgPr, DocxRunPr docxRunPr)
+    internal static int ApplyParagraphStyle(DocxInfo docxInfo, string styleId, string linkedStyle, DocxPrgPr docxPrgPr, DocxRunPr docxRunPr)
     {
         DocxStyle docxStyle = GetDocxStyleStyleID(docxInfo, styleId);
         if (docxStyle == null)
@@ -164,7 +164,7 @@ internal partial class Module1
     }
 
     // w:numPr -> the current list level
-    internal static int nh(DocxInfo docxInfo, OpenXmlElement element)
+    internal static int GetNumberingProperties(DocxInfo docxInfo, OpenXmlElement element)
     {
         NumberingProperties numberingProperties = (NumberingProperties)element;
         int ilvl = 0;
@@ -175,12 +175,12 @@ internal partial class Module1
             numId = numberingProperties.NumberingId.Val.Value;
         docxInfo.flags.isNum = false;
         DocxLevel[] levels = null;
-        if (numId == 0 || docxInfo.docxNumList == null || nd(docxInfo, numId, ref levels) == 0)
+        if (numId == 0 || docxInfo.docxNumList == null || GetNumberingLevels(docxInfo, numId, ref levels) == 0)
             return 0;
         if (ilvl < 0 || ilvl >= levels.Length || levels[ilvl].lvl == null)
             return 0;
         DocxLvl docxLvl = new DocxLvl();
-        nf(docxInfo, levels[ilvl].lvl, docxLvl);
+        GetNumberingLevel(docxInfo, levels[ilvl].lvl, docxLvl);
         DocxNum docxNum = new DocxNum();
         docxNum.numId = numId;
         docxNum.ilvl = ilvl;
@@ -194,7 +194,7 @@ internal partial class Module1
     }
 
     // w:framePr
-    internal static int ni(DocxInfo docxInfo, OpenXmlElement element, DocxPrgPr docxPrs)
+    internal static int GetFrameProperties(DocxInfo docxInfo, OpenXmlElement element, DocxPrgPr docxPrs)
     {
         FrameProperties frameProperties = (FrameProperties)element;
         DocxPrFrameProp frameProp = docxPrs.frameProp;
@@ -223,7 +223,7 @@ internal partial class Module1
     }
 
     // w:spacing: before/after/line stay in twips (SetPrgHeightFromLineSpacing, GetStyleBorderRect convert)
-    internal static int nn(DocxInfo docxInfo, OpenXmlElement element, DocxPrgPr docxPrs)
+    internal static int GetSpacing(DocxInfo docxInfo, OpenXmlElement element, DocxPrgPr docxPrs)
     {
         SpacingBetweenLines spacing = (SpacingBetweenLines)element;
         if (spacing.Before != null)

@@ -347,7 +347,7 @@ internal static int ProcessStyleDefinitionsPart(DocxInfo docxInfo)
             if (styleDefinitionsPart.Styles.DocDefaults.ParagraphPropertiesDefault != null)
             {
                 pPrE = styleDefinitionsPart.Styles.DocDefaults.ParagraphPropertiesDefault.GetFirstChild<OpenXmlElement>();
-                nx(docxInfo, pPrE, docxInfo.docxPrgPrDefault, null, 1);
+                PrgPropertiesProcess(docxInfo, pPrE, docxInfo.docxPrgPrDefault, null, 1);
             }
             if (styleDefinitionsPart.Styles.DocDefaults.RunPropertiesDefault != null)
             {
@@ -366,7 +366,7 @@ internal static int ProcessStyleDefinitionsPart(DocxInfo docxInfo)
                 pPrE = tDocxStyle.pPrElement;
                 if (pPrE != null)
                 {
-                    nx(docxInfo, pPrE, docxInfo.docxPrgPrDefault, null, 1);
+                    PrgPropertiesProcess(docxInfo, pPrE, docxInfo.docxPrgPrDefault, null, 1);
                 }
                 rPrE = tDocxStyle.rPrElement;
                 if (rPrE != null)
@@ -477,11 +477,11 @@ internal static DocxTableStylePropertites processTableStyleCnf(DocxInfo docxInfo
         OpenXmlElement pPrE = tblStyleCnfPro.StyleParagraphProperties.GetFirstChild<OpenXmlElement>();
         if (useLocal != 0)
         {
-            nx(docxInfo, pPrE, pro.pPr, null, 1);
+            PrgPropertiesProcess(docxInfo, pPrE, pro.pPr, null, 1);
         }
         else
         {
-            nx(docxInfo, pPrE, docxPrgPr, null, 1);
+            PrgPropertiesProcess(docxInfo, pPrE, docxPrgPr, null, 1);
         }
     }
     if (tblStyleCnfPro.RunPropertiesBaseStyle != null)
@@ -534,7 +534,7 @@ private static int ProcessLinkStyle(DocxInfo docxInfo, DocxStyle docxStyle, Docx
     OpenXmlElement pPrE = docxStyle.pPrElement;
     if (pPrE != null && docxPrgPr != null)
     {
-        nx(docxInfo, pPrE, docxPrgPr, null, 1);
+        PrgPropertiesProcess(docxInfo, pPrE, docxPrgPr, null, 1);
     }
     OpenXmlElement rPrE = docxStyle.rPrElement;
     if (rPrE != null && docxRunPr != null)
@@ -578,7 +578,7 @@ private static int ProcessStyleParagraphStyleLink(DocxInfo docxInfo, DocxStyle d
     OpenXmlElement tpPrE = docxStyle.pPrElement;
     if (tpPrE != null && docxPrgPr != null)
     {
-        nx(docxInfo, tpPrE, docxPrgPr, null, 1);
+        PrgPropertiesProcess(docxInfo, tpPrE, docxPrgPr, null, 1);
     }
     OpenXmlElement trPrE = docxStyle.rPrElement;
     if (trPrE != null && docxRunPr != null)

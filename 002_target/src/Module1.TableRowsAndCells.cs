@@ -67,7 +67,7 @@ internal partial class Module1
 				}
 				else if (element is ConditionalFormatStyle)
 				{
-					nr(docxInfo, element, docxTblPr.row.cnfStyle);
+					GetConditionalFormatStyle(docxInfo, element, docxTblPr.row.cnfStyle);
 				}
 				else if (element is TableRowHeight)
 				{
@@ -205,7 +205,7 @@ internal partial class Module1
 				}
 				else if (element is ConditionalFormatStyle)
 				{
-					nr(docxInfo, element, docxTblPr.cell.cnfStyle);
+					GetConditionalFormatStyle(docxInfo, element, docxTblPr.cell.cnfStyle);
 				}
 				else if (element is TableCellVerticalAlignment)
 				{
