@@ -320,7 +320,7 @@ public unsafe class DocxTests
     {
         using var filter = Open(DocxSample.Write(DocxSample.P("x")));
         DocxTableLook look = new DocxTableLook();
-        M.qu(filter.docxInfo, new TableLook { Val = "0420" }, look);
+        M.GetTableLook(filter.docxInfo, new TableLook { Val = "0420" }, look);
         Assert.Equal((true, false, true), (look.firstRow, look.noHBand, look.noVBand));
     }
 

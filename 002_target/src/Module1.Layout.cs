@@ -901,7 +901,7 @@ internal partial class Module1
     }
 
     // a cell's content height: its paragraphs and tables laid out in the cell's width, nothing drawn; with its margins
-    internal static double ra(DocxInfo docxInfo, DocxTableHeight docxTableHeight, OpenXmlElement element, DocxTblPr docxTblPr, int row, int cell)
+    internal static double GetCellContentHeight(DocxInfo docxInfo, DocxTableHeight docxTableHeight, OpenXmlElement element, DocxTblPr docxTblPr, int row, int cell)
     {
         DocxCellHeight cellHeight = docxTableHeight.rows[row].cells[cell];
         if (element == null)
@@ -954,8 +954,8 @@ internal partial class Module1
         return height;
     }
 
-    // a table's grid drawn: each cell's borders, on the rows on the page (the cells' shading and content are drawn by rf)
-    internal static int rk(DocxInfo docxInfo, DocxTableHeight docxTableHeight, DocxTblPr docxTblPr, int rowFirst, int rowLast)
+    // a table's grid drawn: each cell's borders, on the rows on the page (the cells' shading and content are drawn by ProcessTableRows)
+    internal static int DrawTableBorders(DocxInfo docxInfo, DocxTableHeight docxTableHeight, DocxTblPr docxTblPr, int rowFirst, int rowLast)
     {
         if (rowLast == -1 || rowLast >= docxTableHeight.rowsCount)
             rowLast = docxTableHeight.rowsCount - 1;

@@ -527,7 +527,7 @@ using System.Resources;
         }
 
         [System.CLSCompliant(false)]
-        internal static int nq(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element)
+        internal static int IgnoreUnknownProperty(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element)
         {
             return 1;
         }

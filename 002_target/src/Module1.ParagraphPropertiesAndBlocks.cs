@@ -591,12 +591,12 @@ using DocXFilter;
                                 pNx.xPos = 0;
                                 t_yPos = pNx.yPos;
                                 docxTableHeight.yTableStartPos = t_yPos;
-                                rf(docxInfo, docxTableHeight, docxTblPr, child, true, childFirst, ((Table)element).ChildElements.Count, 0, -1);
+                                ProcessTableRows(docxInfo, docxTableHeight, docxTblPr, child, true, childFirst, ((Table)element).ChildElements.Count, 0, -1);
                                 docxInfo.controls.xPrgPos = 0;
                                 if (docxInfo.flags.isRender)
                                 {
                                     docxInfo.docxPrgPr.textDirection = docxTableHeight.tableTextDirection;
-                                    rk(docxInfo, docxTableHeight, docxTblPr, 0, -1);
+                                    DrawTableBorders(docxInfo, docxTableHeight, docxTblPr, 0, -1);
                                 }
 
                                 docxInfo.controls.yPos = docxTableHeight.tableHeight + yPos;
@@ -824,7 +824,7 @@ using DocXFilter;
             return result;
         }
 
-        internal static unsafe int oi(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes, DocxTableHeight docxTableHeight, DocxTblPr docxTblPr, int rowsIndex, int* cellCount, double* rowHeight, int bDrawRowProp)
+        internal static unsafe int ProcessSdtCell(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes, DocxTableHeight docxTableHeight, DocxTblPr docxTblPr, int rowsIndex, int* cellCount, double* rowHeight, int bDrawRowProp)
         {
             int result = 1;
             SdtProperties sdtBlockProperties;
@@ -876,7 +876,7 @@ using DocXFilter;
                                     tableCell = (TableCell)sdtContentCellChild;
                                     docxInfo.controls.isFirstLine = true;
                                     child = tableCell.GetFirstChild<OpenXmlElement>();
-                                    cellHeight = ra(docxInfo, docxTableHeight, child, docxTblPr, rowsIndex, *cellCount);
+                                    cellHeight = GetCellContentHeight(docxInfo, docxTableHeight, child, docxTblPr, rowsIndex, *cellCount);
                                     if (docxTableHeight.getTableHeight)
                                     {
                                         cell = docxTableHeight.rows[rowsIndex].cells[*cellCount];

@@ -245,7 +245,7 @@ internal partial class Module1
     internal static int ParseTablePr(DocxInfo docxInfo, OpenXmlElement element, DocxTblPr docxTblPr, int fromStyle)
     {
         if (fromStyle == 0 && element != null && element.Parent is TableProperties)
-            qv(docxInfo, element, docxTblPr);
+            ApplyDefaultTableStyle(docxInfo, element, docxTblPr);
         while (element != null)
         {
             if (element is TableStyle)
@@ -264,13 +264,13 @@ internal partial class Module1
                     docxTblPr.tableWidth = TableColWidthToDXPerc(docxInfo, tableWidth.Type.Value, CIntFromExtantion(tableWidth.Width.Value));
             }
             else if (element is TableIndentation)
-                qs(docxInfo, element, docxTblPr);
+                GetTableIndentation(docxInfo, element, docxTblPr);
             else if (element is TableBorders)
-                qt(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxTblPr.tableBorder);
+                GetTableBorders(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxTblPr.tableBorder);
             else if (element is TableLook)
-                qu(docxInfo, element, docxTblPr.tableLook);
+                GetTableLook(docxInfo, element, docxTblPr.tableLook);
             else if (element is TableCellMarginDefault)
-                qr(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxTblPr.defCellMargin);
+                GetCellMargins(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxTblPr.defCellMargin);
             else if (element is TableLayout)
             {
                 if (((TableLayout)element).Type != null)
@@ -480,8 +480,8 @@ internal partial class Module1
         return py(docxInfo, (SectionProperties)element, docxSectPr, 0);
     }
 
-    // rows and cells of a table: properties, flags, styles, widths; content heights through ra
-    internal static unsafe int rf(DocxInfo docxInfo, DocxTableHeight docxTableHeight, DocxTblPr docxTblPr, OpenXmlElement element, bool isParent, int childFirst, int childLast, int rowFirst, int rowLast)
+    // rows and cells of a table: properties, flags, styles, widths; content heights through GetCellContentHeight
+    internal static unsafe int ProcessTableRows(DocxInfo docxInfo, DocxTableHeight docxTableHeight, DocxTblPr docxTblPr, OpenXmlElement element, bool isParent, int childFirst, int childLast, int rowFirst, int rowLast)
     {
         int rowsCount = CountTableRows(element, childFirst, childLast);
         int rowsIndex = 0;
@@ -573,7 +573,7 @@ internal partial class Module1
                             drawCells.Add(((TableCell)child, cellPrgPr, cellRunPr, docxTblPr.cell.haveShading, docxTblPr.cell.shadingBackgroundColor, docxTblPr.cell.align,
                                 vMerge != null && (vMerge.Val == null || vMerge.Val.Value == MergedCellValues.Continue)));
                         }
-                        double cellHeight = ra(docxInfo, docxTableHeight, child.GetFirstChild<OpenXmlElement>(), docxTblPr, rowsIndex, cellCount);
+                        double cellHeight = GetCellContentHeight(docxInfo, docxTableHeight, child.GetFirstChild<OpenXmlElement>(), docxTblPr, rowsIndex, cellCount);
                         SetPrgPrAttribsFromPrgPr(docxInfo.docxPrgPrDefault, prgPrDefault);
                         SetRunPrAttribsFromRunPr(docxInfo.docxRunPrDefault, runPrDefault);
                         cell.cellContentHeight = cellHeight;
@@ -586,7 +586,7 @@ internal partial class Module1
                     {
                         row.cells[cellCount] = new DocxCellHeight();
                         row.cellsCount = cellCount + 1;
-                        oi(docxInfo, child.GetFirstChild<OpenXmlElement>(), null, docxTableHeight, docxTblPr, rowsIndex, &cellCount, &rowHeight, 0);
+                        ProcessSdtCell(docxInfo, child.GetFirstChild<OpenXmlElement>(), null, docxTableHeight, docxTblPr, rowsIndex, &cellCount, &rowHeight, 0);
                     }
                 }
                 if (docxTblPr.row.height.rule == HeightRuleValues.Exact && docxTblPr.row.height.value != 0)

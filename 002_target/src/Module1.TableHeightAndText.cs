@@ -26,7 +26,7 @@ internal partial class Module1
 			DocxTableHeight measureHeight = new DocxTableHeight();
 			SetTblPrAttribsClear(measureTblPr);
 			measureHeight.getTableHeight = true;
-			rf(docxInfo, measureHeight, measureTblPr, element, isParent, childFirst, childLast, rowFirst, rowlast);
+			ProcessTableRows(docxInfo, measureHeight, measureTblPr, element, isParent, childFirst, childLast, rowFirst, rowlast);
 			for (int row = 0; row < measureHeight.rowsCount; row++)
 			{
 				DocxRowHeight rowHeight = measureHeight.rows[row];
@@ -44,7 +44,7 @@ internal partial class Module1
 			SetPrgPrAttribsFromPrgPr(docxInfo.docxPrgPr, docxInfo.docxPrgPrDefault);
 		}
 
-		rf(docxInfo, docxTableHeight, docxTblPr, element, isParent, childFirst, childLast, rowFirst, rowlast);
+		ProcessTableRows(docxInfo, docxTableHeight, docxTblPr, element, isParent, childFirst, childLast, rowFirst, rowlast);
 		docxInfo.flags.isRender = wasRender;
 
 		if (rowlast == -1 || rowlast == docxTableHeight.rowsCount)

@@ -1,6 +1,6 @@
 internal partial class Module1
 {
-    internal static int qr(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxCellMargin cellMargin)
+    internal static int GetCellMargins(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxCellMargin cellMargin)
     {
         if (element != null)
         {
@@ -60,7 +60,7 @@ internal partial class Module1
         return 1;
     }
     
-    internal static int qs(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxTblPr docxTblPr)
+    internal static int GetTableIndentation(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxTblPr docxTblPr)
     {
         DocumentFormat.OpenXml.Wordprocessing.TableIndentation tableIndentation = ((DocumentFormat.OpenXml.Wordprocessing.TableIndentation)(element));
         int width;
@@ -80,7 +80,7 @@ internal partial class Module1
         return 1;
     }
     
-    internal static int qt(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxTableBorder tableBorder)
+    internal static int GetTableBorders(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxTableBorder tableBorder)
     {
         tableBorder.haveBorders = true;
         if (element != null)
@@ -317,7 +317,7 @@ internal partial class Module1
         return 1;
     }
     
-    internal static int qu(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxTableLook docxTblLook)
+    internal static int GetTableLook(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxTableLook docxTblLook)
     {
         DocumentFormat.OpenXml.Wordprocessing.TableLook tableLook = ((DocumentFormat.OpenXml.Wordprocessing.TableLook)(element));
         if ((tableLook.Val != null))
@@ -400,7 +400,7 @@ internal partial class Module1
         return 1;
     }
     
-    internal static int qv(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxTblPr docxTblPr)
+    internal static int ApplyDefaultTableStyle(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxTblPr docxTblPr)
     {
         bool cont = true;
         DocXFilter.DocxStyle style;

@@ -112,7 +112,7 @@ internal partial class Module1
 				}
 				else
 				{
-					nq(docxInfo, element);
+					IgnoreUnknownProperty(docxInfo, element);
 				}
 				element = element.NextSibling();
 			}
@@ -183,7 +183,7 @@ internal partial class Module1
 				{
 					TableCellBorders tableCellBorders = (TableCellBorders)element;
 					OpenXmlElement firstChild = tableCellBorders.GetFirstChild<OpenXmlElement>();
-					qt(docxInfo, firstChild, docxTblPr.cell.borders);
+					GetTableBorders(docxInfo, firstChild, docxTblPr.cell.borders);
 				}
 				else if (element is TableCellFitText)
 				{
@@ -201,7 +201,7 @@ internal partial class Module1
 				{
 					TableCellMargin tableCellMargin = (TableCellMargin)element;
 					OpenXmlElement firstChild = tableCellMargin.GetFirstChild<OpenXmlElement>();
-					qr(docxInfo, firstChild, docxTblPr.cell.cellMargin);
+					GetCellMargins(docxInfo, firstChild, docxTblPr.cell.cellMargin);
 				}
 				else if (element is ConditionalFormatStyle)
 				{
@@ -276,7 +276,7 @@ internal partial class Module1
 				}
 				else
 				{
-					nq(docxInfo, element);
+					IgnoreUnknownProperty(docxInfo, element);
 				}
 				element = element.NextSibling();
 			}
