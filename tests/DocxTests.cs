@@ -248,7 +248,7 @@ public unsafe class DocxTests
             DocxFont f = filter.docxInfo.fontTable.first;
             Assert.Equal(("Calibri", "020F0502020204030204", (byte)0, (byte)FontFamilyValues.Swiss, (byte)FontPitchValues.Variable), (f.name, Convert.ToHexString(f.panose1), f.charSet, f.fontFamily, f.pitch));
             Assert.Equal(("Times", (byte)0xCC), (f.next.altName, f.next.charSet));
-            Assert.Same(f.next, M.my(filter.docxInfo, "Times New Roman"));
+            Assert.Same(f.next, M.FindDocxFont(filter.docxInfo, "Times New Roman"));
             temp = f.next.next.pszEmbedRegularFont;
             Assert.Equal(plain, File.ReadAllBytes(temp));
         }
@@ -265,8 +265,8 @@ public unsafe class DocxTests
         Assert.Equal((PageOrientationValues.Landscape, 793.73, 24.0, 5, NumberFormatValues.LowerRoman, 2, 461.0, 48.0), (s2.pageOrient, Math.Round(s2.pageHeight, 2), s2.marginGutter, s2.numberStart, s2.numberFormat, s2.columns.count, s2.columns.col[1].width, s2.columns.col[1].space));
         Assert.Null(s2.next);
         Assert.Equal((576.0, 864.0, 48.0), (filter.docxInfo.controls.pageLogicalWidth, filter.docxInfo.controls.pageLogicalHeight, s1.headerStartingPos));
-        // na measures each section with its own columns (not the current section's)
-        M.na(filter.docxInfo);
+        // ProcessHeadersAndFooters measures each section with its own columns (not the current section's)
+        M.ProcessHeadersAndFooters(filter.docxInfo);
         Assert.Equal(461.0, filter.docxInfo.controls.pageLogicalWidth);
     }
 
@@ -363,7 +363,7 @@ public unsafe class DocxTests
             Assert.Equal((7, 0, 96.0, 0.0), (M.TablePrWidthToDXUnitAuto(i, TableWidthValues.Dxa, 108), M.TablePrWidthToDXUnitAuto(i, TableWidthValues.Nil, 108), M.TableColWidthToDXPerc(i, TableWidthUnitValues.Dxa, 1440), M.TableColWidthToDXPerc(i, TableWidthUnitValues.Pct, 1440)));
             // a VML path's numbers: a one-character unit (%) takes one character
             double[] values = new double[2];
-            Assert.Equal(6, M.mb(i, "50%,20".ToCharArray(), 0, 2, values));
+            Assert.Equal(6, M.GetVmlPathParameters(i, "50%,20".ToCharArray(), 0, 2, values));
             Assert.Equal(new[] { 50.0, 20.0 }, values);
         }
         finally

@@ -78,7 +78,7 @@ namespace DocXFilter
             Module1.SetPrgPrAttribsFromPrgPr(i.docxPrgPr, i.docxPrgPrDefault);
             Module1.SetRunPrAttribsFromRunPr(i.docxRunPr, i.docxRunPrDefault);
             Module1.ProcessNumberingDefinitionsPart(i);
-            Module1.mx(i);
+            Module1.ProcessFontTablePart(i);
 
             // the section list: paragraph sections (PrgPropertiesProcess) and the body's section (sc), read while loading
             Body body = i.docPart.Document.Body;
@@ -94,7 +94,7 @@ namespace DocXFilter
                 Module1.sc(i, new SectionProperties());
             i.flags.isLoad = false;
             i.curSectPr = i.sectPrList.first;
-            Module1.na(i);
+            Module1.ProcessHeadersAndFooters(i);
             i.curPageNum = 1;
             i.curSectPr.secFirstPage = 1;
             Module1.qb(i, 1);

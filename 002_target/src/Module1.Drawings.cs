@@ -1,9 +1,8 @@
-// Pictures, VML shapes and text boxes (DOCX 3 of 3), written from their callers and the data classes they fill
-// (shared/gaps/002_target.md §3.2): GetDocxDrawingProp_inline / _anchor place a DrawingML picture (wp:inline in the
+// Pictures, VML shapes and text boxes: GetDocxDrawingProp_inline / _anchor place a DrawingML picture (wp:inline in the
 // line, wp:anchor relative to the page, margin, column, paragraph or line; square, tight and through wrapping narrow
-// the lines beside it, top-and-bottom puts them below it) and draw its image part through GDI+; mn draws the VML shapes
-// of a w:pict (v:rect, v:oval, v:roundrect, v:line, v:shape with its path or its v:shapetype's) on the engine, and a
-// v:textbox's paragraphs in it through mg (linked text boxes through mf).
+// the lines beside it, top-and-bottom puts them below it) and draw its image part through GDI+; ProcessVmlShapes draws
+// the VML shapes of a w:pict (v:rect, v:oval, v:roundrect, v:line, v:shape with its path or its v:shapetype's) on the
+// engine, and a v:textbox's paragraphs in it through ProcessTextBoxParagraphs (linked text boxes through AddNextTextBox).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -275,7 +274,7 @@ internal partial class Module1
 
     // the VML children of a w:pict: shape types kept by id; on a page being drawn, each shape whose paragraph line is
     // on the page drawn at its place with its fill and stroke, its text box's paragraphs in it
-    internal static unsafe int mn(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes, bool isParent, int childFirst, int childLast)
+    internal static unsafe int ProcessVmlShapes(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes, bool isParent, int childFirst, int childLast)
     {
         for (int i = childFirst; i < childLast && element != null; i++, element = element.NextSibling())
         {
@@ -285,7 +284,7 @@ internal partial class Module1
             {
                 DocxPrgLinePrLinkList linePr = docxInfo.docxPrgLinePr;
                 // laying out: a shape that text wraps around (w10:wrap square, tight, through) kept for the lines beside it
-                OpenXmlElement wrap = element.ChildElements.FirstOrDefault(ms);
+                OpenXmlElement wrap = element.ChildElements.FirstOrDefault(IsTextWrap);
                 if (docxInfo.flags.getPrgLinePr && wrap != null && ((DocumentFormat.OpenXml.Vml.Wordprocessing.TextWrap)wrap).Type != null)
                 {
                     DocumentFormat.OpenXml.Vml.Wordprocessing.WrapValues wrapType = ((DocumentFormat.OpenXml.Vml.Wordprocessing.TextWrap)wrap).Type.Value;
@@ -364,7 +363,7 @@ internal partial class Module1
         DocxPictureStyle pictStyle = new DocxPictureStyle();
         string style = GetVmlAttribute(element, "style");
         if (style != null)
-            lp(docxInfo, docxPrgShapes, style, element, pictStyle);
+            GetVmlPictureStyle(docxInfo, docxPrgShapes, style, element, pictStyle);
         DocxSectPr sectPr = docxInfo.curSectPr;
         DocxSectCols cols = sectPr.columns;
         double areaX = sectPr.marginLeft + cols.curPosX, areaWidth = cols.col[cols.curCol - 1].width;
@@ -410,7 +409,7 @@ internal partial class Module1
         // a text box that fits its shape to its text (mso-fit-shape-to-text): the shape as high as its paragraphs and inset
         V.TextBox textBox = element.GetFirstChild<V.TextBox>();
         if (textBox != null && GetVmlAttribute(textBox, "style") != null)
-            lp(docxInfo, null, GetVmlAttribute(textBox, "style"), textBox, pictStyle);
+            GetVmlPictureStyle(docxInfo, null, GetVmlAttribute(textBox, "style"), textBox, pictStyle);
         if (textBox != null && pictStyle.fitShapeToText)
         {
             double textHeight = 0;
@@ -500,7 +499,7 @@ internal partial class Module1
         return point;
     }
 
-    // a v:shape's path (its own or its v:shapetype's), read with mb in the shape's coordinate space (coordsize,
+    // a v:shape's path (its own or its v:shapetype's), read with GetVmlPathParameters in the shape's coordinate space (coordsize,
     // coordorigin) and drawn scaled into its box: moveto m/t, lineto l/r, curveto c/v (relative r, t, v), close x, end e
     internal static unsafe void DrawVmlPath(DocxInfo docxInfo, OpenXmlElement element, HPEN__* pen, HBRUSH__* brush, double x, double y, double width, double height)
     {
@@ -548,7 +547,7 @@ internal partial class Module1
                 pos++;
             if (pos >= chars.Length)
                 break;
-            if (ly(chars, pos))
+            if (IsVmlPathCommand(chars, pos))
             {
                 command = chars[pos++];
                 // the two-letter commands: nf, ns (no fill, no stroke) and the arcs ae, al, at, ar, wa, wr, ha..hi are
@@ -570,7 +569,7 @@ internal partial class Module1
                 continue;
             }
             int count = command == 'c' || command == 'v' ? 6 : 2;
-            pos = mb(docxInfo, chars, pos, count, parameters);
+            pos = GetVmlPathParameters(docxInfo, chars, pos, count, parameters);
             bool relative = command == 'r' || command == 't' || command == 'v';
             for (int k = 0; k < count; k += 2)
             {
@@ -596,8 +595,8 @@ internal partial class Module1
             AddDrawPolyDraw(docxInfo.engineDispatch, pen, brush, pPoints, pTypes, pointArray.Length, 0);
     }
 
-    // a v:textbox's paragraphs laid out and drawn by mg inside the shape's box less the inset (a text box that goes on
-    // from one before it starts where mf left that one's text), or only measured: their height and the inset's in
+    // a v:textbox's paragraphs laid out and drawn by ProcessTextBoxParagraphs inside the shape's box less the inset (a text box that goes on
+    // from one before it starts where AddNextTextBox left that one's text), or only measured: their height and the inset's in
     // PDTEXTBOXCONTENTHEIGHT; the paragraph being drawn around it is kept, the body's wrapping pictures left outside
     internal static unsafe void DrawVmlTextBox(DocxInfo docxInfo, OpenXmlElement shape, V.TextBox textBox, DocxPictureStyle pictStyle, double x, double y, double* pdTextBoxContentHeight)
     {
@@ -650,7 +649,7 @@ internal partial class Module1
         docxPrgShapesText.drawShapes = true;
         double height = pictStyle.height;
         pictStyle.height -= inset[1] + inset[3];
-        mg(docxInfo, element, docxPrgShapesText, pictStyle.width - inset[0] - inset[2], pictStyle, pdTextBoxContentHeight == null ? pictStyle.nextTextbox : null, pdTextBoxContentHeight, pdTextBoxContentHeight == null ? 0 : 1);
+        ProcessTextBoxParagraphs(docxInfo, element, docxPrgShapesText, pictStyle.width - inset[0] - inset[2], pictStyle, pdTextBoxContentHeight == null ? pictStyle.nextTextbox : null, pdTextBoxContentHeight, pdTextBoxContentHeight == null ? 0 : 1);
         pictStyle.height = height;
         if (pdTextBoxContentHeight != null)
             *pdTextBoxContentHeight += inset[1] + inset[3];

@@ -724,7 +724,7 @@ internal partial class Module1
             else if (element is Drawing)
                 GetParagraphMultiDrawingProp_inline_anchor(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxPrgShapes, false, 0, element.ChildElements.Count);
             else if (IsPicture(element))
-                mn(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxPrgShapes, false, 0, element.ChildElements.Count);
+                ProcessVmlShapes(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxPrgShapes, false, 0, element.ChildElements.Count);
             else if (IsAlternateContent(element))
                 ol(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxPrgShapes);
         }

@@ -70,7 +70,7 @@ using DocumentFormat.OpenXml.Wordprocessing;
                                 {
                                     Picture typedChildElement = (Picture)(curElement);
                                     OpenXmlElement table = typedChildElement.GetFirstChild<OpenXmlElement>();
-                                    mn(docxInfo, table, docxPrgShapes, false, 0, typedChildElement.ChildElements.Count);
+                                    ProcessVmlShapes(docxInfo, table, docxPrgShapes, false, 0, typedChildElement.ChildElements.Count);
                                 }
                                 curElement = curElement.NextSibling();
                             } while (curElement != null);

@@ -46,11 +46,11 @@ internal partial class Module1
                 if (docxInfo.docxThemeFonts.major != null && docxInfo.docxThemeFonts.minor != null)
                 {
                     if (runFonts.AsciiTheme != null)
-                        docxRunPr.fontAscii = mt(docxInfo, runFonts.AsciiTheme.Value, docxRunPr.fontAscii);
+                        docxRunPr.fontAscii = GetThemeFontName(docxInfo, runFonts.AsciiTheme.Value, docxRunPr.fontAscii);
                     if (runFonts.HighAnsiTheme != null)
-                        docxRunPr.fontHighAnsi = mt(docxInfo, runFonts.HighAnsiTheme.Value, docxRunPr.fontHighAnsi);
+                        docxRunPr.fontHighAnsi = GetThemeFontName(docxInfo, runFonts.HighAnsiTheme.Value, docxRunPr.fontHighAnsi);
                     if (runFonts.ComplexScriptTheme != null)
-                        docxRunPr.fontCs = mt(docxInfo, runFonts.ComplexScriptTheme.Value, docxRunPr.fontCs);
+                        docxRunPr.fontCs = GetThemeFontName(docxInfo, runFonts.ComplexScriptTheme.Value, docxRunPr.fontCs);
                 }
             }
             else if (IsColor(element))
@@ -297,7 +297,7 @@ internal partial class Module1
     }
 
     // w:font -> DocxFont; embedded fonts de-obfuscated to temp files and added as font resources
-    internal static unsafe int mw(DocxInfo docxInfo, Font font, DocxFont docxFont)
+    internal static unsafe int GetFont(DocxInfo docxInfo, Font font, DocxFont docxFont)
     {
         if (font.Name != null)
             docxFont.name = font.Name.Value;
@@ -315,20 +315,20 @@ internal partial class Module1
             else if (element is Pitch && ((Pitch)element).Val != null)
                 docxFont.pitch = (byte)((Pitch)element).Val.Value;
             else if (element is EmbedRegularFont)
-                docxFont.pszEmbedRegularFont = mv(docxInfo, (FontRelationshipType)element);
+                docxFont.pszEmbedRegularFont = GetEmbeddedFontFile(docxInfo, (FontRelationshipType)element);
             else if (element is EmbedBoldFont)
-                docxFont.pszEmbedBoldFont = mv(docxInfo, (FontRelationshipType)element);
+                docxFont.pszEmbedBoldFont = GetEmbeddedFontFile(docxInfo, (FontRelationshipType)element);
             else if (element is EmbedItalicFont)
-                docxFont.pszEmbedItalicFont = mv(docxInfo, (FontRelationshipType)element);
+                docxFont.pszEmbedItalicFont = GetEmbeddedFontFile(docxInfo, (FontRelationshipType)element);
             else if (element is EmbedBoldItalicFont)
-                docxFont.pszEmbedBoldItalicFont = mv(docxInfo, (FontRelationshipType)element);
+                docxFont.pszEmbedBoldItalicFont = GetEmbeddedFontFile(docxInfo, (FontRelationshipType)element);
             element = element.NextSibling();
         }
         return 1;
     }
 
     // one embedded font part -> de-obfuscated temp file, added as a font resource; its path
-    internal static unsafe string mv(DocxInfo docxInfo, FontRelationshipType embed)
+    internal static unsafe string GetEmbeddedFontFile(DocxInfo docxInfo, FontRelationshipType embed)
     {
         if (embed.Id == null || embed.FontKey == null)
             return null;
@@ -342,7 +342,7 @@ internal partial class Module1
             stream.CopyTo(memory);
             fontData = memory.ToArray();
         }
-        mu(fontData, embed.FontKey.Value);
+        DecodeEmbeddedFont(fontData, embed.FontKey.Value);
         char* tempPath = stackalloc char[260];
         char* tempFile = stackalloc char[260];
         GetTempPathW(260, tempPath);

@@ -2,7 +2,7 @@ using System;
 
 internal partial class Module1
 {
-    internal static int lp(DocXFilter.DocxInfo docxInfo, DocXFilter.DocxPrgShapes docxPrgShapes, string styleValue, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxPictureStyle pictStyle)
+    internal static int GetVmlPictureStyle(DocXFilter.DocxInfo docxInfo, DocXFilter.DocxPrgShapes docxPrgShapes, string styleValue, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxPictureStyle pictStyle)
     {
         string[] keyValue, styleItems;
 
@@ -168,7 +168,7 @@ internal partial class Module1
 
         return 1;
     }
-    internal static bool lx(char[] path, int index)
+    internal static bool IsVmlPathSeparator(char[] path, int index)
     {
         if (index < path.Length)
         {
@@ -190,7 +190,7 @@ internal partial class Module1
         }
         return false;
     }
-    internal static bool ly(char[] path, int index)
+    internal static bool IsVmlPathCommand(char[] path, int index)
     {
         if (index < path.Length)
         {
@@ -212,7 +212,7 @@ internal partial class Module1
         }
         return false;
     }
-    internal static bool lz(char[] path, int index)
+    internal static bool IsVmlPathUnit(char[] path, int index)
     {
         if (index < path.Length)
         {
@@ -252,7 +252,7 @@ internal partial class Module1
 
         return false;
     }
-    internal static int mb(DocXFilter.DocxInfo docxInfo, char[] path, int curIndex, int nParamerters, double[] paramerters)
+    internal static int GetVmlPathParameters(DocXFilter.DocxInfo docxInfo, char[] path, int curIndex, int nParamerters, double[] paramerters)
     {
         int pos = curIndex;
         string token;
@@ -266,13 +266,13 @@ internal partial class Module1
             {
                 if (pos >= path.Length) break;
 
-                if (lx(path, pos)) {
+                if (IsVmlPathSeparator(path, pos)) {
                     pos = pos + 1;
                     break;
                 }
-                if (ly(path, pos)) break;
+                if (IsVmlPathCommand(path, pos)) break;
 
-                if (lz(path, pos)) {
+                if (IsVmlPathUnit(path, pos)) {
                     char secondChar;
                     char firstChar = path[pos];
                     pos = pos + 1;
@@ -295,7 +295,7 @@ internal partial class Module1
         
         return pos;
     }
-    internal static int mf(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, string nextTextbox)
+    internal static int AddNextTextBox(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, string nextTextbox)
     {
         if (docxInfo.docxTextBox.first == null) {
             DocXFilter.DocxTextBox textBox = new DocXFilter.DocxTextBox();
@@ -314,7 +314,7 @@ internal partial class Module1
         
         return 1;
     }
-    internal static unsafe int mg(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxPrgShapes docxPrgShapes, double width, DocXFilter.DocxPictureStyle pictStyle, string nextTextbox, double* pdTextBoxContentHeight, int getTextHeight)
+    internal static unsafe int ProcessTextBoxParagraphs(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxPrgShapes docxPrgShapes, double width, DocXFilter.DocxPictureStyle pictStyle, string nextTextbox, double* pdTextBoxContentHeight, int getTextHeight)
     {
         double rightInd, firstLineInd, x;
         bool conditionalContextualSpacing;
@@ -367,7 +367,7 @@ internal partial class Module1
 
                 // Check if the paragraph fits in the textbox
                 if (nextTextbox != null && (docxInfo.controls.yPos - firstLineInd + x + docxInfo.docxPrgLinePr.prgHeight) > pictStyle.height) {
-                    mf(docxInfo, element, nextTextbox);
+                    AddNextTextBox(docxInfo, element, nextTextbox);
                     break;
                 }
 
@@ -412,15 +412,15 @@ internal partial class Module1
         
         return 1;
     }
-    internal static unsafe int mp(void* left, void* right)
+    internal static unsafe int CompareInts(void* left, void* right)
     {
         return *(int*)left - *(int*)right;
     }
-    internal static bool ms(DocumentFormat.OpenXml.OpenXmlElement element)
+    internal static bool IsTextWrap(DocumentFormat.OpenXml.OpenXmlElement element)
     {
         return element is DocumentFormat.OpenXml.Vml.Wordprocessing.TextWrap;
     }
-    internal static string mt(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.Wordprocessing.ThemeFontValues themeFontValue, string defFont)
+    internal static string GetThemeFontName(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.Wordprocessing.ThemeFontValues themeFontValue, string defFont)
     {
         switch (themeFontValue)
         {
@@ -452,7 +452,7 @@ internal partial class Module1
                 return defFont;
         }
     }
-    internal static void mu(byte[] fontData, string guid)
+    internal static void DecodeEmbeddedFont(byte[] fontData, string guid)
     {
         guid = guid.Replace("-", "");
         guid = guid.Replace("}", "");
@@ -476,7 +476,7 @@ internal partial class Module1
             dataIndex = dataIndex + 1;
         } while (dataIndex < 32 && dataIndex < fontData.Length);
     }
-    internal static int mx(DocXFilter.DocxInfo docxInfo)
+    internal static int ProcessFontTablePart(DocXFilter.DocxInfo docxInfo)
     {
         // Check if there are fonts in the document
         if (docxInfo.docPart.FontTablePart == null) return 1;
@@ -500,7 +500,7 @@ internal partial class Module1
                 }
 
                 DocumentFormat.OpenXml.Wordprocessing.Font docXmlFont = (DocumentFormat.OpenXml.Wordprocessing.Font)firstChild;
-                mw(docxInfo, docXmlFont, docxInfo.fontTable.last);
+                GetFont(docxInfo, docXmlFont, docxInfo.fontTable.last);
             }
 
             firstChild = firstChild.NextSibling();
@@ -508,7 +508,7 @@ internal partial class Module1
         
         return 1;
     }
-    internal static DocXFilter.DocxFont my(DocXFilter.DocxInfo docxInfo, string font)
+    internal static DocXFilter.DocxFont FindDocxFont(DocXFilter.DocxInfo docxInfo, string font)
     {
         DocXFilter.DocxFontTable docxFontTable = docxInfo.fontTable;
         if (docxFontTable == null) return null;
@@ -523,7 +523,7 @@ internal partial class Module1
 
         return null;
     }
-    internal static int na(DocXFilter.DocxInfo docxInfo)
+    internal static int ProcessHeadersAndFooters(DocXFilter.DocxInfo docxInfo)
     {
         DocXFilter.DocxSectPr currSectPr;
         DocXFilter.DocxSectCols currSectCols;
