@@ -164,7 +164,7 @@ public unsafe class DocxDrawingTests
         string type = "<v:shapetype id=\"_x0000_t202\" coordsize=\"21600,21600\" path=\"m,l,21600r21600,l21600,xe\"/>";
         string Box(string id, int top, int height, string style, string paragraphs) => $"<v:shape id=\"{id}\" type=\"#_x0000_t202\" style=\"position:absolute;margin-left:300pt;margin-top:{top}pt;width:150pt;height:{height}pt;z-index:1;{Page}\" fillcolor=\"#ffff00\">"
             + $"<v:textbox style=\"{style}\" inset=\"6pt,3pt,0,0\"><w:txbxContent>{paragraphs}</w:txbxContent></v:textbox></v:shape>";
-        // in mc:AlternateContent's fallback (ol); the text after the box goes on in its paragraph
+        // in mc:AlternateContent's fallback (ProcessAlternateContent); the text after the box goes on in its paragraph
         string body = $"<w:p>{T("before")}<w:r><mc:AlternateContent xmlns:mc=\"http://schemas.openxmlformats.org/markup-compatibility/2006\"><mc:Fallback><w:pict {VmlNs}>{type}"
             + Box("tb1", 600, 80, "", "<w:p><w:r><w:t>First box paragraph</w:t></w:r></w:p><w:p><w:pPr><w:jc w:val=\"right\"/></w:pPr><w:r><w:t>Second</w:t></w:r></w:p>")
             + $"</w:pict></mc:Fallback></mc:AlternateContent></w:r>{T("after")}</w:p>";

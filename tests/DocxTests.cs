@@ -334,9 +334,9 @@ public unsafe class DocxTests
         Assert.Contains("  hyperlink target=https://example.com/docs anchor=", filter.Read);
         Assert.Contains("  hyperlink target= anchor=top", filter.Read);
         Assert.Contains(filter.Read, l => l.StartsWith("content control alias=\"Summary\" tag=\"sum\"") && l.Contains("italic"));
-        Assert.False(M.nz(" HYPERLINK x ", null));
-        Assert.True(M.nz(" NUMPAGES ", "NUMPAGES"));
-        Assert.Equal(NumberFormatValues.LowerRoman, M.ob(new[] { "PAGE", "\\*", "roman" }, NumberFormatValues.Decimal));
+        Assert.False(M.IsFieldType(" HYPERLINK x ", null));
+        Assert.True(M.IsFieldType(" NUMPAGES ", "NUMPAGES"));
+        Assert.Equal(NumberFormatValues.LowerRoman, M.GetFieldNumberFormat(new[] { "PAGE", "\\*", "roman" }, NumberFormatValues.Decimal));
     }
 
     [Fact]

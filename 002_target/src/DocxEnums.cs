@@ -1,4 +1,4 @@
-// The part's own enums that the decompiled files use and do not hold (values from their uses).
+// The part's own enums.
 namespace DocXFilter
 {
     enum DocxParagraphBorderType

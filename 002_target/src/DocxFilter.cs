@@ -80,7 +80,7 @@ namespace DocXFilter
             Module1.ProcessNumberingDefinitionsPart(i);
             Module1.ProcessFontTablePart(i);
 
-            // the section list: paragraph sections (PrgPropertiesProcess) and the body's section (sc), read while loading
+            // the section list: paragraph sections (PrgPropertiesProcess) and the body's section (ProcessBodySectionProperties), read while loading
             Body body = i.docPart.Document.Body;
             i.flags.isLoad = true;
             foreach (OpenXmlElement element in body.ChildElements)
@@ -88,16 +88,16 @@ namespace DocXFilter
                 if (element is Paragraph && ((Paragraph)element).ParagraphProperties != null)
                     Module1.PrgPropertiesProcess(i, ((Paragraph)element).ParagraphProperties.GetFirstChild<OpenXmlElement>(), i.docxPrgPr, null, 0);
                 else if (Module1.IsSectionProperties(element))
-                    Module1.sc(i, element);
+                    Module1.ProcessBodySectionProperties(i, element);
             }
             if (i.sectPrList.first == null)
-                Module1.sc(i, new SectionProperties());
+                Module1.ProcessBodySectionProperties(i, new SectionProperties());
             i.flags.isLoad = false;
             i.curSectPr = i.sectPrList.first;
             Module1.ProcessHeadersAndFooters(i);
             i.curPageNum = 1;
             i.curSectPr.secFirstPage = 1;
-            Module1.qb(i, 1);
+            Module1.SetPageLayout(i, 1);
 
             ReportParts();
             ReadBody(body.ChildElements);
@@ -192,9 +192,9 @@ namespace DocXFilter
                     SdtBlock sdt = (SdtBlock)element;
                     Module1.SetRunPrAttribsFromRunPr(i.docxRunPr, i.docxRunPrDefault);
                     if (sdt.SdtProperties != null)
-                        Module1.of(i, sdt.SdtProperties.GetFirstChild<OpenXmlElement>());
+                        Module1.ProcessSdtRunProperties(i, sdt.SdtProperties.GetFirstChild<OpenXmlElement>());
                     if (sdt.SdtEndCharProperties != null)
-                        Module1.og(i, sdt.SdtEndCharProperties.GetFirstChild<OpenXmlElement>());
+                        Module1.ProcessSdtEndRunProperties(i, sdt.SdtEndCharProperties.GetFirstChild<OpenXmlElement>());
                     SdtAlias alias = sdt.SdtProperties?.GetFirstChild<SdtAlias>();
                     Tag tag = sdt.SdtProperties?.GetFirstChild<Tag>();
                     read.Add($"content control alias=\"{alias?.Val?.Value}\" tag=\"{tag?.Val?.Value}\" {Run(i.docxRunPr)}");
@@ -234,7 +234,7 @@ namespace DocXFilter
                 else if (element is Hyperlink)
                 {
                     DocxPrgShapes docxPrgShapes = new DocxPrgShapes();
-                    Module1.oo(i, (Hyperlink)element, docxPrgShapes, true);
+                    Module1.SetHyperlink(i, (Hyperlink)element, docxPrgShapes, true);
                     read.Add($"  hyperlink target={docxPrgShapes.hyperlink.target} anchor={docxPrgShapes.hyperlink.anchor}");
                     ReadRuns(element.ChildElements);
                 }
@@ -249,7 +249,7 @@ namespace DocXFilter
                     DocxRunPr saved = new DocxRunPr();
                     Module1.SetRunPrAttribsFromRunPr(saved, i.docxRunPr);
                     if (((SdtRun)element).SdtProperties != null)
-                        Module1.of(i, ((SdtRun)element).SdtProperties.GetFirstChild<OpenXmlElement>());
+                        Module1.ProcessSdtRunProperties(i, ((SdtRun)element).SdtProperties.GetFirstChild<OpenXmlElement>());
                     read.Add($"  content control (run) {Run(i.docxRunPr)}");
                     if (((SdtRun)element).SdtContentRun != null)
                         ReadRuns(((SdtRun)element).SdtContentRun.ChildElements);
@@ -288,7 +288,7 @@ namespace DocXFilter
                             i.docxFieldChar.ffData.name = null;
                             i.docxFieldChar.ffData.size = 0;
                             i.docxFieldChar.ffData.@checked = false;
-                            Module1.oj(i, fieldChar.FormFieldData, i.docxFieldChar);
+                            Module1.GetFormFieldData(i, fieldChar.FormFieldData, i.docxFieldChar);
                             if (fieldChar.FormFieldData.GetFirstChild<CheckBox>() != null)
                                 read.Add($"  checkbox name={i.docxFieldChar.ffData.name} size={i.docxFieldChar.ffData.size} checked={i.docxFieldChar.ffData.@checked}");
                         }
@@ -316,7 +316,7 @@ namespace DocXFilter
         private void Field(string instructionText)
         {
             string[] words = Module1.SplitStringBySplitterDeleteEmptyEntries(instructionText, " ");
-            read.Add($"  field \"{instructionText.Trim()}\" known={Module1.nz(instructionText, null)} format={Module1.ob(words, NumberFormatValues.Decimal)}");
+            read.Add($"  field \"{instructionText.Trim()}\" known={Module1.IsFieldType(instructionText, null)} format={Module1.GetFieldNumberFormat(words, NumberFormatValues.Decimal)}");
         }
 
         private void ReadTable(Table table)
@@ -434,21 +434,21 @@ namespace DocXFilter
             List<OpenXmlElement> body = i.docPart.Document.Body.ChildElements.ToList();
             Restart();
             i.docxPageElements = null;
-            Module1.jq(i, DocxCurrentPosition.iTable);
+            Module1.SetCurrentPosition(i, DocxCurrentPosition.iTable);
             i.flags.isInfo = true;
             i.curSectPr.secFirstPage = 1;
-            Module1.qb(i, 1);
+            Module1.SetPageLayout(i, 1);
             i.docxPageElements[0].sectPr = i.curSectPr;
             for (int k = 0; k < body.Count; k++)
             {
                 int page = i.curPageNum;
                 DocxPageElements column = i.docxPageElements[page - 1];
                 i.parentElementsCount = k;
-                Module1.oe(i, body[k], null, new DocxPrgShapes(), false, i.docxPageElements[page - 1].first.parent == k, 0, 1);
+                Module1.ProcessBlockElements(i, body[k], null, new DocxPrgShapes(), false, i.docxPageElements[page - 1].first.parent == k, 0, 1);
                 if (i.curPageNum != page || i.docxPageElements[page - 1] != column)
                 {
-                    Module1.jq(i, DocxCurrentPosition.iTable);
-                    Module1.qb(i, i.curPageNum);
+                    Module1.SetCurrentPosition(i, DocxCurrentPosition.iTable);
+                    Module1.SetPageLayout(i, i.curPageNum);
                     if (body[k] is Table && i.controls.yPos > i.controls.pageLogicalHeight + 0.01)
                         PaginateTableRows(k, body[k]);
                 }
@@ -461,7 +461,7 @@ namespace DocXFilter
             i.flags.isInfo = false;
         }
 
-        // the rows of table K that oe moved to a new page and that go past it: each page ends before the row that does not fit
+        // the rows of table K that ProcessBlockElements moved to a new page and that go past it: each page ends before the row that does not fit
         private void PaginateTableRows(int k, OpenXmlElement table)
         {
             DocxInfo i = docxInfo;
@@ -478,14 +478,14 @@ namespace DocXFilter
                     page.last.parent = k;
                     page.last.rowNum = row;
                     i.curPageNum = Module1.NextColumn(i);
-                    Module1.jq(i, DocxCurrentPosition.iTable);
+                    Module1.SetCurrentPosition(i, DocxCurrentPosition.iTable);
                     page = i.docxPageElements[i.curPageNum - 1];
                     page.first.parent = k;
                     page.first.child = page.first.prgLineNum = 0;
                     page.first.rowNum = row + 1;
                     page.last.rowNum = docxTableHeight.rowsCount;
                     page.sectPr = i.curSectPr;
-                    Module1.qb(i, i.curPageNum);
+                    Module1.SetPageLayout(i, i.curPageNum);
                     y = Module1.GetColumnPosY(i);
                 }
                 y += docxTableHeight.rows[row].rowHeight;
@@ -533,11 +533,11 @@ namespace DocXFilter
                     if (body[k] is Paragraph)
                     {
                         i.parentElementsCount = k;
-                        Module1.oe(i, body[k], null, new DocxPrgShapes(), false, true, 0, 1);
+                        Module1.ProcessBlockElements(i, body[k], null, new DocxPrgShapes(), false, true, 0, 1);
                     }
                 i.curSectPr = pageElements.sectPr;
                 i.curPageNum = page;
-                Module1.qb(i, page);
+                Module1.SetPageLayout(i, page);
                 DocxSectPr sectPr = i.curSectPr;
                 Module1.SetColumn(sectPr.columns, Math.Max(1, pageElements.curCol));
                 i.flags.isRender = true;
@@ -559,7 +559,7 @@ namespace DocXFilter
                 i.parentElementsCount = pageElements.first.parent;
                 i.docxPageElements[page - 1] = pageElements;
                 if (body.Count > 0)
-                    Module1.oe(i, body[pageElements.first.parent], null, new DocxPrgShapes(), false, true, 0, pageElements.last.parent + 1 - pageElements.first.parent);
+                    Module1.ProcessBlockElements(i, body[pageElements.first.parent], null, new DocxPrgShapes(), false, true, 0, pageElements.last.parent + 1 - pageElements.first.parent);
                 i.docxPageElements[page - 1] = columns[columns.Count - 1];
                 i.flags.isRender = false;
             }
@@ -588,7 +588,7 @@ namespace DocXFilter
             if (element is Paragraph && pageElements.first.prgLineNum > 1)
             {
                 Paragraph paragraph = (Paragraph)element;
-                Module1.kj(i, paragraph.GetFirstChild<OpenXmlElement>(), new DocxPrgShapes(), pageElements.width, false, 0, paragraph.ChildElements.Count);
+                Module1.LayoutParagraph(i, paragraph.GetFirstChild<OpenXmlElement>(), new DocxPrgShapes(), pageElements.width, false, 0, paragraph.ChildElements.Count);
                 for (DocxPrgLinePr line = i.docxPrgLinePr.first; line != null && line.lineNum < pageElements.first.prgLineNum; line = line.next)
                     offset -= Module1.GetLineHeight(i, i.docxPrgPr, line);
             }

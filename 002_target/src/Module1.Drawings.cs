@@ -137,7 +137,7 @@ internal partial class Module1
         return 1;
     }
 
-    // the top of the paragraph's first line: drawing, where ot draws it; laying out, where it will be (after its spacing before)
+    // the top of the paragraph's first line: drawing, where ProcessParagraph draws it; laying out, where it will be (after its spacing before)
     internal static double GetAnchorParagraphTop(DocxInfo docxInfo)
     {
         DocxControls controls = docxInfo.controls;

@@ -1,9 +1,9 @@
-// The layout and drawing functions the decompiled files call and that have no body anywhere (DOCX 2 of 3), written
-// from their callers and the data classes they fill (shared/gaps/002_target.md §3.2). A paragraph is laid out by kj,
-// which runs ot with flags.getPrgLinePr set: then om, ny, od ... measure their text into the lines of
+// Layout and drawing. A paragraph is laid out by LayoutParagraph, which runs ProcessParagraph with flags.getPrgLinePr
+// set: then ProcessRun, ProcessListLabel, ProcessSimpleField ... measure their text into the lines of
 // docxInfo.docxPrgLinePr (SetPositionalTabProp starts a line, each line's firstCharIndex is the paragraph's unit
 // where it starts: a character of text, a tab, a break, a field's value character, a list label). Drawn (flags.isRender,
-// ot again) the same units walk the same lines. Pages: jq moves the position and starts pages while paginating.
+// ProcessParagraph again) the same units walk the same lines. Pages: SetCurrentPosition moves the position and starts
+// pages while paginating.
 using System;
 using System.Globalization;
 using DocumentFormat.OpenXml;
@@ -13,7 +13,7 @@ using DocXFilter;
 internal partial class Module1
 {
     // the position advanced (a paragraph laid), reset (a new page) or a page about to start (a table split)
-    internal static int jq(DocxInfo docxInfo, DocxCurrentPosition position)
+    internal static int SetCurrentPosition(DocxInfo docxInfo, DocxCurrentPosition position)
     {
         DocxControls controls = docxInfo.controls;
         if (docxInfo.docxPageElements == null || docxInfo.docxPageElements.Length < docxInfo.curPageNum + 2)
@@ -36,7 +36,7 @@ internal partial class Module1
                     docxInfo.curPageNum--;
             }
             if (docxInfo.flags.isInfo && docxInfo.curSectPr != null)
-                qb(docxInfo, docxInfo.curPageNum);
+                SetPageLayout(docxInfo, docxInfo.curPageNum);
         }
         else if (position == DocxCurrentPosition.iParagraph)
         {
@@ -74,7 +74,7 @@ internal partial class Module1
                     int pageNum = docxInfo.curPageNum;
                     double width = GetColumnWidth(docxInfo);
                     docxInfo.curPageNum = prev != null && prev.havePageBreak ? pageNum + 1 : NextColumn(docxInfo);
-                    jq(docxInfo, DocxCurrentPosition.iTable);
+                    SetCurrentPosition(docxInfo, DocxCurrentPosition.iTable);
                     page = docxInfo.docxPageElements[docxInfo.curPageNum - 1];
                     page.first.parent = docxInfo.parentElementsCount;
                     page.first.child = 0;
@@ -83,7 +83,7 @@ internal partial class Module1
                     page.sectPr = docxInfo.curSectPr;
                     page.width = prev == null ? 0 : width;
                     if (docxInfo.curPageNum != pageNum)
-                        jq(docxInfo, DocxCurrentPosition.NEW_PAGE);
+                        SetCurrentPosition(docxInfo, DocxCurrentPosition.NEW_PAGE);
                     y = GetColumnPosY(docxInfo);
                 }
                 y += height;
@@ -103,7 +103,7 @@ internal partial class Module1
                         page.last.child = -1;
                         page.last.prgLineNum = -1;
                         docxInfo.curPageNum++;
-                        jq(docxInfo, DocxCurrentPosition.iTable);
+                        SetCurrentPosition(docxInfo, DocxCurrentPosition.iTable);
                         page = docxInfo.docxPageElements[docxInfo.curPageNum - 1];
                         page.first.parent = docxInfo.parentElementsCount + 1;
                         page.first.child = 0;
@@ -111,7 +111,7 @@ internal partial class Module1
                         page.first.rowNum = 0;
                         page.sectPr = docxInfo.curSectPr;
                         docxInfo.curSectPr.secFirstPage = docxInfo.curPageNum;
-                        jq(docxInfo, DocxCurrentPosition.NEW_PAGE);
+                        SetCurrentPosition(docxInfo, DocxCurrentPosition.NEW_PAGE);
                     }
                     else
                     {
@@ -174,7 +174,7 @@ internal partial class Module1
     }
 
     // the height of a header's or footer's content (its paragraphs and tables laid out, nothing drawn)
-    internal static double mz(DocxInfo docxInfo, OpenXmlElement element)
+    internal static double GetHeaderFooterHeight(DocxInfo docxInfo, OpenXmlElement element)
     {
         if (element == null)
             return 0;
@@ -199,13 +199,13 @@ internal partial class Module1
         SetColumn(cols, cols.count);
         cols.col[0].width = cols.curPosX + cols.col[cols.count - 1].width;
         SetColumn(cols, 1);
-        oe(docxInfo, element, null, new DocxPrgShapes(), false, true, 0, element.Parent.ChildElements.Count);
+        ProcessBlockElements(docxInfo, element, null, new DocxPrgShapes(), false, true, 0, element.Parent.ChildElements.Count);
         cols.col[0].width = width;
         return 1;
     }
 
     // a border line in the border's colour, width (eighths of a point) and style
-    internal static unsafe int oq(HDC__* engine, DocxPrBorder border, double x1, double y1, double x2, double y2)
+    internal static unsafe int DrawBorderLine(HDC__* engine, DocxPrBorder border, double x1, double y1, double x2, double y2)
     {
         if (border.type == BorderValues.None || border.type == BorderValues.Nil)
             return 1;
@@ -219,7 +219,7 @@ internal partial class Module1
     }
 
     // a shading rectangle; in the body, kept between the header and the footer
-    internal static unsafe int kq(DocxInfo docxInfo, uint fillColor, double x, double y, double width, double height)
+    internal static unsafe int DrawShadingRect(DocxInfo docxInfo, uint fillColor, double x, double y, double width, double height)
     {
         DocxControls controls = docxInfo.controls;
         if (docxInfo.bodyType == DocxBodyType.mainBody)
@@ -253,9 +253,9 @@ internal partial class Module1
         docxPrgLinePr.lineHeight = docxPrgLinePr.lineAscent + docxPrgLinePr.lineDescent;
     }
 
-    // a paragraph laid out into lines of WIDTH: its runs measured by ot with flags.getPrgLinePr; returns its height
-    // (its lines; the spacing after it is added by jq)
-    internal static unsafe double kj(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes, double width, bool isParent, int childFirst, int childLast)
+    // a paragraph laid out into lines of WIDTH: its runs measured by ProcessParagraph with flags.getPrgLinePr; returns its
+    // height (its lines; the spacing after it is added by SetCurrentPosition)
+    internal static unsafe double LayoutParagraph(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes, double width, bool isParent, int childFirst, int childLast)
     {
         DocxPrgLinePrLinkList linePr = docxInfo.docxPrgLinePr;
         SetPrgLinePrList(linePr, linePr, width);
@@ -265,7 +265,7 @@ internal partial class Module1
         bool getPrgLinePr = flags.getPrgLinePr;
         flags.getPrgLinePr = true;
         flags.isNum = false;
-        ot(docxInfo, element, docxPrgShapes, isParent, childFirst, childLast, null);
+        ProcessParagraph(docxInfo, element, docxPrgShapes, isParent, childFirst, childLast, null);
         flags.getPrgLinePr = getPrgLinePr;
         tagTEXTMETRICW textMetric;
         if (linePr.last == null)
@@ -534,9 +534,9 @@ internal partial class Module1
         HFONT__* oldFont;
         HFONT__* font = SetDrawFont(engine, &logFont, &oldFont);
         if (docxRunPr.highlight != HighlightColorValues.None)
-            kq(docxInfo, GetHighlightColor(docxRunPr.highlight), x, y, width, textMetric.tmHeight);
+            DrawShadingRect(docxInfo, GetHighlightColor(docxRunPr.highlight), x, y, width, textMetric.tmHeight);
         else if (docxRunPr.shade)
-            kq(docxInfo, docxRunPr.shadeColor, x, y, width, textMetric.tmHeight);
+            DrawShadingRect(docxInfo, docxRunPr.shadeColor, x, y, width, textMetric.tmHeight);
         tagRECT rect;
         rect.left = (int)x;
         rect.top = (int)y;
@@ -550,9 +550,9 @@ internal partial class Module1
         border.width = 4;
         border.type = BorderValues.Single;
         if (docxRunPr.underline != UnderlineValues.None)
-            oq(engine, border, x, y + textMetric.tmAscent + 1, x + width, y + textMetric.tmAscent + 1);
+            DrawBorderLine(engine, border, x, y + textMetric.tmAscent + 1, x + width, y + textMetric.tmAscent + 1);
         if (docxRunPr.strike || docxRunPr.Doublestrike)
-            oq(engine, border, x, y + textMetric.tmAscent * 0.65, x + width, y + textMetric.tmAscent * 0.65);
+            DrawBorderLine(engine, border, x, y + textMetric.tmAscent * 0.65, x + width, y + textMetric.tmAscent * 0.65);
         FreeDrawFont(engine, font, &oldFont);
     }
 
@@ -641,7 +641,7 @@ internal partial class Module1
 
     // a run's content (w:r children): text measured or drawn through the engine, tabs with leaders, breaks, field
     // characters and instruction text, symbols, positional tabs; the run's drawings and pictures handed to their functions
-    internal static unsafe int om(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes, DocxRunPr docxRunPr)
+    internal static unsafe int ProcessRun(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes, DocxRunPr docxRunPr)
     {
         DocxFieldChar fieldChar = docxInfo.docxFieldChar;
         for (; element != null; element = element.NextSibling())
@@ -684,13 +684,13 @@ internal partial class Module1
                     fieldChar.isFldChar = true;
                     fieldChar.fldText = "";
                     if (fldChar.FormFieldData != null)
-                        oj(docxInfo, fldChar.FormFieldData, fieldChar);
+                        GetFormFieldData(docxInfo, fldChar.FormFieldData, fieldChar);
                 }
                 else if (fieldChar.isFldChar)
                 {
                     // the instruction's value replaces the field's result when the filter knows the field
                     fieldChar.isFldChar = false;
-                    if (nz(fieldChar.fldText, null))
+                    if (IsFieldType(fieldChar.fldText, null))
                         TextOut(docxInfo, GetFieldValue(docxInfo, fieldChar.fldText), docxRunPr, docxPrgShapes, false);
                     else
                         fieldChar.fldText = null;
@@ -726,7 +726,7 @@ internal partial class Module1
             else if (IsPicture(element))
                 ProcessVmlShapes(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxPrgShapes, false, 0, element.ChildElements.Count);
             else if (IsAlternateContent(element))
-                ol(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxPrgShapes);
+                ProcessAlternateContent(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxPrgShapes);
         }
         return 1;
     }
@@ -774,7 +774,7 @@ internal partial class Module1
     internal static string GetFieldValue(DocxInfo docxInfo, string instruction)
     {
         string[] words = SplitStringBySplitterDeleteEmptyEntries(instruction, " ");
-        if (nz(instruction, "PAGE"))
+        if (IsFieldType(instruction, "PAGE"))
         {
             // pages numbered on from the document's start, or from a section's own start (w:pgNumType/@w:start)
             int number = docxInfo.curPageNum;
@@ -785,13 +785,13 @@ internal partial class Module1
                 if (sectPr == docxInfo.curSectPr)
                     break;
             }
-            return GetNumberText(number, ob(words, docxInfo.curSectPr.numberFormat));
+            return GetNumberText(number, GetFieldNumberFormat(words, docxInfo.curSectPr.numberFormat));
         }
-        if (nz(instruction, "NUMPAGES"))
-            return GetNumberText(docxInfo.totalPages, ob(words, NumberFormatValues.Decimal));
-        if (nz(instruction, "DATE"))
+        if (IsFieldType(instruction, "NUMPAGES"))
+            return GetNumberText(docxInfo.totalPages, GetFieldNumberFormat(words, NumberFormatValues.Decimal));
+        if (IsFieldType(instruction, "DATE"))
             return DateTime.Now.ToString("M/d/yyyy", CultureInfo.InvariantCulture);
-        if (nz(instruction, "FORMCHECKBOX"))
+        if (IsFieldType(instruction, "FORMCHECKBOX"))
             return docxInfo.docxFieldChar.ffData.@checked ? "\u2612" : "\u2610";
         return "";
     }
@@ -823,19 +823,19 @@ internal partial class Module1
     }
 
     // a simple field: its value for the fields the filter knows, else its result runs
-    internal static int od(DocxInfo docxInfo, SimpleField simpleField, DocxPrgShapes docxPrgShapes)
+    internal static int ProcessSimpleField(DocxInfo docxInfo, SimpleField simpleField, DocxPrgShapes docxPrgShapes)
     {
         string instruction = simpleField.Instruction != null ? simpleField.Instruction.Value : "";
-        if (nz(instruction, null))
+        if (IsFieldType(instruction, null))
         {
             TextOut(docxInfo, GetFieldValue(docxInfo, instruction), docxInfo.docxRunPr, docxPrgShapes, false);
             return 1;
         }
-        return op(docxInfo, simpleField.GetFirstChild<OpenXmlElement>(), docxPrgShapes);
+        return ProcessHyperlinkRuns(docxInfo, simpleField.GetFirstChild<OpenXmlElement>(), docxPrgShapes);
     }
 
     // the runs of a hyperlink (and of the fields, insertions and smart tags in it), each from the same run properties
-    internal static int op(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes)
+    internal static int ProcessHyperlinkRuns(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes)
     {
         DocxRunPr docxRunPr = new DocxRunPr();
         SetRunPrAttribsFromRunPr(docxRunPr, docxInfo.docxRunPr);
@@ -843,34 +843,34 @@ internal partial class Module1
         {
             SetRunPrAttribsFromRunPr(docxInfo.docxRunPr, docxRunPr);
             if (element is Run)
-                om(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxPrgShapes, docxInfo.docxRunPr);
+                ProcessRun(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxPrgShapes, docxInfo.docxRunPr);
             else if (element is SimpleField)
-                od(docxInfo, (SimpleField)element, docxPrgShapes);
+                ProcessSimpleField(docxInfo, (SimpleField)element, docxPrgShapes);
             else if (IsInsertedRun(element))
-                sb(docxInfo, element, docxPrgShapes);
+                ProcessInsertedRun(docxInfo, element, docxPrgShapes);
             else if (element is OpenXmlUnknownElement && element.LocalName == "smartTag")
-                nj(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxPrgShapes, docxInfo.docxRunPr);
+                ProcessSmartTag(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxPrgShapes, docxInfo.docxRunPr);
         }
         SetRunPrAttribsFromRunPr(docxInfo.docxRunPr, docxRunPr);
         return 1;
     }
 
     // an insertion (w:ins, or its first child): its runs
-    internal static int sb(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes)
+    internal static int ProcessInsertedRun(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes)
     {
         if (element is InsertedRun)
             element = element.GetFirstChild<OpenXmlElement>();
-        return op(docxInfo, element, docxPrgShapes);
+        return ProcessHyperlinkRuns(docxInfo, element, docxPrgShapes);
     }
 
     // a smart tag's children (from its first): its runs
-    internal static int nj(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes, DocxRunPr docxRunPr)
+    internal static int ProcessSmartTag(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes, DocxRunPr docxRunPr)
     {
-        return op(docxInfo, element, docxPrgShapes);
+        return ProcessHyperlinkRuns(docxInfo, element, docxPrgShapes);
     }
 
     // the list label of the current list level (its number in the level's format, its run properties) and its suffix
-    internal static unsafe int ny(DocxInfo docxInfo, DocxPrgPr docxPrgPr, DocxPrgShapes docxPrgShapes, DocxNum docxNum)
+    internal static unsafe int ProcessListLabel(DocxInfo docxInfo, DocxPrgPr docxPrgPr, DocxPrgShapes docxPrgShapes, DocxNum docxNum)
     {
         DocxLevel[] levels = null;
         if (docxNum == null || docxNum.text == null || GetNumberingLevels(docxInfo, docxNum.numId, ref levels) == 0 || docxNum.ilvl >= levels.Length)
@@ -945,7 +945,7 @@ internal partial class Module1
         cols.col[cols.curCol - 1].width = width > 0 ? width : cellHeight.cellWidth;
         cols.curPosX = curPosX + x;
         docxInfo.controls.yPos = y;
-        oe(docxInfo, element, null, new DocxPrgShapes(), false, true, 0, element.Parent.ChildElements.Count);
+        ProcessBlockElements(docxInfo, element, null, new DocxPrgShapes(), false, true, 0, element.Parent.ChildElements.Count);
         double height = docxInfo.controls.yPos - y;
         SetPrgLinePrList(docxInfo.docxPrgLinePr, null, 0);
         cols.col[cols.curCol - 1].width = colWidth;
@@ -988,7 +988,7 @@ internal partial class Module1
         border.color = value.color;
         border.type = value.value;
         border.width = value.size;
-        oq(docxInfo.engineDispatch, border, x1, y1, x2, y2);
+        DrawBorderLine(docxInfo.engineDispatch, border, x1, y1, x2, y2);
     }
 
     // whether a row from Y (relative to the body) is on the page: in the body, between the header and the footer
@@ -1032,7 +1032,7 @@ internal partial class Module1
             DocxCellHeight cell = rowHeight.cells[c];
             double cellX = docxTableHeight.xTableStartPos + cell.xCellPos;
             if (cells[c].shade)
-                kq(docxInfo, cells[c].fill, curSectPr.marginLeft + curSectPr.columns.curPosX + cellX, docxInfo.controls.yStartPos + y, cell.cellWidth, rowHeight.rowHeight);
+                DrawShadingRect(docxInfo, cells[c].fill, curSectPr.marginLeft + curSectPr.columns.curPosX + cellX, docxInfo.controls.yStartPos + y, cell.cellWidth, rowHeight.rowHeight);
             if (cells[c].mergedAbove || cells[c].cell.FirstChild == null)
                 continue;
             SetPrgPrAttribsFromPrgPr(docxInfo.docxPrgPrDefault, cells[c].prgPr);

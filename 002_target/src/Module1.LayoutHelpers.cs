@@ -430,14 +430,14 @@ internal partial class Module1
 				if (element as SdtProperties != null)
 				{
 					OpenXmlElement firstChild = ((SdtProperties)element).GetFirstChild<OpenXmlElement>();
-					Module1.of(docxInfo, firstChild);
+					Module1.ProcessSdtRunProperties(docxInfo, firstChild);
 				}
 				else
 				{
 					if (element as SdtEndCharProperties != null)
 					{
 						OpenXmlElement firstChild2 = ((SdtEndCharProperties)element).GetFirstChild<OpenXmlElement>();
-						Module1.og(docxInfo, firstChild2);
+						Module1.ProcessSdtEndRunProperties(docxInfo, firstChild2);
 					}
 					else
 					{
@@ -450,7 +450,7 @@ internal partial class Module1
 							}
 							sdtBlockHeight.sdtConts[sdtBlockHeight.countStdCont] = new DocxSdtContentBlock();
 							sdtBlockHeight.sdtConts[sdtBlockHeight.countStdCont].contents = new DocxSdtContHeight[((SdtContentBlock)element).ChildElements.Count];
-							Module1.oe(docxInfo, firstChild3, sdtBlockHeight.sdtConts[sdtBlockHeight.countStdCont], docxPrgShapes, isParent, isParentfirst, childFirst, childLast);
+							Module1.ProcessBlockElements(docxInfo, firstChild3, sdtBlockHeight.sdtConts[sdtBlockHeight.countStdCont], docxPrgShapes, isParent, isParentfirst, childFirst, childLast);
 							DocxSdtContentBlock docxSdtContentBlock = sdtBlockHeight.sdtConts[sdtBlockHeight.countStdCont];
 							DocxSdtContHeight[] contents = docxSdtContentBlock.contents;
 							for (int i = 0; i < contents.Length; i++)

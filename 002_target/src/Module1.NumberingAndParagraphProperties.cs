@@ -514,13 +514,13 @@ using System.Resources;
                     docxInfo.docxPageElements[docxInfo.curPageNum - 1].first.child = 0;
                     docxInfo.docxPageElements[docxInfo.curPageNum - 1].first.prgLineNum = 0;
                     docxInfo.docxPageElements[docxInfo.curPageNum - 1].sectPr = docxInfo.curSectPr;
-                    jq(docxInfo, DocXFilter.DocxCurrentPosition.NEW_PAGE);
+                    SetCurrentPosition(docxInfo, DocXFilter.DocxCurrentPosition.NEW_PAGE);
                 }
 
                 if (docxInfo.flags.isLoad || docxInfo.flags.getDocxObjects)
                 {
                     if (docxInfo.flags.isRender)
-                        jq(docxInfo, DocXFilter.DocxCurrentPosition.NEW_PAGE);
+                        SetCurrentPosition(docxInfo, DocXFilter.DocxCurrentPosition.NEW_PAGE);
                 }
             }
             return 1;

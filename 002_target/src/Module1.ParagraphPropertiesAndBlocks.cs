@@ -237,8 +237,8 @@ using DocXFilter;
                                                                 {
                                                                     sectProp = (SectionProperties)element;
                                                                     docxSectPr = new DocxSectPr();
-                                                                    if (docxInfo.flags.isLoad) se(docxInfo, docxSectPr);
-                                                                    py(docxInfo, (SectionProperties)element, docxSectPr, 0);
+                                                                    if (docxInfo.flags.isLoad) AddSectionProperties(docxInfo, docxSectPr);
+                                                                    GetSectionProperties(docxInfo, (SectionProperties)element, docxSectPr, 0);
                                                                     docxInfo.flags.getNextSectPr = true;
                                                                 }
                                                                 else
@@ -309,7 +309,7 @@ using DocXFilter;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static bool nz(string fldValue, string fldType)
+        internal static bool IsFieldType(string fldValue, string fldType)
         {
             string[] strArray;
             strArray = fldValue.Split(" ".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
@@ -333,7 +333,7 @@ using DocXFilter;
             return false;
         }
 
-        internal static NumberFormatValues ob(string[] arrayOfStrings, NumberFormatValues defFormat)
+        internal static NumberFormatValues GetFieldNumberFormat(string[] arrayOfStrings, NumberFormatValues defFormat)
         {
             int i;
             NumberFormatValues oldFormat = default(NumberFormatValues);
@@ -368,7 +368,7 @@ using DocXFilter;
             return oldFormat;
         }
 
-        internal static int oe(DocxInfo docxInfo, OpenXmlElement element, DocxSdtContentBlock sdtContentBlock, DocxPrgShapes docxPrgShapes, [MarshalAs(UnmanagedType.U1)]
+        internal static int ProcessBlockElements(DocxInfo docxInfo, OpenXmlElement element, DocxSdtContentBlock sdtContentBlock, DocxPrgShapes docxPrgShapes, [MarshalAs(UnmanagedType.U1)]
         bool getContentsHeight, [MarshalAs(UnmanagedType.U1)]
         bool isParentfirst, int childFirst, int childLast)
         {
@@ -420,7 +420,7 @@ using DocXFilter;
                         child = ((DocumentFormat.OpenXml.Wordprocessing.Paragraph)element).GetFirstChild<OpenXmlElement>();
                         controlsYpos = docxInfo.controls.yPos;
                         cols = docxInfo.curSectPr.columns;
-                        kj(docxInfo, child, docxPrgShapesPrg, GetColumnWidth(docxInfo), false, 0, ((DocumentFormat.OpenXml.Wordprocessing.Paragraph)element).ChildElements.Count);
+                        LayoutParagraph(docxInfo, child, docxPrgShapesPrg, GetColumnWidth(docxInfo), false, 0, ((DocumentFormat.OpenXml.Wordprocessing.Paragraph)element).ChildElements.Count);
 
                         /*Для текущего абзаца электронного документа делаем форматирование*/
                         docxInfo.docxPrgLinePr.firstPrgLineNum = 0;
@@ -488,7 +488,7 @@ using DocXFilter;
                                 pNx.xPrgPos = 0;
                                 pNx.isFirstLine = true;
 
-                                ot(docxInfo, child, docxPrgShapes, true, 0, ((DocumentFormat.OpenXml.Wordprocessing.Paragraph)element).ChildElements.Count, paragraphsBorderList);
+                                ProcessParagraph(docxInfo, child, docxPrgShapes, true, 0, ((DocumentFormat.OpenXml.Wordprocessing.Paragraph)element).ChildElements.Count, paragraphsBorderList);
                             }
                         }
 
@@ -504,7 +504,7 @@ using DocXFilter;
 
                         pNx.paragraphHeight = pLinePr.prgHeight;
                         paragraphDeltaSpacing = pNx.paragraphHeight;
-                        jq(docxInfo, DocxCurrentPosition.iParagraph);
+                        SetCurrentPosition(docxInfo, DocxCurrentPosition.iParagraph);
                     }
                     else
                     {
@@ -531,7 +531,7 @@ using DocXFilter;
                                 if (pNx.pageLogicalHeight < yPos + tableHeight)
                                 {
                                     rowsIndex = 0;
-                                    jq(docxInfo, DocxCurrentPosition.iTable);
+                                    SetCurrentPosition(docxInfo, DocxCurrentPosition.iTable);
                                     rows = docxTableHeight.rows;
                                     if (docxInfo.controls.pageLogicalHeight >= rows[0].rowHeight + yPos)
                                     {
@@ -615,7 +615,7 @@ using DocXFilter;
                             if (c != 0)
                             {
                                 simpleField = (DocumentFormat.OpenXml.Wordprocessing.SimpleField)element;
-                                od(docxInfo, simpleField, docxPrgShapes);
+                                ProcessSimpleField(docxInfo, simpleField, docxPrgShapes);
                             }
                             else
                             {
@@ -629,7 +629,7 @@ using DocXFilter;
                                 {
                                     runs = (DocumentFormat.OpenXml.Wordprocessing.Run)element;
                                     child = runs.GetFirstChild<OpenXmlElement>();
-                                    om(docxInfo, child, docxPrgShapes, docxInfo.docxRunPr);
+                                    ProcessRun(docxInfo, child, docxPrgShapes, docxInfo.docxRunPr);
                                 }
                                 else
                                 {
@@ -644,22 +644,22 @@ using DocXFilter;
                                         OpenXmlElement pSmartTagRun;
                                         pSmartTagRun = element;
                                         child = pSmartTagRun.GetFirstChild<OpenXmlElement>();
-                                        nj(docxInfo, child, docxPrgShapes, docxInfo.docxRunPr);
+                                        ProcessSmartTag(docxInfo, child, docxPrgShapes, docxInfo.docxRunPr);
                                     }
                                     else if (IsInsertedRun(element))
                                     {
-                                        sb(docxInfo, element, docxPrgShapes);
+                                        ProcessInsertedRun(docxInfo, element, docxPrgShapes);
                                     }
                                     else if (IsSectionProperties(element))
                                     {
-                                        sc(docxInfo, element);
+                                        ProcessBodySectionProperties(docxInfo, element);
                                     }
                                     else if (IsSdtBlock(element))
                                     {
                                         docxPrgShapesSDT = new DocxPrgShapes();
                                         docxPrgShapesSDT.drawShapes = true;
                                         child = ((SdtBlock)element).GetFirstChild<OpenXmlElement>();
-                                        oh(docxInfo, child, docxPrgShapesSDT, false, isParentfirst, -1, 0, -1);
+                                        ProcessSdtBlock(docxInfo, child, docxPrgShapesSDT, false, isParentfirst, -1, 0, -1);
                                     }
                                 }
                             }
@@ -692,7 +692,7 @@ using DocXFilter;
             return result;
         }
 
-        internal static int of(DocxInfo docxInfo, OpenXmlElement element)
+        internal static int ProcessSdtRunProperties(DocxInfo docxInfo, OpenXmlElement element)
         {
             int result = 1;
             OpenXmlElement el = default(OpenXmlElement);
@@ -723,7 +723,7 @@ using DocXFilter;
             return result;
         }
 
-        internal static int og(DocxInfo docxInfo, OpenXmlElement element)
+        internal static int ProcessSdtEndRunProperties(DocxInfo docxInfo, OpenXmlElement element)
         {
             int result = 1;
             OpenXmlElement el = default(OpenXmlElement);
@@ -754,7 +754,7 @@ using DocXFilter;
             return result;
         }
 
-        internal static int oh(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes, [MarshalAs(UnmanagedType.U1)]
+        internal static int ProcessSdtBlock(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes, [MarshalAs(UnmanagedType.U1)]
         bool isParent, [MarshalAs(UnmanagedType.U1)]
         bool isParentfirst, int sdtNum, int childFirst, int childLast)
         {
@@ -778,7 +778,7 @@ using DocXFilter;
                     {
                         contBlockProperties = (SdtProperties)element;
                         el = contBlockProperties.GetFirstChild<OpenXmlElement>();
-                        of(docxInfo, el);
+                        ProcessSdtRunProperties(docxInfo, el);
                     }
                     else
                     {
@@ -792,7 +792,7 @@ using DocXFilter;
                         {
                             blockProperties = (SdtEndCharProperties)element;
                             el = blockProperties.GetFirstChild<OpenXmlElement>();
-                            og(docxInfo, el);
+                            ProcessSdtEndRunProperties(docxInfo, el);
                         }
                         else
                         {
@@ -811,7 +811,7 @@ using DocXFilter;
                                     childLast = ((SdtContentBlock)element).ChildElements.Count;
                                 }
 
-                                oe(docxInfo, el, null, docxPrgShapes, isParent, isParentfirst, childFirst, childLast);
+                                ProcessBlockElements(docxInfo, el, null, docxPrgShapes, isParent, isParentfirst, childFirst, childLast);
                             }
                         }
                     }
@@ -849,7 +849,7 @@ using DocXFilter;
                     {
                         sdtBlockProperties = (SdtProperties)element;
                         child = sdtBlockProperties.GetFirstChild<OpenXmlElement>();
-                        of(docxInfo, child);
+                        ProcessSdtRunProperties(docxInfo, child);
                     }
                     else
                     {

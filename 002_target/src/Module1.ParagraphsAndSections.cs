@@ -16,7 +16,7 @@ using DocumentFormat.OpenXml.Wordprocessing;
     partial class Module1
     {
         //checkbox Fields
-        internal static int oj(DocxInfo docxInfo, OpenXmlElement element, DocxFieldChar docxFieldChar)
+        internal static int GetFormFieldData(DocxInfo docxInfo, OpenXmlElement element, DocxFieldChar docxFieldChar)
         {
             element = element.GetFirstChild<OpenXmlElement>();
             if (element != null)
@@ -55,7 +55,7 @@ using DocumentFormat.OpenXml.Wordprocessing;
             return 1;
         }
 
-        internal static int ol(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes)
+        internal static int ProcessAlternateContent(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes)
         {
             if (element != null)
                 do
@@ -80,7 +80,7 @@ using DocumentFormat.OpenXml.Wordprocessing;
             return 1;
         }
 
-        internal static void oo(DocxInfo docxInfo, Hyperlink hyperlink, DocxPrgShapes docxPrgShapes, [MarshalAs(UnmanagedType.U1)]bool useHyperlink)
+        internal static void SetHyperlink(DocxInfo docxInfo, Hyperlink hyperlink, DocxPrgShapes docxPrgShapes, [MarshalAs(UnmanagedType.U1)]bool useHyperlink)
         {
             if (docxPrgShapes != null)
             {
@@ -114,7 +114,7 @@ using DocumentFormat.OpenXml.Wordprocessing;
             }
         }
 
-        internal static unsafe int os(DocxInfo docxInfo, DocxPrgPr docxPrgPr, double xPos, double yPos, DocxParagraphBorderList paragraphBorderList)
+        internal static unsafe int DrawParagraphBorders(DocxInfo docxInfo, DocxPrgPr docxPrgPr, double xPos, double yPos, DocxParagraphBorderList paragraphBorderList)
         {
             if (docxInfo.docxPrgLinePr.curr == null)
                 return 1;
@@ -135,24 +135,24 @@ using DocumentFormat.OpenXml.Wordprocessing;
             DocxPrBorder border;
             border = docxPrgPr.prgBorders.top;
             if (border.haveBorder != 0)
-                oq(docxInfo.engineDispatch, border, siX, siY, sfX, siY);
+                DrawBorderLine(docxInfo.engineDispatch, border, siX, siY, sfX, siY);
 
             border = docxPrgPr.prgBorders.left;
             if (border.haveBorder != 0)
-                oq(docxInfo.engineDispatch, border, siX, siY, siX, sfY);
+                DrawBorderLine(docxInfo.engineDispatch, border, siX, siY, siX, sfY);
 
             border = docxPrgPr.prgBorders.right;
             if (border.haveBorder != 0)
-                oq(docxInfo.engineDispatch, border, sfX, siY, sfX, sfY);
+                DrawBorderLine(docxInfo.engineDispatch, border, sfX, siY, sfX, sfY);
 
             border = docxPrgPr.prgBorders.bottom;
             if (border.haveBorder != 0)
-                oq(docxInfo.engineDispatch, border, siX, sfY, sfX, sfY);
+                DrawBorderLine(docxInfo.engineDispatch, border, siX, sfY, sfX, sfY);
 
             return 1;
         }
 
-        internal static int ot(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes, [MarshalAs(UnmanagedType.U1)]bool isParent, int childFirst, int childLast, DocxParagraphBorderList paragraphBorderList)
+        internal static int ProcessParagraph(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes, [MarshalAs(UnmanagedType.U1)]bool isParent, int childFirst, int childLast, DocxParagraphBorderList paragraphBorderList)
         {
             int i;
             DocxPrgPr curPrgPr;
@@ -192,7 +192,7 @@ using DocumentFormat.OpenXml.Wordprocessing;
                         {
                             docxParagraphBorder = new RectDimensions();
                             if (1 == GetStyleBorderRect(docxInfo, docxPrgPr, xPos, yPos, paragraphBorderList, docxParagraphBorder))
-                                kq(docxInfo, docxPrgPr.shading.fill, docxParagraphBorder.x, docxParagraphBorder.y, docxParagraphBorder.width, docxParagraphBorder.height);
+                                DrawShadingRect(docxInfo, docxPrgPr.shading.fill, docxParagraphBorder.x, docxParagraphBorder.y, docxParagraphBorder.width, docxParagraphBorder.height);
                         }
                     }
                     else if (element as Run != null)
@@ -202,24 +202,24 @@ using DocumentFormat.OpenXml.Wordprocessing;
                         SetPrgPrAttribsFromPrgPr(docxInfo.docxPrgPr, docxPrgPr);
                         if (docxInfo.flags.isNum)
                         {
-                            ny(docxInfo, docxPrgPr, docxPrgShapes, docxInfo.docxCurNum);
+                            ProcessListLabel(docxInfo, docxPrgPr, docxPrgShapes, docxInfo.docxCurNum);
                             docxInfo.flags.isNum = false;
                         }
-                        om(docxInfo, child, docxPrgShapes, docxInfo.docxRunPr);
+                        ProcessRun(docxInfo, child, docxPrgShapes, docxInfo.docxRunPr);
                     }
                     else if (element is OpenXmlUnknownElement && element.LocalName == "smartTag")
                     {
                         child = element.GetFirstChild<OpenXmlElement>();
                         SetRunPrAttribsFromRunPr(docxInfo.docxRunPr, docxRunPr);
                         SetPrgPrAttribsFromPrgPr(docxInfo.docxPrgPr, docxPrgPr);
-                        nj(docxInfo, child, docxPrgShapes, docxInfo.docxRunPr);
+                        ProcessSmartTag(docxInfo, child, docxPrgShapes, docxInfo.docxRunPr);
                     }
                     else if (element as SimpleField != null)
                     {
                         SimpleField simpleField = (SimpleField)element;
                         SetRunPrAttribsFromRunPr(docxInfo.docxRunPr, docxRunPr);
                         SetPrgPrAttribsFromPrgPr(docxInfo.docxPrgPr, docxPrgPr);
-                        od(docxInfo, simpleField, docxPrgShapes);
+                        ProcessSimpleField(docxInfo, simpleField, docxPrgShapes);
                     }
                     else if (element as Hyperlink != null)
                     {
@@ -227,19 +227,19 @@ using DocumentFormat.OpenXml.Wordprocessing;
                         SetRunPrAttribsFromRunPr(docxInfo.docxRunPr, docxRunPr);
                         SetPrgPrAttribsFromPrgPr(docxInfo.docxPrgPr, docxPrgPr);
 
-                        oo(docxInfo, (Hyperlink)element, docxPrgShapes, true);
-                        op(docxInfo, child, docxPrgShapes);
-                        oo(docxInfo, (Hyperlink)element, docxPrgShapes, false);
+                        SetHyperlink(docxInfo, (Hyperlink)element, docxPrgShapes, true);
+                        ProcessHyperlinkRuns(docxInfo, child, docxPrgShapes);
+                        SetHyperlink(docxInfo, (Hyperlink)element, docxPrgShapes, false);
                     }
                     else if (element as InsertedRun != null)
                     {
                         child = ((InsertedRun)element).GetFirstChild<OpenXmlElement>();
                         SetRunPrAttribsFromRunPr(docxInfo.docxRunPr, docxRunPr);
                         SetPrgPrAttribsFromPrgPr(docxInfo.docxPrgPr, docxPrgPr);
-                        sb(docxInfo, child, docxPrgShapes);
+                        ProcessInsertedRun(docxInfo, child, docxPrgShapes);
                     }
                     else if (IsSectionProperties(element))
-                        sc(docxInfo, element);
+                        ProcessBodySectionProperties(docxInfo, element);
                     if (isParent)
                         docxInfo.childElementsCount++;
                     element = element.NextSibling();
@@ -252,7 +252,7 @@ using DocumentFormat.OpenXml.Wordprocessing;
             }
 
             if (docxInfo.flags.isRender && !docxInfo.flags.getPrgLinePr)
-                os(docxInfo, docxPrgPr, xPos, yPos, paragraphBorderList);
+                DrawParagraphBorders(docxInfo, docxPrgPr, xPos, yPos, paragraphBorderList);
 
             docxInfo.flags.isRightTab = false;
 
@@ -382,7 +382,7 @@ using DocumentFormat.OpenXml.Wordprocessing;
             return xmlTextReader;
         }
 
-        internal static int px(DocxInfo docxInfo, OpenXmlElement element, DocxSectPr docxSectPr)
+        internal static int GetSectionColumns(DocxInfo docxInfo, OpenXmlElement element, DocxSectPr docxSectPr)
         {
             DocXFilter.DocxSectCols sCols;
             int sCol;
@@ -469,7 +469,7 @@ using DocumentFormat.OpenXml.Wordprocessing;
             return 1;
         }
 
-        internal static int qb(DocxInfo docxInfo, int curPageNum)
+        internal static int SetPageLayout(DocxInfo docxInfo, int curPageNum)
         {
             DocxSectPr curSectPr = docxInfo.curSectPr;
 

@@ -1,5 +1,5 @@
-// Functions of the part that the decompiled files call and that have no body anywhere, written from their callers
-// and the data classes they fill (shared/gaps/002_target.md §3.2).
+// Run, paragraph-style, numbering, frame, spacing, table, font and section properties read into the data classes, and
+// the rows and cells of a table.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -356,7 +356,7 @@ internal partial class Module1
     }
 
     // w:sectPr -> DocxSectPr (page size and orientation, margins, numbering, type, title page, references, columns)
-    internal static int py(DocxInfo docxInfo, SectionProperties sectionProperties, DocxSectPr docxSectPr, int fromStyle)
+    internal static int GetSectionProperties(DocxInfo docxInfo, SectionProperties sectionProperties, DocxSectPr docxSectPr, int fromStyle)
     {
         double dpi = docxInfo.pageDPI;
         Columns columns = null;
@@ -420,25 +420,25 @@ internal partial class Module1
             else if (element is HeaderReference)
             {
                 HeaderReference headerReference = (HeaderReference)element;
-                sd(docxSectPr.headerRef, headerReference.Type, headerReference.Id);
+                SetHeaderFooterReference(docxSectPr.headerRef, headerReference.Type, headerReference.Id);
                 docxSectPr.haveHeaderFooter = true;
             }
             else if (element is FooterReference)
             {
                 FooterReference footerReference = (FooterReference)element;
-                sd(docxSectPr.footerRef, footerReference.Type, footerReference.Id);
+                SetHeaderFooterReference(docxSectPr.footerRef, footerReference.Type, footerReference.Id);
                 docxSectPr.haveHeaderFooter = true;
             }
             else if (element is Columns)
                 columns = (Columns)element;
             element = element.NextSibling();
         }
-        px(docxInfo, columns, docxSectPr);
+        GetSectionColumns(docxInfo, columns, docxSectPr);
         return 1;
     }
 
     // a header/footer reference's id under its type (first, even, default)
-    internal static void sd(DocxHeaderFooter headerFooter, EnumValue<HeaderFooterValues> type, StringValue id)
+    internal static void SetHeaderFooterReference(DocxHeaderFooter headerFooter, EnumValue<HeaderFooterValues> type, StringValue id)
     {
         if (id == null)
             return;
@@ -452,7 +452,7 @@ internal partial class Module1
 
     // a section read while loading goes at the end of the section list; a header or footer it does not give
     // goes on from the section before
-    internal static void se(DocxInfo docxInfo, DocxSectPr docxSectPr)
+    internal static void AddSectionProperties(DocxInfo docxInfo, DocxSectPr docxSectPr)
     {
         if (docxInfo.sectPrList.first == null)
             docxInfo.sectPrList.first = docxSectPr;
@@ -471,13 +471,13 @@ internal partial class Module1
     }
 
     // the body's w:sectPr: the last section
-    internal static int sc(DocxInfo docxInfo, OpenXmlElement element)
+    internal static int ProcessBodySectionProperties(DocxInfo docxInfo, OpenXmlElement element)
     {
         if (!docxInfo.flags.isLoad)
             return 1;
         DocxSectPr docxSectPr = new DocxSectPr();
-        se(docxInfo, docxSectPr);
-        return py(docxInfo, (SectionProperties)element, docxSectPr, 0);
+        AddSectionProperties(docxInfo, docxSectPr);
+        return GetSectionProperties(docxInfo, (SectionProperties)element, docxSectPr, 0);
     }
 
     // rows and cells of a table: properties, flags, styles, widths; content heights through GetCellContentHeight

@@ -228,7 +228,7 @@ internal partial class Module1
 			if (run != null)
 			{
 				OpenXmlElement firstChild = run.GetFirstChild<OpenXmlElement>();
-				om(docxInfo, firstChild, docxPrgShapes, docxInfo.docxRunPr);
+				ProcessRun(docxInfo, firstChild, docxPrgShapes, docxInfo.docxRunPr);
 			}
 			element = element.NextSibling();
 		}

@@ -339,7 +339,7 @@ internal partial class Module1
                 // Gather informations
                 docxPrgShapesTemp = new DocXFilter.DocxPrgShapes();
                 firstChild = ((DocumentFormat.OpenXml.Wordprocessing.Paragraph)element).GetFirstChild<DocumentFormat.OpenXml.OpenXmlElement>();
-                docxInfo.docxPrgLinePr.prgHeight = kj(docxInfo, firstChild, docxPrgShapesTemp, width, false, 0, ((DocumentFormat.OpenXml.Wordprocessing.Paragraph)element).ChildElements.Count);
+                docxInfo.docxPrgLinePr.prgHeight = LayoutParagraph(docxInfo, firstChild, docxPrgShapesTemp, width, false, 0, ((DocumentFormat.OpenXml.Wordprocessing.Paragraph)element).ChildElements.Count);
                 
                 // Draw spaces
                 if (docxInfo.docxPrgLinePr.prevPrgContextualSpacing == true) {
@@ -386,12 +386,12 @@ internal partial class Module1
                         docxInfo.controls.isFirstLine = true;
                         docxInfo.controls.xPrgPos = rightInd;
                         docxInfo.controls.xPos = 0f;
-                        docxInfo.controls.TextType = (DocXFilter.DocxTextType)1;
-                        ot(docxInfo, firstChild, docxPrgShapes, false, 0, ((DocumentFormat.OpenXml.Wordprocessing.Paragraph)element).ChildElements.Count, docxPrgBorderList);
-                        docxInfo.controls.TextType = (DocXFilter.DocxTextType)0;
+                        docxInfo.controls.TextType = DocXFilter.DocxTextType.textBoxText;
+                        ProcessParagraph(docxInfo, firstChild, docxPrgShapes, false, 0, ((DocumentFormat.OpenXml.Wordprocessing.Paragraph)element).ChildElements.Count, docxPrgBorderList);
+                        docxInfo.controls.TextType = DocXFilter.DocxTextType.normalText;
                     }
                     
-                    jq(docxInfo, (DocXFilter.DocxCurrentPosition)2);
+                    SetCurrentPosition(docxInfo, DocXFilter.DocxCurrentPosition.iParagraph);
                 }
             }
 
@@ -538,57 +538,57 @@ internal partial class Module1
 
             #region Header and footer
             // Header
-            docxInfo.bodyType = (DocXFilter.DocxBodyType)1;
+            docxInfo.bodyType = DocXFilter.DocxBodyType.header;
             // First page
             if (currSectPr.headerRef.first.id != null)
             {
                 currSectPr.headerRef.first.headerPart = (DocumentFormat.OpenXml.Packaging.HeaderPart)docxInfo.wordDoc.MainDocumentPart.GetPartById(currSectPr.headerRef.first.id);
                 currSectPr.headerRef.first.element = ((DocumentFormat.OpenXml.Packaging.OpenXmlPartContainer)docxInfo.wordDoc.MainDocumentPart).GetPartById(currSectPr.headerRef.first.id).RootElement.GetFirstChild<DocumentFormat.OpenXml.OpenXmlElement>();
-                currSectPr.headerRef.first.height = mz(docxInfo, currSectPr.headerRef.first.element);
-                jq(docxInfo, (DocXFilter.DocxCurrentPosition)0);
+                currSectPr.headerRef.first.height = GetHeaderFooterHeight(docxInfo, currSectPr.headerRef.first.element);
+                SetCurrentPosition(docxInfo, DocXFilter.DocxCurrentPosition.NEW_PAGE);
             }
             // Even page
             if (currSectPr.headerRef.even.id != null)
             {
                 currSectPr.headerRef.even.headerPart = (DocumentFormat.OpenXml.Packaging.HeaderPart)docxInfo.wordDoc.MainDocumentPart.GetPartById(currSectPr.headerRef.even.id);
                 currSectPr.headerRef.even.element = ((DocumentFormat.OpenXml.Packaging.OpenXmlPartContainer)docxInfo.wordDoc.MainDocumentPart).GetPartById(currSectPr.headerRef.even.id).RootElement.GetFirstChild<DocumentFormat.OpenXml.OpenXmlElement>();
-                currSectPr.headerRef.even.height = mz(docxInfo, currSectPr.headerRef.even.element);
-                jq(docxInfo, (DocXFilter.DocxCurrentPosition)0);
+                currSectPr.headerRef.even.height = GetHeaderFooterHeight(docxInfo, currSectPr.headerRef.even.element);
+                SetCurrentPosition(docxInfo, DocXFilter.DocxCurrentPosition.NEW_PAGE);
             }
             // Default
             if (currSectPr.headerRef.@default.id != null)
             {
                 currSectPr.headerRef.@default.headerPart = (DocumentFormat.OpenXml.Packaging.HeaderPart)docxInfo.wordDoc.MainDocumentPart.GetPartById(currSectPr.headerRef.@default.id);
                 currSectPr.headerRef.@default.element = ((DocumentFormat.OpenXml.Packaging.OpenXmlPartContainer)docxInfo.wordDoc.MainDocumentPart).GetPartById(currSectPr.headerRef.@default.id).RootElement.GetFirstChild<DocumentFormat.OpenXml.OpenXmlElement>();
-                currSectPr.headerRef.@default.height = mz(docxInfo, currSectPr.headerRef.@default.element);
-                jq(docxInfo, (DocXFilter.DocxCurrentPosition)0);
+                currSectPr.headerRef.@default.height = GetHeaderFooterHeight(docxInfo, currSectPr.headerRef.@default.element);
+                SetCurrentPosition(docxInfo, DocXFilter.DocxCurrentPosition.NEW_PAGE);
             }
 
             // Footer
-            docxInfo.bodyType = (DocXFilter.DocxBodyType)2;
+            docxInfo.bodyType = DocXFilter.DocxBodyType.footer;
             // First page
             if (currSectPr.footerRef.first.id != null)
             {
                 currSectPr.footerRef.first.footerPart = (DocumentFormat.OpenXml.Packaging.FooterPart)docxInfo.wordDoc.MainDocumentPart.GetPartById(currSectPr.footerRef.first.id);
                 currSectPr.footerRef.first.element = ((DocumentFormat.OpenXml.Packaging.OpenXmlPartContainer)docxInfo.wordDoc.MainDocumentPart).GetPartById(currSectPr.footerRef.first.id).RootElement.GetFirstChild<DocumentFormat.OpenXml.OpenXmlElement>();
-                currSectPr.footerRef.first.height = mz(docxInfo, currSectPr.footerRef.first.element);
-                jq(docxInfo, (DocXFilter.DocxCurrentPosition)0);
+                currSectPr.footerRef.first.height = GetHeaderFooterHeight(docxInfo, currSectPr.footerRef.first.element);
+                SetCurrentPosition(docxInfo, DocXFilter.DocxCurrentPosition.NEW_PAGE);
             }
             // Even page
             if (currSectPr.footerRef.even.id != null)
             {
                 currSectPr.footerRef.even.footerPart = (DocumentFormat.OpenXml.Packaging.FooterPart)docxInfo.wordDoc.MainDocumentPart.GetPartById(currSectPr.footerRef.even.id);
                 currSectPr.footerRef.even.element = ((DocumentFormat.OpenXml.Packaging.OpenXmlPartContainer)docxInfo.wordDoc.MainDocumentPart).GetPartById(currSectPr.footerRef.even.id).RootElement.GetFirstChild<DocumentFormat.OpenXml.OpenXmlElement>();
-                currSectPr.footerRef.even.height = mz(docxInfo, currSectPr.footerRef.even.element);
-                jq(docxInfo, (DocXFilter.DocxCurrentPosition)0);
+                currSectPr.footerRef.even.height = GetHeaderFooterHeight(docxInfo, currSectPr.footerRef.even.element);
+                SetCurrentPosition(docxInfo, DocXFilter.DocxCurrentPosition.NEW_PAGE);
             }
             // Default
             if (currSectPr.footerRef.@default.id != null)
             {
                 currSectPr.footerRef.@default.footerPart = (DocumentFormat.OpenXml.Packaging.FooterPart)docxInfo.wordDoc.MainDocumentPart.GetPartById(currSectPr.footerRef.@default.id);
                 currSectPr.footerRef.@default.element = ((DocumentFormat.OpenXml.Packaging.OpenXmlPartContainer)docxInfo.wordDoc.MainDocumentPart).GetPartById(currSectPr.footerRef.@default.id).RootElement.GetFirstChild<DocumentFormat.OpenXml.OpenXmlElement>();
-                currSectPr.footerRef.@default.height = mz(docxInfo, currSectPr.footerRef.@default.element);
-                jq(docxInfo, (DocXFilter.DocxCurrentPosition)0);
+                currSectPr.footerRef.@default.height = GetHeaderFooterHeight(docxInfo, currSectPr.footerRef.@default.element);
+                SetCurrentPosition(docxInfo, DocXFilter.DocxCurrentPosition.NEW_PAGE);
             }
             #endregion
 
