@@ -52,11 +52,11 @@ internal partial class Module1
 	{
 		double x = xPos;
 		double y = yPos;
-		double index = GetColumnWidth(docxInfo);
-		double num = docxInfo.docxPrgLinePr.prgHeight;
+		double rectWidth = GetColumnWidth(docxInfo);
+		double rectHeight = docxInfo.docxPrgLinePr.prgHeight;
 		if (!Equals(docxPrgPr.spacing.lineRule, LineSpacingRuleValues.Auto))
 		{
-			num = Module1.SetPrgHeightFromLineSpacing(docxInfo, docxPrgPr, docxInfo.docxPrgLinePr.curr);
+			rectHeight = Module1.SetPrgHeightFromLineSpacing(docxInfo, docxPrgPr, docxInfo.docxPrgLinePr.curr);
 		}
 		if (paragraphBorderList != null)
 		{
@@ -64,7 +64,7 @@ internal partial class Module1
 			{
 				int currEle = paragraphBorderList.currElement;
 				DocxPrgBdr docxPrgBdr = paragraphBorderList.prgBdrs[currEle];
-				docxPrgBdr.bdrHeight = num;
+				docxPrgBdr.bdrHeight = rectHeight;
 				docxPrgBdr.xPos = xPos;
 				docxPrgBdr.yPos = yPos;
 				docxPrgBdr = paragraphBorderList.prgBdrs[currEle];
@@ -73,14 +73,14 @@ internal partial class Module1
 				{
 					return 0;
 				}
-				int num2 = Module1.SearchExitingPrgBorder(paragraphBorderList, currEle);
-				DocxPrgBdr docxPrgBdr2 = paragraphBorderList.prgBdrs[num2];
+				int startIndex = Module1.SearchExitingPrgBorder(paragraphBorderList, currEle);
+				DocxPrgBdr docxPrgBdr2 = paragraphBorderList.prgBdrs[startIndex];
 				x = docxPrgBdr2.xPos;
 				y = docxPrgBdr2.yPos;
-				for (int i = num2; i < currEle; i++)
+				for (int i = startIndex; i < currEle; i++)
 				{
 					docxPrgBdr = paragraphBorderList.prgBdrs[i];
-					num = docxPrgBdr.bdrHeight + num;
+					rectHeight = docxPrgBdr.bdrHeight + rectHeight;
 				}
 			}
 		}
@@ -95,16 +95,16 @@ internal partial class Module1
 		}
 		if (prgBorders.right.haveBorder != 0)
 		{
-			index = prgBorders.right.space * docxInfo.pageDPI / 72.0 + index;
+			rectWidth = prgBorders.right.space * docxInfo.pageDPI / 72.0 + rectWidth;
 		}
 		if (prgBorders.bottom.haveBorder != 0)
 		{
-			num = prgBorders.bottom.space * docxInfo.pageDPI / 72.0 + num;
+			rectHeight = prgBorders.bottom.space * docxInfo.pageDPI / 72.0 + rectHeight;
 		}
 		rectDim.x = x;
 		rectDim.y = y;
-		rectDim.width = index;
-		rectDim.height = num;
+		rectDim.width = rectWidth;
+		rectDim.height = rectHeight;
 		return 1;
 	}
 
@@ -243,32 +243,32 @@ internal partial class Module1
 
 	internal static double SetPrgHeightFromLineSpacing(DocxInfo docxInfo, DocxPrgPr docxPrgPr, DocxPrgLinePr docxPrgLinePr)
 	{
-		double num = docxPrgLinePr.lineHeight;
+		double height = docxPrgLinePr.lineHeight;
 		if (Equals(docxPrgPr.spacing.lineRule, LineSpacingRuleValues.Auto))
 		{
 			if (docxPrgPr.spacing.line != 0)
 			{
 				double textHeight = docxPrgLinePr.textHeight;
-				num = (double)docxPrgPr.spacing.line / 240.0 * textHeight - textHeight + num;
+				height = (double)docxPrgPr.spacing.line / 240.0 * textHeight - textHeight + height;
 			}
-			docxPrgLinePr.lineSpacing = num - docxPrgLinePr.lineHeight;
+			docxPrgLinePr.lineSpacing = height - docxPrgLinePr.lineHeight;
 		}
 		else
 		{
-			double num2 = Module1.DXFromTWips(docxPrgPr.spacing.line / 10 / 2, docxInfo.pageDPI);
+			double spacingHeight = Module1.DXFromTWips(docxPrgPr.spacing.line / 10 / 2, docxInfo.pageDPI);
 			if (Equals(docxPrgPr.spacing.lineRule, LineSpacingRuleValues.Exact))
 			{
-				num = num2;
+				height = spacingHeight;
 			}
 			else
 			{
-				if (num < num2)
+				if (height < spacingHeight)
 				{
-					num = num2;
+					height = spacingHeight;
 				}
 			}
 		}
-		return num;
+		return height;
 	}
 
 	internal static int CheckBordersPrg(DocxPrBorder boder1, DocxPrBorder boder2)
@@ -377,44 +377,44 @@ internal partial class Module1
 
 	internal static double SetPrgNextPos(DocXFilter.DocxInfo docxInfo, double prevPosY, double spacingBeforePrg)
 	{
-		double num = 0.0;
-		double num2 = 0.0;
+		double height = 0.0;
+		double heightOnPage = 0.0;
 		if (docxInfo.docxPrgLinePr.first == null)
 		{
 			DocXFilter.DocxPrgLinePr docxPrgLinePr = new DocXFilter.DocxPrgLinePr();
 			docxPrgLinePr.lineHeight = 0.0;
 			docxPrgLinePr.textHeight = 0.0;
 			docxPrgLinePr.lineDocxRunPr = new DocXFilter.DocxRunPr();
-			num = Module1.SetPrgHeightFromLineSpacing(docxInfo, docxInfo.docxPrgPr, docxPrgLinePr);
+			height = Module1.SetPrgHeightFromLineSpacing(docxInfo, docxInfo.docxPrgPr, docxPrgLinePr);
 		}
 		else
 		{
 			DocXFilter.DocxPrgLinePr first = docxInfo.docxPrgLinePr.first;
 			if (first != null)
 			{
-				double num3 = prevPosY + spacingBeforePrg;
+				double top = prevPosY + spacingBeforePrg;
 				do
 				{
-					double num4 = Module1.SetPrgHeightFromLineSpacing(docxInfo, docxInfo.docxPrgPr, first);
+					double spacedLineHeight = Module1.SetPrgHeightFromLineSpacing(docxInfo, docxInfo.docxPrgPr, first);
 					if (docxInfo.docxPrgPr.frameProp.isFrame != 0)
 					{
-						num += first.lineHeight;
+						height += first.lineHeight;
 					}
 					else
 					{
-						first.lineHeight = num4;
-						num += num4;
+						first.lineHeight = spacedLineHeight;
+						height += spacedLineHeight;
 					}
-					if (docxInfo.controls.pageLogicalHeight >= num3 + num)
+					if (docxInfo.controls.pageLogicalHeight >= top + height)
 					{
-						num2 = num;
+						heightOnPage = height;
 					}
 					first = first.next;
 				}
 				while (first != null);
 			}
 		}
-		return num - num2;
+		return height - heightOnPage;
 	}
 
 	internal static double GetSdtBlockHeight(DocxInfo docxInfo, OpenXmlElement element, DocxSdtBlockHeight sdtBlockHeight, DocxPrgShapes docxPrgShapes, bool isParent, bool isParentfirst, int childFirst, int childLast)
@@ -559,51 +559,51 @@ internal partial class Module1
 
 	internal static double GetExceedGlyphY(double xRadius, double yRadius, double dAngle)
 	{
-		double num = dAngle;
-		double num2 = 0.0;
+		double angle = dAngle;
+		double turns = 0.0;
 		if (dAngle < 0.0)
 		{
 			do
 			{
-				num += 360.0;
-				num2 -= 360.0;
+				angle += 360.0;
+				turns -= 360.0;
 			}
-			while (num < 0.0);
+			while (angle < 0.0);
 		}
-		if (num >= 360.0)
+		if (angle >= 360.0)
 		{
 			do
 			{
-				num -= 360.0;
-				num2 += 360.0;
+				angle -= 360.0;
+				turns += 360.0;
 			}
-			while (num >= 360.0);
+			while (angle >= 360.0);
 		}
-		if (Math.Abs(num) <= 0.0001 || Math.Abs(num - 90.0) <= 0.0001 || Math.Abs(num - 180.0) <= 0.0001 || Math.Abs(num - 270.0) <= 0.0001)
+		if (Math.Abs(angle) <= 0.0001 || Math.Abs(angle - 90.0) <= 0.0001 || Math.Abs(angle - 180.0) <= 0.0001 || Math.Abs(angle - 270.0) <= 0.0001)
 		{
-			num = dAngle;
-			return num;
+			angle = dAngle;
+			return angle;
 		}
-		double num3 = num;
-		num = Math.Atan(Math.Tan(num * 0.0174532925) * (xRadius / yRadius)) / 0.0174532925;
-		if (num < 0.0)
+		double normalizedAngle = angle;
+		angle = Math.Atan(Math.Tan(angle * 0.0174532925) * (xRadius / yRadius)) / 0.0174532925;
+		if (angle < 0.0)
 		{
-			num += 90.0;
+			angle += 90.0;
 		}
-		if (num3 > 270.0)
+		if (normalizedAngle > 270.0)
 		{
-			num += 270.0;
+			angle += 270.0;
 		}
-		else if (num3 > 180.0)
+		else if (normalizedAngle > 180.0)
 		{
-			num += 180.0;
+			angle += 180.0;
 		}
-		else if (num3 > 90.0)
+		else if (normalizedAngle > 90.0)
 		{
-			num += 90.0;
+			angle += 90.0;
 		}
-		num = num2 + num;
-		return num;
+		angle = turns + angle;
+		return angle;
 	}
 
 	internal static int GetDrawingExtent(DocxInfo docxInfo, OpenXmlElement element, DocxDrawing docxDrawing)

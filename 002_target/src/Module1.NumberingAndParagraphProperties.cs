@@ -541,19 +541,19 @@ using System.Resources;
             
             if (condFormatStyle.Val != null)
             {
-                char[] ss2 = condFormatStyle.Val.Value.ToLower().ToCharArray();
-                docxCnfStyle.firstRow = (ss2.Length > 0 && ss2[0] != '0');
-                docxCnfStyle.lastRow = (ss2.Length > 1 && ss2[1] != '0');
-                docxCnfStyle.firstCol = (ss2.Length > 2 && ss2[2] != '0');
-                docxCnfStyle.lastCol = (ss2.Length > 3 && ss2[3] != '0');
-                docxCnfStyle.band1Vert = (ss2.Length > 4 && ss2[4] != '0');
-                docxCnfStyle.band2Vert = (ss2.Length > 5 && ss2[5] != '0');
-                docxCnfStyle.band1Horz = (ss2.Length > 6 && ss2[6] != '0');
-                docxCnfStyle.band2Horz = (ss2.Length > 7 && ss2[7] != '0');
-                docxCnfStyle.nwCell = (ss2.Length > 8 && ss2[8] != '0');
-                docxCnfStyle.neCell = (ss2.Length > 9 && ss2[9] != '0');
-                docxCnfStyle.swCell = (ss2.Length > 10 && ss2[10] != '0');
-                docxCnfStyle.seCell = (ss2.Length > 11 && ss2[11] != '0');
+                char[] cnfBits = condFormatStyle.Val.Value.ToLower().ToCharArray();
+                docxCnfStyle.firstRow = (cnfBits.Length > 0 && cnfBits[0] != '0');
+                docxCnfStyle.lastRow = (cnfBits.Length > 1 && cnfBits[1] != '0');
+                docxCnfStyle.firstCol = (cnfBits.Length > 2 && cnfBits[2] != '0');
+                docxCnfStyle.lastCol = (cnfBits.Length > 3 && cnfBits[3] != '0');
+                docxCnfStyle.band1Vert = (cnfBits.Length > 4 && cnfBits[4] != '0');
+                docxCnfStyle.band2Vert = (cnfBits.Length > 5 && cnfBits[5] != '0');
+                docxCnfStyle.band1Horz = (cnfBits.Length > 6 && cnfBits[6] != '0');
+                docxCnfStyle.band2Horz = (cnfBits.Length > 7 && cnfBits[7] != '0');
+                docxCnfStyle.nwCell = (cnfBits.Length > 8 && cnfBits[8] != '0');
+                docxCnfStyle.neCell = (cnfBits.Length > 9 && cnfBits[9] != '0');
+                docxCnfStyle.swCell = (cnfBits.Length > 10 && cnfBits[10] != '0');
+                docxCnfStyle.seCell = (cnfBits.Length > 11 && cnfBits[11] != '0');
             }
             else
             {

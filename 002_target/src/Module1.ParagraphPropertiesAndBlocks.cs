@@ -375,7 +375,7 @@ using DocXFilter;
             double paragraphDeltaSpacing;
             int result = 1;
             int sdtContContIterator = 0;
-            DocxControls pNx;
+            DocxControls controls;
             double yPos;
             double tableHeight = 0;
             DocxPrgLinePrLinkList pNext;
@@ -435,16 +435,16 @@ using DocXFilter;
                         {
                             if (pPrev.currPrgStyle != pPrev.prevPrgStyle)
                             {
-                                pNx = docxInfo.controls;
-                                pNx.yPos = docxInfo.docxPrgLinePr.prevPrgSpacingAfter + pNx.yPos;
-                                controlsYpos = pNx.yPos;
+                                controls = docxInfo.controls;
+                                controls.yPos = docxInfo.docxPrgLinePr.prevPrgSpacingAfter + controls.yPos;
+                                controlsYpos = controls.yPos;
                             }
                         }
                         else
                         {
-                            pNx = docxInfo.controls;
-                            pNx.yPos = pPrev.prevPrgSpacingAfter + pNx.yPos;
-                            controlsYpos = pNx.yPos;
+                            controls = docxInfo.controls;
+                            controls.yPos = pPrev.prevPrgSpacingAfter + controls.yPos;
+                            controlsYpos = controls.yPos;
                         }
 
                         bool pInHalf = true;
@@ -475,8 +475,8 @@ using DocXFilter;
                         {
                             if (!isParentfirst || pNext.flags.havePageBreak)
                             {
-                                pNx = docxInfo.controls;
-                                pNx.yPos = pNx.yPos + pDiff;
+                                controls = docxInfo.controls;
+                                controls.yPos = controls.yPos + pDiff;
                             }
 
                             if (pNext.first != null)
@@ -484,9 +484,9 @@ using DocXFilter;
                                 pNext.nextIndex = 0;
                                 pNext = docxInfo.docxPrgLinePr;
                                 pNext.curr = pNext.first;
-                                pNx = docxInfo.controls;
-                                pNx.xPrgPos = 0;
-                                pNx.isFirstLine = true;
+                                controls = docxInfo.controls;
+                                controls.xPrgPos = 0;
+                                controls.isFirstLine = true;
 
                                 ProcessParagraph(docxInfo, child, docxPrgShapes, true, 0, ((DocumentFormat.OpenXml.Wordprocessing.Paragraph)element).ChildElements.Count, paragraphsBorderList);
                             }
@@ -495,15 +495,15 @@ using DocXFilter;
                         pLinePr = docxInfo.docxPrgLinePr;
                         pLinePr.prevPrgSpacingAfter = 0;
                         pLinePr.currPrgSpacingAfter = 0;
-                        pNx = docxInfo.controls;
-                        pNx.yPos = controlsYpos;
+                        controls = docxInfo.controls;
+                        controls.yPos = controlsYpos;
                         if (!isParentfirst || pLinePr.flags.havePageBreak)
                         {
                             pLinePr.prgHeight = pLinePr.prgHeight + pDiff;
                         }
 
-                        pNx.paragraphHeight = pLinePr.prgHeight;
-                        paragraphDeltaSpacing = pNx.paragraphHeight;
+                        controls.paragraphHeight = pLinePr.prgHeight;
+                        paragraphDeltaSpacing = controls.paragraphHeight;
                         SetCurrentPosition(docxInfo, DocxCurrentPosition.iParagraph);
                     }
                     else
@@ -527,8 +527,8 @@ using DocXFilter;
                             paragraphDeltaSpacing = tableHeight;
                             if (docxInfo.flags.isInfo)
                             {
-                                pNx = docxInfo.controls;
-                                if (pNx.pageLogicalHeight < yPos + tableHeight)
+                                controls = docxInfo.controls;
+                                if (controls.pageLogicalHeight < yPos + tableHeight)
                                 {
                                     rowsIndex = 0;
                                     SetCurrentPosition(docxInfo, DocxCurrentPosition.iTable);
@@ -579,17 +579,17 @@ using DocXFilter;
                                 }
                                 else
                                 {
-                                    pNx = docxInfo.controls;
-                                    pNx.yPos = yPos + tableHeight;
+                                    controls = docxInfo.controls;
+                                    controls.yPos = yPos + tableHeight;
                                 }
                             }
                             else
                             {
                                 docxTableHeight.xTableStartPos = docxInfo.controls.xPrgPos;
                                 docxInfo.controls.isFirstLine = true;
-                                pNx = docxInfo.controls;
-                                pNx.xPos = 0;
-                                t_yPos = pNx.yPos;
+                                controls = docxInfo.controls;
+                                controls.xPos = 0;
+                                t_yPos = controls.yPos;
                                 docxTableHeight.yTableStartPos = t_yPos;
                                 ProcessTableRows(docxInfo, docxTableHeight, docxTblPr, child, true, childFirst, ((Table)element).ChildElements.Count, 0, -1);
                                 docxInfo.controls.xPrgPos = 0;

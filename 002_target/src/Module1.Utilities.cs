@@ -294,77 +294,58 @@ partial class Module1
     internal static double dbUnits(DocXFilter.DocxInfo docxInfo, string value)
     {
         string[] valBuf;
-        string str;
-        str = "f";
-        string str40;
-        str40 = "%";
-        string str41;
-        str41 = "pt";
-        string str42;
-        str42 = "px";
-        string str43;
-        str43 = "cm";
-        string str44;
-        str44 = "mm";
-        string str45;
-        str45 = "in";
-        string str46;
-        str46 = "pc";
-        string str48;
-        str48 = "em";
         if (value == null)
                     return 0;
         if (value.Contains(" "))
         {
-            string sepVal2 = " ";
-            value = value.Split(sepVal2.ToCharArray(), StringSplitOptions.RemoveEmptyEntries)[0];
+            value = value.Split(" ".ToCharArray(), StringSplitOptions.RemoveEmptyEntries)[0];
         }
-        if (value.Contains(str43))
+        if (value.Contains("cm"))
         {
-            valBuf = value.Split(str43.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+            valBuf = value.Split("cm".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
             return Convert.ToDouble(valBuf[0], CultureInfo.InvariantCulture) * (docxInfo.pageDPI / 2.54);
         }
-        if (value.Contains(str44))
+        if (value.Contains("mm"))
         {
-            valBuf = value.Split(str44.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+            valBuf = value.Split("mm".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
             return Convert.ToDouble(valBuf[0], CultureInfo.InvariantCulture) * (docxInfo.pageDPI / 25.4);
         }
-        if (value.Contains(str45))
+        if (value.Contains("in"))
         {
-            valBuf = value.Split(str45.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+            valBuf = value.Split("in".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
             return Convert.ToDouble(valBuf[0], CultureInfo.InvariantCulture) * docxInfo.pageDPI;
         }
-        if (value.Contains(str41))
+        if (value.Contains("pt"))
         {
-            valBuf = value.Split(str41.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+            valBuf = value.Split("pt".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
             return Convert.ToDouble(valBuf[0], CultureInfo.InvariantCulture) * (docxInfo.pageDPI / 72.0);
         }
-        if (value.Contains(str46))
+        if (value.Contains("pc"))
         {
-            valBuf = value.Split(str46.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+            valBuf = value.Split("pc".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
             return Convert.ToDouble(valBuf[0], CultureInfo.InvariantCulture) * (docxInfo.pageDPI / 6.0);
         }
-        if (value.Contains(str42))
+        if (value.Contains("px"))
         {
-            valBuf = value.Split(str42.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+            valBuf = value.Split("px".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
             return Convert.ToDouble(valBuf[0], CultureInfo.InvariantCulture) * (docxInfo.pageDPI / 96.0);
         }
-        if (value.Contains(str48))
+        if (value.Contains("em"))
         {
-            valBuf = value.Split(str48.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+            valBuf = value.Split("em".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
             return Convert.ToDouble(valBuf[0], CultureInfo.InvariantCulture) * (docxInfo.pageDPI / 914400.0);
         }
-        if (value.Contains(str40))
+        if (value.Contains("%"))
         {
-            valBuf = value.Split(str40.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+            valBuf = value.Split("%".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
             return Convert.ToDouble(valBuf[0], CultureInfo.InvariantCulture);
         }
-        if (value.Contains(str))
+        if (value.Contains("f"))
         {
-            valBuf = SplitStringBySplitterDeleteEmptyEntries(value, str);
+            valBuf = SplitStringBySplitterDeleteEmptyEntries(value, "f");
             return Convert.ToDouble(valBuf[0], CultureInfo.InvariantCulture);
         }
-        valBuf = SplitStringBySplitterDeleteEmptyEntries(value, str);
+        valBuf = SplitStringBySplitterDeleteEmptyEntries(value, "f");
         return Convert.ToDouble(valBuf[0], CultureInfo.InvariantCulture);
     }
 
@@ -375,40 +356,40 @@ partial class Module1
 
     internal static double CPowSimple(double _X, int _Y)
     {
-        uint num1;
+        uint exponent;
         if (_Y >= 0)
         {
-            num1 = (uint)_Y;
+            exponent = (uint)_Y;
         }
         else
         {
-            num1 = (uint)-_Y;
+            exponent = (uint)-_Y;
         }
-        double num2 = 1;
+        double power = 1;
         while (true)
         {
-            if ((num1 & 1) != 0)
+            if ((exponent & 1) != 0)
             {
-                num2 = num2 * _X;
+                power = power * _X;
             }
-            num1 = num1 >> 1;
-            if (num1 == 0)
+            exponent = exponent >> 1;
+            if (exponent == 0)
             {
                 break;
             }
 
             _X = _X * _X;
         }
-        double num3;
+        double result;
         if (_Y < 0)
         {
-            num3 = 1 / num2;
+            result = 1 / power;
         }
         else
         {
-            num3 = num2;
+            result = power;
         }
-        return num3;
+        return result;
     }
 
     internal static int FindRemainedBrCount(OpenXmlElement pElement)
