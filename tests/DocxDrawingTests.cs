@@ -1,4 +1,4 @@
-// 002_target, DOCX 3 of 3: pictures (inline, anchored, cropped), VML shapes and text boxes on the page drawn, through
+// 002_target: pictures (inline, anchored, cropped), VML shapes and text boxes on the page drawn, through
 // the start as the host calls it. Defaults as in DocxLayoutTests: Letter, 1" margins (body from 96,96), characters of
 // 7 px, lines of 13 px (ascent 10) at 96 DPI.
 extern alias target;

@@ -1,4 +1,4 @@
-// 002_target, DOCX 2 of 3: pages and the calls drawn for a page, through the start as the host calls it. Documents
+// 002_target: pages and the calls drawn for a page, through the start as the host calls it. Documents
 // without styles use the filter's defaults: Times New Roman 10 pt (13 px at 96 DPI: the stand-in's characters are
 // 7 px wide, lines 13 px high), single spacing, Letter pages with 1" margins (body 96..720 x 96..960).
 extern alias target;

@@ -152,19 +152,19 @@ internal partial class Module1
 			}
 			if (openXmlElement as Paragraph != null)
 			{
-				OpenXmlElement openXmlElement2 = openXmlElement.GetFirstChild<OpenXmlElement>();
-				if (openXmlElement2 != null)
+				OpenXmlElement child = openXmlElement.GetFirstChild<OpenXmlElement>();
+				if (child != null)
 				{
 					do
 					{
-						if (openXmlElement2 as ParagraphProperties != null)
+						if (child as ParagraphProperties != null)
 						{
-							OpenXmlElement openXmlElement3 = openXmlElement2.GetFirstChild<OpenXmlElement>();
-							if (openXmlElement3 != null)
+							OpenXmlElement pPrChild = child.GetFirstChild<OpenXmlElement>();
+							if (pPrChild != null)
 							{
 								do
 								{
-									if (openXmlElement3 as SectionProperties != null)
+									if (pPrChild as SectionProperties != null)
 									{
 										DocxSectPr curSectPr = docxInfo.curSectPr;
 										if (curSectPr.next != null)
@@ -172,14 +172,14 @@ internal partial class Module1
 											docxInfo.curSectPr = curSectPr.next;
 										}
 									}
-									openXmlElement3 = openXmlElement3.NextSibling();
+									pPrChild = pPrChild.NextSibling();
 								}
-								while (openXmlElement3 != null);
+								while (pPrChild != null);
 							}
 						}
-						openXmlElement2 = openXmlElement2.NextSibling();
+						child = child.NextSibling();
 					}
-					while (openXmlElement2 != null);
+					while (child != null);
 				}
 			}
 			openXmlElement = openXmlElement.NextSibling();
@@ -320,23 +320,23 @@ internal partial class Module1
 						{
 							if (openXmlElement as ParagraphProperties != null)
 							{
-								OpenXmlElement openXmlElement2 = openXmlElement.GetFirstChild<OpenXmlElement>();
-								if (openXmlElement2 != null)
+								OpenXmlElement pPrChild = openXmlElement.GetFirstChild<OpenXmlElement>();
+								if (pPrChild != null)
 								{
 									while (!flag)
 									{
-										if (openXmlElement2 as ParagraphBorders != null)
+										if (pPrChild as ParagraphBorders != null)
 										{
 											paragraphBorderList.prgBdrs[num].havePrgBorders = true;
-											Module1.GetParagraphBorders(docxInfo, openXmlElement2, paragraphBorderList.prgBdrs[num].bdr);
+											Module1.GetParagraphBorders(docxInfo, pPrChild, paragraphBorderList.prgBdrs[num].bdr);
 											if (num > 0)
 											{
 												Module1.CheckParagraphBorder(paragraphBorderList.prgBdrs, num);
 											}
 											flag = true;
 										}
-										openXmlElement2 = openXmlElement2.NextSibling();
-										if (openXmlElement2 == null)
+										pPrChild = pPrChild.NextSibling();
+										if (pPrChild == null)
 										{
 											break;
 										}
@@ -475,18 +475,18 @@ internal partial class Module1
 
 	internal unsafe static void SetPositionalTabProp(DocxInfo docxInfo, bool isFirst, double textHeight, tagTEXTMETRICW* textMetric, DocxRunPr docxRunPr, int charIndex)
 	{
-		int num;
+		int lastLineNum;
 		if (isFirst)
 		{
 			DocXFilter.DocxPrgLinePr docxPrgLinePr = new DocXFilter.DocxPrgLinePr();
 			docxInfo.docxPrgLinePr.last = docxPrgLinePr;
 			docxInfo.docxPrgLinePr.first = docxPrgLinePr;
 			docxInfo.docxPrgLinePr.last.firstCharIndex = 0;
-			num = 0;
+			lastLineNum = 0;
 		}
 		else
 		{
-			num = docxInfo.docxPrgLinePr.last.lineNum;
+			lastLineNum = docxInfo.docxPrgLinePr.last.lineNum;
 			docxInfo.docxPrgLinePr.last.next = new DocXFilter.DocxPrgLinePr();
 			DocXFilter.DocxPrgLinePrLinkList docxPrgLinePrLinkList = docxInfo.docxPrgLinePr;
 			docxPrgLinePrLinkList.last = docxPrgLinePrLinkList.last.next;
@@ -499,20 +499,20 @@ internal partial class Module1
 		Module1.SetPrgLinePr(docxInfo, docxInfo.docxPrgLinePr.last, textHeight, textMetric, docxRunPr);
 		DocXFilter.DocxPrgLinePrLinkList docxPrgLinePrLinkList2 = docxInfo.docxPrgLinePr;
 		docxPrgLinePrLinkList2.linesCount++;
-		docxInfo.docxPrgLinePr.last.lineNum = num + 1;
+		docxInfo.docxPrgLinePr.last.lineNum = lastLineNum + 1;
 		DocxPrgPr docxPrgPr = docxInfo.docxPrgPr;
 		DocxPrFrameProp frameProp = docxPrgPr.frameProp;
 		if (frameProp.isFrame != 0)
 		{
 			if (Equals(frameProp.widthType, TextWrappingValues.Auto))
 			{
-				DocXFilter.DocxPrgLinePr last2 = docxInfo.docxPrgLinePr.last;
-				last2.lineWidth = GetColumnWidth(docxInfo);
+				DocXFilter.DocxPrgLinePr lastLine = docxInfo.docxPrgLinePr.last;
+				lastLine.lineWidth = GetColumnWidth(docxInfo);
 			}
 			else
 			{
-				DocXFilter.DocxPrgLinePr last3 = docxInfo.docxPrgLinePr.last;
-				last3.lineWidth = (double)docxInfo.docxPrgPr.frameProp.width;
+				DocXFilter.DocxPrgLinePr lastLine = docxInfo.docxPrgLinePr.last;
+				lastLine.lineWidth = (double)docxInfo.docxPrgPr.frameProp.width;
 			}
 		}
 		else
@@ -521,8 +521,8 @@ internal partial class Module1
 			DocxPrIndentation indentation = docxPrgPr.indentation;
 			DocxPrIndentation docxPrIndentation = indentation;
 			double value = docxPrgLinePrLinkList3.prgWidth - (double)(docxPrIndentation.right + docxPrIndentation.left);
-			DocXFilter.DocxPrgLinePr last4 = docxPrgLinePrLinkList3.last;
-			last4.lineWidth = value;
+			DocXFilter.DocxPrgLinePr lastLine = docxPrgLinePrLinkList3.last;
+			lastLine.lineWidth = value;
 			if (isFirst)
 			{
 				int indentType = indentation.indentType;
@@ -530,12 +530,12 @@ internal partial class Module1
 				{
 					if (indentType == 1)
 					{
-						last4.lineWidth = value - (double)indentation.firstLine;
+						lastLine.lineWidth = value - (double)indentation.firstLine;
 					}
 				}
 				else
 				{
-					last4.lineWidth = (double)indentation.hanging + value;
+					lastLine.lineWidth = (double)indentation.hanging + value;
 				}
 			}
 		}
