@@ -39,67 +39,67 @@ internal partial class Module1
             }
             // position
             else if (keyValue[0].Equals("position")) {
-                pictStyle.position = (DocXFilter.MsoPosition)(0);
+                pictStyle.position = DocXFilter.MsoPosition.msoPositionStatic;
 
                 if (keyValue[1] == "static") {
-                    pictStyle.position = (DocXFilter.MsoPosition)(0);
+                    pictStyle.position = DocXFilter.MsoPosition.msoPositionStatic;
                 }
                 else if (keyValue[1] == "absolute") {
-                    pictStyle.position = (DocXFilter.MsoPosition)(1);
+                    pictStyle.position = DocXFilter.MsoPosition.msoPositionAbsolute;
                 }
                 else if (keyValue[1] == "relative") {
-                    pictStyle.position = (DocXFilter.MsoPosition)(2);
+                    pictStyle.position = DocXFilter.MsoPosition.msoPositionRelative;
                 }
             }
             //  mso-position-horizontal
             else if (keyValue[0].Equals("mso-position-horizontal")) {
                 if (keyValue[1] == "absolute") {
-                    pictStyle.positionHor = (DocXFilter.MsoPositionHorizontal)(0);
+                    pictStyle.positionHor = DocXFilter.MsoPositionHorizontal.msoPositionHorizontalAbsolute;
                 }
                 else if (keyValue[1] == "left") {
-                    pictStyle.positionHor = (DocXFilter.MsoPositionHorizontal)(1);
+                    pictStyle.positionHor = DocXFilter.MsoPositionHorizontal.msoPositionHorizontalLeft;
                 }
                 else if (keyValue[1] == "center") {
-                    pictStyle.positionHor = (DocXFilter.MsoPositionHorizontal)(2);
+                    pictStyle.positionHor = DocXFilter.MsoPositionHorizontal.msoPositionHorizontalCenter;
                 }
                 else if (keyValue[1] == "right") {
-                    pictStyle.positionHor = (DocXFilter.MsoPositionHorizontal)(3);
+                    pictStyle.positionHor = DocXFilter.MsoPositionHorizontal.msoPositionHorizontalRight;
                 }
                 else if (keyValue[1] == "inside") {
-                    pictStyle.positionHor = (DocXFilter.MsoPositionHorizontal)(4);
+                    pictStyle.positionHor = DocXFilter.MsoPositionHorizontal.msoPositionHorizontalInside;
                 }
                 else if (keyValue[1] == "outside") {
-                    pictStyle.positionHor = (DocXFilter.MsoPositionHorizontal)(5);
+                    pictStyle.positionHor = DocXFilter.MsoPositionHorizontal.msoPositionHorizontalOutside;
                 }
             }
             // mso-position-horizontal-relative
             else if (keyValue[0].Equals("mso-position-horizontal-relative")) {
                 if (keyValue[1] == "margin") {
-                    pictStyle.positionHorRel = (DocXFilter.MsoPositionRelative)(2);
+                    pictStyle.positionHorRel = DocXFilter.MsoPositionRelative.msoPositionRelativeMargin;
                 }
                 else if (keyValue[1] == "page") {
-                    pictStyle.positionHorRel = (DocXFilter.MsoPositionRelative)(1);
+                    pictStyle.positionHorRel = DocXFilter.MsoPositionRelative.msoPositionRelativePage;
                 }
                 else if (keyValue[1] == "text") {
-                    pictStyle.positionHorRel = (DocXFilter.MsoPositionRelative)(0);
+                    pictStyle.positionHorRel = DocXFilter.MsoPositionRelative.msoPositionRelativeText;
                 }
                 else if (keyValue[1] == "line") {
-                    pictStyle.positionHorRel = (DocXFilter.MsoPositionRelative)(3);
+                    pictStyle.positionHorRel = DocXFilter.MsoPositionRelative.msoPositionRelativeLine;
                 }
             }
             // mso-position-vertical-relative
             else if (keyValue[0].Equals("mso-position-vertical-relative")) {
                 if (keyValue[1] == "margin") {
-                    pictStyle.positionVer = (DocXFilter.MsoPositionRelative)(2);
+                    pictStyle.positionVer = DocXFilter.MsoPositionRelative.msoPositionRelativeMargin;
                 }
                 else if (keyValue[1] == "page") {
-                    pictStyle.positionVer = (DocXFilter.MsoPositionRelative)(1);
+                    pictStyle.positionVer = DocXFilter.MsoPositionRelative.msoPositionRelativePage;
                 }
                 else if (keyValue[1] == "text") {
-                    pictStyle.positionVer = (DocXFilter.MsoPositionRelative)(0);
+                    pictStyle.positionVer = DocXFilter.MsoPositionRelative.msoPositionRelativeText;
                 }
                 else if (keyValue[1] == "line") {
-                    pictStyle.positionVer = (DocXFilter.MsoPositionRelative)(3);
+                    pictStyle.positionVer = DocXFilter.MsoPositionRelative.msoPositionRelativeLine;
                 }
             }
             // mso-next-textbox
