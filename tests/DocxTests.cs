@@ -145,7 +145,7 @@ public unsafe class DocxTests
         Assert.Contains("  run \"Sample document\" font=Calibri Light cs=Arial size=32 color=#2F5496 bold", filter.Read);
     }
 
-    // based-on, linked and cyclic style chains, resolved by qo (a paragraph style by id)
+    // based-on, linked and cyclic style chains, resolved by ApplyParagraphStyle (a paragraph style by id)
     [Fact]
     public void StyleChainsFollowBasedOnAndLinkedStylesAndStopAtCycles()
     {
@@ -172,7 +172,7 @@ public unsafe class DocxTests
         DocxRunPr r = new DocxRunPr();
         M.SetPrgPrAttribsFromPrgPr(p, i.docxPrgPrDefault);
         M.SetRunPrAttribsFromRunPr(r, i.docxRunPrDefault);
-        Assert.Equal(1, M.qo(i, id, null, p, r));
+        Assert.Equal(1, M.ApplyParagraphStyle(i, id, null, p, r));
         return r;
     }
 
@@ -209,22 +209,22 @@ public unsafe class DocxTests
         Assert.Contains(linked.Read, l => l.StartsWith("paragraph 1 ") && l.EndsWith("list=2/1 \"%2)\" Space cur1"));
     }
 
-    // w:lvlOverride/w:startOverride: applied once to the levels of its w:num (nd -> nc)
+    // w:lvlOverride/w:startOverride: applied once to the levels of its w:num (GetNumberingLevels -> ApplyLevelOverrides)
     [Fact]
     public void NumberingOverridesSetTheStartOnce()
     {
         using var filter = Open(DocxSample.Write(DocxSample.P("x"), DocxSample.Styles, DocxSample.Numbering));
         DocxInfo i = filter.docxInfo;
         DocxLevel[] levels = null;
-        Assert.Equal(1, M.nd(i, 2, ref levels));
+        Assert.Equal(1, M.GetNumberingLevels(i, 2, ref levels));
         Assert.Equal((5, 1, 1), (levels[0].curNum, levels[1].curNum, i.docxNumList[1].lvlOverride[0].updated));
         levels[0].curNum = 7;
-        M.nd(i, 2, ref levels);
+        M.GetNumberingLevels(i, 2, ref levels);
         Assert.Equal(7, levels[0].curNum);
-        Assert.Equal(0, M.nd(i, 9, ref levels));
+        Assert.Equal(0, M.GetNumberingLevels(i, 9, ref levels));
         levels = new[] { new DocxLevel { curNum = 1 }, new DocxLevel { curNum = 1 } };
         DocxLevelOverride[] overrides = { new DocxLevelOverride { lvlIndex = 1, startOverride = 3 }, new DocxLevelOverride { lvlIndex = 4, startOverride = 9 }, new DocxLevelOverride() };
-        M.nc(levels, overrides);
+        M.ApplyLevelOverrides(levels, overrides);
         Assert.Equal(("a", "BB", "Z"), (M.IntToLetter(1, false), M.IntToLetter(28, true), M.IntToLetter(26, true)));
         // an override with no w:startOverride (a w:lvl alone) leaves its level's number
         Assert.Equal((1, 3, 1, 0), (levels[0].curNum, levels[1].curNum, overrides[0].updated, overrides[1].updated));
@@ -248,7 +248,7 @@ public unsafe class DocxTests
             DocxFont f = filter.docxInfo.fontTable.first;
             Assert.Equal(("Calibri", "020F0502020204030204", (byte)0, (byte)FontFamilyValues.Swiss, (byte)FontPitchValues.Variable), (f.name, Convert.ToHexString(f.panose1), f.charSet, f.fontFamily, f.pitch));
             Assert.Equal(("Times", (byte)0xCC), (f.next.altName, f.next.charSet));
-            Assert.Same(f.next, M.my(filter.docxInfo, "Times New Roman"));
+            Assert.Same(f.next, M.FindDocxFont(filter.docxInfo, "Times New Roman"));
             temp = f.next.next.pszEmbedRegularFont;
             Assert.Equal(plain, File.ReadAllBytes(temp));
         }
@@ -265,8 +265,8 @@ public unsafe class DocxTests
         Assert.Equal((PageOrientationValues.Landscape, 793.73, 24.0, 5, NumberFormatValues.LowerRoman, 2, 461.0, 48.0), (s2.pageOrient, Math.Round(s2.pageHeight, 2), s2.marginGutter, s2.numberStart, s2.numberFormat, s2.columns.count, s2.columns.col[1].width, s2.columns.col[1].space));
         Assert.Null(s2.next);
         Assert.Equal((576.0, 864.0, 48.0), (filter.docxInfo.controls.pageLogicalWidth, filter.docxInfo.controls.pageLogicalHeight, s1.headerStartingPos));
-        // na measures each section with its own columns (not the current section's)
-        M.na(filter.docxInfo);
+        // ProcessHeadersAndFooters measures each section with its own columns (not the current section's)
+        M.ProcessHeadersAndFooters(filter.docxInfo);
         Assert.Equal(461.0, filter.docxInfo.controls.pageLogicalWidth);
     }
 
@@ -320,7 +320,7 @@ public unsafe class DocxTests
     {
         using var filter = Open(DocxSample.Write(DocxSample.P("x")));
         DocxTableLook look = new DocxTableLook();
-        M.qu(filter.docxInfo, new TableLook { Val = "0420" }, look);
+        M.GetTableLook(filter.docxInfo, new TableLook { Val = "0420" }, look);
         Assert.Equal((true, false, true), (look.firstRow, look.noHBand, look.noVBand));
     }
 
@@ -334,9 +334,9 @@ public unsafe class DocxTests
         Assert.Contains("  hyperlink target=https://example.com/docs anchor=", filter.Read);
         Assert.Contains("  hyperlink target= anchor=top", filter.Read);
         Assert.Contains(filter.Read, l => l.StartsWith("content control alias=\"Summary\" tag=\"sum\"") && l.Contains("italic"));
-        Assert.False(M.nz(" HYPERLINK x ", null));
-        Assert.True(M.nz(" NUMPAGES ", "NUMPAGES"));
-        Assert.Equal(NumberFormatValues.LowerRoman, M.ob(new[] { "PAGE", "\\*", "roman" }, NumberFormatValues.Decimal));
+        Assert.False(M.IsFieldType(" HYPERLINK x ", null));
+        Assert.True(M.IsFieldType(" NUMPAGES ", "NUMPAGES"));
+        Assert.Equal(NumberFormatValues.LowerRoman, M.GetFieldNumberFormat(new[] { "PAGE", "\\*", "roman" }, NumberFormatValues.Decimal));
     }
 
     [Fact]
@@ -363,7 +363,7 @@ public unsafe class DocxTests
             Assert.Equal((7, 0, 96.0, 0.0), (M.TablePrWidthToDXUnitAuto(i, TableWidthValues.Dxa, 108), M.TablePrWidthToDXUnitAuto(i, TableWidthValues.Nil, 108), M.TableColWidthToDXPerc(i, TableWidthUnitValues.Dxa, 1440), M.TableColWidthToDXPerc(i, TableWidthUnitValues.Pct, 1440)));
             // a VML path's numbers: a one-character unit (%) takes one character
             double[] values = new double[2];
-            Assert.Equal(6, M.mb(i, "50%,20".ToCharArray(), 0, 2, values));
+            Assert.Equal(6, M.GetVmlPathParameters(i, "50%,20".ToCharArray(), 0, 2, values));
             Assert.Equal(new[] { 50.0, 20.0 }, values);
         }
         finally
@@ -377,7 +377,7 @@ public unsafe class DocxTests
     public void CnfStyleCornersAreInOrder()
     {
         DocxConditionalFormatStyle cnf = new DocxConditionalFormatStyle();
-        M.nr(null, new ConditionalFormatStyle { Val = "000000001010" }, cnf);
+        M.GetConditionalFormatStyle(null, new ConditionalFormatStyle { Val = "000000001010" }, cnf);
         Assert.Equal((true, false, true, false), (cnf.nwCell, cnf.neCell, cnf.swCell, cnf.seCell));
     }
 
@@ -391,7 +391,7 @@ public unsafe class DocxTests
         i.flags.isInfo = true;
         i.docxPageElements[1].first.prgLineNum = 7;
         i.docxPageElements[1].last.prgLineNum = 5;
-        M.np(i, new PageBreakBefore(), new DocxPrgPr());
+        M.ProcessPageBreakBefore(i, new PageBreakBefore(), new DocxPrgPr());
         Assert.Equal((2, 2, -1, 0, 5), (i.curPageNum, i.docxPageElements[0].last.parent, i.docxPageElements[0].last.prgLineNum, i.docxPageElements[1].first.prgLineNum, i.docxPageElements[1].last.prgLineNum));
     }
 

@@ -16,7 +16,7 @@ using DocumentFormat.OpenXml.Wordprocessing;
     partial class Module1
     {
         //checkbox Fields
-        internal static int oj(DocxInfo docxInfo, OpenXmlElement element, DocxFieldChar docxFieldChar)
+        internal static int GetFormFieldData(DocxInfo docxInfo, OpenXmlElement element, DocxFieldChar docxFieldChar)
         {
             element = element.GetFirstChild<OpenXmlElement>();
             if (element != null)
@@ -55,7 +55,7 @@ using DocumentFormat.OpenXml.Wordprocessing;
             return 1;
         }
 
-        internal static int ol(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes)
+        internal static int ProcessAlternateContent(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes)
         {
             if (element != null)
                 do
@@ -70,7 +70,7 @@ using DocumentFormat.OpenXml.Wordprocessing;
                                 {
                                     Picture typedChildElement = (Picture)(curElement);
                                     OpenXmlElement table = typedChildElement.GetFirstChild<OpenXmlElement>();
-                                    mn(docxInfo, table, docxPrgShapes, false, 0, typedChildElement.ChildElements.Count);
+                                    ProcessVmlShapes(docxInfo, table, docxPrgShapes, false, 0, typedChildElement.ChildElements.Count);
                                 }
                                 curElement = curElement.NextSibling();
                             } while (curElement != null);
@@ -80,7 +80,7 @@ using DocumentFormat.OpenXml.Wordprocessing;
             return 1;
         }
 
-        internal static void oo(DocxInfo docxInfo, Hyperlink hyperlink, DocxPrgShapes docxPrgShapes, [MarshalAs(UnmanagedType.U1)]bool useHyperlink)
+        internal static void SetHyperlink(DocxInfo docxInfo, Hyperlink hyperlink, DocxPrgShapes docxPrgShapes, [MarshalAs(UnmanagedType.U1)]bool useHyperlink)
         {
             if (docxPrgShapes != null)
             {
@@ -114,7 +114,7 @@ using DocumentFormat.OpenXml.Wordprocessing;
             }
         }
 
-        internal static unsafe int os(DocxInfo docxInfo, DocxPrgPr docxPrgPr, double xPos, double yPos, DocxParagraphBorderList paragraphBorderList)
+        internal static unsafe int DrawParagraphBorders(DocxInfo docxInfo, DocxPrgPr docxPrgPr, double xPos, double yPos, DocxParagraphBorderList paragraphBorderList)
         {
             if (docxInfo.docxPrgLinePr.curr == null)
                 return 1;
@@ -135,24 +135,24 @@ using DocumentFormat.OpenXml.Wordprocessing;
             DocxPrBorder border;
             border = docxPrgPr.prgBorders.top;
             if (border.haveBorder != 0)
-                oq(docxInfo.engineDispatch, border, siX, siY, sfX, siY);
+                DrawBorderLine(docxInfo.engineDispatch, border, siX, siY, sfX, siY);
 
             border = docxPrgPr.prgBorders.left;
             if (border.haveBorder != 0)
-                oq(docxInfo.engineDispatch, border, siX, siY, siX, sfY);
+                DrawBorderLine(docxInfo.engineDispatch, border, siX, siY, siX, sfY);
 
             border = docxPrgPr.prgBorders.right;
             if (border.haveBorder != 0)
-                oq(docxInfo.engineDispatch, border, sfX, siY, sfX, sfY);
+                DrawBorderLine(docxInfo.engineDispatch, border, sfX, siY, sfX, sfY);
 
             border = docxPrgPr.prgBorders.bottom;
             if (border.haveBorder != 0)
-                oq(docxInfo.engineDispatch, border, siX, sfY, sfX, sfY);
+                DrawBorderLine(docxInfo.engineDispatch, border, siX, sfY, sfX, sfY);
 
             return 1;
         }
 
-        internal static int ot(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes, [MarshalAs(UnmanagedType.U1)]bool isParent, int childFirst, int childLast, DocxParagraphBorderList paragraphBorderList)
+        internal static int ProcessParagraph(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes, [MarshalAs(UnmanagedType.U1)]bool isParent, int childFirst, int childLast, DocxParagraphBorderList paragraphBorderList)
         {
             int i;
             DocxPrgPr curPrgPr;
@@ -183,7 +183,7 @@ using DocumentFormat.OpenXml.Wordprocessing;
                     if (element as ParagraphProperties != null)
                     {
                         OpenXmlElement curElement = ((ParagraphProperties)element).GetFirstChild<OpenXmlElement>();
-                        nx(docxInfo, curElement, docxInfo.docxPrgPr, docxRunPrDefault, (int)0);
+                        PrgPropertiesProcess(docxInfo, curElement, docxInfo.docxPrgPr, docxRunPrDefault, (int)0);
                         SetRunPrAttribsFromRunPr(docxRunPr, docxInfo.docxRunPr);
                         SetPrgPrAttribsFromPrgPr(docxPrgPr, docxInfo.docxPrgPr);
 
@@ -192,7 +192,7 @@ using DocumentFormat.OpenXml.Wordprocessing;
                         {
                             docxParagraphBorder = new RectDimensions();
                             if (1 == GetStyleBorderRect(docxInfo, docxPrgPr, xPos, yPos, paragraphBorderList, docxParagraphBorder))
-                                kq(docxInfo, docxPrgPr.shading.fill, docxParagraphBorder.x, docxParagraphBorder.y, docxParagraphBorder.width, docxParagraphBorder.height);
+                                DrawShadingRect(docxInfo, docxPrgPr.shading.fill, docxParagraphBorder.x, docxParagraphBorder.y, docxParagraphBorder.width, docxParagraphBorder.height);
                         }
                     }
                     else if (element as Run != null)
@@ -202,24 +202,24 @@ using DocumentFormat.OpenXml.Wordprocessing;
                         SetPrgPrAttribsFromPrgPr(docxInfo.docxPrgPr, docxPrgPr);
                         if (docxInfo.flags.isNum)
                         {
-                            ny(docxInfo, docxPrgPr, docxPrgShapes, docxInfo.docxCurNum);
+                            ProcessListLabel(docxInfo, docxPrgPr, docxPrgShapes, docxInfo.docxCurNum);
                             docxInfo.flags.isNum = false;
                         }
-                        om(docxInfo, child, docxPrgShapes, docxInfo.docxRunPr);
+                        ProcessRun(docxInfo, child, docxPrgShapes, docxInfo.docxRunPr);
                     }
                     else if (element is OpenXmlUnknownElement && element.LocalName == "smartTag")
                     {
                         child = element.GetFirstChild<OpenXmlElement>();
                         SetRunPrAttribsFromRunPr(docxInfo.docxRunPr, docxRunPr);
                         SetPrgPrAttribsFromPrgPr(docxInfo.docxPrgPr, docxPrgPr);
-                        nj(docxInfo, child, docxPrgShapes, docxInfo.docxRunPr);
+                        ProcessSmartTag(docxInfo, child, docxPrgShapes, docxInfo.docxRunPr);
                     }
                     else if (element as SimpleField != null)
                     {
                         SimpleField simpleField = (SimpleField)element;
                         SetRunPrAttribsFromRunPr(docxInfo.docxRunPr, docxRunPr);
                         SetPrgPrAttribsFromPrgPr(docxInfo.docxPrgPr, docxPrgPr);
-                        od(docxInfo, simpleField, docxPrgShapes);
+                        ProcessSimpleField(docxInfo, simpleField, docxPrgShapes);
                     }
                     else if (element as Hyperlink != null)
                     {
@@ -227,19 +227,19 @@ using DocumentFormat.OpenXml.Wordprocessing;
                         SetRunPrAttribsFromRunPr(docxInfo.docxRunPr, docxRunPr);
                         SetPrgPrAttribsFromPrgPr(docxInfo.docxPrgPr, docxPrgPr);
 
-                        oo(docxInfo, (Hyperlink)element, docxPrgShapes, true);
-                        op(docxInfo, child, docxPrgShapes);
-                        oo(docxInfo, (Hyperlink)element, docxPrgShapes, false);
+                        SetHyperlink(docxInfo, (Hyperlink)element, docxPrgShapes, true);
+                        ProcessHyperlinkRuns(docxInfo, child, docxPrgShapes);
+                        SetHyperlink(docxInfo, (Hyperlink)element, docxPrgShapes, false);
                     }
                     else if (element as InsertedRun != null)
                     {
                         child = ((InsertedRun)element).GetFirstChild<OpenXmlElement>();
                         SetRunPrAttribsFromRunPr(docxInfo.docxRunPr, docxRunPr);
                         SetPrgPrAttribsFromPrgPr(docxInfo.docxPrgPr, docxPrgPr);
-                        sb(docxInfo, child, docxPrgShapes);
+                        ProcessInsertedRun(docxInfo, child, docxPrgShapes);
                     }
                     else if (IsSectionProperties(element))
-                        sc(docxInfo, element);
+                        ProcessBodySectionProperties(docxInfo, element);
                     if (isParent)
                         docxInfo.childElementsCount++;
                     element = element.NextSibling();
@@ -252,7 +252,7 @@ using DocumentFormat.OpenXml.Wordprocessing;
             }
 
             if (docxInfo.flags.isRender && !docxInfo.flags.getPrgLinePr)
-                os(docxInfo, docxPrgPr, xPos, yPos, paragraphBorderList);
+                DrawParagraphBorders(docxInfo, docxPrgPr, xPos, yPos, paragraphBorderList);
 
             docxInfo.flags.isRightTab = false;
 
@@ -263,103 +263,103 @@ using DocumentFormat.OpenXml.Wordprocessing;
             return 1;
         }
 
-        internal static bool ou(OpenXmlElement u)
+        internal static bool IsColor(OpenXmlElement u)
         {
             return u as DocumentFormat.OpenXml.Wordprocessing.Color != null;
         }
-        internal static bool ov(OpenXmlElement u)
+        internal static bool IsHighlight(OpenXmlElement u)
         {
             return u as DocumentFormat.OpenXml.Wordprocessing.Highlight != null;
         }
-        internal static bool ow(OpenXmlElement u)
+        internal static bool IsVerticalTextAlignment(OpenXmlElement u)
         {
             return u as VerticalTextAlignment != null;
         }
-        internal static bool ox(OpenXmlElement u)
+        internal static bool IsPosition(OpenXmlElement u)
         {
             return u as Position != null;
         }
-        internal static bool oy(OpenXmlElement u)
+        internal static bool IsCharacterScale(OpenXmlElement u)
         {
             return u as CharacterScale != null;
         }
-        internal static bool oz(OpenXmlElement u)
+        internal static bool IsShadow(OpenXmlElement u)
         {
             return u as Shadow != null;
         }
-        internal static bool pa(OpenXmlElement u)
+        internal static bool IsOutline(OpenXmlElement u)
         {
             return u as Outline != null;
         }
-        internal static bool pb(OpenXmlElement u)
+        internal static bool IsEmboss(OpenXmlElement u)
         {
             return u as Emboss != null;
         }
-        internal static bool pc(OpenXmlElement u)
+        internal static bool IsImprint(OpenXmlElement u)
         {
             return u as Imprint != null;
         }
-        internal static bool pd(OpenXmlElement u)
+        internal static bool IsFitText(OpenXmlElement u)
         {
             return u as FitText != null;
         }
-        internal static bool pe(OpenXmlElement u)
+        internal static bool IsRunFonts(OpenXmlElement u)
         {
             return u as RunFonts != null;
         }
-        internal static bool pf(OpenXmlElement u)
+        internal static bool IsComplexScript(OpenXmlElement u)
         {
             return u as ComplexScript != null;
         }
-        internal static bool pg(OpenXmlElement u)
+        internal static bool IsBoldComplexScript(OpenXmlElement u)
         {
             return u as BoldComplexScript != null;
         }
-        internal static bool ph(OpenXmlElement u)
+        internal static bool IsItalicComplexScript(OpenXmlElement u)
         {
             return u as ItalicComplexScript != null;
         }
-        internal static bool pi(OpenXmlElement u)
+        internal static bool IsFontSizeComplexScript(OpenXmlElement u)
         {
             return u as FontSizeComplexScript != null;
         }
-        internal static bool pj(OpenXmlElement u)
+        internal static bool IsSpacing(OpenXmlElement u)
         {
             return u as Spacing != null;
         }
-        internal static bool pk(OpenXmlElement u)
+        internal static bool IsRunStyle(OpenXmlElement u)
         {
             return u as RunStyle != null;
         }
-        internal static bool pm(OpenXmlElement u)
+        internal static bool IsBorder(OpenXmlElement u)
         {
             return u as Border != null;
         }
-        internal static bool pn(OpenXmlElement u)
+        internal static bool IsShading(OpenXmlElement u)
         {
             return u as Shading != null;
         }
-        internal static bool po(OpenXmlElement u)
+        internal static bool IsBiDi(OpenXmlElement u)
         {
             return u as BiDi != null;
         }
-        internal static bool pp(OpenXmlElement u)
+        internal static bool IsPageBreakBefore(OpenXmlElement u)
         {
             return u as PageBreakBefore != null;
         }
-        internal static bool pq(OpenXmlElement u)
+        internal static bool IsFieldChar(OpenXmlElement u)
         {
             return u as FieldChar != null;
         }
-        internal static bool pu(OpenXmlElement u)
+        internal static bool IsSymbolChar(OpenXmlElement u)
         {
             return u as SymbolChar != null;
         }
-        internal static bool pv(OpenXmlElement u)
+        internal static bool IsAlternateContent(OpenXmlElement u)
         {
             return u as AlternateContent != null;
         }
-        internal static bool pw(OpenXmlElement u)
+        internal static bool IsPositionalTab(OpenXmlElement u)
         {
             return u as PositionalTab != null;
         }
@@ -382,7 +382,7 @@ using DocumentFormat.OpenXml.Wordprocessing;
             return xmlTextReader;
         }
 
-        internal static int px(DocxInfo docxInfo, OpenXmlElement element, DocxSectPr docxSectPr)
+        internal static int GetSectionColumns(DocxInfo docxInfo, OpenXmlElement element, DocxSectPr docxSectPr)
         {
             DocXFilter.DocxSectCols sCols;
             int sCol;
@@ -469,7 +469,7 @@ using DocumentFormat.OpenXml.Wordprocessing;
             return 1;
         }
 
-        internal static int qb(DocxInfo docxInfo, int curPageNum)
+        internal static int SetPageLayout(DocxInfo docxInfo, int curPageNum)
         {
             DocxSectPr curSectPr = docxInfo.curSectPr;
 

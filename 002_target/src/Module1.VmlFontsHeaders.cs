@@ -2,7 +2,7 @@ using System;
 
 internal partial class Module1
 {
-    internal static int lp(DocXFilter.DocxInfo docxInfo, DocXFilter.DocxPrgShapes docxPrgShapes, string styleValue, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxPictureStyle pictStyle)
+    internal static int GetVmlPictureStyle(DocXFilter.DocxInfo docxInfo, DocXFilter.DocxPrgShapes docxPrgShapes, string styleValue, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxPictureStyle pictStyle)
     {
         string[] keyValue, styleItems;
 
@@ -39,67 +39,67 @@ internal partial class Module1
             }
             // position
             else if (keyValue[0].Equals("position")) {
-                pictStyle.position = (DocXFilter.MsoPosition)(0);
+                pictStyle.position = DocXFilter.MsoPosition.msoPositionStatic;
 
                 if (keyValue[1] == "static") {
-                    pictStyle.position = (DocXFilter.MsoPosition)(0);
+                    pictStyle.position = DocXFilter.MsoPosition.msoPositionStatic;
                 }
                 else if (keyValue[1] == "absolute") {
-                    pictStyle.position = (DocXFilter.MsoPosition)(1);
+                    pictStyle.position = DocXFilter.MsoPosition.msoPositionAbsolute;
                 }
                 else if (keyValue[1] == "relative") {
-                    pictStyle.position = (DocXFilter.MsoPosition)(2);
+                    pictStyle.position = DocXFilter.MsoPosition.msoPositionRelative;
                 }
             }
             //  mso-position-horizontal
             else if (keyValue[0].Equals("mso-position-horizontal")) {
                 if (keyValue[1] == "absolute") {
-                    pictStyle.positionHor = (DocXFilter.MsoPositionHorizontal)(0);
+                    pictStyle.positionHor = DocXFilter.MsoPositionHorizontal.msoPositionHorizontalAbsolute;
                 }
                 else if (keyValue[1] == "left") {
-                    pictStyle.positionHor = (DocXFilter.MsoPositionHorizontal)(1);
+                    pictStyle.positionHor = DocXFilter.MsoPositionHorizontal.msoPositionHorizontalLeft;
                 }
                 else if (keyValue[1] == "center") {
-                    pictStyle.positionHor = (DocXFilter.MsoPositionHorizontal)(2);
+                    pictStyle.positionHor = DocXFilter.MsoPositionHorizontal.msoPositionHorizontalCenter;
                 }
                 else if (keyValue[1] == "right") {
-                    pictStyle.positionHor = (DocXFilter.MsoPositionHorizontal)(3);
+                    pictStyle.positionHor = DocXFilter.MsoPositionHorizontal.msoPositionHorizontalRight;
                 }
                 else if (keyValue[1] == "inside") {
-                    pictStyle.positionHor = (DocXFilter.MsoPositionHorizontal)(4);
+                    pictStyle.positionHor = DocXFilter.MsoPositionHorizontal.msoPositionHorizontalInside;
                 }
                 else if (keyValue[1] == "outside") {
-                    pictStyle.positionHor = (DocXFilter.MsoPositionHorizontal)(5);
+                    pictStyle.positionHor = DocXFilter.MsoPositionHorizontal.msoPositionHorizontalOutside;
                 }
             }
             // mso-position-horizontal-relative
             else if (keyValue[0].Equals("mso-position-horizontal-relative")) {
                 if (keyValue[1] == "margin") {
-                    pictStyle.positionHorRel = (DocXFilter.MsoPositionRelative)(2);
+                    pictStyle.positionHorRel = DocXFilter.MsoPositionRelative.msoPositionRelativeMargin;
                 }
                 else if (keyValue[1] == "page") {
-                    pictStyle.positionHorRel = (DocXFilter.MsoPositionRelative)(1);
+                    pictStyle.positionHorRel = DocXFilter.MsoPositionRelative.msoPositionRelativePage;
                 }
                 else if (keyValue[1] == "text") {
-                    pictStyle.positionHorRel = (DocXFilter.MsoPositionRelative)(0);
+                    pictStyle.positionHorRel = DocXFilter.MsoPositionRelative.msoPositionRelativeText;
                 }
                 else if (keyValue[1] == "line") {
-                    pictStyle.positionHorRel = (DocXFilter.MsoPositionRelative)(3);
+                    pictStyle.positionHorRel = DocXFilter.MsoPositionRelative.msoPositionRelativeLine;
                 }
             }
             // mso-position-vertical-relative
             else if (keyValue[0].Equals("mso-position-vertical-relative")) {
                 if (keyValue[1] == "margin") {
-                    pictStyle.positionVer = (DocXFilter.MsoPositionRelative)(2);
+                    pictStyle.positionVer = DocXFilter.MsoPositionRelative.msoPositionRelativeMargin;
                 }
                 else if (keyValue[1] == "page") {
-                    pictStyle.positionVer = (DocXFilter.MsoPositionRelative)(1);
+                    pictStyle.positionVer = DocXFilter.MsoPositionRelative.msoPositionRelativePage;
                 }
                 else if (keyValue[1] == "text") {
-                    pictStyle.positionVer = (DocXFilter.MsoPositionRelative)(0);
+                    pictStyle.positionVer = DocXFilter.MsoPositionRelative.msoPositionRelativeText;
                 }
                 else if (keyValue[1] == "line") {
-                    pictStyle.positionVer = (DocXFilter.MsoPositionRelative)(3);
+                    pictStyle.positionVer = DocXFilter.MsoPositionRelative.msoPositionRelativeLine;
                 }
             }
             // mso-next-textbox
@@ -168,7 +168,7 @@ internal partial class Module1
 
         return 1;
     }
-    internal static bool lx(char[] path, int index)
+    internal static bool IsVmlPathSeparator(char[] path, int index)
     {
         if (index < path.Length)
         {
@@ -190,7 +190,7 @@ internal partial class Module1
         }
         return false;
     }
-    internal static bool ly(char[] path, int index)
+    internal static bool IsVmlPathCommand(char[] path, int index)
     {
         if (index < path.Length)
         {
@@ -212,7 +212,7 @@ internal partial class Module1
         }
         return false;
     }
-    internal static bool lz(char[] path, int index)
+    internal static bool IsVmlPathUnit(char[] path, int index)
     {
         if (index < path.Length)
         {
@@ -252,7 +252,7 @@ internal partial class Module1
 
         return false;
     }
-    internal static int mb(DocXFilter.DocxInfo docxInfo, char[] path, int curIndex, int nParamerters, double[] paramerters)
+    internal static int GetVmlPathParameters(DocXFilter.DocxInfo docxInfo, char[] path, int curIndex, int nParamerters, double[] paramerters)
     {
         int pos = curIndex;
         string token;
@@ -266,13 +266,13 @@ internal partial class Module1
             {
                 if (pos >= path.Length) break;
 
-                if (lx(path, pos)) {
+                if (IsVmlPathSeparator(path, pos)) {
                     pos = pos + 1;
                     break;
                 }
-                if (ly(path, pos)) break;
+                if (IsVmlPathCommand(path, pos)) break;
 
-                if (lz(path, pos)) {
+                if (IsVmlPathUnit(path, pos)) {
                     char secondChar;
                     char firstChar = path[pos];
                     pos = pos + 1;
@@ -295,7 +295,7 @@ internal partial class Module1
         
         return pos;
     }
-    internal static int mf(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, string nextTextbox)
+    internal static int AddNextTextBox(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, string nextTextbox)
     {
         if (docxInfo.docxTextBox.first == null) {
             DocXFilter.DocxTextBox textBox = new DocXFilter.DocxTextBox();
@@ -314,7 +314,7 @@ internal partial class Module1
         
         return 1;
     }
-    internal static unsafe int mg(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxPrgShapes docxPrgShapes, double width, DocXFilter.DocxPictureStyle pictStyle, string nextTextbox, double* pdTextBoxContentHeight, int getTextHeight)
+    internal static unsafe int ProcessTextBoxParagraphs(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.OpenXmlElement element, DocXFilter.DocxPrgShapes docxPrgShapes, double width, DocXFilter.DocxPictureStyle pictStyle, string nextTextbox, double* pdTextBoxContentHeight, int getTextHeight)
     {
         double rightInd, firstLineInd, x;
         bool conditionalContextualSpacing;
@@ -339,7 +339,7 @@ internal partial class Module1
                 // Gather informations
                 docxPrgShapesTemp = new DocXFilter.DocxPrgShapes();
                 firstChild = ((DocumentFormat.OpenXml.Wordprocessing.Paragraph)element).GetFirstChild<DocumentFormat.OpenXml.OpenXmlElement>();
-                docxInfo.docxPrgLinePr.prgHeight = kj(docxInfo, firstChild, docxPrgShapesTemp, width, false, 0, ((DocumentFormat.OpenXml.Wordprocessing.Paragraph)element).ChildElements.Count);
+                docxInfo.docxPrgLinePr.prgHeight = LayoutParagraph(docxInfo, firstChild, docxPrgShapesTemp, width, false, 0, ((DocumentFormat.OpenXml.Wordprocessing.Paragraph)element).ChildElements.Count);
                 
                 // Draw spaces
                 if (docxInfo.docxPrgLinePr.prevPrgContextualSpacing == true) {
@@ -367,7 +367,7 @@ internal partial class Module1
 
                 // Check if the paragraph fits in the textbox
                 if (nextTextbox != null && (docxInfo.controls.yPos - firstLineInd + x + docxInfo.docxPrgLinePr.prgHeight) > pictStyle.height) {
-                    mf(docxInfo, element, nextTextbox);
+                    AddNextTextBox(docxInfo, element, nextTextbox);
                     break;
                 }
 
@@ -386,12 +386,12 @@ internal partial class Module1
                         docxInfo.controls.isFirstLine = true;
                         docxInfo.controls.xPrgPos = rightInd;
                         docxInfo.controls.xPos = 0f;
-                        docxInfo.controls.TextType = (DocXFilter.DocxTextType)1;
-                        ot(docxInfo, firstChild, docxPrgShapes, false, 0, ((DocumentFormat.OpenXml.Wordprocessing.Paragraph)element).ChildElements.Count, docxPrgBorderList);
-                        docxInfo.controls.TextType = (DocXFilter.DocxTextType)0;
+                        docxInfo.controls.TextType = DocXFilter.DocxTextType.textBoxText;
+                        ProcessParagraph(docxInfo, firstChild, docxPrgShapes, false, 0, ((DocumentFormat.OpenXml.Wordprocessing.Paragraph)element).ChildElements.Count, docxPrgBorderList);
+                        docxInfo.controls.TextType = DocXFilter.DocxTextType.normalText;
                     }
                     
-                    jq(docxInfo, (DocXFilter.DocxCurrentPosition)2);
+                    SetCurrentPosition(docxInfo, DocXFilter.DocxCurrentPosition.iParagraph);
                 }
             }
 
@@ -412,15 +412,15 @@ internal partial class Module1
         
         return 1;
     }
-    internal static unsafe int mp(void* left, void* right)
+    internal static unsafe int CompareInts(void* left, void* right)
     {
         return *(int*)left - *(int*)right;
     }
-    internal static bool ms(DocumentFormat.OpenXml.OpenXmlElement element)
+    internal static bool IsTextWrap(DocumentFormat.OpenXml.OpenXmlElement element)
     {
         return element is DocumentFormat.OpenXml.Vml.Wordprocessing.TextWrap;
     }
-    internal static string mt(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.Wordprocessing.ThemeFontValues themeFontValue, string defFont)
+    internal static string GetThemeFontName(DocXFilter.DocxInfo docxInfo, DocumentFormat.OpenXml.Wordprocessing.ThemeFontValues themeFontValue, string defFont)
     {
         switch (themeFontValue)
         {
@@ -452,7 +452,7 @@ internal partial class Module1
                 return defFont;
         }
     }
-    internal static void mu(byte[] fontData, string guid)
+    internal static void DecodeEmbeddedFont(byte[] fontData, string guid)
     {
         guid = guid.Replace("-", "");
         guid = guid.Replace("}", "");
@@ -476,7 +476,7 @@ internal partial class Module1
             dataIndex = dataIndex + 1;
         } while (dataIndex < 32 && dataIndex < fontData.Length);
     }
-    internal static int mx(DocXFilter.DocxInfo docxInfo)
+    internal static int ProcessFontTablePart(DocXFilter.DocxInfo docxInfo)
     {
         // Check if there are fonts in the document
         if (docxInfo.docPart.FontTablePart == null) return 1;
@@ -500,7 +500,7 @@ internal partial class Module1
                 }
 
                 DocumentFormat.OpenXml.Wordprocessing.Font docXmlFont = (DocumentFormat.OpenXml.Wordprocessing.Font)firstChild;
-                mw(docxInfo, docXmlFont, docxInfo.fontTable.last);
+                GetFont(docxInfo, docXmlFont, docxInfo.fontTable.last);
             }
 
             firstChild = firstChild.NextSibling();
@@ -508,7 +508,7 @@ internal partial class Module1
         
         return 1;
     }
-    internal static DocXFilter.DocxFont my(DocXFilter.DocxInfo docxInfo, string font)
+    internal static DocXFilter.DocxFont FindDocxFont(DocXFilter.DocxInfo docxInfo, string font)
     {
         DocXFilter.DocxFontTable docxFontTable = docxInfo.fontTable;
         if (docxFontTable == null) return null;
@@ -523,7 +523,7 @@ internal partial class Module1
 
         return null;
     }
-    internal static int na(DocXFilter.DocxInfo docxInfo)
+    internal static int ProcessHeadersAndFooters(DocXFilter.DocxInfo docxInfo)
     {
         DocXFilter.DocxSectPr currSectPr;
         DocXFilter.DocxSectCols currSectCols;
@@ -538,57 +538,57 @@ internal partial class Module1
 
             #region Header and footer
             // Header
-            docxInfo.bodyType = (DocXFilter.DocxBodyType)1;
+            docxInfo.bodyType = DocXFilter.DocxBodyType.header;
             // First page
             if (currSectPr.headerRef.first.id != null)
             {
                 currSectPr.headerRef.first.headerPart = (DocumentFormat.OpenXml.Packaging.HeaderPart)docxInfo.wordDoc.MainDocumentPart.GetPartById(currSectPr.headerRef.first.id);
                 currSectPr.headerRef.first.element = ((DocumentFormat.OpenXml.Packaging.OpenXmlPartContainer)docxInfo.wordDoc.MainDocumentPart).GetPartById(currSectPr.headerRef.first.id).RootElement.GetFirstChild<DocumentFormat.OpenXml.OpenXmlElement>();
-                currSectPr.headerRef.first.height = mz(docxInfo, currSectPr.headerRef.first.element);
-                jq(docxInfo, (DocXFilter.DocxCurrentPosition)0);
+                currSectPr.headerRef.first.height = GetHeaderFooterHeight(docxInfo, currSectPr.headerRef.first.element);
+                SetCurrentPosition(docxInfo, DocXFilter.DocxCurrentPosition.NEW_PAGE);
             }
             // Even page
             if (currSectPr.headerRef.even.id != null)
             {
                 currSectPr.headerRef.even.headerPart = (DocumentFormat.OpenXml.Packaging.HeaderPart)docxInfo.wordDoc.MainDocumentPart.GetPartById(currSectPr.headerRef.even.id);
                 currSectPr.headerRef.even.element = ((DocumentFormat.OpenXml.Packaging.OpenXmlPartContainer)docxInfo.wordDoc.MainDocumentPart).GetPartById(currSectPr.headerRef.even.id).RootElement.GetFirstChild<DocumentFormat.OpenXml.OpenXmlElement>();
-                currSectPr.headerRef.even.height = mz(docxInfo, currSectPr.headerRef.even.element);
-                jq(docxInfo, (DocXFilter.DocxCurrentPosition)0);
+                currSectPr.headerRef.even.height = GetHeaderFooterHeight(docxInfo, currSectPr.headerRef.even.element);
+                SetCurrentPosition(docxInfo, DocXFilter.DocxCurrentPosition.NEW_PAGE);
             }
             // Default
             if (currSectPr.headerRef.@default.id != null)
             {
                 currSectPr.headerRef.@default.headerPart = (DocumentFormat.OpenXml.Packaging.HeaderPart)docxInfo.wordDoc.MainDocumentPart.GetPartById(currSectPr.headerRef.@default.id);
                 currSectPr.headerRef.@default.element = ((DocumentFormat.OpenXml.Packaging.OpenXmlPartContainer)docxInfo.wordDoc.MainDocumentPart).GetPartById(currSectPr.headerRef.@default.id).RootElement.GetFirstChild<DocumentFormat.OpenXml.OpenXmlElement>();
-                currSectPr.headerRef.@default.height = mz(docxInfo, currSectPr.headerRef.@default.element);
-                jq(docxInfo, (DocXFilter.DocxCurrentPosition)0);
+                currSectPr.headerRef.@default.height = GetHeaderFooterHeight(docxInfo, currSectPr.headerRef.@default.element);
+                SetCurrentPosition(docxInfo, DocXFilter.DocxCurrentPosition.NEW_PAGE);
             }
 
             // Footer
-            docxInfo.bodyType = (DocXFilter.DocxBodyType)2;
+            docxInfo.bodyType = DocXFilter.DocxBodyType.footer;
             // First page
             if (currSectPr.footerRef.first.id != null)
             {
                 currSectPr.footerRef.first.footerPart = (DocumentFormat.OpenXml.Packaging.FooterPart)docxInfo.wordDoc.MainDocumentPart.GetPartById(currSectPr.footerRef.first.id);
                 currSectPr.footerRef.first.element = ((DocumentFormat.OpenXml.Packaging.OpenXmlPartContainer)docxInfo.wordDoc.MainDocumentPart).GetPartById(currSectPr.footerRef.first.id).RootElement.GetFirstChild<DocumentFormat.OpenXml.OpenXmlElement>();
-                currSectPr.footerRef.first.height = mz(docxInfo, currSectPr.footerRef.first.element);
-                jq(docxInfo, (DocXFilter.DocxCurrentPosition)0);
+                currSectPr.footerRef.first.height = GetHeaderFooterHeight(docxInfo, currSectPr.footerRef.first.element);
+                SetCurrentPosition(docxInfo, DocXFilter.DocxCurrentPosition.NEW_PAGE);
             }
             // Even page
             if (currSectPr.footerRef.even.id != null)
             {
                 currSectPr.footerRef.even.footerPart = (DocumentFormat.OpenXml.Packaging.FooterPart)docxInfo.wordDoc.MainDocumentPart.GetPartById(currSectPr.footerRef.even.id);
                 currSectPr.footerRef.even.element = ((DocumentFormat.OpenXml.Packaging.OpenXmlPartContainer)docxInfo.wordDoc.MainDocumentPart).GetPartById(currSectPr.footerRef.even.id).RootElement.GetFirstChild<DocumentFormat.OpenXml.OpenXmlElement>();
-                currSectPr.footerRef.even.height = mz(docxInfo, currSectPr.footerRef.even.element);
-                jq(docxInfo, (DocXFilter.DocxCurrentPosition)0);
+                currSectPr.footerRef.even.height = GetHeaderFooterHeight(docxInfo, currSectPr.footerRef.even.element);
+                SetCurrentPosition(docxInfo, DocXFilter.DocxCurrentPosition.NEW_PAGE);
             }
             // Default
             if (currSectPr.footerRef.@default.id != null)
             {
                 currSectPr.footerRef.@default.footerPart = (DocumentFormat.OpenXml.Packaging.FooterPart)docxInfo.wordDoc.MainDocumentPart.GetPartById(currSectPr.footerRef.@default.id);
                 currSectPr.footerRef.@default.element = ((DocumentFormat.OpenXml.Packaging.OpenXmlPartContainer)docxInfo.wordDoc.MainDocumentPart).GetPartById(currSectPr.footerRef.@default.id).RootElement.GetFirstChild<DocumentFormat.OpenXml.OpenXmlElement>();
-                currSectPr.footerRef.@default.height = mz(docxInfo, currSectPr.footerRef.@default.element);
-                jq(docxInfo, (DocXFilter.DocxCurrentPosition)0);
+                currSectPr.footerRef.@default.height = GetHeaderFooterHeight(docxInfo, currSectPr.footerRef.@default.element);
+                SetCurrentPosition(docxInfo, DocXFilter.DocxCurrentPosition.NEW_PAGE);
             }
             #endregion
 

@@ -17,7 +17,7 @@ using DocXFilter;
 
     internal partial class Module1
     {
-        internal static int nw(DocxInfo docxInfo, OpenXmlElement element, DocxPrgPr docxPrs)
+        internal static int GetParagraphShading(DocxInfo docxInfo, OpenXmlElement element, DocxPrgPr docxPrs)
         {
             int result = 1;
 
@@ -31,7 +31,7 @@ using DocXFilter;
             return result;
         }
 
-        internal static int nx(DocxInfo docxInfo, OpenXmlElement element, DocxPrgPr docxPrs, DocxRunPr styleRunPr, int fromStyle)
+        internal static int PrgPropertiesProcess(DocxInfo docxInfo, OpenXmlElement element, DocxPrgPr docxPrs, DocxRunPr styleRunPr, int fromStyle)
         {
             int result = 1;
             OpenXmlElement el = default(OpenXmlElement);
@@ -63,7 +63,7 @@ using DocXFilter;
                 if (c != 0)
                 {
                     frameProps = (FrameProperties)element;
-                    ni(docxInfo, element, docxPrs);
+                    GetFrameProperties(docxInfo, element, docxPrs);
                 }
                 else
                 {
@@ -91,7 +91,7 @@ using DocXFilter;
                         {
                             tabs = (Tabs)element;
                             el = tabs.GetFirstChild<OpenXmlElement>();
-                            nl(docxInfo, el, docxPrs);
+                            GetTabs(docxInfo, el, docxPrs);
                         }
                         else
                         {
@@ -104,7 +104,7 @@ using DocXFilter;
                             if (c != 0)
                             {
                                 indent = (Indentation)element;
-                                nm(docxInfo, element, docxPrs);
+                                GetIndentation(docxInfo, element, docxPrs);
                             }
                             else
                             {
@@ -133,7 +133,7 @@ using DocXFilter;
                                     if (c != 0)
                                     {
                                         spacing = (SpacingBetweenLines)element;
-                                        nn(docxInfo, element, docxPrs);
+                                        GetSpacing(docxInfo, element, docxPrs);
                                     }
                                     else
                                     {
@@ -146,7 +146,7 @@ using DocXFilter;
                                         if (c != 0)
                                         {
                                             spacing = (SpacingBetweenLines)element;
-                                            nn(docxInfo, element, docxPrs);
+                                            GetSpacing(docxInfo, element, docxPrs);
                                         }
                                         else
                                         {
@@ -159,7 +159,7 @@ using DocXFilter;
                                             if (c != 0)
                                             {
                                                 conSpacing = (ContextualSpacing)element;
-                                                no(docxInfo, element, docxPrs);
+                                                GetContextualSpacing(docxInfo, element, docxPrs);
                                             }
                                             else
                                             {
@@ -192,11 +192,11 @@ using DocXFilter;
                                                         docxPrs.pStyle = pStyle;
                                                         if (styleRunPr == null)
                                                         {
-                                                            qo(docxInfo, pStyle, null, docxPrs, docxInfo.docxRunPr);
+                                                            ApplyParagraphStyle(docxInfo, pStyle, null, docxPrs, docxInfo.docxRunPr);
                                                         }
                                                         else
                                                         {
-                                                            qo(docxInfo, pStyle, null, docxPrs, styleRunPr);
+                                                            ApplyParagraphStyle(docxInfo, pStyle, null, docxPrs, styleRunPr);
                                                         }
                                                     }
                                                     else
@@ -210,7 +210,7 @@ using DocXFilter;
                                                         if (c != 0)
                                                         {
                                                             numberingProperties = (NumberingProperties)element;
-                                                            nh(docxInfo, element);
+                                                            GetNumberingProperties(docxInfo, element);
                                                         }
                                                         else
                                                         {
@@ -223,7 +223,7 @@ using DocXFilter;
                                                             if (c != 0)
                                                             {
                                                                 cnfStyle = (ConditionalFormatStyle)element;
-                                                                nr(docxInfo, element, docxPrs.cnfStyle);
+                                                                GetConditionalFormatStyle(docxInfo, element, docxPrs.cnfStyle);
                                                             }
                                                             else
                                                             {
@@ -237,8 +237,8 @@ using DocXFilter;
                                                                 {
                                                                     sectProp = (SectionProperties)element;
                                                                     docxSectPr = new DocxSectPr();
-                                                                    if (docxInfo.flags.isLoad) se(docxInfo, docxSectPr);
-                                                                    py(docxInfo, (SectionProperties)element, docxSectPr, 0);
+                                                                    if (docxInfo.flags.isLoad) AddSectionProperties(docxInfo, docxSectPr);
+                                                                    GetSectionProperties(docxInfo, (SectionProperties)element, docxSectPr, 0);
                                                                     docxInfo.flags.getNextSectPr = true;
                                                                 }
                                                                 else
@@ -253,7 +253,7 @@ using DocXFilter;
                                                                     {
                                                                         paragraphPropertiesBaseStyle = (ParagraphPropertiesBaseStyle)element;
                                                                         el = paragraphPropertiesBaseStyle.GetFirstChild<OpenXmlElement>();
-                                                                        nx(docxInfo, el, docxPrs, null, fromStyle);
+                                                                        PrgPropertiesProcess(docxInfo, el, docxPrs, null, fromStyle);
                                                                     }
                                                                     else
                                                                     {
@@ -266,9 +266,9 @@ using DocXFilter;
                                                                         if (c != 0)
                                                                         {
                                                                             paragraphBorders = (ParagraphBorders)element;
-                                                                            nv(docxInfo, element, docxPrs.prgBorders);
+                                                                            GetParagraphBorders(docxInfo, element, docxPrs.prgBorders);
                                                                         }
-                                                                        else if (po(element))
+                                                                        else if (IsBiDi(element))
                                                                         {
                                                                             if (((BiDi)element).Val != null)
                                                                             {
@@ -279,13 +279,13 @@ using DocXFilter;
                                                                                 docxPrs.textDirection = true;
                                                                             }
                                                                         }
-                                                                        else if (pp(element))
+                                                                        else if (IsPageBreakBefore(element))
                                                                         {
-                                                                            np(docxInfo, element, docxPrs);
+                                                                            ProcessPageBreakBefore(docxInfo, element, docxPrs);
                                                                         }
-                                                                        else if (pn(element))
+                                                                        else if (IsShading(element))
                                                                         {
-                                                                            nw(docxInfo, element, docxPrs);
+                                                                            GetParagraphShading(docxInfo, element, docxPrs);
                                                                         }
                                                                     }
                                                                 }
@@ -309,7 +309,7 @@ using DocXFilter;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static bool nz(string fldValue, string fldType)
+        internal static bool IsFieldType(string fldValue, string fldType)
         {
             string[] strArray;
             strArray = fldValue.Split(" ".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
@@ -333,7 +333,7 @@ using DocXFilter;
             return false;
         }
 
-        internal static NumberFormatValues ob(string[] arrayOfStrings, NumberFormatValues defFormat)
+        internal static NumberFormatValues GetFieldNumberFormat(string[] arrayOfStrings, NumberFormatValues defFormat)
         {
             int i;
             NumberFormatValues oldFormat = default(NumberFormatValues);
@@ -368,14 +368,14 @@ using DocXFilter;
             return oldFormat;
         }
 
-        internal static int oe(DocxInfo docxInfo, OpenXmlElement element, DocxSdtContentBlock sdtContentBlock, DocxPrgShapes docxPrgShapes, [MarshalAs(UnmanagedType.U1)]
+        internal static int ProcessBlockElements(DocxInfo docxInfo, OpenXmlElement element, DocxSdtContentBlock sdtContentBlock, DocxPrgShapes docxPrgShapes, [MarshalAs(UnmanagedType.U1)]
         bool getContentsHeight, [MarshalAs(UnmanagedType.U1)]
         bool isParentfirst, int childFirst, int childLast)
         {
             double paragraphDeltaSpacing;
             int result = 1;
             int sdtContContIterator = 0;
-            DocxControls pNx;
+            DocxControls controls;
             double yPos;
             double tableHeight = 0;
             DocxPrgLinePrLinkList pNext;
@@ -420,7 +420,7 @@ using DocXFilter;
                         child = ((DocumentFormat.OpenXml.Wordprocessing.Paragraph)element).GetFirstChild<OpenXmlElement>();
                         controlsYpos = docxInfo.controls.yPos;
                         cols = docxInfo.curSectPr.columns;
-                        kj(docxInfo, child, docxPrgShapesPrg, GetColumnWidth(docxInfo), false, 0, ((DocumentFormat.OpenXml.Wordprocessing.Paragraph)element).ChildElements.Count);
+                        LayoutParagraph(docxInfo, child, docxPrgShapesPrg, GetColumnWidth(docxInfo), false, 0, ((DocumentFormat.OpenXml.Wordprocessing.Paragraph)element).ChildElements.Count);
 
                         /*Для текущего абзаца электронного документа делаем форматирование*/
                         docxInfo.docxPrgLinePr.firstPrgLineNum = 0;
@@ -435,16 +435,16 @@ using DocXFilter;
                         {
                             if (pPrev.currPrgStyle != pPrev.prevPrgStyle)
                             {
-                                pNx = docxInfo.controls;
-                                pNx.yPos = docxInfo.docxPrgLinePr.prevPrgSpacingAfter + pNx.yPos;
-                                controlsYpos = pNx.yPos;
+                                controls = docxInfo.controls;
+                                controls.yPos = docxInfo.docxPrgLinePr.prevPrgSpacingAfter + controls.yPos;
+                                controlsYpos = controls.yPos;
                             }
                         }
                         else
                         {
-                            pNx = docxInfo.controls;
-                            pNx.yPos = pPrev.prevPrgSpacingAfter + pNx.yPos;
-                            controlsYpos = pNx.yPos;
+                            controls = docxInfo.controls;
+                            controls.yPos = pPrev.prevPrgSpacingAfter + controls.yPos;
+                            controlsYpos = controls.yPos;
                         }
 
                         bool pInHalf = true;
@@ -475,8 +475,8 @@ using DocXFilter;
                         {
                             if (!isParentfirst || pNext.flags.havePageBreak)
                             {
-                                pNx = docxInfo.controls;
-                                pNx.yPos = pNx.yPos + pDiff;
+                                controls = docxInfo.controls;
+                                controls.yPos = controls.yPos + pDiff;
                             }
 
                             if (pNext.first != null)
@@ -484,27 +484,27 @@ using DocXFilter;
                                 pNext.nextIndex = 0;
                                 pNext = docxInfo.docxPrgLinePr;
                                 pNext.curr = pNext.first;
-                                pNx = docxInfo.controls;
-                                pNx.xPrgPos = 0;
-                                pNx.isFirstLine = true;
+                                controls = docxInfo.controls;
+                                controls.xPrgPos = 0;
+                                controls.isFirstLine = true;
 
-                                ot(docxInfo, child, docxPrgShapes, true, 0, ((DocumentFormat.OpenXml.Wordprocessing.Paragraph)element).ChildElements.Count, paragraphsBorderList);
+                                ProcessParagraph(docxInfo, child, docxPrgShapes, true, 0, ((DocumentFormat.OpenXml.Wordprocessing.Paragraph)element).ChildElements.Count, paragraphsBorderList);
                             }
                         }
 
                         pLinePr = docxInfo.docxPrgLinePr;
                         pLinePr.prevPrgSpacingAfter = 0;
                         pLinePr.currPrgSpacingAfter = 0;
-                        pNx = docxInfo.controls;
-                        pNx.yPos = controlsYpos;
+                        controls = docxInfo.controls;
+                        controls.yPos = controlsYpos;
                         if (!isParentfirst || pLinePr.flags.havePageBreak)
                         {
                             pLinePr.prgHeight = pLinePr.prgHeight + pDiff;
                         }
 
-                        pNx.paragraphHeight = pLinePr.prgHeight;
-                        paragraphDeltaSpacing = pNx.paragraphHeight;
-                        jq(docxInfo, DocxCurrentPosition.iParagraph);
+                        controls.paragraphHeight = pLinePr.prgHeight;
+                        paragraphDeltaSpacing = controls.paragraphHeight;
+                        SetCurrentPosition(docxInfo, DocxCurrentPosition.iParagraph);
                     }
                     else
                     {
@@ -527,11 +527,11 @@ using DocXFilter;
                             paragraphDeltaSpacing = tableHeight;
                             if (docxInfo.flags.isInfo)
                             {
-                                pNx = docxInfo.controls;
-                                if (pNx.pageLogicalHeight < yPos + tableHeight)
+                                controls = docxInfo.controls;
+                                if (controls.pageLogicalHeight < yPos + tableHeight)
                                 {
                                     rowsIndex = 0;
-                                    jq(docxInfo, DocxCurrentPosition.iTable);
+                                    SetCurrentPosition(docxInfo, DocxCurrentPosition.iTable);
                                     rows = docxTableHeight.rows;
                                     if (docxInfo.controls.pageLogicalHeight >= rows[0].rowHeight + yPos)
                                     {
@@ -579,24 +579,24 @@ using DocXFilter;
                                 }
                                 else
                                 {
-                                    pNx = docxInfo.controls;
-                                    pNx.yPos = yPos + tableHeight;
+                                    controls = docxInfo.controls;
+                                    controls.yPos = yPos + tableHeight;
                                 }
                             }
                             else
                             {
                                 docxTableHeight.xTableStartPos = docxInfo.controls.xPrgPos;
                                 docxInfo.controls.isFirstLine = true;
-                                pNx = docxInfo.controls;
-                                pNx.xPos = 0;
-                                t_yPos = pNx.yPos;
+                                controls = docxInfo.controls;
+                                controls.xPos = 0;
+                                t_yPos = controls.yPos;
                                 docxTableHeight.yTableStartPos = t_yPos;
-                                rf(docxInfo, docxTableHeight, docxTblPr, child, true, childFirst, ((Table)element).ChildElements.Count, 0, -1);
+                                ProcessTableRows(docxInfo, docxTableHeight, docxTblPr, child, true, childFirst, ((Table)element).ChildElements.Count, 0, -1);
                                 docxInfo.controls.xPrgPos = 0;
                                 if (docxInfo.flags.isRender)
                                 {
                                     docxInfo.docxPrgPr.textDirection = docxTableHeight.tableTextDirection;
-                                    rk(docxInfo, docxTableHeight, docxTblPr, 0, -1);
+                                    DrawTableBorders(docxInfo, docxTableHeight, docxTblPr, 0, -1);
                                 }
 
                                 docxInfo.controls.yPos = docxTableHeight.tableHeight + yPos;
@@ -615,7 +615,7 @@ using DocXFilter;
                             if (c != 0)
                             {
                                 simpleField = (DocumentFormat.OpenXml.Wordprocessing.SimpleField)element;
-                                od(docxInfo, simpleField, docxPrgShapes);
+                                ProcessSimpleField(docxInfo, simpleField, docxPrgShapes);
                             }
                             else
                             {
@@ -629,7 +629,7 @@ using DocXFilter;
                                 {
                                     runs = (DocumentFormat.OpenXml.Wordprocessing.Run)element;
                                     child = runs.GetFirstChild<OpenXmlElement>();
-                                    om(docxInfo, child, docxPrgShapes, docxInfo.docxRunPr);
+                                    ProcessRun(docxInfo, child, docxPrgShapes, docxInfo.docxRunPr);
                                 }
                                 else
                                 {
@@ -644,22 +644,22 @@ using DocXFilter;
                                         OpenXmlElement pSmartTagRun;
                                         pSmartTagRun = element;
                                         child = pSmartTagRun.GetFirstChild<OpenXmlElement>();
-                                        nj(docxInfo, child, docxPrgShapes, docxInfo.docxRunPr);
+                                        ProcessSmartTag(docxInfo, child, docxPrgShapes, docxInfo.docxRunPr);
                                     }
                                     else if (IsInsertedRun(element))
                                     {
-                                        sb(docxInfo, element, docxPrgShapes);
+                                        ProcessInsertedRun(docxInfo, element, docxPrgShapes);
                                     }
                                     else if (IsSectionProperties(element))
                                     {
-                                        sc(docxInfo, element);
+                                        ProcessBodySectionProperties(docxInfo, element);
                                     }
                                     else if (IsSdtBlock(element))
                                     {
                                         docxPrgShapesSDT = new DocxPrgShapes();
                                         docxPrgShapesSDT.drawShapes = true;
                                         child = ((SdtBlock)element).GetFirstChild<OpenXmlElement>();
-                                        oh(docxInfo, child, docxPrgShapesSDT, false, isParentfirst, -1, 0, -1);
+                                        ProcessSdtBlock(docxInfo, child, docxPrgShapesSDT, false, isParentfirst, -1, 0, -1);
                                     }
                                 }
                             }
@@ -692,7 +692,7 @@ using DocXFilter;
             return result;
         }
 
-        internal static int of(DocxInfo docxInfo, OpenXmlElement element)
+        internal static int ProcessSdtRunProperties(DocxInfo docxInfo, OpenXmlElement element)
         {
             int result = 1;
             OpenXmlElement el = default(OpenXmlElement);
@@ -723,7 +723,7 @@ using DocXFilter;
             return result;
         }
 
-        internal static int og(DocxInfo docxInfo, OpenXmlElement element)
+        internal static int ProcessSdtEndRunProperties(DocxInfo docxInfo, OpenXmlElement element)
         {
             int result = 1;
             OpenXmlElement el = default(OpenXmlElement);
@@ -754,7 +754,7 @@ using DocXFilter;
             return result;
         }
 
-        internal static int oh(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes, [MarshalAs(UnmanagedType.U1)]
+        internal static int ProcessSdtBlock(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes, [MarshalAs(UnmanagedType.U1)]
         bool isParent, [MarshalAs(UnmanagedType.U1)]
         bool isParentfirst, int sdtNum, int childFirst, int childLast)
         {
@@ -778,7 +778,7 @@ using DocXFilter;
                     {
                         contBlockProperties = (SdtProperties)element;
                         el = contBlockProperties.GetFirstChild<OpenXmlElement>();
-                        of(docxInfo, el);
+                        ProcessSdtRunProperties(docxInfo, el);
                     }
                     else
                     {
@@ -792,7 +792,7 @@ using DocXFilter;
                         {
                             blockProperties = (SdtEndCharProperties)element;
                             el = blockProperties.GetFirstChild<OpenXmlElement>();
-                            og(docxInfo, el);
+                            ProcessSdtEndRunProperties(docxInfo, el);
                         }
                         else
                         {
@@ -811,7 +811,7 @@ using DocXFilter;
                                     childLast = ((SdtContentBlock)element).ChildElements.Count;
                                 }
 
-                                oe(docxInfo, el, null, docxPrgShapes, isParent, isParentfirst, childFirst, childLast);
+                                ProcessBlockElements(docxInfo, el, null, docxPrgShapes, isParent, isParentfirst, childFirst, childLast);
                             }
                         }
                     }
@@ -824,7 +824,7 @@ using DocXFilter;
             return result;
         }
 
-        internal static unsafe int oi(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes, DocxTableHeight docxTableHeight, DocxTblPr docxTblPr, int rowsIndex, int* cellCount, double* rowHeight, int bDrawRowProp)
+        internal static unsafe int ProcessSdtCell(DocxInfo docxInfo, OpenXmlElement element, DocxPrgShapes docxPrgShapes, DocxTableHeight docxTableHeight, DocxTblPr docxTblPr, int rowsIndex, int* cellCount, double* rowHeight, int bDrawRowProp)
         {
             int result = 1;
             SdtProperties sdtBlockProperties;
@@ -849,7 +849,7 @@ using DocXFilter;
                     {
                         sdtBlockProperties = (SdtProperties)element;
                         child = sdtBlockProperties.GetFirstChild<OpenXmlElement>();
-                        of(docxInfo, child);
+                        ProcessSdtRunProperties(docxInfo, child);
                     }
                     else
                     {
@@ -876,7 +876,7 @@ using DocXFilter;
                                     tableCell = (TableCell)sdtContentCellChild;
                                     docxInfo.controls.isFirstLine = true;
                                     child = tableCell.GetFirstChild<OpenXmlElement>();
-                                    cellHeight = ra(docxInfo, docxTableHeight, child, docxTblPr, rowsIndex, *cellCount);
+                                    cellHeight = GetCellContentHeight(docxInfo, docxTableHeight, child, docxTblPr, rowsIndex, *cellCount);
                                     if (docxTableHeight.getTableHeight)
                                     {
                                         cell = docxTableHeight.rows[rowsIndex].cells[*cellCount];

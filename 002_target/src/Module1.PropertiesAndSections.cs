@@ -1,5 +1,5 @@
-// Functions of the part that the decompiled files call and that have no body anywhere, written from their callers
-// and the data classes they fill (shared/gaps/002_target.md §3.2).
+// Run, paragraph-style, numbering, frame, spacing, table, font and section properties read into the data classes, and
+// the rows and cells of a table.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,14 +25,14 @@ internal partial class Module1
                 if (((FontSize)element).Val != null)
                     docxRunPr.fontSize = CIntFromExtantion(((FontSize)element).Val.Value);
             }
-            else if (pi(element))
+            else if (IsFontSizeComplexScript(element))
             {
                 if (((FontSizeComplexScript)element).Val != null)
                     docxRunPr.fontSizeCs = CIntFromExtantion(((FontSizeComplexScript)element).Val.Value);
             }
             else if (element is Underline)
                 docxRunPr.underline = ((Underline)element).Val != null ? ((Underline)element).Val.Value : UnderlineValues.Single;
-            else if (pe(element))
+            else if (IsRunFonts(element))
             {
                 RunFonts runFonts = (RunFonts)element;
                 if (runFonts.Ascii != null)
@@ -46,47 +46,47 @@ internal partial class Module1
                 if (docxInfo.docxThemeFonts.major != null && docxInfo.docxThemeFonts.minor != null)
                 {
                     if (runFonts.AsciiTheme != null)
-                        docxRunPr.fontAscii = mt(docxInfo, runFonts.AsciiTheme.Value, docxRunPr.fontAscii);
+                        docxRunPr.fontAscii = GetThemeFontName(docxInfo, runFonts.AsciiTheme.Value, docxRunPr.fontAscii);
                     if (runFonts.HighAnsiTheme != null)
-                        docxRunPr.fontHighAnsi = mt(docxInfo, runFonts.HighAnsiTheme.Value, docxRunPr.fontHighAnsi);
+                        docxRunPr.fontHighAnsi = GetThemeFontName(docxInfo, runFonts.HighAnsiTheme.Value, docxRunPr.fontHighAnsi);
                     if (runFonts.ComplexScriptTheme != null)
-                        docxRunPr.fontCs = mt(docxInfo, runFonts.ComplexScriptTheme.Value, docxRunPr.fontCs);
+                        docxRunPr.fontCs = GetThemeFontName(docxInfo, runFonts.ComplexScriptTheme.Value, docxRunPr.fontCs);
                 }
             }
-            else if (ou(element))
+            else if (IsColor(element))
             {
                 if (((Color)element).Val != null)
                     docxRunPr.color = LongFromHtml(((Color)element).Val.Value, 0);
             }
-            else if (ov(element))
+            else if (IsHighlight(element))
             {
                 if (((Highlight)element).Val != null)
                     docxRunPr.highlight = ((Highlight)element).Val.Value;
             }
-            else if (ow(element))
+            else if (IsVerticalTextAlignment(element))
             {
                 if (((VerticalTextAlignment)element).Val != null)
                     docxRunPr.VerticalPosition = ((VerticalTextAlignment)element).Val.Value;
             }
-            else if (ox(element))
+            else if (IsPosition(element))
             {
                 if (((Position)element).Val != null)
                     docxRunPr.position = CIntFromExtantion(((Position)element).Val.Value);
             }
-            else if (oy(element))
+            else if (IsCharacterScale(element))
             {
                 if (((CharacterScale)element).Val != null)
                     docxRunPr.characterScale = ((CharacterScale)element).Val.Value;
             }
-            else if (oz(element))
+            else if (IsShadow(element))
                 docxRunPr.shadow = GetOnOffValue(docxRunPr.shadow, ((Shadow)element).Val);
-            else if (pa(element))
+            else if (IsOutline(element))
                 docxRunPr.outline = GetOnOffValue(docxRunPr.outline, ((Outline)element).Val);
-            else if (pb(element))
+            else if (IsEmboss(element))
                 docxRunPr.emboss = GetOnOffValue(docxRunPr.emboss, ((Emboss)element).Val);
-            else if (pc(element))
+            else if (IsImprint(element))
                 docxRunPr.imprint = GetOnOffValue(docxRunPr.imprint, ((Imprint)element).Val);
-            else if (pd(element))
+            else if (IsFitText(element))
             {
                 FitText fitText = (FitText)element;
                 if (fitText.Val != null)
@@ -94,18 +94,18 @@ internal partial class Module1
                 if (fitText.Id != null)
                     docxRunPr.fitText.id = fitText.Id.Value;
             }
-            else if (pf(element))
+            else if (IsComplexScript(element))
                 docxRunPr.cs = GetOnOffValue(docxRunPr.cs, ((ComplexScript)element).Val);
-            else if (pg(element))
+            else if (IsBoldComplexScript(element))
                 docxRunPr.boldCs = GetOnOffValue(docxRunPr.boldCs, ((BoldComplexScript)element).Val);
-            else if (ph(element))
+            else if (IsItalicComplexScript(element))
                 docxRunPr.italicCs = GetOnOffValue(docxRunPr.italicCs, ((ItalicComplexScript)element).Val);
-            else if (pj(element))
+            else if (IsSpacing(element))
             {
                 if (((Spacing)element).Val != null)
                     docxRunPr.spacing = ((Spacing)element).Val.Value;
             }
-            else if (pk(element))
+            else if (IsRunStyle(element))
             {
                 if (((RunStyle)element).Val != null)
                 {
@@ -114,9 +114,9 @@ internal partial class Module1
                         ProcessStyleCharacterStyleLink(docxInfo, docxStyle, null, docxRunPr);
                 }
             }
-            else if (pm(element))
-                ns((Border)element, docxRunPr.boxText);
-            else if (pn(element))
+            else if (IsBorder(element))
+                GetRunBorder((Border)element, docxRunPr.boxText);
+            else if (IsShading(element))
             {
                 Shading shading = (Shading)element;
                 docxRunPr.shade = true;
@@ -155,7 +155,7 @@ internal partial class Module1
     }
 
     // apply a paragraph style by id
-    internal static int qo(DocxInfo docxInfo, string styleId, string linkedStyle, DocxPrgPr docxPrgPr, DocxRunPr docxRunPr)
+    internal static int ApplyParagraphStyle(DocxInfo docxInfo, string styleId, string linkedStyle, DocxPrgPr docxPrgPr, DocxRunPr docxRunPr)
     {
         DocxStyle docxStyle = GetDocxStyleStyleID(docxInfo, styleId);
         if (docxStyle == null)
@@ -164,7 +164,7 @@ internal partial class Module1
     }
 
     // w:numPr -> the current list level
-    internal static int nh(DocxInfo docxInfo, OpenXmlElement element)
+    internal static int GetNumberingProperties(DocxInfo docxInfo, OpenXmlElement element)
     {
         NumberingProperties numberingProperties = (NumberingProperties)element;
         int ilvl = 0;
@@ -175,12 +175,12 @@ internal partial class Module1
             numId = numberingProperties.NumberingId.Val.Value;
         docxInfo.flags.isNum = false;
         DocxLevel[] levels = null;
-        if (numId == 0 || docxInfo.docxNumList == null || nd(docxInfo, numId, ref levels) == 0)
+        if (numId == 0 || docxInfo.docxNumList == null || GetNumberingLevels(docxInfo, numId, ref levels) == 0)
             return 0;
         if (ilvl < 0 || ilvl >= levels.Length || levels[ilvl].lvl == null)
             return 0;
         DocxLvl docxLvl = new DocxLvl();
-        nf(docxInfo, levels[ilvl].lvl, docxLvl);
+        GetNumberingLevel(docxInfo, levels[ilvl].lvl, docxLvl);
         DocxNum docxNum = new DocxNum();
         docxNum.numId = numId;
         docxNum.ilvl = ilvl;
@@ -194,7 +194,7 @@ internal partial class Module1
     }
 
     // w:framePr
-    internal static int ni(DocxInfo docxInfo, OpenXmlElement element, DocxPrgPr docxPrs)
+    internal static int GetFrameProperties(DocxInfo docxInfo, OpenXmlElement element, DocxPrgPr docxPrs)
     {
         FrameProperties frameProperties = (FrameProperties)element;
         DocxPrFrameProp frameProp = docxPrs.frameProp;
@@ -223,7 +223,7 @@ internal partial class Module1
     }
 
     // w:spacing: before/after/line stay in twips (SetPrgHeightFromLineSpacing, GetStyleBorderRect convert)
-    internal static int nn(DocxInfo docxInfo, OpenXmlElement element, DocxPrgPr docxPrs)
+    internal static int GetSpacing(DocxInfo docxInfo, OpenXmlElement element, DocxPrgPr docxPrs)
     {
         SpacingBetweenLines spacing = (SpacingBetweenLines)element;
         if (spacing.Before != null)
@@ -245,7 +245,7 @@ internal partial class Module1
     internal static int ParseTablePr(DocxInfo docxInfo, OpenXmlElement element, DocxTblPr docxTblPr, int fromStyle)
     {
         if (fromStyle == 0 && element != null && element.Parent is TableProperties)
-            qv(docxInfo, element, docxTblPr);
+            ApplyDefaultTableStyle(docxInfo, element, docxTblPr);
         while (element != null)
         {
             if (element is TableStyle)
@@ -264,13 +264,13 @@ internal partial class Module1
                     docxTblPr.tableWidth = TableColWidthToDXPerc(docxInfo, tableWidth.Type.Value, CIntFromExtantion(tableWidth.Width.Value));
             }
             else if (element is TableIndentation)
-                qs(docxInfo, element, docxTblPr);
+                GetTableIndentation(docxInfo, element, docxTblPr);
             else if (element is TableBorders)
-                qt(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxTblPr.tableBorder);
+                GetTableBorders(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxTblPr.tableBorder);
             else if (element is TableLook)
-                qu(docxInfo, element, docxTblPr.tableLook);
+                GetTableLook(docxInfo, element, docxTblPr.tableLook);
             else if (element is TableCellMarginDefault)
-                qr(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxTblPr.defCellMargin);
+                GetCellMargins(docxInfo, element.GetFirstChild<OpenXmlElement>(), docxTblPr.defCellMargin);
             else if (element is TableLayout)
             {
                 if (((TableLayout)element).Type != null)
@@ -297,7 +297,7 @@ internal partial class Module1
     }
 
     // w:font -> DocxFont; embedded fonts de-obfuscated to temp files and added as font resources
-    internal static unsafe int mw(DocxInfo docxInfo, Font font, DocxFont docxFont)
+    internal static unsafe int GetFont(DocxInfo docxInfo, Font font, DocxFont docxFont)
     {
         if (font.Name != null)
             docxFont.name = font.Name.Value;
@@ -315,20 +315,20 @@ internal partial class Module1
             else if (element is Pitch && ((Pitch)element).Val != null)
                 docxFont.pitch = (byte)((Pitch)element).Val.Value;
             else if (element is EmbedRegularFont)
-                docxFont.pszEmbedRegularFont = mv(docxInfo, (FontRelationshipType)element);
+                docxFont.pszEmbedRegularFont = GetEmbeddedFontFile(docxInfo, (FontRelationshipType)element);
             else if (element is EmbedBoldFont)
-                docxFont.pszEmbedBoldFont = mv(docxInfo, (FontRelationshipType)element);
+                docxFont.pszEmbedBoldFont = GetEmbeddedFontFile(docxInfo, (FontRelationshipType)element);
             else if (element is EmbedItalicFont)
-                docxFont.pszEmbedItalicFont = mv(docxInfo, (FontRelationshipType)element);
+                docxFont.pszEmbedItalicFont = GetEmbeddedFontFile(docxInfo, (FontRelationshipType)element);
             else if (element is EmbedBoldItalicFont)
-                docxFont.pszEmbedBoldItalicFont = mv(docxInfo, (FontRelationshipType)element);
+                docxFont.pszEmbedBoldItalicFont = GetEmbeddedFontFile(docxInfo, (FontRelationshipType)element);
             element = element.NextSibling();
         }
         return 1;
     }
 
     // one embedded font part -> de-obfuscated temp file, added as a font resource; its path
-    internal static unsafe string mv(DocxInfo docxInfo, FontRelationshipType embed)
+    internal static unsafe string GetEmbeddedFontFile(DocxInfo docxInfo, FontRelationshipType embed)
     {
         if (embed.Id == null || embed.FontKey == null)
             return null;
@@ -342,7 +342,7 @@ internal partial class Module1
             stream.CopyTo(memory);
             fontData = memory.ToArray();
         }
-        mu(fontData, embed.FontKey.Value);
+        DecodeEmbeddedFont(fontData, embed.FontKey.Value);
         char* tempPath = stackalloc char[260];
         char* tempFile = stackalloc char[260];
         GetTempPathW(260, tempPath);
@@ -356,7 +356,7 @@ internal partial class Module1
     }
 
     // w:sectPr -> DocxSectPr (page size and orientation, margins, numbering, type, title page, references, columns)
-    internal static int py(DocxInfo docxInfo, SectionProperties sectionProperties, DocxSectPr docxSectPr, int fromStyle)
+    internal static int GetSectionProperties(DocxInfo docxInfo, SectionProperties sectionProperties, DocxSectPr docxSectPr, int fromStyle)
     {
         double dpi = docxInfo.pageDPI;
         Columns columns = null;
@@ -420,25 +420,25 @@ internal partial class Module1
             else if (element is HeaderReference)
             {
                 HeaderReference headerReference = (HeaderReference)element;
-                sd(docxSectPr.headerRef, headerReference.Type, headerReference.Id);
+                SetHeaderFooterReference(docxSectPr.headerRef, headerReference.Type, headerReference.Id);
                 docxSectPr.haveHeaderFooter = true;
             }
             else if (element is FooterReference)
             {
                 FooterReference footerReference = (FooterReference)element;
-                sd(docxSectPr.footerRef, footerReference.Type, footerReference.Id);
+                SetHeaderFooterReference(docxSectPr.footerRef, footerReference.Type, footerReference.Id);
                 docxSectPr.haveHeaderFooter = true;
             }
             else if (element is Columns)
                 columns = (Columns)element;
             element = element.NextSibling();
         }
-        px(docxInfo, columns, docxSectPr);
+        GetSectionColumns(docxInfo, columns, docxSectPr);
         return 1;
     }
 
     // a header/footer reference's id under its type (first, even, default)
-    internal static void sd(DocxHeaderFooter headerFooter, EnumValue<HeaderFooterValues> type, StringValue id)
+    internal static void SetHeaderFooterReference(DocxHeaderFooter headerFooter, EnumValue<HeaderFooterValues> type, StringValue id)
     {
         if (id == null)
             return;
@@ -452,7 +452,7 @@ internal partial class Module1
 
     // a section read while loading goes at the end of the section list; a header or footer it does not give
     // goes on from the section before
-    internal static void se(DocxInfo docxInfo, DocxSectPr docxSectPr)
+    internal static void AddSectionProperties(DocxInfo docxInfo, DocxSectPr docxSectPr)
     {
         if (docxInfo.sectPrList.first == null)
             docxInfo.sectPrList.first = docxSectPr;
@@ -471,17 +471,17 @@ internal partial class Module1
     }
 
     // the body's w:sectPr: the last section
-    internal static int sc(DocxInfo docxInfo, OpenXmlElement element)
+    internal static int ProcessBodySectionProperties(DocxInfo docxInfo, OpenXmlElement element)
     {
         if (!docxInfo.flags.isLoad)
             return 1;
         DocxSectPr docxSectPr = new DocxSectPr();
-        se(docxInfo, docxSectPr);
-        return py(docxInfo, (SectionProperties)element, docxSectPr, 0);
+        AddSectionProperties(docxInfo, docxSectPr);
+        return GetSectionProperties(docxInfo, (SectionProperties)element, docxSectPr, 0);
     }
 
-    // rows and cells of a table: properties, flags, styles, widths; content heights through ra
-    internal static unsafe int rf(DocxInfo docxInfo, DocxTableHeight docxTableHeight, DocxTblPr docxTblPr, OpenXmlElement element, bool isParent, int childFirst, int childLast, int rowFirst, int rowLast)
+    // rows and cells of a table: properties, flags, styles, widths; content heights through GetCellContentHeight
+    internal static unsafe int ProcessTableRows(DocxInfo docxInfo, DocxTableHeight docxTableHeight, DocxTblPr docxTblPr, OpenXmlElement element, bool isParent, int childFirst, int childLast, int rowFirst, int rowLast)
     {
         int rowsCount = CountTableRows(element, childFirst, childLast);
         int rowsIndex = 0;
@@ -573,7 +573,7 @@ internal partial class Module1
                             drawCells.Add(((TableCell)child, cellPrgPr, cellRunPr, docxTblPr.cell.haveShading, docxTblPr.cell.shadingBackgroundColor, docxTblPr.cell.align,
                                 vMerge != null && (vMerge.Val == null || vMerge.Val.Value == MergedCellValues.Continue)));
                         }
-                        double cellHeight = ra(docxInfo, docxTableHeight, child.GetFirstChild<OpenXmlElement>(), docxTblPr, rowsIndex, cellCount);
+                        double cellHeight = GetCellContentHeight(docxInfo, docxTableHeight, child.GetFirstChild<OpenXmlElement>(), docxTblPr, rowsIndex, cellCount);
                         SetPrgPrAttribsFromPrgPr(docxInfo.docxPrgPrDefault, prgPrDefault);
                         SetRunPrAttribsFromRunPr(docxInfo.docxRunPrDefault, runPrDefault);
                         cell.cellContentHeight = cellHeight;
@@ -586,7 +586,7 @@ internal partial class Module1
                     {
                         row.cells[cellCount] = new DocxCellHeight();
                         row.cellsCount = cellCount + 1;
-                        oi(docxInfo, child.GetFirstChild<OpenXmlElement>(), null, docxTableHeight, docxTblPr, rowsIndex, &cellCount, &rowHeight, 0);
+                        ProcessSdtCell(docxInfo, child.GetFirstChild<OpenXmlElement>(), null, docxTableHeight, docxTblPr, rowsIndex, &cellCount, &rowHeight, 0);
                     }
                 }
                 if (docxTblPr.row.height.rule == HeightRuleValues.Exact && docxTblPr.row.height.value != 0)

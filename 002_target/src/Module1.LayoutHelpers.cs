@@ -52,11 +52,11 @@ internal partial class Module1
 	{
 		double x = xPos;
 		double y = yPos;
-		double index = GetColumnWidth(docxInfo);
-		double num = docxInfo.docxPrgLinePr.prgHeight;
+		double rectWidth = GetColumnWidth(docxInfo);
+		double rectHeight = docxInfo.docxPrgLinePr.prgHeight;
 		if (!Equals(docxPrgPr.spacing.lineRule, LineSpacingRuleValues.Auto))
 		{
-			num = Module1.SetPrgHeightFromLineSpacing(docxInfo, docxPrgPr, docxInfo.docxPrgLinePr.curr);
+			rectHeight = Module1.SetPrgHeightFromLineSpacing(docxInfo, docxPrgPr, docxInfo.docxPrgLinePr.curr);
 		}
 		if (paragraphBorderList != null)
 		{
@@ -64,7 +64,7 @@ internal partial class Module1
 			{
 				int currEle = paragraphBorderList.currElement;
 				DocxPrgBdr docxPrgBdr = paragraphBorderList.prgBdrs[currEle];
-				docxPrgBdr.bdrHeight = num;
+				docxPrgBdr.bdrHeight = rectHeight;
 				docxPrgBdr.xPos = xPos;
 				docxPrgBdr.yPos = yPos;
 				docxPrgBdr = paragraphBorderList.prgBdrs[currEle];
@@ -73,14 +73,14 @@ internal partial class Module1
 				{
 					return 0;
 				}
-				int num2 = Module1.SearchExitingPrgBorder(paragraphBorderList, currEle);
-				DocxPrgBdr docxPrgBdr2 = paragraphBorderList.prgBdrs[num2];
+				int startIndex = Module1.SearchExitingPrgBorder(paragraphBorderList, currEle);
+				DocxPrgBdr docxPrgBdr2 = paragraphBorderList.prgBdrs[startIndex];
 				x = docxPrgBdr2.xPos;
 				y = docxPrgBdr2.yPos;
-				for (int i = num2; i < currEle; i++)
+				for (int i = startIndex; i < currEle; i++)
 				{
 					docxPrgBdr = paragraphBorderList.prgBdrs[i];
-					num = docxPrgBdr.bdrHeight + num;
+					rectHeight = docxPrgBdr.bdrHeight + rectHeight;
 				}
 			}
 		}
@@ -95,16 +95,16 @@ internal partial class Module1
 		}
 		if (prgBorders.right.haveBorder != 0)
 		{
-			index = prgBorders.right.space * docxInfo.pageDPI / 72.0 + index;
+			rectWidth = prgBorders.right.space * docxInfo.pageDPI / 72.0 + rectWidth;
 		}
 		if (prgBorders.bottom.haveBorder != 0)
 		{
-			num = prgBorders.bottom.space * docxInfo.pageDPI / 72.0 + num;
+			rectHeight = prgBorders.bottom.space * docxInfo.pageDPI / 72.0 + rectHeight;
 		}
 		rectDim.x = x;
 		rectDim.y = y;
-		rectDim.width = index;
-		rectDim.height = num;
+		rectDim.width = rectWidth;
+		rectDim.height = rectHeight;
 		return 1;
 	}
 
@@ -152,19 +152,19 @@ internal partial class Module1
 			}
 			if (openXmlElement as Paragraph != null)
 			{
-				OpenXmlElement openXmlElement2 = openXmlElement.GetFirstChild<OpenXmlElement>();
-				if (openXmlElement2 != null)
+				OpenXmlElement child = openXmlElement.GetFirstChild<OpenXmlElement>();
+				if (child != null)
 				{
 					do
 					{
-						if (openXmlElement2 as ParagraphProperties != null)
+						if (child as ParagraphProperties != null)
 						{
-							OpenXmlElement openXmlElement3 = openXmlElement2.GetFirstChild<OpenXmlElement>();
-							if (openXmlElement3 != null)
+							OpenXmlElement pPrChild = child.GetFirstChild<OpenXmlElement>();
+							if (pPrChild != null)
 							{
 								do
 								{
-									if (openXmlElement3 as SectionProperties != null)
+									if (pPrChild as SectionProperties != null)
 									{
 										DocxSectPr curSectPr = docxInfo.curSectPr;
 										if (curSectPr.next != null)
@@ -172,14 +172,14 @@ internal partial class Module1
 											docxInfo.curSectPr = curSectPr.next;
 										}
 									}
-									openXmlElement3 = openXmlElement3.NextSibling();
+									pPrChild = pPrChild.NextSibling();
 								}
-								while (openXmlElement3 != null);
+								while (pPrChild != null);
 							}
 						}
-						openXmlElement2 = openXmlElement2.NextSibling();
+						child = child.NextSibling();
 					}
-					while (openXmlElement2 != null);
+					while (child != null);
 				}
 			}
 			openXmlElement = openXmlElement.NextSibling();
@@ -243,32 +243,32 @@ internal partial class Module1
 
 	internal static double SetPrgHeightFromLineSpacing(DocxInfo docxInfo, DocxPrgPr docxPrgPr, DocxPrgLinePr docxPrgLinePr)
 	{
-		double num = docxPrgLinePr.lineHeight;
+		double height = docxPrgLinePr.lineHeight;
 		if (Equals(docxPrgPr.spacing.lineRule, LineSpacingRuleValues.Auto))
 		{
 			if (docxPrgPr.spacing.line != 0)
 			{
 				double textHeight = docxPrgLinePr.textHeight;
-				num = (double)docxPrgPr.spacing.line / 240.0 * textHeight - textHeight + num;
+				height = (double)docxPrgPr.spacing.line / 240.0 * textHeight - textHeight + height;
 			}
-			docxPrgLinePr.lineSpacing = num - docxPrgLinePr.lineHeight;
+			docxPrgLinePr.lineSpacing = height - docxPrgLinePr.lineHeight;
 		}
 		else
 		{
-			double num2 = Module1.DXFromTWips(docxPrgPr.spacing.line / 10 / 2, docxInfo.pageDPI);
+			double spacingHeight = Module1.DXFromTWips(docxPrgPr.spacing.line / 10 / 2, docxInfo.pageDPI);
 			if (Equals(docxPrgPr.spacing.lineRule, LineSpacingRuleValues.Exact))
 			{
-				num = num2;
+				height = spacingHeight;
 			}
 			else
 			{
-				if (num < num2)
+				if (height < spacingHeight)
 				{
-					num = num2;
+					height = spacingHeight;
 				}
 			}
 		}
-		return num;
+		return height;
 	}
 
 	internal static int CheckBordersPrg(DocxPrBorder boder1, DocxPrBorder boder2)
@@ -320,23 +320,23 @@ internal partial class Module1
 						{
 							if (openXmlElement as ParagraphProperties != null)
 							{
-								OpenXmlElement openXmlElement2 = openXmlElement.GetFirstChild<OpenXmlElement>();
-								if (openXmlElement2 != null)
+								OpenXmlElement pPrChild = openXmlElement.GetFirstChild<OpenXmlElement>();
+								if (pPrChild != null)
 								{
 									while (!flag)
 									{
-										if (openXmlElement2 as ParagraphBorders != null)
+										if (pPrChild as ParagraphBorders != null)
 										{
 											paragraphBorderList.prgBdrs[num].havePrgBorders = true;
-											Module1.nv(docxInfo, openXmlElement2, paragraphBorderList.prgBdrs[num].bdr);
+											Module1.GetParagraphBorders(docxInfo, pPrChild, paragraphBorderList.prgBdrs[num].bdr);
 											if (num > 0)
 											{
 												Module1.CheckParagraphBorder(paragraphBorderList.prgBdrs, num);
 											}
 											flag = true;
 										}
-										openXmlElement2 = openXmlElement2.NextSibling();
-										if (openXmlElement2 == null)
+										pPrChild = pPrChild.NextSibling();
+										if (pPrChild == null)
 										{
 											break;
 										}
@@ -377,44 +377,44 @@ internal partial class Module1
 
 	internal static double SetPrgNextPos(DocXFilter.DocxInfo docxInfo, double prevPosY, double spacingBeforePrg)
 	{
-		double num = 0.0;
-		double num2 = 0.0;
+		double height = 0.0;
+		double heightOnPage = 0.0;
 		if (docxInfo.docxPrgLinePr.first == null)
 		{
 			DocXFilter.DocxPrgLinePr docxPrgLinePr = new DocXFilter.DocxPrgLinePr();
 			docxPrgLinePr.lineHeight = 0.0;
 			docxPrgLinePr.textHeight = 0.0;
 			docxPrgLinePr.lineDocxRunPr = new DocXFilter.DocxRunPr();
-			num = Module1.SetPrgHeightFromLineSpacing(docxInfo, docxInfo.docxPrgPr, docxPrgLinePr);
+			height = Module1.SetPrgHeightFromLineSpacing(docxInfo, docxInfo.docxPrgPr, docxPrgLinePr);
 		}
 		else
 		{
 			DocXFilter.DocxPrgLinePr first = docxInfo.docxPrgLinePr.first;
 			if (first != null)
 			{
-				double num3 = prevPosY + spacingBeforePrg;
+				double top = prevPosY + spacingBeforePrg;
 				do
 				{
-					double num4 = Module1.SetPrgHeightFromLineSpacing(docxInfo, docxInfo.docxPrgPr, first);
+					double spacedLineHeight = Module1.SetPrgHeightFromLineSpacing(docxInfo, docxInfo.docxPrgPr, first);
 					if (docxInfo.docxPrgPr.frameProp.isFrame != 0)
 					{
-						num += first.lineHeight;
+						height += first.lineHeight;
 					}
 					else
 					{
-						first.lineHeight = num4;
-						num += num4;
+						first.lineHeight = spacedLineHeight;
+						height += spacedLineHeight;
 					}
-					if (docxInfo.controls.pageLogicalHeight >= num3 + num)
+					if (docxInfo.controls.pageLogicalHeight >= top + height)
 					{
-						num2 = num;
+						heightOnPage = height;
 					}
 					first = first.next;
 				}
 				while (first != null);
 			}
 		}
-		return num - num2;
+		return height - heightOnPage;
 	}
 
 	internal static double GetSdtBlockHeight(DocxInfo docxInfo, OpenXmlElement element, DocxSdtBlockHeight sdtBlockHeight, DocxPrgShapes docxPrgShapes, bool isParent, bool isParentfirst, int childFirst, int childLast)
@@ -430,14 +430,14 @@ internal partial class Module1
 				if (element as SdtProperties != null)
 				{
 					OpenXmlElement firstChild = ((SdtProperties)element).GetFirstChild<OpenXmlElement>();
-					Module1.of(docxInfo, firstChild);
+					Module1.ProcessSdtRunProperties(docxInfo, firstChild);
 				}
 				else
 				{
 					if (element as SdtEndCharProperties != null)
 					{
 						OpenXmlElement firstChild2 = ((SdtEndCharProperties)element).GetFirstChild<OpenXmlElement>();
-						Module1.og(docxInfo, firstChild2);
+						Module1.ProcessSdtEndRunProperties(docxInfo, firstChild2);
 					}
 					else
 					{
@@ -450,7 +450,7 @@ internal partial class Module1
 							}
 							sdtBlockHeight.sdtConts[sdtBlockHeight.countStdCont] = new DocxSdtContentBlock();
 							sdtBlockHeight.sdtConts[sdtBlockHeight.countStdCont].contents = new DocxSdtContHeight[((SdtContentBlock)element).ChildElements.Count];
-							Module1.oe(docxInfo, firstChild3, sdtBlockHeight.sdtConts[sdtBlockHeight.countStdCont], docxPrgShapes, isParent, isParentfirst, childFirst, childLast);
+							Module1.ProcessBlockElements(docxInfo, firstChild3, sdtBlockHeight.sdtConts[sdtBlockHeight.countStdCont], docxPrgShapes, isParent, isParentfirst, childFirst, childLast);
 							DocxSdtContentBlock docxSdtContentBlock = sdtBlockHeight.sdtConts[sdtBlockHeight.countStdCont];
 							DocxSdtContHeight[] contents = docxSdtContentBlock.contents;
 							for (int i = 0; i < contents.Length; i++)
@@ -475,18 +475,18 @@ internal partial class Module1
 
 	internal unsafe static void SetPositionalTabProp(DocxInfo docxInfo, bool isFirst, double textHeight, tagTEXTMETRICW* textMetric, DocxRunPr docxRunPr, int charIndex)
 	{
-		int num;
+		int lastLineNum;
 		if (isFirst)
 		{
 			DocXFilter.DocxPrgLinePr docxPrgLinePr = new DocXFilter.DocxPrgLinePr();
 			docxInfo.docxPrgLinePr.last = docxPrgLinePr;
 			docxInfo.docxPrgLinePr.first = docxPrgLinePr;
 			docxInfo.docxPrgLinePr.last.firstCharIndex = 0;
-			num = 0;
+			lastLineNum = 0;
 		}
 		else
 		{
-			num = docxInfo.docxPrgLinePr.last.lineNum;
+			lastLineNum = docxInfo.docxPrgLinePr.last.lineNum;
 			docxInfo.docxPrgLinePr.last.next = new DocXFilter.DocxPrgLinePr();
 			DocXFilter.DocxPrgLinePrLinkList docxPrgLinePrLinkList = docxInfo.docxPrgLinePr;
 			docxPrgLinePrLinkList.last = docxPrgLinePrLinkList.last.next;
@@ -499,20 +499,20 @@ internal partial class Module1
 		Module1.SetPrgLinePr(docxInfo, docxInfo.docxPrgLinePr.last, textHeight, textMetric, docxRunPr);
 		DocXFilter.DocxPrgLinePrLinkList docxPrgLinePrLinkList2 = docxInfo.docxPrgLinePr;
 		docxPrgLinePrLinkList2.linesCount++;
-		docxInfo.docxPrgLinePr.last.lineNum = num + 1;
+		docxInfo.docxPrgLinePr.last.lineNum = lastLineNum + 1;
 		DocxPrgPr docxPrgPr = docxInfo.docxPrgPr;
 		DocxPrFrameProp frameProp = docxPrgPr.frameProp;
 		if (frameProp.isFrame != 0)
 		{
 			if (Equals(frameProp.widthType, TextWrappingValues.Auto))
 			{
-				DocXFilter.DocxPrgLinePr last2 = docxInfo.docxPrgLinePr.last;
-				last2.lineWidth = GetColumnWidth(docxInfo);
+				DocXFilter.DocxPrgLinePr lastLine = docxInfo.docxPrgLinePr.last;
+				lastLine.lineWidth = GetColumnWidth(docxInfo);
 			}
 			else
 			{
-				DocXFilter.DocxPrgLinePr last3 = docxInfo.docxPrgLinePr.last;
-				last3.lineWidth = (double)docxInfo.docxPrgPr.frameProp.width;
+				DocXFilter.DocxPrgLinePr lastLine = docxInfo.docxPrgLinePr.last;
+				lastLine.lineWidth = (double)docxInfo.docxPrgPr.frameProp.width;
 			}
 		}
 		else
@@ -521,8 +521,8 @@ internal partial class Module1
 			DocxPrIndentation indentation = docxPrgPr.indentation;
 			DocxPrIndentation docxPrIndentation = indentation;
 			double value = docxPrgLinePrLinkList3.prgWidth - (double)(docxPrIndentation.right + docxPrIndentation.left);
-			DocXFilter.DocxPrgLinePr last4 = docxPrgLinePrLinkList3.last;
-			last4.lineWidth = value;
+			DocXFilter.DocxPrgLinePr lastLine = docxPrgLinePrLinkList3.last;
+			lastLine.lineWidth = value;
 			if (isFirst)
 			{
 				int indentType = indentation.indentType;
@@ -530,12 +530,12 @@ internal partial class Module1
 				{
 					if (indentType == 1)
 					{
-						last4.lineWidth = value - (double)indentation.firstLine;
+						lastLine.lineWidth = value - (double)indentation.firstLine;
 					}
 				}
 				else
 				{
-					last4.lineWidth = (double)indentation.hanging + value;
+					lastLine.lineWidth = (double)indentation.hanging + value;
 				}
 			}
 		}
@@ -559,51 +559,51 @@ internal partial class Module1
 
 	internal static double GetExceedGlyphY(double xRadius, double yRadius, double dAngle)
 	{
-		double num = dAngle;
-		double num2 = 0.0;
+		double angle = dAngle;
+		double turns = 0.0;
 		if (dAngle < 0.0)
 		{
 			do
 			{
-				num += 360.0;
-				num2 -= 360.0;
+				angle += 360.0;
+				turns -= 360.0;
 			}
-			while (num < 0.0);
+			while (angle < 0.0);
 		}
-		if (num >= 360.0)
+		if (angle >= 360.0)
 		{
 			do
 			{
-				num -= 360.0;
-				num2 += 360.0;
+				angle -= 360.0;
+				turns += 360.0;
 			}
-			while (num >= 360.0);
+			while (angle >= 360.0);
 		}
-		if (Math.Abs(num) <= 0.0001 || Math.Abs(num - 90.0) <= 0.0001 || Math.Abs(num - 180.0) <= 0.0001 || Math.Abs(num - 270.0) <= 0.0001)
+		if (Math.Abs(angle) <= 0.0001 || Math.Abs(angle - 90.0) <= 0.0001 || Math.Abs(angle - 180.0) <= 0.0001 || Math.Abs(angle - 270.0) <= 0.0001)
 		{
-			num = dAngle;
-			return num;
+			angle = dAngle;
+			return angle;
 		}
-		double num3 = num;
-		num = Math.Atan(Math.Tan(num * 0.0174532925) * (xRadius / yRadius)) / 0.0174532925;
-		if (num < 0.0)
+		double normalizedAngle = angle;
+		angle = Math.Atan(Math.Tan(angle * 0.0174532925) * (xRadius / yRadius)) / 0.0174532925;
+		if (angle < 0.0)
 		{
-			num += 90.0;
+			angle += 90.0;
 		}
-		if (num3 > 270.0)
+		if (normalizedAngle > 270.0)
 		{
-			num += 270.0;
+			angle += 270.0;
 		}
-		else if (num3 > 180.0)
+		else if (normalizedAngle > 180.0)
 		{
-			num += 180.0;
+			angle += 180.0;
 		}
-		else if (num3 > 90.0)
+		else if (normalizedAngle > 90.0)
 		{
-			num += 90.0;
+			angle += 90.0;
 		}
-		num = num2 + num;
-		return num;
+		angle = turns + angle;
+		return angle;
 	}
 
 	internal static int GetDrawingExtent(DocxInfo docxInfo, OpenXmlElement element, DocxDrawing docxDrawing)
