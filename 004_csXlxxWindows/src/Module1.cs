@@ -1331,7 +1331,7 @@ internal partial class Module1
         double r, g, b;
         double temp1, temp2, tempr, tempg, tempb;
         int index;
-        System.Globalization.CultureInfo ds_culture_india = new System.Globalization.CultureInfo("en-US");
+        System.Globalization.CultureInfo culture = new System.Globalization.CultureInfo("en-US");
 
         r = L;
         b = L;
@@ -1392,9 +1392,9 @@ internal partial class Module1
                     break;
             }
         }
-        return Convert.ToByte((byte)((uint)(r * 255.0) & 0xFF), ds_culture_india) |
-               ((uint)Convert.ToByte((byte)((uint)(g * 255.0) & 0xFF), ds_culture_india) << 8 |
-               (Convert.ToByte((byte)((uint)(b * 255.0) & 0xFF), ds_culture_india) | 0xFFFFFF00u) << 16);
+        return Convert.ToByte((byte)((uint)(r * 255.0) & 0xFF), culture) |
+               ((uint)Convert.ToByte((byte)((uint)(g * 255.0) & 0xFF), culture) << 8 |
+               (Convert.ToByte((byte)((uint)(b * 255.0) & 0xFF), culture) | 0xFFFFFF00u) << 16);
     }
 
     internal static unsafe void RgbToHslChecked(uint rgb, double* pH, double* pS, double* pL)
@@ -2222,7 +2222,7 @@ internal partial class Module1
         if (altContent != null && embObj != null)
         {
             DocumentFormat.OpenXml.Spreadsheet.ObjectAnchor objAnchor;
-            System.Globalization.CultureInfo ds_culture_india = new System.Globalization.CultureInfo("en-US");
+            System.Globalization.CultureInfo culture = new System.Globalization.CultureInfo("en-US");
 
             embObj.rwTo = 1;
             embObj.rwFrom = 1;
@@ -2268,22 +2268,22 @@ internal partial class Module1
                     {
                         if (objAnchor.FromMarker.ColumnId != null && !string.IsNullOrEmpty(objAnchor.FromMarker.ColumnId.Text))
                         {
-                            embObj.colFrom = Convert.ToUInt32(objAnchor.FromMarker.ColumnId.Text, ds_culture_india) + 1;
+                            embObj.colFrom = Convert.ToUInt32(objAnchor.FromMarker.ColumnId.Text, culture) + 1;
                         }
 
                         if (objAnchor.FromMarker.RowId != null && !string.IsNullOrEmpty(objAnchor.FromMarker.RowId.Text))
                         {
-                            embObj.rwFrom = Convert.ToUInt32(objAnchor.FromMarker.RowId.Text, ds_culture_india) + 1;
+                            embObj.rwFrom = Convert.ToUInt32(objAnchor.FromMarker.RowId.Text, culture) + 1;
                         }
 
                         if (objAnchor.FromMarker.ColumnOffset != null && !string.IsNullOrEmpty(objAnchor.FromMarker.ColumnOffset.Text))
                         {
-                            embObj.colFromOffset = Convert.ToUInt32(objAnchor.FromMarker.ColumnOffset.Text, ds_culture_india);
+                            embObj.colFromOffset = Convert.ToUInt32(objAnchor.FromMarker.ColumnOffset.Text, culture);
                         }
 
                         if (objAnchor.FromMarker.RowOffset != null && !string.IsNullOrEmpty(objAnchor.FromMarker.RowOffset.Text))
                         {
-                            embObj.rwFromOffset = Convert.ToUInt32(objAnchor.FromMarker.RowOffset.Text, ds_culture_india);
+                            embObj.rwFromOffset = Convert.ToUInt32(objAnchor.FromMarker.RowOffset.Text, culture);
                         }
                     }
 
@@ -2292,22 +2292,22 @@ internal partial class Module1
                     {
                         if (objAnchor.ToMarker.ColumnId != null && !string.IsNullOrEmpty(objAnchor.ToMarker.ColumnId.Text))
                         {
-                            embObj.colTo = Convert.ToUInt32(objAnchor.ToMarker.ColumnId.Text, ds_culture_india) + 1;
+                            embObj.colTo = Convert.ToUInt32(objAnchor.ToMarker.ColumnId.Text, culture) + 1;
                         }
 
                         if (objAnchor.ToMarker.RowId != null && !string.IsNullOrEmpty(objAnchor.ToMarker.RowId.Text))
                         {
-                            embObj.rwTo = Convert.ToUInt32(objAnchor.ToMarker.RowId.Text, ds_culture_india) + 1;
+                            embObj.rwTo = Convert.ToUInt32(objAnchor.ToMarker.RowId.Text, culture) + 1;
                         }
 
                         if (objAnchor.ToMarker.ColumnOffset != null && !string.IsNullOrEmpty(objAnchor.ToMarker.ColumnOffset.Text))
                         {
-                            embObj.colToOffset = Convert.ToUInt32(objAnchor.ToMarker.ColumnOffset.Text, ds_culture_india);
+                            embObj.colToOffset = Convert.ToUInt32(objAnchor.ToMarker.ColumnOffset.Text, culture);
                         }
 
                         if (objAnchor.ToMarker.RowOffset != null && !string.IsNullOrEmpty(objAnchor.ToMarker.RowOffset.Text))
                         {
-                            embObj.rwToOffset = Convert.ToUInt32(objAnchor.ToMarker.RowOffset.Text, ds_culture_india);
+                            embObj.rwToOffset = Convert.ToUInt32(objAnchor.ToMarker.RowOffset.Text, culture);
                         }
                     }
                 }
@@ -2333,12 +2333,12 @@ internal partial class Module1
         int index = 0;
         int itemp = 0;
         uint row;
-        System.Globalization.CultureInfo ds_culture_india = new System.Globalization.CultureInfo("en-US");
+        System.Globalization.CultureInfo culture = new System.Globalization.CultureInfo("en-US");
 
         row = 0;
 
         char ddl_temp = (char)(sbyte)CellReference[0];
-        itemp = int.TryParse(Convert.ToString(ddl_temp, ds_culture_india), out itemp) ? 1 : 0;
+        itemp = int.TryParse(Convert.ToString(ddl_temp, culture), out itemp) ? 1 : 0;
 
         /* Skip the column letters */
         while (itemp == 0)
@@ -2348,13 +2348,13 @@ internal partial class Module1
                 break;
 
             ddl_temp = (char)(sbyte)CellReference[index];
-            itemp = int.TryParse(Convert.ToString(ddl_temp, ds_culture_india), out itemp) ? 1 : 0;
+            itemp = int.TryParse(Convert.ToString(ddl_temp, culture), out itemp) ? 1 : 0;
         }
 
         /* A column-only reference has no row */
         if (itemp != 0)
         {
-            row = Convert.ToUInt32(CellReference.Substring(index), ds_culture_india);
+            row = Convert.ToUInt32(CellReference.Substring(index), culture);
         }
 
         return row;
@@ -3167,7 +3167,6 @@ internal partial class Module1
     internal static uint GetColorTypeColor(XlsxWindows.XlsxExporter Xlsx, DocumentFormat.OpenXml.Drawing.ColorType ClrType)
     {
         uint rgb;
-        System.Globalization.CultureInfo ds_culture_india;
 
         if (ClrType.HslColor != null)
         {
@@ -3199,7 +3198,6 @@ internal partial class Module1
         }
         else if (ClrType.SystemColor != null)
         {
-            ds_culture_india = Xlsx.culture;
             return GetSystemColor(ClrType.SystemColor);
         }
 
@@ -3345,8 +3343,6 @@ internal partial class Module1
     //
     internal static uint GetLineReferenceColor(XlsxWindows.XlsxExporter Xlsx, DocumentFormat.OpenXml.Drawing.LineReference LineRef)
     {
-        System.Globalization.CultureInfo ds_culture_india;
-
         if (LineRef.HslColor != null)
         {
             double satValue;
@@ -3375,7 +3371,6 @@ internal partial class Module1
         }
         else if (LineRef.SystemColor != null)
         {
-            ds_culture_india = Xlsx.culture;
             return GetSystemColor(LineRef.SystemColor);
         }
 
@@ -3398,7 +3393,7 @@ internal partial class Module1
         double r, g, b;
         double temp1, temp2, tempr, tempg, tempb;
         int index;
-        System.Globalization.CultureInfo ds_culture_india = new System.Globalization.CultureInfo("en-US");
+        System.Globalization.CultureInfo culture = new System.Globalization.CultureInfo("en-US");
 
         if (A > 1.0)
         {
@@ -3464,9 +3459,9 @@ internal partial class Module1
                     break;
             }
         }
-        return Convert.ToByte((byte)((uint)(r * 255.0) & 0xFF), ds_culture_india) |
-               ((uint)Convert.ToByte((byte)((uint)(g * 255.0) & 0xFF), ds_culture_india) << 8 |
-               (Convert.ToByte((byte)((uint)(b * 255.0) & 0xFF), ds_culture_india) | ((uint)(A * 255.0) & 0xFF) << 8) << 16);
+        return Convert.ToByte((byte)((uint)(r * 255.0) & 0xFF), culture) |
+               ((uint)Convert.ToByte((byte)((uint)(g * 255.0) & 0xFF), culture) << 8 |
+               (Convert.ToByte((byte)((uint)(b * 255.0) & 0xFF), culture) | ((uint)(A * 255.0) & 0xFF) << 8) << 16);
     }
 
     // ---------------------------------------------------------
