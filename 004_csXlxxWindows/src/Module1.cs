@@ -1656,17 +1656,17 @@ internal partial class Module1
     {
         DocumentFormat.OpenXml.Drawing.Charts.Grouping Group;
         DocumentFormat.OpenXml.Drawing.Charts.BarGrouping BarGroup;
-        string barDir = null;
-        ChartsWindows._SeriesGrouping ldChartType = 0;
+        string groupingValue = null;
+        ChartsWindows._SeriesGrouping grouping = ChartsWindows._SeriesGrouping.NONE;
         if (chartElement == null)
-            return 0;
+            return ChartsWindows._SeriesGrouping.NONE;
 
-        switch ((int)chartType)
+        switch (chartType)
         {
-            case 1:
-            case 3:
-            case 8:
-            case 11:
+            case ChartsWindows._CHARTTYPE.CHART_LINE:
+            case ChartsWindows._CHARTTYPE.CHART_AREA:
+            case ChartsWindows._CHARTTYPE.CHART_LINE3D:
+            case ChartsWindows._CHARTTYPE.CHART_AREA3D:
 
                 Group = chartElement.GetFirstChild<DocumentFormat.OpenXml.Drawing.Charts.Grouping>();
                 if (Group != null)
@@ -1675,14 +1675,14 @@ internal partial class Module1
                     {
                         if (Group.Val.HasValue)
                         {
-                            barDir = Group.Val;
+                            groupingValue = Group.Val;
                         }
                     }
                 }
                 break;
 
-            case 2:
-            case 7:
+            case ChartsWindows._CHARTTYPE.CHART_BAR:
+            case ChartsWindows._CHARTTYPE.CHART_BAR3D:
                 BarGroup = chartElement.GetFirstChild<DocumentFormat.OpenXml.Drawing.Charts.BarGrouping>();
                 if (BarGroup != null)
                 {
@@ -1690,7 +1690,7 @@ internal partial class Module1
                     {
                         if (BarGroup.Val.HasValue)
                         {
-                            barDir = BarGroup.Val;
+                            groupingValue = BarGroup.Val;
                         }
                     }
                 }
@@ -1700,31 +1700,31 @@ internal partial class Module1
                 break;
         }
 
-        if (barDir != null)
+        if (groupingValue != null)
         {
-            switch (barDir)
+            switch (groupingValue)
             {
                 case "standard":
-                    ldChartType = ChartsWindows._SeriesGrouping.STANDARD;
+                    grouping = ChartsWindows._SeriesGrouping.STANDARD;
                     break;
 
                 case "clustered":
-                    ldChartType = ChartsWindows._SeriesGrouping.CLUSTERED;
+                    grouping = ChartsWindows._SeriesGrouping.CLUSTERED;
                     break;
 
                 case "percentStacked":
-                    ldChartType = ChartsWindows._SeriesGrouping.PERCENTSTACKED;
+                    grouping = ChartsWindows._SeriesGrouping.PERCENTSTACKED;
                     break;
 
                 case "stacked":
-                    ldChartType = ChartsWindows._SeriesGrouping.STACKED;
+                    grouping = ChartsWindows._SeriesGrouping.STACKED;
                     break;
 
                 default:
                     break;
             }
         }
-        return ldChartType;
+        return grouping;
     }
 
     // ---------------------------------------------------------
@@ -2331,28 +2331,28 @@ internal partial class Module1
         }
 
         int index = 0;
-        int itemp = 0;
+        int isDigit = 0;
         uint row;
         System.Globalization.CultureInfo culture = new System.Globalization.CultureInfo("en-US");
 
         row = 0;
 
-        char ddl_temp = (char)(sbyte)CellReference[0];
-        itemp = int.TryParse(Convert.ToString(ddl_temp, culture), out itemp) ? 1 : 0;
+        char current = (char)(sbyte)CellReference[0];
+        isDigit = int.TryParse(Convert.ToString(current, culture), out isDigit) ? 1 : 0;
 
         /* Skip the column letters */
-        while (itemp == 0)
+        while (isDigit == 0)
         {
             ++index;
             if (index >= CellReference.Length)
                 break;
 
-            ddl_temp = (char)(sbyte)CellReference[index];
-            itemp = int.TryParse(Convert.ToString(ddl_temp, culture), out itemp) ? 1 : 0;
+            current = (char)(sbyte)CellReference[index];
+            isDigit = int.TryParse(Convert.ToString(current, culture), out isDigit) ? 1 : 0;
         }
 
         /* A column-only reference has no row */
-        if (itemp != 0)
+        if (isDigit != 0)
         {
             row = Convert.ToUInt32(CellReference.Substring(index), culture);
         }
@@ -2452,7 +2452,7 @@ internal partial class Module1
         Bounds = new XlsxWindows.MyCellBounds();
 
         string startCell;
-        uint vval, xval;
+        uint colFirst, rowFirst;
         if (ReferenceRange.Contains(":"))
         {
             int i = ReferenceRange.IndexOf(":");
@@ -2467,30 +2467,30 @@ internal partial class Module1
         Bounds.RowFirst = GetRowIndex(startCell);
         Bounds.ColFirst = GetColumnIndex(startCell);
 
-        uint dtemp = GetRowIndex(endCell);
-        xval = Bounds.RowFirst;
+        uint endRow = GetRowIndex(endCell);
+        rowFirst = Bounds.RowFirst;
         uint rowLast;
-        if (dtemp > xval)
+        if (endRow > rowFirst)
         {
             rowLast = GetRowIndex(endCell);
         }
         else
         {
-            rowLast = xval;
+            rowLast = rowFirst;
         }
 
         Bounds.RowLast = rowLast;
 
-        ushort ptemp = GetColumnIndex(endCell);
-        vval = Bounds.ColFirst;
+        ushort endCol = GetColumnIndex(endCell);
+        colFirst = Bounds.ColFirst;
         uint colLast;
-        if (ptemp > vval)
+        if (endCol > colFirst)
         {
             colLast = GetColumnIndex(endCell);
         }
         else
         {
-            colLast = vval;
+            colLast = colFirst;
         }
 
         Bounds.ColLast = colLast;
