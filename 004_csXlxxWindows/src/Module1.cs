@@ -1785,7 +1785,7 @@ internal partial class Module1
     //
     internal static unsafe void FreeTitle(int line, char* fileName, ChartsWindows.Title* p)
     {
-        if (p != (ChartsWindows.Title*)null)
+        if (p != null)
         {
             L_ResourceRemove(RESOURCE_TYPE.RESOURCE_CHART, p, line, fileName);
             ReleaseTitle(p);
@@ -1802,7 +1802,7 @@ internal partial class Module1
     //
     internal static unsafe void FreeChartData(int line, char* fileName, ChartsWindows.ChartData* p)
     {
-        if (p != (ChartsWindows.ChartData*)null)
+        if (p != null)
         {
             L_ResourceRemove(RESOURCE_TYPE.RESOURCE_CHART, p, line, fileName);
             ReleaseChartData(p);
@@ -1922,7 +1922,7 @@ internal partial class Module1
     //
     internal static unsafe void FreeDifferentialStyles(int line, char* fileName, XlsxWindows.DifferentialStyle* p)
     {
-        if (p != (XlsxWindows.DifferentialStyle*)null)
+        if (p != null)
         {
             L_ResourceRemove(RESOURCE_TYPE.RESOURCE_XLSXDXF, p, line, fileName);
 
@@ -2603,7 +2603,7 @@ internal partial class Module1
 
         if (cellFormat.BorderId != null)
         {
-            if (cellFormat.ApplyBorder == null || (DocumentFormat.OpenXml.BooleanValue)cellFormat.ApplyBorder)
+            if (cellFormat.ApplyBorder == null || cellFormat.ApplyBorder)
             {
                 Border = (DocumentFormat.OpenXml.Spreadsheet.Border)Xlsx.XlsxDoc.WorkbookPart.WorkbookStylesPart.Stylesheet.Borders.ChildElements[(int)(uint)cellFormat.BorderId];
                 if (Border.TopBorder != null)
@@ -2642,7 +2642,7 @@ internal partial class Module1
 
         if (cellFormat.FillId != null)
         {
-            if (cellFormat.ApplyFill == null || (DocumentFormat.OpenXml.BooleanValue)cellFormat.ApplyFill)
+            if (cellFormat.ApplyFill == null || cellFormat.ApplyFill)
             {
                 Fill = (DocumentFormat.OpenXml.Spreadsheet.Fill)Xlsx.XlsxDoc.WorkbookPart.WorkbookStylesPart.Stylesheet.Fills.ChildElements[(int)(uint)cellFormat.FillId];
                 /* Check fill */
@@ -2693,7 +2693,7 @@ internal partial class Module1
         /* Check borders */
         if (cellFormat.BorderId != null)
         {
-            if (cellFormat.ApplyBorder == null || (DocumentFormat.OpenXml.BooleanValue)cellFormat.ApplyBorder)
+            if (cellFormat.ApplyBorder == null || cellFormat.ApplyBorder)
             {
                 Border = (DocumentFormat.OpenXml.Spreadsheet.Border)xlsx.XlsxDoc.WorkbookPart.WorkbookStylesPart.Stylesheet.Borders.ChildElements[(int)(uint)cellFormat.BorderId];
                 if (Border.TopBorder != null)
@@ -2732,7 +2732,7 @@ internal partial class Module1
 
         if (cellFormat.FillId != null)
         {
-            if (cellFormat.ApplyFill == null || (DocumentFormat.OpenXml.BooleanValue)cellFormat.ApplyFill)
+            if (cellFormat.ApplyFill == null || cellFormat.ApplyFill)
             {
                 Fill = (DocumentFormat.OpenXml.Spreadsheet.Fill)xlsx.XlsxDoc.WorkbookPart.WorkbookStylesPart.Stylesheet.Fills.ChildElements[(int)(uint)cellFormat.FillId];
                 /* Check fill */
@@ -2959,8 +2959,7 @@ internal partial class Module1
     //
     internal static uint GetIndent(XlsxWindows.XlsxExporter Xlsx, DocumentFormat.OpenXml.Spreadsheet.CellFormat CellXf)
     {
-        bool temp = true;
-        if (CellXf.ApplyAlignment != null && (DocumentFormat.OpenXml.BooleanValue)CellXf.ApplyAlignment == temp)
+        if (CellXf.ApplyAlignment != null && CellXf.ApplyAlignment == true)
         {
             DocumentFormat.OpenXml.UInt32Value indent;
             if (CellXf.Alignment != null && CellXf.Alignment.Indent != null)
@@ -2986,8 +2985,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool GetWrapText(XlsxWindows.XlsxExporter Xlsx, DocumentFormat.OpenXml.Spreadsheet.CellFormat CellXf)
     {
-        bool temp = true;
-        if (CellXf.ApplyAlignment != null && (DocumentFormat.OpenXml.BooleanValue)CellXf.ApplyAlignment == temp)
+        if (CellXf.ApplyAlignment != null && CellXf.ApplyAlignment == true)
         {
             int v1;
             if ((CellXf.Alignment != null) && (CellXf.Alignment.WrapText != null) && CellXf.Alignment.WrapText.Value)
@@ -3285,7 +3283,7 @@ internal partial class Module1
     //
     internal static int GetDefaultStyleIndex(XlsxWindows.MyWorksheet MySheet, int rowIndex, int colIndex)
     {
-        bool boolCopy = true; int nStyleIndex = -1;
+        int nStyleIndex = -1;
 
         DocumentFormat.OpenXml.Spreadsheet.Row curRow = MySheet.worksheet.GetFirstChild<DocumentFormat.OpenXml.Spreadsheet.SheetData>().GetFirstChild<DocumentFormat.OpenXml.Spreadsheet.Row>();
         if (curRow != null)
@@ -3299,7 +3297,7 @@ internal partial class Module1
             }
             while (curRow != null);
 
-            if (curRow != null && (curRow.StyleIndex != null && curRow.CustomFormat != null) && (bool)curRow.CustomFormat == boolCopy)
+            if (curRow != null && (curRow.StyleIndex != null && curRow.CustomFormat != null) && (bool)curRow.CustomFormat)
             {
                 nStyleIndex = (int)(uint)curRow.StyleIndex;
 

@@ -37,18 +37,9 @@ namespace ChartsWindows
 					cellRange = new CellRef[2];
 					cellRange[0] = new CellRef(rangeFrom);
 					cellRange[1] = new CellRef(rangeTo);
-					CellRef[] refs = cellRange;
-					int valid;
-					CellRef[] checkRefs;
-					int single;
-					int whole;
-					whole = ((((refs[0].noRow != 0) && (refs[1].noRow != 0)) ? 1 : 0));
-					wholeColumn = whole;
-					single = ((((global::System.String.CompareOrdinal(refs[0].cellRef, refs[1].cellRef) == 0) && (wholeColumn == 0)) ? 1 : 0));
-					isSingleCell = single;
-					checkRefs = cellRange;
-					valid = ((((checkRefs[0].validRef != 0) && (checkRefs[1].validRef != 0)) ? 1 : 0));
-					validRange = valid;
+					wholeColumn = (cellRange[0].noRow != 0 && cellRange[1].noRow != 0) ? 1 : 0;
+					isSingleCell = (global::System.String.CompareOrdinal(cellRange[0].cellRef, cellRange[1].cellRef) == 0 && wholeColumn == 0) ? 1 : 0;
+					validRange = (cellRange[0].validRef != 0 && cellRange[1].validRef != 0) ? 1 : 0;
 				} else {
 					isSingleCell = 1;
 					cellRange = new CellRef[1];
@@ -62,11 +53,7 @@ namespace ChartsWindows
 		{
 			if (refStr != null) {
 				int sheetEnd;
-				CellRef[] refs;
 				int colonIndex = refStr.IndexOf(':');
-				int valid;
-				CellRef[] checkRefs;
-				int single, whole;
 				sheetEnd = refStr.IndexOf('!');
 				if (sheetEnd > -1) {
 					if (refStr[0] == '\'') {
@@ -82,14 +69,9 @@ namespace ChartsWindows
 					cellRange = new CellRef[2];
 					cellRange[0] = new CellRef(refStr.Substring(sheetEnd + 1, colonIndex - sheetEnd - 1));
 					cellRange[1] = new CellRef(refStr.Substring(colonIndex + 1));
-					refs = cellRange;
-					whole = ((((refs[0].noRow != 0) && (refs[1].noRow != 0)) ? 1 : 0));
-					wholeColumn = whole;
-					single = ((((global::System.String.CompareOrdinal(refs[0].cellRef, refs[1].cellRef) == 0) && (wholeColumn == 0)) ? 1 : 0));
-					isSingleCell = single;
-					checkRefs = cellRange;
-					valid = ((((checkRefs[0].validRef != 0) && (checkRefs[1].validRef != 0)) ? 1 : 0));
-					validRange = valid;
+					wholeColumn = (cellRange[0].noRow != 0 && cellRange[1].noRow != 0) ? 1 : 0;
+					isSingleCell = (global::System.String.CompareOrdinal(cellRange[0].cellRef, cellRange[1].cellRef) == 0 && wholeColumn == 0) ? 1 : 0;
+					validRange = (cellRange[0].validRef != 0 && cellRange[1].validRef != 0) ? 1 : 0;
 					return;
 				}
 				isSingleCell = 1;

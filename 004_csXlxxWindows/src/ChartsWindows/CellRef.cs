@@ -25,13 +25,9 @@ namespace ChartsWindows
 			if (!string.IsNullOrEmpty(strRef)) {
 				cellRef = strRef;
 				col = GetColIndex(strRef);
-				uint rowValue;
-				uint colValue;
 				int dollarIndex;
-				uint rowIndex = GetRowIndex(cellRef);
-				row = rowIndex;
-				int missingRow = ((rowIndex == 0) ? 1 : 0);
-				noRow = missingRow;
+				row = GetRowIndex(cellRef);
+				noRow = (row == 0) ? 1 : 0;
 				absRow = 0;
 				absCol = 0;
 				validRef = 0;
@@ -46,11 +42,9 @@ namespace ChartsWindows
 						absRow = 1;
 					}
 				}
-				colValue = col;
-				if (colValue <= 16384 && colValue > 0) {
+				if (col <= 16384 && col > 0) {
 					if (noRow == 0) {
-						rowValue = row;
-						if (rowValue > 1048576 || rowValue <= 0) {
+						if (row > 1048576 || row <= 0) {
 							return;
 						}
 					}

@@ -112,36 +112,35 @@ namespace XlsxWindows
         }
         public void SetMyLogFont(Font TempFont)
         {
-            bool blnTemp = true;
             if ((TempFont.FontSize != null) && (TempFont.FontSize.Val != null) && (TempFont.FontSize.Val.HasValue))
                 lfUnconvertedFontSize = TempFont.FontSize.Val;
             else
                 lfUnconvertedFontSize = 11;
             lfWidth = 0;
-            if ((TempFont.Bold != null) && ((TempFont.Bold.Val == null) || (TempFont.Bold.Val == blnTemp)))
+            if ((TempFont.Bold != null) && ((TempFont.Bold.Val == null) || (TempFont.Bold.Val == true)))
                 lfWeight = 700;
             else
                 lfWeight = 400;
             if ((TempFont.FontCharSet != null) && (TempFont.FontCharSet.Val != null) && (TempFont.FontCharSet.Val.HasValue))
                 lfCharSet = (byte)(int)TempFont.FontCharSet.Val;
             else
-                lfCharSet = (byte)1;
-            if ((TempFont.Italic != null) && ((TempFont.Italic.Val == null) || (TempFont.Italic.Val == blnTemp)))
-                lfItalic = (byte)1;
+                lfCharSet = 1;
+            if ((TempFont.Italic != null) && ((TempFont.Italic.Val == null) || (TempFont.Italic.Val == true)))
+                lfItalic = 1;
             else
-                lfItalic = (byte)0;
-            if ((TempFont.Strike != null) && ((TempFont.Strike.Val == null) || (TempFont.Strike.Val == blnTemp)))
-                lfStrikeOut = (byte)1;
+                lfItalic = 0;
+            if ((TempFont.Strike != null) && ((TempFont.Strike.Val == null) || (TempFont.Strike.Val == true)))
+                lfStrikeOut = 1;
             else
-                lfStrikeOut = (byte)0;
+                lfStrikeOut = 0;
             if ((TempFont.Underline != null) && ((TempFont.Underline.Val == null) || (TempFont.Underline.Val != UnderlineValues.None)))
-                lfUnderline = (byte)1;
+                lfUnderline = 1;
             else
-                lfUnderline = (byte)0;
+                lfUnderline = 0;
             if ((TempFont.FontFamilyNumbering != null) && (TempFont.FontFamilyNumbering.Val != null) && (TempFont.FontFamilyNumbering.Val.HasValue))
                 lfPitchAndFamily = (byte)(int)TempFont.FontFamilyNumbering.Val;
             else
-                lfPitchAndFamily = (byte)0;
+                lfPitchAndFamily = 0;
             if ((TempFont.FontName != null) && (TempFont.FontName.Val != null) && (TempFont.FontName.Val.HasValue))
                 lfFaceName = (String)TempFont.FontName.Val;
             else
@@ -338,7 +337,6 @@ namespace XlsxWindows
 
         static public int IsColumnHidden(MyWorksheet mySheet, uint uColIndex)
         {
-            bool boolTemp = true;
             DocumentFormat.OpenXml.Spreadsheet.Column col, TheCol;
             DocumentFormat.OpenXml.Spreadsheet.Columns cols = mySheet.worksheet.GetFirstChild<DocumentFormat.OpenXml.Spreadsheet.Columns>();
             TheCol = null;
@@ -347,7 +345,7 @@ namespace XlsxWindows
             if (TheCol != null)
             {
                 col = TheCol;
-                while ((uColIndex < col.Min) || (uColIndex > col.Max) || (col.Hidden == null) || (col.Hidden != boolTemp))
+                while ((uColIndex < col.Min) || (uColIndex > col.Max) || (col.Hidden == null) || (col.Hidden != true))
                 {
                     col = (DocumentFormat.OpenXml.Spreadsheet.Column)col.NextSibling();
                     if (col == null) return 0;
