@@ -3069,11 +3069,11 @@ internal partial class Module1
 
         if (cellFormat.FontId != null)
         {
-            CloneFont = (DocumentFormat.OpenXml.Spreadsheet.Font)((DocumentFormat.OpenXml.Spreadsheet.Font)stylesheet.Fonts.ChildElements[(int)(uint)cellFormat.FontId]).CloneNode(true);
+            CloneFont = (DocumentFormat.OpenXml.Spreadsheet.Font)stylesheet.Fonts.ChildElements[(int)(uint)cellFormat.FontId].CloneNode(true);
 
             if (CloneFont.FontSize == null)
             {
-                DefaultFont = (DocumentFormat.OpenXml.Spreadsheet.Font)((DocumentFormat.OpenXml.Spreadsheet.Font)stylesheet.Fonts.ChildElements[0]).CloneNode(true);
+                DefaultFont = (DocumentFormat.OpenXml.Spreadsheet.Font)stylesheet.Fonts.ChildElements[0].CloneNode(true);
                 if (DefaultFont.FontSize != null)
                 {
                     CloneFont.FontSize = (DocumentFormat.OpenXml.Spreadsheet.FontSize)DefaultFont.FontSize.CloneNode(true);
@@ -3082,7 +3082,7 @@ internal partial class Module1
 
             if (CloneFont.FontName == null)
             {
-                Font = (DocumentFormat.OpenXml.Spreadsheet.Font)((DocumentFormat.OpenXml.Spreadsheet.Font)stylesheet.Fonts.ChildElements[0]).CloneNode(true);
+                Font = (DocumentFormat.OpenXml.Spreadsheet.Font)stylesheet.Fonts.ChildElements[0].CloneNode(true);
                 if (Font.FontName != null)
                 {
                     CloneFont.FontName = (DocumentFormat.OpenXml.Spreadsheet.FontName)Font.FontName.CloneNode(true);
@@ -3092,7 +3092,7 @@ internal partial class Module1
             return (DocumentFormat.OpenXml.Spreadsheet.Font)CloneFont.CloneNode(true);
         }
 
-        Font = (DocumentFormat.OpenXml.Spreadsheet.Font)((DocumentFormat.OpenXml.Spreadsheet.Font)((DocumentFormat.OpenXml.OpenXmlCompositeElement)stylesheet.Fonts).FirstChild).CloneNode(true);
+        Font = (DocumentFormat.OpenXml.Spreadsheet.Font)stylesheet.Fonts.FirstChild.CloneNode(true);
         return (DocumentFormat.OpenXml.Spreadsheet.Font)Font.CloneNode(true);
     }
 
@@ -3548,7 +3548,7 @@ internal partial class Module1
     //
     internal static uint GetColor2TypeColor(XlsxWindows.XlsxExporter Xlsx, DocumentFormat.OpenXml.Drawing.Color2Type Clr2Type)
     {
-        uint rgb1;
+        uint rgb;
         uint sysColor;
         int lastColor;
 
@@ -3569,8 +3569,8 @@ internal partial class Module1
         }
         else if (Clr2Type.RgbColorModelHex != null)
         {
-            rgb1 = (uint)Int32.Parse(Clr2Type.RgbColorModelHex.Val.InnerText, System.Globalization.NumberStyles.AllowHexSpecifier);
-            return (uint)(byte)(rgb1 >> 8) << 8 | ((byte)rgb1 | 0xFFFFFF00u) << 16 | (byte)(rgb1 >> 16);
+            rgb = (uint)Int32.Parse(Clr2Type.RgbColorModelHex.Val.InnerText, System.Globalization.NumberStyles.AllowHexSpecifier);
+            return (uint)(byte)(rgb >> 8) << 8 | ((byte)rgb | 0xFFFFFF00u) << 16 | (byte)(rgb >> 16);
         }
         else if (Clr2Type.RgbColorModelPercentage != null)
         {

@@ -72,7 +72,7 @@ namespace XlsxWindows
             bParseExtList    = 0;
 
             nPageCount       = 0;
-            pPages           = (_PAGEINFO*) null;
+            pPages           = null;
 
             dPrintScale      = 1.0;
             bFitToPage       = 0;
