@@ -1256,9 +1256,9 @@ internal partial class Module1
 
     internal static uint DarkenColor(uint crBase, double dGradVal)
     {
-        byte b1;
-        byte b2;
-        byte b3;
+        byte r;
+        byte g;
+        byte b;
         double v1;
         double v2;
         double v3;
@@ -1269,24 +1269,24 @@ internal partial class Module1
         double temp5;
         double temp6;
         double temp7;
-        b1 = (byte)(crBase >> 0);
-        b2 = (byte)(crBase >> 8);
-        b3 = (byte)(crBase >> 0x10);
-        temp = b1;
+        r = (byte)(crBase >> 0);
+        g = (byte)(crBase >> 8);
+        b = (byte)(crBase >> 0x10);
+        temp = r;
         v1 = temp / 255.0;
-        temp2 = b2;
+        temp2 = g;
         v2 = temp2 / 255.0;
-        temp3 = b3;
+        temp3 = b;
         v3 = temp3 / 255.0;
         temp4 = temp - v1 * dGradVal;
         temp5 = (temp4 > 0.0) ? temp4 : 0.0;
-        b1 = (byte)((uint)temp5 & 0xFF);
+        r = (byte)((uint)temp5 & 0xFF);
         temp6 = temp3 - v3 * dGradVal;
         temp7 = (temp6 > 0.0) ? temp6 : 0.0;
-        b3 = (byte)((uint)temp7 & 0xFF);
+        b = (byte)((uint)temp7 & 0xFF);
         double v4 = temp2 - v2 * dGradVal;
         double temp8 = (v4 > 0.0) ? v4 : 0.0;
-        return ((uint)temp8 & 0xFF) << 8 | (b3 | 0xFFFFFF00u) << 16 | b1;
+        return ((uint)temp8 & 0xFF) << 8 | (b | 0xFFFFFF00u) << 16 | r;
     }
 
     internal static int IsNaN(double value)
