@@ -2111,7 +2111,7 @@ namespace XlsxWindows {
                 *ret = (int)err.errINVALIDARG;
 		m_culture = new CultureInfo("en-US");
 		if (xlsx != null) {
-		    m_indices = new int[20];
+		    m_indices = new int[m_indexArraySize];
 		    m_indexCount = 0;
 		    m_definedNameTable = new Dictionary<string, string>();
 		    m_printAreaTable = new Dictionary<int, string>();
