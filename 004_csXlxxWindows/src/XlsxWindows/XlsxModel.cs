@@ -536,8 +536,7 @@ namespace XlsxWindows
         {
             if (m_bScaled == 0)
             {
-                double dTmpScale = m_dScale;
-                if ((dTmpScale != 1.0) && (Math.Abs(dTmpScale-1.0) >= 0.00001))
+                if ((m_dScale != 1.0) && (Math.Abs(m_dScale-1.0) >= 0.00001))
                 {
 
                     int i;
@@ -554,10 +553,8 @@ namespace XlsxWindows
                         m_rows[i].dOffset = m_dScale * m_rows[i].dOffset;
                     }
 
-                    double dTemp = m_dScale;
-
-                    m_dTotalGridHeight *= dTemp;
-                    m_dTotalGridWidth *= dTemp;
+                    m_dTotalGridHeight *= m_dScale;
+                    m_dTotalGridWidth *= m_dScale;
 
                     m_bScaled = 1;
                 }
@@ -590,10 +587,8 @@ namespace XlsxWindows
 
                 }
 
-                double dTemp = m_dScale;
-
-                m_dTotalGridHeight /= dTemp;
-                m_dTotalGridWidth /= dTemp;
+                m_dTotalGridHeight /= m_dScale;
+                m_dTotalGridWidth /= m_dScale;
 
                 m_bScaled = 0;
             }
