@@ -1641,7 +1641,7 @@ internal partial class Module1
                 }
             }
         }
-        return -13;
+        return (int)XlsxWindows.err.errINVALIDARG;
     }
 
     // ---------------------------------------------------------
@@ -1970,8 +1970,8 @@ internal partial class Module1
         int j;
         int nIndex;
         XlsxWindows.MyWorksheet[] sheets;
-        int nTemp;
-        nTemp = 0;
+        int nPagesSoFar;
+        nPagesSoFar = 0;
         nIndex = 1;
 
         if (xlsx.Options.uFlags == 2u)
@@ -1985,8 +1985,8 @@ internal partial class Module1
                 {
                     do
                     {
-                        nTemp = nTemp + sheets[j].nPageCount;
-                        if (nPageNumber <= nTemp)
+                        nPagesSoFar = nPagesSoFar + sheets[j].nPageCount;
+                        if (nPageNumber <= nPagesSoFar)
                         {
                             break;
                         }

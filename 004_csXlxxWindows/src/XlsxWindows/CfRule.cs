@@ -47,7 +47,7 @@ namespace XlsxWindows
             int bReturn = 1;
 
             if (cfRule == null)
-                return -13;
+                return (int)err.errINVALIDARG;
 
             try
                 {

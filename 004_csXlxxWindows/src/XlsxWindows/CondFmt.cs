@@ -32,7 +32,7 @@ namespace XlsxWindows
             int bReturn = 1;
 
             if (condFmt == null)
-                return -13;
+                return (int)err.errINVALIDARG;
 
             try
                 {
