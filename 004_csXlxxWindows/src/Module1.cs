@@ -1256,9 +1256,9 @@ internal partial class Module1
 
     internal static uint DarkenColor(uint crBase, double dGradVal)
     {
-        byte b1;
-        byte b2;
-        byte b3;
+        byte r;
+        byte g;
+        byte b;
         double v1;
         double v2;
         double v3;
@@ -1269,24 +1269,24 @@ internal partial class Module1
         double temp5;
         double temp6;
         double temp7;
-        b1 = (byte)(crBase >> 0);
-        b2 = (byte)(crBase >> 8);
-        b3 = (byte)(crBase >> 0x10);
-        temp = b1;
+        r = (byte)(crBase >> 0);
+        g = (byte)(crBase >> 8);
+        b = (byte)(crBase >> 0x10);
+        temp = r;
         v1 = temp / 255.0;
-        temp2 = b2;
+        temp2 = g;
         v2 = temp2 / 255.0;
-        temp3 = b3;
+        temp3 = b;
         v3 = temp3 / 255.0;
         temp4 = temp - v1 * dGradVal;
         temp5 = (temp4 > 0.0) ? temp4 : 0.0;
-        b1 = (byte)((uint)temp5 & 0xFF);
+        r = (byte)((uint)temp5 & 0xFF);
         temp6 = temp3 - v3 * dGradVal;
         temp7 = (temp6 > 0.0) ? temp6 : 0.0;
-        b3 = (byte)((uint)temp7 & 0xFF);
+        b = (byte)((uint)temp7 & 0xFF);
         double v4 = temp2 - v2 * dGradVal;
         double temp8 = (v4 > 0.0) ? v4 : 0.0;
-        return ((uint)temp8 & 0xFF) << 8 | (b3 | 0xFFFFFF00u) << 16 | b1;
+        return ((uint)temp8 & 0xFF) << 8 | (b | 0xFFFFFF00u) << 16 | r;
     }
 
     internal static int IsNaN(double value)
@@ -1331,7 +1331,7 @@ internal partial class Module1
         double r, g, b;
         double temp1, temp2, tempr, tempg, tempb;
         int index;
-        System.Globalization.CultureInfo ds_culture_india = new System.Globalization.CultureInfo("en-US");
+        System.Globalization.CultureInfo culture = new System.Globalization.CultureInfo("en-US");
 
         r = L;
         b = L;
@@ -1392,9 +1392,9 @@ internal partial class Module1
                     break;
             }
         }
-        return Convert.ToByte((byte)((uint)(r * 255.0) & 0xFF), ds_culture_india) |
-               ((uint)Convert.ToByte((byte)((uint)(g * 255.0) & 0xFF), ds_culture_india) << 8 |
-               (Convert.ToByte((byte)((uint)(b * 255.0) & 0xFF), ds_culture_india) | 0xFFFFFF00u) << 16);
+        return Convert.ToByte((byte)((uint)(r * 255.0) & 0xFF), culture) |
+               ((uint)Convert.ToByte((byte)((uint)(g * 255.0) & 0xFF), culture) << 8 |
+               (Convert.ToByte((byte)((uint)(b * 255.0) & 0xFF), culture) | 0xFFFFFF00u) << 16);
     }
 
     internal static unsafe void RgbToHslChecked(uint rgb, double* pH, double* pS, double* pL)
@@ -1641,7 +1641,7 @@ internal partial class Module1
                 }
             }
         }
-        return -13;
+        return (int)XlsxWindows.err.errINVALIDARG;
     }
 
     // ---------------------------------------------------------
@@ -1656,17 +1656,17 @@ internal partial class Module1
     {
         DocumentFormat.OpenXml.Drawing.Charts.Grouping Group;
         DocumentFormat.OpenXml.Drawing.Charts.BarGrouping BarGroup;
-        string barDir = null;
-        ChartsWindows._SeriesGrouping ldChartType = 0;
+        string groupingValue = null;
+        ChartsWindows._SeriesGrouping grouping = ChartsWindows._SeriesGrouping.NONE;
         if (chartElement == null)
-            return 0;
+            return ChartsWindows._SeriesGrouping.NONE;
 
-        switch ((int)chartType)
+        switch (chartType)
         {
-            case 1:
-            case 3:
-            case 8:
-            case 11:
+            case ChartsWindows._CHARTTYPE.CHART_LINE:
+            case ChartsWindows._CHARTTYPE.CHART_AREA:
+            case ChartsWindows._CHARTTYPE.CHART_LINE3D:
+            case ChartsWindows._CHARTTYPE.CHART_AREA3D:
 
                 Group = chartElement.GetFirstChild<DocumentFormat.OpenXml.Drawing.Charts.Grouping>();
                 if (Group != null)
@@ -1675,14 +1675,14 @@ internal partial class Module1
                     {
                         if (Group.Val.HasValue)
                         {
-                            barDir = Group.Val;
+                            groupingValue = Group.Val;
                         }
                     }
                 }
                 break;
 
-            case 2:
-            case 7:
+            case ChartsWindows._CHARTTYPE.CHART_BAR:
+            case ChartsWindows._CHARTTYPE.CHART_BAR3D:
                 BarGroup = chartElement.GetFirstChild<DocumentFormat.OpenXml.Drawing.Charts.BarGrouping>();
                 if (BarGroup != null)
                 {
@@ -1690,7 +1690,7 @@ internal partial class Module1
                     {
                         if (BarGroup.Val.HasValue)
                         {
-                            barDir = BarGroup.Val;
+                            groupingValue = BarGroup.Val;
                         }
                     }
                 }
@@ -1700,31 +1700,31 @@ internal partial class Module1
                 break;
         }
 
-        if (barDir != null)
+        if (groupingValue != null)
         {
-            switch (barDir)
+            switch (groupingValue)
             {
                 case "standard":
-                    ldChartType = ChartsWindows._SeriesGrouping.STANDARD;
+                    grouping = ChartsWindows._SeriesGrouping.STANDARD;
                     break;
 
                 case "clustered":
-                    ldChartType = ChartsWindows._SeriesGrouping.CLUSTERED;
+                    grouping = ChartsWindows._SeriesGrouping.CLUSTERED;
                     break;
 
                 case "percentStacked":
-                    ldChartType = ChartsWindows._SeriesGrouping.PERCENTSTACKED;
+                    grouping = ChartsWindows._SeriesGrouping.PERCENTSTACKED;
                     break;
 
                 case "stacked":
-                    ldChartType = ChartsWindows._SeriesGrouping.STACKED;
+                    grouping = ChartsWindows._SeriesGrouping.STACKED;
                     break;
 
                 default:
                     break;
             }
         }
-        return ldChartType;
+        return grouping;
     }
 
     // ---------------------------------------------------------
@@ -1785,7 +1785,7 @@ internal partial class Module1
     //
     internal static unsafe void FreeTitle(int line, char* fileName, ChartsWindows.Title* p)
     {
-        if (p != (ChartsWindows.Title*)null)
+        if (p != null)
         {
             L_ResourceRemove(RESOURCE_TYPE.RESOURCE_CHART, p, line, fileName);
             ReleaseTitle(p);
@@ -1802,7 +1802,7 @@ internal partial class Module1
     //
     internal static unsafe void FreeChartData(int line, char* fileName, ChartsWindows.ChartData* p)
     {
-        if (p != (ChartsWindows.ChartData*)null)
+        if (p != null)
         {
             L_ResourceRemove(RESOURCE_TYPE.RESOURCE_CHART, p, line, fileName);
             ReleaseChartData(p);
@@ -1922,7 +1922,7 @@ internal partial class Module1
     //
     internal static unsafe void FreeDifferentialStyles(int line, char* fileName, XlsxWindows.DifferentialStyle* p)
     {
-        if (p != (XlsxWindows.DifferentialStyle*)null)
+        if (p != null)
         {
             L_ResourceRemove(RESOURCE_TYPE.RESOURCE_XLSXDXF, p, line, fileName);
 
@@ -1970,8 +1970,8 @@ internal partial class Module1
         int j;
         int nIndex;
         XlsxWindows.MyWorksheet[] sheets;
-        int nTemp;
-        nTemp = 0;
+        int nPagesSoFar;
+        nPagesSoFar = 0;
         nIndex = 1;
 
         if (xlsx.Options.uFlags == 2u)
@@ -1985,8 +1985,8 @@ internal partial class Module1
                 {
                     do
                     {
-                        nTemp = nTemp + sheets[j].nPageCount;
-                        if (nPageNumber <= nTemp)
+                        nPagesSoFar = nPagesSoFar + sheets[j].nPageCount;
+                        if (nPageNumber <= nPagesSoFar)
                         {
                             break;
                         }
@@ -2222,7 +2222,7 @@ internal partial class Module1
         if (altContent != null && embObj != null)
         {
             DocumentFormat.OpenXml.Spreadsheet.ObjectAnchor objAnchor;
-            System.Globalization.CultureInfo ds_culture_india = new System.Globalization.CultureInfo("en-US");
+            System.Globalization.CultureInfo culture = new System.Globalization.CultureInfo("en-US");
 
             embObj.rwTo = 1;
             embObj.rwFrom = 1;
@@ -2268,22 +2268,22 @@ internal partial class Module1
                     {
                         if (objAnchor.FromMarker.ColumnId != null && !string.IsNullOrEmpty(objAnchor.FromMarker.ColumnId.Text))
                         {
-                            embObj.colFrom = Convert.ToUInt32(objAnchor.FromMarker.ColumnId.Text, ds_culture_india) + 1;
+                            embObj.colFrom = Convert.ToUInt32(objAnchor.FromMarker.ColumnId.Text, culture) + 1;
                         }
 
                         if (objAnchor.FromMarker.RowId != null && !string.IsNullOrEmpty(objAnchor.FromMarker.RowId.Text))
                         {
-                            embObj.rwFrom = Convert.ToUInt32(objAnchor.FromMarker.RowId.Text, ds_culture_india) + 1;
+                            embObj.rwFrom = Convert.ToUInt32(objAnchor.FromMarker.RowId.Text, culture) + 1;
                         }
 
                         if (objAnchor.FromMarker.ColumnOffset != null && !string.IsNullOrEmpty(objAnchor.FromMarker.ColumnOffset.Text))
                         {
-                            embObj.colFromOffset = Convert.ToUInt32(objAnchor.FromMarker.ColumnOffset.Text, ds_culture_india);
+                            embObj.colFromOffset = Convert.ToUInt32(objAnchor.FromMarker.ColumnOffset.Text, culture);
                         }
 
                         if (objAnchor.FromMarker.RowOffset != null && !string.IsNullOrEmpty(objAnchor.FromMarker.RowOffset.Text))
                         {
-                            embObj.rwFromOffset = Convert.ToUInt32(objAnchor.FromMarker.RowOffset.Text, ds_culture_india);
+                            embObj.rwFromOffset = Convert.ToUInt32(objAnchor.FromMarker.RowOffset.Text, culture);
                         }
                     }
 
@@ -2292,22 +2292,22 @@ internal partial class Module1
                     {
                         if (objAnchor.ToMarker.ColumnId != null && !string.IsNullOrEmpty(objAnchor.ToMarker.ColumnId.Text))
                         {
-                            embObj.colTo = Convert.ToUInt32(objAnchor.ToMarker.ColumnId.Text, ds_culture_india) + 1;
+                            embObj.colTo = Convert.ToUInt32(objAnchor.ToMarker.ColumnId.Text, culture) + 1;
                         }
 
                         if (objAnchor.ToMarker.RowId != null && !string.IsNullOrEmpty(objAnchor.ToMarker.RowId.Text))
                         {
-                            embObj.rwTo = Convert.ToUInt32(objAnchor.ToMarker.RowId.Text, ds_culture_india) + 1;
+                            embObj.rwTo = Convert.ToUInt32(objAnchor.ToMarker.RowId.Text, culture) + 1;
                         }
 
                         if (objAnchor.ToMarker.ColumnOffset != null && !string.IsNullOrEmpty(objAnchor.ToMarker.ColumnOffset.Text))
                         {
-                            embObj.colToOffset = Convert.ToUInt32(objAnchor.ToMarker.ColumnOffset.Text, ds_culture_india);
+                            embObj.colToOffset = Convert.ToUInt32(objAnchor.ToMarker.ColumnOffset.Text, culture);
                         }
 
                         if (objAnchor.ToMarker.RowOffset != null && !string.IsNullOrEmpty(objAnchor.ToMarker.RowOffset.Text))
                         {
-                            embObj.rwToOffset = Convert.ToUInt32(objAnchor.ToMarker.RowOffset.Text, ds_culture_india);
+                            embObj.rwToOffset = Convert.ToUInt32(objAnchor.ToMarker.RowOffset.Text, culture);
                         }
                     }
                 }
@@ -2331,30 +2331,30 @@ internal partial class Module1
         }
 
         int index = 0;
-        int itemp = 0;
+        int isDigit = 0;
         uint row;
-        System.Globalization.CultureInfo ds_culture_india = new System.Globalization.CultureInfo("en-US");
+        System.Globalization.CultureInfo culture = new System.Globalization.CultureInfo("en-US");
 
         row = 0;
 
-        char ddl_temp = (char)(sbyte)CellReference[0];
-        itemp = int.TryParse(Convert.ToString(ddl_temp, ds_culture_india), out itemp) ? 1 : 0;
+        char current = (char)(sbyte)CellReference[0];
+        isDigit = int.TryParse(Convert.ToString(current, culture), out isDigit) ? 1 : 0;
 
         /* Skip the column letters */
-        while (itemp == 0)
+        while (isDigit == 0)
         {
             ++index;
             if (index >= CellReference.Length)
                 break;
 
-            ddl_temp = (char)(sbyte)CellReference[index];
-            itemp = int.TryParse(Convert.ToString(ddl_temp, ds_culture_india), out itemp) ? 1 : 0;
+            current = (char)(sbyte)CellReference[index];
+            isDigit = int.TryParse(Convert.ToString(current, culture), out isDigit) ? 1 : 0;
         }
 
         /* A column-only reference has no row */
-        if (itemp != 0)
+        if (isDigit != 0)
         {
-            row = Convert.ToUInt32(CellReference.Substring(index), ds_culture_india);
+            row = Convert.ToUInt32(CellReference.Substring(index), culture);
         }
 
         return row;
@@ -2452,7 +2452,7 @@ internal partial class Module1
         Bounds = new XlsxWindows.MyCellBounds();
 
         string startCell;
-        uint vval, xval;
+        uint colFirst, rowFirst;
         if (ReferenceRange.Contains(":"))
         {
             int i = ReferenceRange.IndexOf(":");
@@ -2467,30 +2467,30 @@ internal partial class Module1
         Bounds.RowFirst = GetRowIndex(startCell);
         Bounds.ColFirst = GetColumnIndex(startCell);
 
-        uint dtemp = GetRowIndex(endCell);
-        xval = Bounds.RowFirst;
+        uint endRow = GetRowIndex(endCell);
+        rowFirst = Bounds.RowFirst;
         uint rowLast;
-        if (dtemp > xval)
+        if (endRow > rowFirst)
         {
             rowLast = GetRowIndex(endCell);
         }
         else
         {
-            rowLast = xval;
+            rowLast = rowFirst;
         }
 
         Bounds.RowLast = rowLast;
 
-        ushort ptemp = GetColumnIndex(endCell);
-        vval = Bounds.ColFirst;
+        ushort endCol = GetColumnIndex(endCell);
+        colFirst = Bounds.ColFirst;
         uint colLast;
-        if (ptemp > vval)
+        if (endCol > colFirst)
         {
             colLast = GetColumnIndex(endCell);
         }
         else
         {
-            colLast = vval;
+            colLast = colFirst;
         }
 
         Bounds.ColLast = colLast;
@@ -2603,7 +2603,7 @@ internal partial class Module1
 
         if (cellFormat.BorderId != null)
         {
-            if (cellFormat.ApplyBorder == null || (DocumentFormat.OpenXml.BooleanValue)cellFormat.ApplyBorder)
+            if (cellFormat.ApplyBorder == null || cellFormat.ApplyBorder)
             {
                 Border = (DocumentFormat.OpenXml.Spreadsheet.Border)Xlsx.XlsxDoc.WorkbookPart.WorkbookStylesPart.Stylesheet.Borders.ChildElements[(int)(uint)cellFormat.BorderId];
                 if (Border.TopBorder != null)
@@ -2642,7 +2642,7 @@ internal partial class Module1
 
         if (cellFormat.FillId != null)
         {
-            if (cellFormat.ApplyFill == null || (DocumentFormat.OpenXml.BooleanValue)cellFormat.ApplyFill)
+            if (cellFormat.ApplyFill == null || cellFormat.ApplyFill)
             {
                 Fill = (DocumentFormat.OpenXml.Spreadsheet.Fill)Xlsx.XlsxDoc.WorkbookPart.WorkbookStylesPart.Stylesheet.Fills.ChildElements[(int)(uint)cellFormat.FillId];
                 /* Check fill */
@@ -2693,7 +2693,7 @@ internal partial class Module1
         /* Check borders */
         if (cellFormat.BorderId != null)
         {
-            if (cellFormat.ApplyBorder == null || (DocumentFormat.OpenXml.BooleanValue)cellFormat.ApplyBorder)
+            if (cellFormat.ApplyBorder == null || cellFormat.ApplyBorder)
             {
                 Border = (DocumentFormat.OpenXml.Spreadsheet.Border)xlsx.XlsxDoc.WorkbookPart.WorkbookStylesPart.Stylesheet.Borders.ChildElements[(int)(uint)cellFormat.BorderId];
                 if (Border.TopBorder != null)
@@ -2732,7 +2732,7 @@ internal partial class Module1
 
         if (cellFormat.FillId != null)
         {
-            if (cellFormat.ApplyFill == null || (DocumentFormat.OpenXml.BooleanValue)cellFormat.ApplyFill)
+            if (cellFormat.ApplyFill == null || cellFormat.ApplyFill)
             {
                 Fill = (DocumentFormat.OpenXml.Spreadsheet.Fill)xlsx.XlsxDoc.WorkbookPart.WorkbookStylesPart.Stylesheet.Fills.ChildElements[(int)(uint)cellFormat.FillId];
                 /* Check fill */
@@ -2959,8 +2959,7 @@ internal partial class Module1
     //
     internal static uint GetIndent(XlsxWindows.XlsxExporter Xlsx, DocumentFormat.OpenXml.Spreadsheet.CellFormat CellXf)
     {
-        bool temp = true;
-        if (CellXf.ApplyAlignment != null && (DocumentFormat.OpenXml.BooleanValue)CellXf.ApplyAlignment == temp)
+        if (CellXf.ApplyAlignment != null && CellXf.ApplyAlignment == true)
         {
             DocumentFormat.OpenXml.UInt32Value indent;
             if (CellXf.Alignment != null && CellXf.Alignment.Indent != null)
@@ -2986,8 +2985,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool GetWrapText(XlsxWindows.XlsxExporter Xlsx, DocumentFormat.OpenXml.Spreadsheet.CellFormat CellXf)
     {
-        bool temp = true;
-        if (CellXf.ApplyAlignment != null && (DocumentFormat.OpenXml.BooleanValue)CellXf.ApplyAlignment == temp)
+        if (CellXf.ApplyAlignment != null && CellXf.ApplyAlignment == true)
         {
             int v1;
             if ((CellXf.Alignment != null) && (CellXf.Alignment.WrapText != null) && CellXf.Alignment.WrapText.Value)
@@ -3071,11 +3069,11 @@ internal partial class Module1
 
         if (cellFormat.FontId != null)
         {
-            CloneFont = (DocumentFormat.OpenXml.Spreadsheet.Font)((DocumentFormat.OpenXml.Spreadsheet.Font)stylesheet.Fonts.ChildElements[(int)(uint)cellFormat.FontId]).CloneNode(true);
+            CloneFont = (DocumentFormat.OpenXml.Spreadsheet.Font)stylesheet.Fonts.ChildElements[(int)(uint)cellFormat.FontId].CloneNode(true);
 
             if (CloneFont.FontSize == null)
             {
-                DefaultFont = (DocumentFormat.OpenXml.Spreadsheet.Font)((DocumentFormat.OpenXml.Spreadsheet.Font)stylesheet.Fonts.ChildElements[0]).CloneNode(true);
+                DefaultFont = (DocumentFormat.OpenXml.Spreadsheet.Font)stylesheet.Fonts.ChildElements[0].CloneNode(true);
                 if (DefaultFont.FontSize != null)
                 {
                     CloneFont.FontSize = (DocumentFormat.OpenXml.Spreadsheet.FontSize)DefaultFont.FontSize.CloneNode(true);
@@ -3084,7 +3082,7 @@ internal partial class Module1
 
             if (CloneFont.FontName == null)
             {
-                Font = (DocumentFormat.OpenXml.Spreadsheet.Font)((DocumentFormat.OpenXml.Spreadsheet.Font)stylesheet.Fonts.ChildElements[0]).CloneNode(true);
+                Font = (DocumentFormat.OpenXml.Spreadsheet.Font)stylesheet.Fonts.ChildElements[0].CloneNode(true);
                 if (Font.FontName != null)
                 {
                     CloneFont.FontName = (DocumentFormat.OpenXml.Spreadsheet.FontName)Font.FontName.CloneNode(true);
@@ -3094,7 +3092,7 @@ internal partial class Module1
             return (DocumentFormat.OpenXml.Spreadsheet.Font)CloneFont.CloneNode(true);
         }
 
-        Font = (DocumentFormat.OpenXml.Spreadsheet.Font)((DocumentFormat.OpenXml.Spreadsheet.Font)((DocumentFormat.OpenXml.OpenXmlCompositeElement)stylesheet.Fonts).FirstChild).CloneNode(true);
+        Font = (DocumentFormat.OpenXml.Spreadsheet.Font)stylesheet.Fonts.FirstChild.CloneNode(true);
         return (DocumentFormat.OpenXml.Spreadsheet.Font)Font.CloneNode(true);
     }
 
@@ -3167,7 +3165,6 @@ internal partial class Module1
     internal static uint GetColorTypeColor(XlsxWindows.XlsxExporter Xlsx, DocumentFormat.OpenXml.Drawing.ColorType ClrType)
     {
         uint rgb;
-        System.Globalization.CultureInfo ds_culture_india;
 
         if (ClrType.HslColor != null)
         {
@@ -3199,7 +3196,6 @@ internal partial class Module1
         }
         else if (ClrType.SystemColor != null)
         {
-            ds_culture_india = Xlsx.culture;
             return GetSystemColor(ClrType.SystemColor);
         }
 
@@ -3287,7 +3283,7 @@ internal partial class Module1
     //
     internal static int GetDefaultStyleIndex(XlsxWindows.MyWorksheet MySheet, int rowIndex, int colIndex)
     {
-        bool boolCopy = true; int nStyleIndex = -1;
+        int nStyleIndex = -1;
 
         DocumentFormat.OpenXml.Spreadsheet.Row curRow = MySheet.worksheet.GetFirstChild<DocumentFormat.OpenXml.Spreadsheet.SheetData>().GetFirstChild<DocumentFormat.OpenXml.Spreadsheet.Row>();
         if (curRow != null)
@@ -3301,7 +3297,7 @@ internal partial class Module1
             }
             while (curRow != null);
 
-            if (curRow != null && (curRow.StyleIndex != null && curRow.CustomFormat != null) && (bool)curRow.CustomFormat == boolCopy)
+            if (curRow != null && (curRow.StyleIndex != null && curRow.CustomFormat != null) && (bool)curRow.CustomFormat)
             {
                 nStyleIndex = (int)(uint)curRow.StyleIndex;
 
@@ -3345,8 +3341,6 @@ internal partial class Module1
     //
     internal static uint GetLineReferenceColor(XlsxWindows.XlsxExporter Xlsx, DocumentFormat.OpenXml.Drawing.LineReference LineRef)
     {
-        System.Globalization.CultureInfo ds_culture_india;
-
         if (LineRef.HslColor != null)
         {
             double satValue;
@@ -3375,7 +3369,6 @@ internal partial class Module1
         }
         else if (LineRef.SystemColor != null)
         {
-            ds_culture_india = Xlsx.culture;
             return GetSystemColor(LineRef.SystemColor);
         }
 
@@ -3398,7 +3391,7 @@ internal partial class Module1
         double r, g, b;
         double temp1, temp2, tempr, tempg, tempb;
         int index;
-        System.Globalization.CultureInfo ds_culture_india = new System.Globalization.CultureInfo("en-US");
+        System.Globalization.CultureInfo culture = new System.Globalization.CultureInfo("en-US");
 
         if (A > 1.0)
         {
@@ -3464,9 +3457,9 @@ internal partial class Module1
                     break;
             }
         }
-        return Convert.ToByte((byte)((uint)(r * 255.0) & 0xFF), ds_culture_india) |
-               ((uint)Convert.ToByte((byte)((uint)(g * 255.0) & 0xFF), ds_culture_india) << 8 |
-               (Convert.ToByte((byte)((uint)(b * 255.0) & 0xFF), ds_culture_india) | ((uint)(A * 255.0) & 0xFF) << 8) << 16);
+        return Convert.ToByte((byte)((uint)(r * 255.0) & 0xFF), culture) |
+               ((uint)Convert.ToByte((byte)((uint)(g * 255.0) & 0xFF), culture) << 8 |
+               (Convert.ToByte((byte)((uint)(b * 255.0) & 0xFF), culture) | ((uint)(A * 255.0) & 0xFF) << 8) << 16);
     }
 
     // ---------------------------------------------------------
@@ -3555,7 +3548,7 @@ internal partial class Module1
     //
     internal static uint GetColor2TypeColor(XlsxWindows.XlsxExporter Xlsx, DocumentFormat.OpenXml.Drawing.Color2Type Clr2Type)
     {
-        uint rgb1;
+        uint rgb;
         uint sysColor;
         int lastColor;
 
@@ -3576,8 +3569,8 @@ internal partial class Module1
         }
         else if (Clr2Type.RgbColorModelHex != null)
         {
-            rgb1 = (uint)Int32.Parse(Clr2Type.RgbColorModelHex.Val.InnerText, System.Globalization.NumberStyles.AllowHexSpecifier);
-            return (uint)(byte)(rgb1 >> 8) << 8 | ((byte)rgb1 | 0xFFFFFF00u) << 16 | (byte)(rgb1 >> 16);
+            rgb = (uint)Int32.Parse(Clr2Type.RgbColorModelHex.Val.InnerText, System.Globalization.NumberStyles.AllowHexSpecifier);
+            return (uint)(byte)(rgb >> 8) << 8 | ((byte)rgb | 0xFFFFFF00u) << 16 | (byte)(rgb >> 16);
         }
         else if (Clr2Type.RgbColorModelPercentage != null)
         {
