@@ -13,7 +13,7 @@ using XlsxModule = xlsx::Module1;
 using A = DocumentFormat.OpenXml.Drawing;
 using C = DocumentFormat.OpenXml.Drawing.Charts;
 
-// The charts of a sheet (issue 6), drawn through XlsxModule.DrawSheetCharts on the recording engine:
+// The charts of a sheet, drawn through XlsxModule.DrawSheetCharts on the recording engine:
 // one workbook per chart family, built here with a theme whose accents are 112233, 445566, 778899, AABBCC.
 public class XlsxChartTests
 {

@@ -9,7 +9,7 @@ using DocumentFormat.OpenXml.Spreadsheet;
 using xlsx::XlsxWindows;
 using Xunit;
 
-// The formula evaluator of 004 (issue 5), driven as the start drives it: an XlsxExporter on an opened workbook,
+// The formula evaluator of 004, driven as the start drives it: an XlsxExporter on an opened workbook,
 // its MyWorksheets (worksheet, sheetName), nCurrWorksheet, a FormulaEvaluator, then EvaluateSheet.
 public class XlsxFormulaTests
 {

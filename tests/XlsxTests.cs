@@ -105,7 +105,7 @@ public unsafe class XlsxTests
     static MyWorksheet Sheet => page1.Value.pageSheet;
     static CellObject2 CellAt(string cellRef) => Sheet.cellTable[cellRef];
 
-    // Job 1: sheets and pages
+    // Sheets and pages
     [Fact]
     public void PagesSkipHiddenSheetsUnlessAsked()
     {
@@ -141,7 +141,7 @@ public unsafe class XlsxTests
         Assert.Contains("not a readable workbook", filter.Error);
     }
 
-    // Job 2: references
+    // References
     [Fact]
     public void ConditionalFormatReferencesKeepSheetNamesAbsoluteFlagsAndWholeColumns()
     {
@@ -173,7 +173,7 @@ public unsafe class XlsxTests
         Assert.Equal(("My Sheet", 1u, 5u, 1), (range.sheetName, range.cellRange[0].row, range.cellRange[1].row, range.validRange));
     }
 
-    // Job 3: cells
+    // Cells
     [Fact]
     public void CellsAreSortedRowThenColumnWithoutBlankCells()
     {
@@ -187,7 +187,7 @@ public unsafe class XlsxTests
         Assert.Equal(0, M.IsStyleBlank(page1.Value.xlsx, 2));
     }
 
-    // Job 4: merges
+    // Merges
     [Fact]
     public void MergedAndCenteredAcrossCellsSpanTheirColumns()
     {
@@ -198,7 +198,7 @@ public unsafe class XlsxTests
         Assert.Equal(0, M.IsCellMerged(Sheet, CellAt("D5")));
     }
 
-    // Job 5: grid
+    // Grid
     [Fact]
     public void GridWidthsComeFromTheDigitWidthTheEngineMeasures()
     {
@@ -219,7 +219,7 @@ public unsafe class XlsxTests
         Assert.Equal(150, grid.GetColWidth(1));
     }
 
-    // Job 6: styles and fonts
+    // Styles and fonts
     [Fact]
     public void FontsIndentsAndWrapOfTheCells()
     {
@@ -238,7 +238,7 @@ public unsafe class XlsxTests
         Assert.Equal(-1, M.GetDefaultStyleIndex(Sheet, 2, 1));
     }
 
-    // Job 7: colours
+    // Colours
     [Fact]
     public void ThemeColoursOfEveryColourKind()
     {
@@ -267,7 +267,7 @@ public unsafe class XlsxTests
         Assert.Equal(0xFFAACD66u, M.GetColorTypeColor(xlsx, new A.ForegroundColor(new A.PresetColor { Val = A.PresetColorValues.MediumAquamarine2010 })));
     }
 
-    // Job 8: conditional formats
+    // Conditional formats
     [Fact]
     public void ConditionalFormatsAreSortedByPriority()
     {
@@ -280,7 +280,7 @@ public unsafe class XlsxTests
         Assert.Equal(-13, new CfRule().Parse(null));
     }
 
-    // Job 9: embedded objects
+    // Embedded objects
     [Fact]
     public void OleAnchorIsReadIntoAnEmbeddedObject()
     {
@@ -288,7 +288,7 @@ public unsafe class XlsxTests
         Assert.Equal(("rId8", 3u, 19050u, 9u, 9525u, 5u, 12u), (o.rId, o.colFrom, o.colFromOffset, o.rwFrom, o.rwFromOffset, o.colTo, o.rwTo));
     }
 
-    // Job 10: picture effects
+    // Picture effects
     [Fact]
     public void PictureEffectsWorkOnThePicturesOwnPixels()
     {
@@ -299,7 +299,7 @@ public unsafe class XlsxTests
         Assert.Contains(filter.Results, r => r.StartsWith("picture P 4x1 effects=biLevel ") && r.EndsWith(" bpp=24 row0=#FF0000,#00FF00,#0000FF,#FFFFFF"));
     }
 
-    // Job 11: numbers and strings
+    // Numbers and strings
     [Fact]
     public void NumbersOfTheCells()
     {
@@ -338,7 +338,7 @@ public unsafe class XlsxTests
         Assert.Equal("", new string(buffer));
     }
 
-    // Job 12: the OpenXml assembly from the program's directory
+    // The OpenXml assembly from the program's directory
     [Fact]
     public void OpenXmlAssemblyIsResolvedFromTheProgramsDirectory()
     {
